@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using Michsky.UI.Heat;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace GameHost
+{
+    /// <summary>The typed commands that stand in for the devices, one a line (see README.md).</summary>
+    public static class Commands
+    {
+        public const string Help = "wait S | key K | down K | up K | hold K S | mouse DX DY | scroll D | click PATH | type PATH TEXT | select PATH N | hover PATH | show | quit";
+
+        public static string Execute(string line)
+        {
+            string[] w = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (w.Length == 0 || w[0].StartsWith("#")) return "";
+            try
+            {
+                switch (w[0])
+                {
+                    case "wait": Engine.Run(F(w[1])); return "";
+                    case "key": Input.SetKey(Key(w[1]), true); Engine.Step(); Input.SetKey(Key(w[1]), false); Engine.Step(); return "";
+                    case "down": Input.SetKey(Key(w[1]), true); Engine.Step(); return "";
+                    case "up": Input.SetKey(Key(w[1]), false); Engine.Step(); return "";
+                    case "hold": Input.SetKey(Key(w[1]), true); Engine.Run(F(w[2])); Input.SetKey(Key(w[1]), false); Engine.Step(); return "";
+                    case "mouse": Input.AddMouseDelta(F(w[1]), F(w[2])); Engine.Step(); return "";
+                    case "scroll": Input.AddScroll(F(w[1])); Engine.Step(); return "";
+                    case "click": return Pointer<IPointerClickHandler>(w[1], h => h.OnPointerClick(new PointerEventData(null)));
+                    case "hover": return Pointer<IPointerEnterHandler>(w[1], h => h.OnPointerEnter(new PointerEventData(null)));
+                    case "type": return Type(w[1], string.Join(" ", w.Skip(2)));
+                    case "select": return Select(w[1], int.Parse(w[2]));
+                    case "show": return Show();
+                    default: return $"unknown command '{w[0]}'. Commands: {Help}";
+                }
+            }
+            catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException)
+            {
+                return $"bad command '{line.Trim()}': {e.Message}";
+            }
+        }
+
+        static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+        static KeyCode Key(string s) => (KeyCode)Enum.Parse(typeof(KeyCode), s, true);
+
+        /// <summary>Finds an active GameObject by names joined with '/'; "Name[i]" picks the i-th of same-named siblings.</summary>
+        public static GameObject Find(string path)
+        {
+            IEnumerable<Transform> level = UnityEngine.Object.FindObjectsByType<Transform>(FindObjectsSortMode.None).Where(t => t.parent == null);
+            Transform found = null;
+            foreach (string part in path.Split('/'))
+            {
+                string name = part;
+                int index = 0;
+                int b = part.IndexOf('[');
+                if (b > 0 && part.EndsWith("]")) { name = part.Substring(0, b); index = int.Parse(part.Substring(b + 1, part.Length - b - 2)); }
+                found = level.Where(t => t.gameObject.activeInHierarchy && t.name == name).ElementAtOrDefault(index);
+                if (found == null) return null;
+                level = found.Cast<Transform>();
+            }
+            return found?.gameObject;
+        }
+
+        public static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+
+        static string Pointer<T>(string path, Action<T> act)
+        {
+            GameObject go = Find(path);
+            if (go == null) return $"no active object at '{path}'";
+            foreach (T h in go.GetComponents<T>()) act(h);
+            Engine.Step();
+            return "";
+        }
+
+        static string Type(string path, string text)
+        {
+            GameObject go = Find(path);
+            TMP_InputField field = go == null ? null : go.GetComponent<TMP_InputField>() ?? go.GetComponentInChildren<TMP_InputField>();
+            if (field == null) return $"no input field at '{path}'";
+            field.text = text;
+            field.onEndEdit.Invoke(text);
+            field.onSubmit.Invoke(text);
+            Engine.Step();
+            return "";
+        }
+
+        static string Select(string path, int index)
+        {
+            GameObject go = Find(path);
+            if (go == null) return $"no active object at '{path}'";
+            if (go.GetComponent<HorizontalSelector>() is HorizontalSelector hs) { hs.index = index; hs.items[index].onItemSelect.Invoke(); hs.onValueChanged.Invoke(index); }
+            else if (go.GetComponent<Dropdown>() is Dropdown dd) dd.ChangeDropdownInfo(index);
+            else return $"no selector or dropdown at '{path}'";
+            Engine.Step();
+            return "";
+        }
+
+        /// <summary>Every active text with its path, the buttons, the open panels and windows.</summary>
+        public static string Show()
+        {
+            var sb = new StringBuilder();
+            foreach (Transform root in UnityEngine.Object.FindObjectsByType<Transform>(FindObjectsSortMode.None).Where(t => t.parent == null))
+                ShowTree(root, sb);
+            return sb.ToString().TrimEnd();
+        }
+
+        static void ShowTree(Transform t, StringBuilder sb)
+        {
+            if (!t.gameObject.activeInHierarchy) return;
+            string path = PathOf(t);
+            foreach (Component c in t.GetComponents<Component>())
+                switch (c)
+                {
+                    case TMP_Text text when text.enabled && !string.IsNullOrEmpty(text.text): sb.AppendLine($"{path}: {text.text.Replace("\n", " | ")}"); break;
+                    case TMP_InputField input: sb.AppendLine($"{path} [input]: {input.text}"); break;
+                    case ButtonManager b: sb.AppendLine($"{path} [button{(b.isInteractable ? "" : ", disabled")}]: {b.buttonText}"); break;
+                    case PanelManager p when p.panels.Count > 0: sb.AppendLine($"{path} [panel]: {p.panels[p.currentPanelIndex].panelName}"); break;
+                    case ModalWindowManager m when m.isOn: sb.AppendLine($"{path} [window open]"); break;
+                }
+            foreach (Transform child in t) ShowTree(child, sb);
+        }
+    }
+}

@@ -1,0 +1,132 @@
+using Michsky.UI.Heat;
+using Obvious.Soap;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace GameHost
+{
+    /// <summary>
+    /// The "Main Menu" scene as the scene file would hold it: the profile header, the new-profile window,
+    /// the load-game panel with its slot template and confirm windows, joined by their Soap events.
+    /// Built inactive, wired, then switched on, so Awake and OnEnable see a wired scene.
+    /// </summary>
+    public static class MainMenuScene
+    {
+        public static void Build(Scene scene)
+        {
+            GameObject canvas = Ui.Node("Canvas", null, false);
+            Transform c = canvas.transform;
+            Transform templates = Ui.Node("Templates", c, false).transform;
+
+            // Header: the loaded profile's name and the game version.
+            Transform header = Ui.Node("Header", c).transform;
+            GameObject nameLabel = Ui.Node("ProfileName", header);
+            Ui.Add<TextMeshProUGUI>(nameLabel);
+            Ui.Add<LayoutGroupFix>(nameLabel);
+            Assets.Set(Ui.Add<UI_ProfileName>(nameLabel), "_ProfileNameText", nameLabel.GetComponent<TextMeshProUGUI>());
+            GameObject version = Ui.Node("Version", header);
+            Ui.Add<TextMeshProUGUI>(version);
+            Ui.Add<UI_GameVersion>(version);
+
+            // Notices raised by the profile checks.
+            Transform notices = Ui.Node("Notices", c).transform;
+            var invalid = Ui.Add<ModalWindowManager>("InvalidName", notices, false);
+            Ui.Text("Text", invalid.transform, "The name may hold letters and digits only.");
+            Ui.Button("Close", invalid.transform, "OK", invalid.CloseWindow);
+            var exists = Ui.Add<ModalWindowManager>("ProfileNotice", notices, false);
+            Ui.Text("Text", exists.transform, "A profile with this name already exists, or the profile was not found.");
+            Ui.Button("Close", exists.transform, "OK", exists.CloseWindow);
+            var noticeListener = Ui.Add<EventListenerNoParam>("NoticeListener", notices);
+            noticeListener.AddResponse(Assets.Get<ScriptableEventNoParam>("invalidCharacters"), Call(invalid.OpenWindow));
+            noticeListener.AddResponse(Assets.Get<ScriptableEventNoParam>("OnPlayerProfileNameExist"), Call(exists.OpenWindow));
+
+            // Panels: home and the load-game list.
+            var panels = Ui.Add<PanelManager>("Panels", c);
+            GameObject home = Ui.Node("Home", panels.transform);
+            GameObject loadPanel = Ui.Node("Load Game", panels.transform, false);
+            panels.panels.Add(new PanelManager.PanelItem { panelName = "Home", panelObject = home });
+            panels.panels.Add(new PanelManager.PanelItem { panelName = "Load Game", panelObject = loadPanel });
+            Ui.Button("Back", loadPanel.transform, "Back", () => panels.OpenPanel("Home"));
+            Transform slots = Ui.Node("Slots", loadPanel.transform).transform;
+
+            // The new-profile window: UI_NewGame opens it when the last profile does not load.
+            var newWindow = Ui.Add<ModalWindowManager>("NewProfileWindow", c);
+            Ui.Text("Title", newWindow.transform, "New profile");
+            var nameField = Ui.Add<TMP_InputField>("NameInput", newWindow.transform);
+            var newGame = Ui.Add<UI_NewGame>(newWindow.gameObject);
+            Assets.Set(newGame, "_NameText", nameField);
+            Ui.On(newGame.onLoadData, newWindow.OpenWindow);
+            Ui.Button("Accept", newWindow.transform, "Accept", newGame.TryAcceptNewProfile);
+
+            Ui.Button("LoadGame", home.transform, "Load Game", () => panels.OpenPanel("Load Game"));
+            Ui.Button("NewProfile", home.transform, "New Profile", newWindow.OpenWindow);
+            Ui.Button("AddProfile", slots, "+ New Profile", newWindow.OpenWindow);
+
+            // The list of profiles lives on the always-on menu object; its slots go into the load-game panel.
+            GameObject fade = Ui.Node("Fade", c, false);
+            Ui.Add<CanvasGroup>(fade).alpha = 0f;
+            var loadGame = Ui.Add<UI_LoadGame>("LoadGameList", c);
+            UI_LoadSlotButton slot = SlotTemplate(templates, loadGame);
+            Assets.Set(loadGame, "_SlotTemplate", slot);
+            Assets.Set(loadGame, "_SlotTemplateParent", slots);
+            Assets.Set(loadGame, "_SlotAddProfile", slots.Find("AddProfile"));
+            Assets.Set(loadGame, "_FadeCanvas", fade.GetComponent<CanvasGroup>());
+
+            // Confirm windows: a slot's click stores the name and opens the window; confirm raises it back.
+            var loadConfirm = Ui.Add<ModalWindowManager>("LoadConfirm", c, false);
+            var modalLoad = Ui.Add<UI_ModalProfileLoad>(loadConfirm.gameObject);
+            Ui.Text("Text", loadConfirm.transform, "Load this profile?");
+            Ui.Button("Confirm", loadConfirm.transform, "Load", modalLoad.OnConfirmClicked, loadConfirm.CloseWindow);
+            Ui.Button("Cancel", loadConfirm.transform, "Cancel", loadConfirm.CloseWindow);
+            var deleteConfirm = Ui.Add<ModalWindowManager>("DeleteConfirm", c, false);
+            var modalDelete = Ui.Add<UI_ModalProfileDelete>(deleteConfirm.gameObject);
+            Ui.Text("Text", deleteConfirm.transform, "Delete this profile?");
+            Ui.Button("Confirm", deleteConfirm.transform, "Delete", modalDelete.OnConfirmClicked, deleteConfirm.CloseWindow);
+            Ui.Button("Cancel", deleteConfirm.transform, "Cancel", deleteConfirm.CloseWindow);
+
+            var slotClicks = Ui.Add<EventListenerString>("SlotClickListener", c);
+            slotClicks.AddResponse(Assets.Get<ScriptableEventString>("On_LoadSlot_LoadClicked"), Call<string>(modalLoad.OnLoadSlotLoadClicked, _ => loadConfirm.OpenWindow()));
+            slotClicks.AddResponse(Assets.Get<ScriptableEventString>("On_LoadSlot_RemoveClicked"), Call<string>(modalDelete.OnLoadSlotRemoveClicked, _ => deleteConfirm.OpenWindow()));
+
+            canvas.SetActive(true);
+        }
+
+        /// <summary>One profile slot, kept inactive as the template the list copies.</summary>
+        static UI_LoadSlotButton SlotTemplate(Transform templates, UI_LoadGame loadGame)
+        {
+            GameObject go = Ui.Node("Slot", templates);
+            TextMeshProUGUI name = Ui.Text("Name", go.transform);
+            TextMeshProUGUI description = Ui.Text("Description", go.transform);
+            var slot = Ui.Add<UI_LoadSlotButton>(go);
+            ButtonManager load = Ui.Button("Load", go.transform, "Load", slot.LoadProfileClicked);
+            var delete = Ui.Add<Button>("Remove", go.transform);
+            Ui.On(delete.onClick, slot.RemoveProfileClicked);
+            Assets.Set(slot, "_NameText", name);
+            Assets.Set(slot, "_DescriptionText", description);
+            Assets.Set(slot, "_LoadButton", load);
+            Assets.Set(slot, "_DeleteButton", delete);
+            Ui.On(slot.OnLoadProfile, loadGame.OnLoadSlot_ProfileLoaded);
+            var confirms = Ui.Add<EventListenerString>(go);
+            confirms.AddResponse(Assets.Get<ScriptableEventString>("On_ModalProfileLoad_ConfirmClicked"), Call<string>(slot.LoadProfile));
+            confirms.AddResponse(Assets.Get<ScriptableEventString>("On_ModalProfileDelete_ConfirmClicked"), Call<string>(slot.RemoveProfile));
+            return slot;
+        }
+
+        static UnityEvent Call(params UnityAction[] calls)
+        {
+            var e = new UnityEvent();
+            Ui.On(e, calls);
+            return e;
+        }
+
+        static UnityEvent<string> Call<T>(params UnityAction<string>[] calls)
+        {
+            var e = new UnityEvent<string>();
+            Ui.On(e, calls);
+            return e;
+        }
+    }
+}

@@ -1,0 +1,21 @@
+// Stand-in for Sirenix Odin Inspector: editor-only attributes, inert at run time.
+using System;
+
+namespace Sirenix.OdinInspector
+{
+    public sealed class PropertySpaceAttribute : Attribute
+    {
+        public PropertySpaceAttribute() { }
+        public PropertySpaceAttribute(float spaceBefore) { }
+        public PropertySpaceAttribute(float spaceBefore, float spaceAfter) { }
+    }
+    public sealed class EnumToggleButtonsAttribute : Attribute { }
+    public sealed class ShowInInspectorAttribute : Attribute { }
+    public sealed class HideInEditorModeAttribute : Attribute { }
+    public sealed class ReadOnlyAttribute : Attribute { }
+    public sealed class ButtonAttribute : Attribute
+    {
+        public ButtonAttribute() { }
+        public ButtonAttribute(string name) { }
+    }
+}

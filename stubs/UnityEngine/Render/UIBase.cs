@@ -1,0 +1,28 @@
+// Stand-in for UnityEngine Canvas, CanvasGroup, Gizmos and GUI: canvas holders; gizmo and immediate-mode GUI drawing does nothing.
+namespace UnityEngine
+{
+    public class Canvas : Behaviour { }
+
+    public class CanvasGroup : Behaviour
+    {
+        [SerializeField] float m_Alpha = 1f;
+
+        /// <summary>Clamped to 0..1 as in Unity.</summary>
+        public float alpha { get => m_Alpha; set => m_Alpha = Mathf.Clamp01(value); }
+        [field: SerializeField] public bool interactable { get; set; } = true;
+        [field: SerializeField] public bool blocksRaycasts { get; set; } = true;
+    }
+
+    public static class Gizmos
+    {
+        public static Color color { get; set; } = Color.white;
+        public static void DrawLine(Vector3 from, Vector3 to) { }
+        public static void DrawSphere(Vector3 center, float radius) { }
+    }
+
+    public static class GUI
+    {
+        public static void Label(Rect position, string text) { }
+        public static void DrawTexture(Rect position, Texture image) { }
+    }
+}
