@@ -30,8 +30,8 @@ namespace GameHost
                     case "hold": Input.SetKey(Key(w[1]), true); Engine.Run(F(w[2])); Input.SetKey(Key(w[1]), false); Engine.Step(); return "";
                     case "mouse": Input.AddMouseDelta(F(w[1]), F(w[2])); Engine.Step(); return "";
                     case "scroll": Input.AddScroll(F(w[1])); Engine.Step(); return "";
-                    case "click": return Pointer<IPointerClickHandler>(w[1], h => h.OnPointerClick(new PointerEventData(null)));
-                    case "hover": return Pointer<IPointerEnterHandler>(w[1], h => h.OnPointerEnter(new PointerEventData(null)));
+                    case "click": return Pointer<IPointerClickHandler>(string.Join(" ", w.Skip(1)), h => h.OnPointerClick(new PointerEventData(null)));
+                    case "hover": return Pointer<IPointerEnterHandler>(string.Join(" ", w.Skip(1)), h => h.OnPointerEnter(new PointerEventData(null)));
                     case "type": return Type(w[1], string.Join(" ", w.Skip(2)));
                     case "select": return Select(w[1], int.Parse(w[2]));
                     case "show": return Show();
@@ -118,6 +118,7 @@ namespace GameHost
                     case TMP_Text text when text.enabled && !string.IsNullOrEmpty(text.text): sb.AppendLine($"{path}: {text.text.Replace("\n", " | ")}"); break;
                     case TMP_InputField input: sb.AppendLine($"{path} [input]: {input.text}"); break;
                     case ButtonManager b: sb.AppendLine($"{path} [button{(b.isInteractable ? "" : ", disabled")}]: {b.buttonText}"); break;
+                    case UnityEngine.UI.Button b: sb.AppendLine($"{path} [button{(b.interactable ? "" : ", disabled")}]"); break;
                     case PanelManager p when p.panels.Count > 0: sb.AppendLine($"{path} [panel]: {p.panels[p.currentPanelIndex].panelName}"); break;
                     case ModalWindowManager m when m.isOn: sb.AppendLine($"{path} [window open]"); break;
                 }

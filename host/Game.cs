@@ -24,7 +24,7 @@ namespace GameHost
         public static void Boot(string firstScene = "Main Menu")
         {
             Engine.Reset();
-            Assets.Reset();
+            ProjectAssets.Reset();
             ES3Settings.defaultSettings.path = "SaveFile.es3";
             if (!_hooked)
             {

@@ -26,7 +26,7 @@ namespace GameHost
             GameObject nameLabel = Ui.Node("ProfileName", header);
             Ui.Add<TextMeshProUGUI>(nameLabel);
             Ui.Add<LayoutGroupFix>(nameLabel);
-            Assets.Set(Ui.Add<UI_ProfileName>(nameLabel), "_ProfileNameText", nameLabel.GetComponent<TextMeshProUGUI>());
+            ProjectAssets.Set(Ui.Add<UI_ProfileName>(nameLabel), "_ProfileNameText", nameLabel.GetComponent<TextMeshProUGUI>());
             GameObject version = Ui.Node("Version", header);
             Ui.Add<TextMeshProUGUI>(version);
             Ui.Add<UI_GameVersion>(version);
@@ -40,13 +40,13 @@ namespace GameHost
             Ui.Text("Text", exists.transform, "A profile with this name already exists, or the profile was not found.");
             Ui.Button("Close", exists.transform, "OK", exists.CloseWindow);
             var noticeListener = Ui.Add<EventListenerNoParam>("NoticeListener", notices);
-            noticeListener.AddResponse(Assets.Get<ScriptableEventNoParam>("invalidCharacters"), Call(invalid.OpenWindow));
-            noticeListener.AddResponse(Assets.Get<ScriptableEventNoParam>("OnPlayerProfileNameExist"), Call(exists.OpenWindow));
+            noticeListener.AddResponse(ProjectAssets.Get<ScriptableEventNoParam>("invalidCharacters"), Call(invalid.OpenWindow));
+            noticeListener.AddResponse(ProjectAssets.Get<ScriptableEventNoParam>("OnPlayerProfileNameExist"), Call(exists.OpenWindow));
 
             // Panels: home and the load-game list.
             var panels = Ui.Add<PanelManager>("Panels", c);
             GameObject home = Ui.Node("Home", panels.transform);
-            GameObject loadPanel = Ui.Node("Load Game", panels.transform, false);
+            GameObject loadPanel = Ui.Node("LoadGame", panels.transform, false);
             panels.panels.Add(new PanelManager.PanelItem { panelName = "Home", panelObject = home });
             panels.panels.Add(new PanelManager.PanelItem { panelName = "Load Game", panelObject = loadPanel });
             Ui.Button("Back", loadPanel.transform, "Back", () => panels.OpenPanel("Home"));
@@ -57,7 +57,7 @@ namespace GameHost
             Ui.Text("Title", newWindow.transform, "New profile");
             var nameField = Ui.Add<TMP_InputField>("NameInput", newWindow.transform);
             var newGame = Ui.Add<UI_NewGame>(newWindow.gameObject);
-            Assets.Set(newGame, "_NameText", nameField);
+            ProjectAssets.Set(newGame, "_NameText", nameField);
             Ui.On(newGame.onLoadData, newWindow.OpenWindow);
             Ui.Button("Accept", newWindow.transform, "Accept", newGame.TryAcceptNewProfile);
 
@@ -70,10 +70,10 @@ namespace GameHost
             Ui.Add<CanvasGroup>(fade).alpha = 0f;
             var loadGame = Ui.Add<UI_LoadGame>("LoadGameList", c);
             UI_LoadSlotButton slot = SlotTemplate(templates, loadGame);
-            Assets.Set(loadGame, "_SlotTemplate", slot);
-            Assets.Set(loadGame, "_SlotTemplateParent", slots);
-            Assets.Set(loadGame, "_SlotAddProfile", slots.Find("AddProfile"));
-            Assets.Set(loadGame, "_FadeCanvas", fade.GetComponent<CanvasGroup>());
+            ProjectAssets.Set(loadGame, "_SlotTemplate", slot);
+            ProjectAssets.Set(loadGame, "_SlotTemplateParent", slots);
+            ProjectAssets.Set(loadGame, "_SlotAddProfile", slots.Find("AddProfile"));
+            ProjectAssets.Set(loadGame, "_FadeCanvas", fade.GetComponent<CanvasGroup>());
 
             // Confirm windows: a slot's click stores the name and opens the window; confirm raises it back.
             var loadConfirm = Ui.Add<ModalWindowManager>("LoadConfirm", c, false);
@@ -88,8 +88,8 @@ namespace GameHost
             Ui.Button("Cancel", deleteConfirm.transform, "Cancel", deleteConfirm.CloseWindow);
 
             var slotClicks = Ui.Add<EventListenerString>("SlotClickListener", c);
-            slotClicks.AddResponse(Assets.Get<ScriptableEventString>("On_LoadSlot_LoadClicked"), Call<string>(modalLoad.OnLoadSlotLoadClicked, _ => loadConfirm.OpenWindow()));
-            slotClicks.AddResponse(Assets.Get<ScriptableEventString>("On_LoadSlot_RemoveClicked"), Call<string>(modalDelete.OnLoadSlotRemoveClicked, _ => deleteConfirm.OpenWindow()));
+            slotClicks.AddResponse(ProjectAssets.Get<ScriptableEventString>("On_LoadSlot_LoadClicked"), Call<string>(modalLoad.OnLoadSlotLoadClicked, _ => loadConfirm.OpenWindow()));
+            slotClicks.AddResponse(ProjectAssets.Get<ScriptableEventString>("On_LoadSlot_RemoveClicked"), Call<string>(modalDelete.OnLoadSlotRemoveClicked, _ => deleteConfirm.OpenWindow()));
 
             canvas.SetActive(true);
         }
@@ -104,14 +104,14 @@ namespace GameHost
             ButtonManager load = Ui.Button("Load", go.transform, "Load", slot.LoadProfileClicked);
             var delete = Ui.Add<Button>("Remove", go.transform);
             Ui.On(delete.onClick, slot.RemoveProfileClicked);
-            Assets.Set(slot, "_NameText", name);
-            Assets.Set(slot, "_DescriptionText", description);
-            Assets.Set(slot, "_LoadButton", load);
-            Assets.Set(slot, "_DeleteButton", delete);
+            ProjectAssets.Set(slot, "_NameText", name);
+            ProjectAssets.Set(slot, "_DescriptionText", description);
+            ProjectAssets.Set(slot, "_LoadButton", load);
+            ProjectAssets.Set(slot, "_DeleteButton", delete);
             Ui.On(slot.OnLoadProfile, loadGame.OnLoadSlot_ProfileLoaded);
             var confirms = Ui.Add<EventListenerString>(go);
-            confirms.AddResponse(Assets.Get<ScriptableEventString>("On_ModalProfileLoad_ConfirmClicked"), Call<string>(slot.LoadProfile));
-            confirms.AddResponse(Assets.Get<ScriptableEventString>("On_ModalProfileDelete_ConfirmClicked"), Call<string>(slot.RemoveProfile));
+            confirms.AddResponse(ProjectAssets.Get<ScriptableEventString>("On_ModalProfileLoad_ConfirmClicked"), Call<string>(slot.LoadProfile));
+            confirms.AddResponse(ProjectAssets.Get<ScriptableEventString>("On_ModalProfileDelete_ConfirmClicked"), Call<string>(slot.RemoveProfile));
             return slot;
         }
 

@@ -21,7 +21,7 @@ namespace GameHost
         public static T Add<T>(GameObject go) where T : Component
         {
             T c = go.AddComponent<T>();
-            Assets.Wire(c);
+            ProjectAssets.Wire(c);
             return c;
         }
 

@@ -1,0 +1,50 @@
+using System;
+using System.IO;
+using GameHost;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    /// <summary>Starts the game through the host in a fresh save folder, and drives it with the host's commands.</summary>
+    public abstract class TestGame : IDisposable
+    {
+        protected readonly string SaveFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+
+        protected TestGame()
+        {
+            Directory.CreateDirectory(SaveFolder);
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", SaveFolder);
+            Debug.Sink = null;
+        }
+
+        protected void Start(string scene = "Main Menu") => GameHost.Game.Boot(scene);
+
+        protected string Do(params string[] commands)
+        {
+            string output = "";
+            foreach (string c in commands) output += GameHost.Commands.Execute(c);
+            return output;
+        }
+
+        protected string Show() => GameHost.Commands.Show();
+
+        protected static PlayerProfile Profile => ProjectAssets.Profile;
+
+        /// <summary>Creates a profile through the new-profile window and waits for the menu to reload.</summary>
+        protected void CreateProfile(string name)
+        {
+            Do("click Canvas/Panels/Home/NewProfile", $"type Canvas/NewProfileWindow/NameInput {name}", "click Canvas/NewProfileWindow/Accept", "wait 1.5");
+        }
+
+        public void Dispose()
+        {
+            var errors = new System.Collections.Generic.List<Exception>(Engine.Exceptions);
+            Engine.Reset();
+            Assert.Empty(errors);
+            try { Directory.Delete(SaveFolder, true); } catch (IOException) { }
+        }
+    }
+}
