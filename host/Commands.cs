@@ -71,6 +71,8 @@ namespace GameHost
         {
             GameObject go = Find(path);
             if (go == null) return $"no active object at '{path}'";
+            for (Transform t = go.transform; t != null; t = t.parent)
+                if (t.GetComponent<CanvasGroup>() is CanvasGroup g && !g.blocksRaycasts) return $"'{path}' does not take the pointer now";
             foreach (T h in go.GetComponents<T>()) act(h);
             Engine.Step();
             return "";
@@ -80,10 +82,10 @@ namespace GameHost
         {
             GameObject go = Find(path);
             TMP_InputField field = go == null ? null : go.GetComponent<TMP_InputField>() ?? go.GetComponentInChildren<TMP_InputField>();
-            if (field == null) return $"no input field at '{path}'";
+            if (field == null || !field.interactable) return $"no open input field at '{path}'";
             field.text = text;
-            field.onEndEdit.Invoke(text);
             field.onSubmit.Invoke(text);
+            field.onEndEdit.Invoke(text);
             Engine.Step();
             return "";
         }

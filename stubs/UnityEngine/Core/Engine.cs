@@ -195,9 +195,9 @@ namespace UnityEngine
             if (b is MonoBehaviour mb) StopAllCoroutines(mb);
         }
 
-        internal static void PropagateActive(GameObject go, bool active)
+        internal static void PropagateActive(GameObject go, bool active, bool toggled = true)
         {
-            if (!go._activeSelf) return;
+            if (!toggled && !go._activeSelf) return;
             foreach (Component c in go._components.ToList())
                 if (c is Behaviour b && !b._destroyed)
                 {
@@ -205,7 +205,7 @@ namespace UnityEngine
                     else Deactivate(b);
                 }
             foreach (Transform child in go.transform._children.ToList())
-                PropagateActive(child.gameObject, active);
+                PropagateActive(child.gameObject, active, false);
         }
 
         internal static void ScheduleDestroy(Object obj, float delay)

@@ -80,17 +80,7 @@ namespace UnityEngine.EventSystems
     {
         private static readonly List<EventSystem> s_EventSystems = new List<EventSystem>();
 
-        public static EventSystem current
-        {
-            get => s_EventSystems.Count > 0 ? s_EventSystems[s_EventSystems.Count - 1] : null;
-            set
-            {
-                if (value == null)
-                    return;
-                s_EventSystems.Remove(value);
-                s_EventSystems.Add(value);
-            }
-        }
+        public static EventSystem current => s_EventSystems.Count > 0 ? s_EventSystems[s_EventSystems.Count - 1] : null;
 
         protected virtual void OnEnable()
         {

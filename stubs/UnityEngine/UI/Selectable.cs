@@ -101,7 +101,6 @@ namespace UnityEngine.UI
 
         [SerializeField] private float m_MinValue;
         [SerializeField] private float m_MaxValue = 1f;
-        [SerializeField] private bool m_WholeNumbers;
         [SerializeField] protected float m_Value;
         [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
 
@@ -114,38 +113,29 @@ namespace UnityEngine.UI
         public float minValue
         {
             get => m_MinValue;
-            set { m_MinValue = value; Set(m_Value, true); }
+            set { m_MinValue = value; Set(m_Value); }
         }
 
         public float maxValue
         {
             get => m_MaxValue;
-            set { m_MaxValue = value; Set(m_Value, true); }
+            set { m_MaxValue = value; Set(m_Value); }
         }
 
-        public bool wholeNumbers
-        {
-            get => m_WholeNumbers;
-            set { m_WholeNumbers = value; Set(m_Value, true); }
-        }
-
-        /// <summary>Clamped to min..max (rounded for whole numbers); a change invokes onValueChanged.</summary>
+        /// <summary>Clamped to min..max; a change invokes onValueChanged.</summary>
         public virtual float value
         {
-            get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value;
-            set => Set(value, true);
+            get => m_Value;
+            set => Set(value);
         }
 
-        protected virtual void Set(float input, bool sendCallback)
+        protected virtual void Set(float input)
         {
             float newValue = Mathf.Clamp(input, Mathf.Min(m_MinValue, m_MaxValue), Mathf.Max(m_MinValue, m_MaxValue));
-            if (m_WholeNumbers)
-                newValue = Mathf.Round(newValue);
             if (m_Value == newValue)
                 return;
             m_Value = newValue;
-            if (sendCallback)
-                m_OnValueChanged.Invoke(newValue);
+            m_OnValueChanged.Invoke(newValue);
         }
     }
 }
