@@ -38,6 +38,8 @@ namespace UFS3
         public string Description => description;
         public Sprite Icon => icon;
         public GameObject GetPrefab => prefab;
+        /// <summary>Each item kind answers through its IItemType.</summary>
+        public ItemType ItemType => ((IItemType)this).ItemType;
         public abstract string StatisticText { get; }
 
 
