@@ -27,6 +27,9 @@ namespace GameHost
             Ui.Add<TextMeshProUGUI>(nameLabel);
             Ui.Add<LayoutGroupFix>(nameLabel);
             ProjectAssets.Set(Ui.Add<UI_ProfileName>(nameLabel), "_ProfileNameText", nameLabel.GetComponent<TextMeshProUGUI>());
+            GameObject moneyBar = Ui.Node("MoneyBar", header);
+            Ui.Add<Animator>(moneyBar);
+            ProjectAssets.Set(Ui.Add<UI_MoneyBar>(moneyBar), "_MoneyText", Ui.Text("Money", moneyBar.transform));
             GameObject version = Ui.Node("Version", header);
             Ui.Add<TextMeshProUGUI>(version);
             Ui.Add<UI_GameVersion>(version);

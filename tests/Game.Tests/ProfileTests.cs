@@ -36,6 +36,7 @@ namespace Game.Tests
             Assert.Equal(1000000f, ES3.Load<float>("Money", "Bob.sav"));
             Assert.Equal(2, Profile.FishingSets.Count);
             Assert.Contains("Canvas/Header/ProfileName: Bob", Show());
+            Assert.Contains("Canvas/Header/MoneyBar/Money: 1000000.00$", Show());
 
             Assert.False(Profile.TryCreateProfile("Bob"));
             Do("click Canvas/Panels/Home/NewProfile", "type Canvas/NewProfileWindow/NameInput Bob", "click Canvas/NewProfileWindow/Accept");

@@ -18,6 +18,7 @@ namespace Game.Tests
             Directory.CreateDirectory(SaveFolder);
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", SaveFolder);
             Debug.Sink = null;
+            System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
         }
 
         protected void Start(string scene = "Main Menu") => GameHost.Game.Boot(scene);
