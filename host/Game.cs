@@ -17,6 +17,7 @@ namespace GameHost
         public static readonly Dictionary<string, Action<Scene>> Scenes = new Dictionary<string, Action<Scene>>
         {
             ["Main Menu"] = MainMenuScene.Build,
+            [MapScene.Name] = MapScene.Build,
         };
 
         static bool _hooked;
