@@ -35,5 +35,6 @@ namespace SoapCustomVariable
         vehicleFishing = 13,
         preciseCastIdle = 14,
         preciseCastThrow = 15,
+        run = 16,
     }
 }

@@ -14,8 +14,6 @@ namespace UnityEngine
         public static float FrameTime = 0.02f;
         /// <summary>Exceptions thrown by engine-called messages, logged as Unity does and kept here.</summary>
         public static readonly List<Exception> Exceptions = new List<Exception>();
-        /// <summary>Runs each fixed step before FixedUpdate (the physics stand-in hooks in here).</summary>
-        public static event Action<float> PhysicsStep;
         /// <summary>Runs each frame after LateUpdate (the host hooks its per-frame work here).</summary>
         public static event Action FrameEnded;
 
@@ -44,13 +42,14 @@ namespace UnityEngine
                 }
 
             Time.inFixedStep = true;
-            PhysicsStep?.Invoke(Time.fixedDeltaTime);
+            Physics.Simulate(Time.fixedDeltaTime);
             foreach (MonoBehaviour mb in Snapshot()) if (Live(mb)) Messages.Call(mb, "FixedUpdate");
             ResumeCoroutines(y => y is WaitForFixedUpdate);
             Time.inFixedStep = false;
 
             foreach (MonoBehaviour mb in Snapshot()) if (Live(mb)) Messages.Call(mb, "Update");
             RunInvokes();
+            Animator.FireClipEvents();
             ResumeCoroutines(y => !(y is WaitForFixedUpdate) && !(y is WaitForEndOfFrame));
             DG.Tweening.DOTween.ManualUpdate(Time.deltaTime, Time.unscaledDeltaTime);
             foreach (MonoBehaviour mb in Snapshot()) if (Live(mb)) Messages.Call(mb, "LateUpdate");
@@ -79,6 +78,7 @@ namespace UnityEngine
             SceneManager.ResetAll();
             Time.ResetAll();
             Input.ResetAll();
+            Physics.ResetAll();
             Resources.ResetCache();
         }
 

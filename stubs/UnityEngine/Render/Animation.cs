@@ -122,8 +122,8 @@ namespace UnityEngine
         public float GetFloat(string name) => GetFloat(StringToHash(name));
         public float GetFloat(int id) => Params.TryGetValue(id, out Param p) ? p.f : 0f;
 
-        public void SetBool(string name, bool value) => Get(StringToHash(name), name, AnimatorControllerParameterType.Bool).b = value;
-        public void SetBool(int id, bool value) => Get(id, null, AnimatorControllerParameterType.Bool).b = value;
+        public void SetBool(string name, bool value) => SetOn(Get(StringToHash(name), name, AnimatorControllerParameterType.Bool), value);
+        public void SetBool(int id, bool value) => SetOn(Get(id, null, AnimatorControllerParameterType.Bool), value);
         public bool GetBool(string name) => GetBool(StringToHash(name));
         public bool GetBool(int id) => Params.TryGetValue(id, out Param p) && p.b;
 
@@ -132,8 +132,48 @@ namespace UnityEngine
         public int GetInteger(string name) => GetInteger(StringToHash(name));
         public int GetInteger(int id) => Params.TryGetValue(id, out Param p) ? p.i : 0;
 
-        public void SetTrigger(string name) => Get(StringToHash(name), name, AnimatorControllerParameterType.Trigger).b = true;
-        public void SetTrigger(int id) => Get(id, null, AnimatorControllerParameterType.Trigger).b = true;
+        public void SetTrigger(string name) => SetOn(Get(StringToHash(name), name, AnimatorControllerParameterType.Trigger), true);
+        public void SetTrigger(int id) => SetOn(Get(id, null, AnimatorControllerParameterType.Trigger), true);
+
+        // Clip events: the clip that a bool or trigger parameter starts sends its events (messages to this
+        // GameObject) at their times while the parameter stays on; the table is src/Resources/AnimatorClipEvents.json.
+        class ClipEvent { public string parameter; public float time; public string function; }
+        static List<ClipEvent> _clipEvents;
+        static readonly List<(Animator animator, Param param, float at, string function)> _pendingEvents = new List<(Animator, Param, float, string)>();
+
+        static List<ClipEvent> ClipEvents
+        {
+            get
+            {
+                if (_clipEvents != null) return _clipEvents;
+                string file = System.IO.Path.Combine(Resources.Folder, "AnimatorClipEvents.json");
+                _clipEvents = System.IO.File.Exists(file)
+                    ? Newtonsoft.Json.JsonConvert.DeserializeObject<List<ClipEvent>>(System.IO.File.ReadAllText(file)) : new List<ClipEvent>();
+                return _clipEvents;
+            }
+        }
+
+        void SetOn(Param p, bool value)
+        {
+            if (value && !p.b)
+                foreach (ClipEvent e in ClipEvents)
+                    if (e.parameter == p.info.name) _pendingEvents.Add((this, p, Time.time + e.time, e.function));
+            p.b = value;
+        }
+
+        /// <summary>Sends the clip events that are due (called by the frame step after Update).</summary>
+        internal static void FireClipEvents()
+        {
+            foreach (var e in _pendingEvents.ToArray())
+            {
+                if (e.at > Time.time + 1e-5f) continue;
+                _pendingEvents.Remove(e);
+                if (e.animator != null && e.animator.isActiveAndEnabled && e.param.b)
+                    e.animator.gameObject.SendMessage(e.function, null, SendMessageOptions.DontRequireReceiver);
+            }
+        }
+
+        internal static void ResetClipEvents() => _pendingEvents.Clear();
 
         /// <summary>The index of the named layer, or -1.</summary>
         public int GetLayerIndex(string layerName) => LayerNames == null ? -1 : System.Array.IndexOf(LayerNames, layerName);

@@ -22,6 +22,15 @@ namespace UnityEngine
         public float volume { get => m_Volume; set => m_Volume = Mathf.Clamp01(value); }
         [SerializeField] float m_Volume = 1f;
 
+        [field: SerializeField] public AudioClip clip { get; set; }
+        [field: SerializeField] public bool loop { get; set; }
+        float _playUntil = -1f;
+
+        /// <summary>Plays the clip from the start: playing until its length has passed (a looping or clipless source until Stop).</summary>
+        public void Play() => _playUntil = loop || clip == null ? float.PositiveInfinity : Time.time + clip.length / Mathf.Max(0.01f, Mathf.Abs(pitch));
+        public void Stop() => _playUntil = -1f;
+        public bool isPlaying => Time.time < _playUntil;
+
         /// <summary>Host-facing: the clip of the last PlayOneShot, and how many were played.</summary>
         public AudioClip LastOneShot { get; private set; }
         public int OneShotCount { get; private set; }
