@@ -94,7 +94,13 @@ namespace GameHost
         {
             GameObject go = Find(path);
             if (go == null) return $"no active object at '{path}'";
-            if (go.GetComponent<HorizontalSelector>() is HorizontalSelector hs) { hs.index = index; hs.items[index].onItemSelect.Invoke(); hs.onValueChanged.Invoke(index); }
+            if (go.GetComponent<HorizontalSelector>() is HorizontalSelector hs)
+            {
+                // Steps as the arrows do, so the selector saves its choice and raises its events.
+                if (index < 0 || index >= hs.items.Count) return $"no item {index} at '{path}'";
+                while (hs.index < index) hs.NextItem();
+                while (hs.index > index) hs.PreviousItem();
+            }
             else if (go.GetComponent<Dropdown>() is Dropdown dd) dd.ChangeDropdownInfo(index);
             else return $"no selector or dropdown at '{path}'";
             Engine.Step();
@@ -121,6 +127,12 @@ namespace GameHost
                     case TMP_InputField input: sb.AppendLine($"{path} [input]: {input.text}"); break;
                     case ButtonManager b: sb.AppendLine($"{path} [button{(b.isInteractable ? "" : ", disabled")}]: {b.buttonText}"); break;
                     case UnityEngine.UI.Button b: sb.AppendLine($"{path} [button{(b.interactable ? "" : ", disabled")}]"); break;
+                    case BoxButtonManager b: sb.AppendLine($"{path} [button{(b.isInteractable ? "" : ", disabled")}]"); break;
+                    case ShopButtonManager s: sb.AppendLine($"{path} [item]: {s.buttonTitle}{(s.state == ShopButtonManager.State.HiddenPrice || s.priceText == "" ? "" : " | " + s.priceText + "$")}"); break;
+                    case HorizontalSelector h when h.items.Count > 0: sb.AppendLine($"{path} [selector]: {h.items[h.index].itemTitle}"); break;
+                    case SwitchManager s: sb.AppendLine($"{path} [switch]: {(s.isOn ? "on" : "off")}"); break;
+                    case Dropdown d when d.items.Count > 0: sb.AppendLine($"{path} [dropdown]: {d.items[d.selectedItemIndex].itemName}"); break;
+                    case SliderManager m when m.mainSlider != null: sb.AppendLine($"{path} [slider]: {m.mainSlider.value.ToString("0.##", CultureInfo.InvariantCulture)}"); break;
                     case PanelManager p when p.panels.Count > 0: sb.AppendLine($"{path} [panel]: {p.panels[p.currentPanelIndex].panelName}"); break;
                     case ModalWindowManager m when m.isOn: sb.AppendLine($"{path} [window open]"); break;
                 }

@@ -26,6 +26,7 @@ namespace GameHost
         {
             Engine.Reset();
             ProjectAssets.Reset();
+            Prefabs.Register();
             ES3Settings.defaultSettings.path = "SaveFile.es3";
             if (!_hooked)
             {

@@ -94,6 +94,7 @@ namespace GameHost
             slotClicks.AddResponse(ProjectAssets.Get<ScriptableEventString>("On_LoadSlot_LoadClicked"), Call<string>(modalLoad.OnLoadSlotLoadClicked, _ => loadConfirm.OpenWindow()));
             slotClicks.AddResponse(ProjectAssets.Get<ScriptableEventString>("On_LoadSlot_RemoveClicked"), Call<string>(modalDelete.OnLoadSlotRemoveClicked, _ => deleteConfirm.OpenWindow()));
 
+            MainMenuGear.Build(panels, home.transform);
             canvas.SetActive(true);
         }
 

@@ -1,19 +1,157 @@
+using ECM2;
+using ECM2.Examples.FirstPerson;
+using Obi;
+using RootMotion.FinalIK;
+using SOLRIVEX.MagicBlend.Runtime;
+using TMPro;
+using UFS3;
 using UnityEngine;
+using UnityEngine.Rendering.HighDefinition;
 using UnityEngine.SceneManagement;
 
 namespace GameHost
 {
-    /// <summary>The map scene that the chapter's Play loads ("Lake", chapter ID "lake").</summary>
+    /// <summary>
+    /// The map scene that the chapter's Play loads ("Lake", chapter ID "lake"): a lake whose water
+    /// surface is at height 0 north of z = 0, a shore to the south, the player on the shore facing the
+    /// water, the line manager and the HUD readouts. Built inactive, wired, then switched on.
+    /// </summary>
     public static class MapScene
     {
         public const string Name = "Lake";
         public const string ChapterID = "lake";
 
+        public static GameObject Player { get; private set; }
+
         public static void Build(Scene scene)
         {
             GameObject map = new GameObject("Map");
             map.SetActive(false);
+            Transform m = map.transform;
+
+            // Water and ground.
+            var water = Ui.Add<GameWater>(Node("GameWater", m));
+            water.WaterSurface = Node("WaterSurface", water.transform).AddComponent<WaterSurface>();
+            Ground("Shore", m, new Vector3(0f, -1f, -25f), new Vector3(60f, 2.4f, 50f));
+            Ground("LakeBed", m, new Vector3(0f, -6f, 50f), new Vector3(60f, 2f, 100f));
+
+            // Lines and their solvers.
+            GameObject lines = Node("FishingLineManager", m);
+            var manager = Ui.Add<FishingLineManager>(lines);
+            ProjectAssets.Set(manager, "solverTemplate", Prefabs.Solver);
+            ProjectAssets.Set(manager, "setSpinningObj", Prefabs.SpinningLine);
+            ProjectAssets.Set(manager, "setFloatLineObj", Prefabs.FloatLine);
+            ProjectAssets.Set(manager, "_ObiUpdater", Node("ObiUpdater", lines.transform).AddComponent<ObiUpdater>());
+
+            Player = BuildPlayer(m);
+            Hud(m);
             map.SetActive(true);
+        }
+
+        static GameObject Node(string name, Transform parent, Vector3 localPosition = default)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            go.transform.localPosition = localPosition;
+            return go;
+        }
+
+        static void Ground(string name, Transform parent, Vector3 center, Vector3 size)
+        {
+            GameObject go = Node(name, parent, center);
+            go.layer = LayerMask.NameToLayer("Terrain");
+            go.AddComponent<BoxCollider>().size = size;
+        }
+
+        /// <summary>
+        /// The player on the shore at (0, 0.2, -2) facing the water: input, character, gear, hands and
+        /// catch controllers on the root; the model with its animator, IK and the rod root in the hand.
+        /// </summary>
+        static GameObject BuildPlayer(Transform parent)
+        {
+            GameObject player = Node("Player", parent, new Vector3(0f, 0.2f, -2f));
+            Ui.Add<PlayerInput>(player);
+            Ui.Add<Character>(player);
+            Ui.Add<CharacterLook>(player);
+
+            GameObject model = Node("Model", player.transform);
+            var animator = model.AddComponent<Animator>();
+            animator.LayerNames = new[] { "Base Layer", "Torso", "R Arm" };
+            model.AddComponent<MagicBlending>();
+            model.AddComponent<LookAtIK>();
+            model.AddComponent<AimIK>();
+            model.AddComponent<FullBodyBipedIK>();
+            model.AddComponent<ArmIK>();
+            var ik = Ui.Add<PlayerIK>(model);
+            ProjectAssets.Set(ik, "_LeftHandTransform", Node("LeftHand", model.transform, new Vector3(-0.3f, 1.2f, 0.3f)).transform);
+            Transform rodRoot = Node("RodRoot", model.transform, new Vector3(0.3f, 1.2f, 0.3f)).transform;
+
+            var holdCast = Ui.Add<HoldAction>(Node("CastHold", player.transform));
+            var holdCut = Ui.Add<HoldAction>(Node("CutLineHold", player.transform));
+            var gear = Ui.Add<PlayerFishingGearController>(player);
+            ProjectAssets.Set(gear, "rodRoot", rodRoot);
+            ProjectAssets.Set(gear, "cutLineAction", holdCut);
+
+            var waga = Ui.Add<Waga>(Node("Waga", player.transform, new Vector3(0f, 1.2f, 0.6f)));
+            waga.hookRbody = Node("Hook", waga.transform).AddComponent<Rigidbody>();
+            waga.hookRbody.isKinematic = true;
+            ProjectAssets.Set(waga, "textMesh", Node("Weight", waga.transform).AddComponent<TextMeshPro>());
+            waga.gameObject.SetActive(false);
+
+            var trajectory = Ui.Add<TrajectoryThrow>(Node("Trajectory", player.transform, new Vector3(0f, 1.5f, 0f)));
+            trajectory.launchPoint = trajectory.transform;
+            trajectory.lookTarget = Node("LookTarget", player.transform, new Vector3(0f, 1.5f, 10f)).transform;
+            trajectory.targetCylinder = Node("TargetCylinder", parent).transform;
+            var aim = Ui.Add<AimTarget>(Node("AimTarget", player.transform, new Vector3(0f, 1.5f, 2f)));
+            ProjectAssets.Set(aim, "root", aim.transform);
+            ProjectAssets.Set(aim, "defaultAimTarget", Node("Default", aim.transform, new Vector3(0f, 0f, 1f)).transform);
+            ProjectAssets.Set(aim, "debugAimTarget", Node("Debug", aim.transform).transform);
+            ProjectAssets.Set(aim, "pullAimTarget", Node("Pull", aim.transform, new Vector3(0f, 1f, 0.5f)).transform);
+
+            var hands = Ui.Add<PlayerHandsController>(player);
+            ProjectAssets.Set(hands, "_HoldAction", holdCast);
+            hands.waga = waga;
+            hands.aimTarget = aim;
+            hands.HandPreciseThrowTarget = Node("PreciseThrowTarget", player.transform, new Vector3(0.3f, 1.6f, 0.2f)).transform;
+            hands.PrecisePickBone = Node("PrecisePickBone", player.transform, new Vector3(0.3f, 1.4f, 0.4f)).AddComponent<Rigidbody>();
+            hands.PrecisePickBone.isKinematic = true;
+
+            var catcher = Ui.Add<PlayerFishCatchController>(player);
+            ProjectAssets.Set(catcher, "_HandCatchTarget", Node("HandCatchTarget", player.transform, new Vector3(0f, 1.2f, 0.5f)).transform);
+            ProjectAssets.Set(catcher, "_RigTarget", Node("RigTarget", player.transform).transform);
+            ProjectAssets.Set(catcher, "_FishTarget", Node("FishTarget", player.transform).transform);
+            ProjectAssets.Set(catcher, "_PlayerIK", ik);
+            Ui.Add<PlayerComponenetsController>(player);
+
+            var playerAnimator = Ui.Add<PlayerAnimator>(model);
+            ProjectAssets.Set(playerAnimator, "_PlayerEquipment", gear);
+            return player;
+        }
+
+        /// <summary>The HUD readouts of the rig: cast power, reel, drag, gear wear, lure state.</summary>
+        static void Hud(Transform parent)
+        {
+            Transform hud = Ui.Node("HUD", parent).transform;
+            Ui.Filled<UI_ActionCounter>("CastPower", hud).gameObject.AddComponent<CanvasGroup>();
+            Ui.Filled<UI_ReelMapping>("Reel", hud);
+            Ui.Filled<UI_ReelingSpeed>("ReelingSpeed", hud);
+            Ui.Filled<UI_ReelDragNotifyPanel>("DragNotify", hud).gameObject.AddComponent<CanvasGroup>();
+            Ui.Filled<UI_GearDamageIndicator>("Tension", hud);
+            foreach (string part in new[] { "Rod", "Reel", "Line" })
+            {
+                var damage = Ui.Filled<UI_GearDamage>(part + "Damage", hud);
+                damage.tensionScale = ProjectAssets.Get<Obvious.Soap.FloatVariable>(part + "TensionScale");
+                ProjectAssets.Set(damage, "GearDamage", ProjectAssets.Get<Obvious.Soap.FloatVariable>(part + "Damage"));
+                ProjectAssets.Set(damage, "_onDamageRaised", ProjectAssets.Get<Obvious.Soap.ScriptableEventNoParam>("on" + part + "InDamage"));
+            }
+            foreach (string method in new[] { "spinning", "float" })
+            {
+                GameObject state = Ui.Node(method + "LureState", hud);
+                state.AddComponent<CanvasGroup>();
+                state.AddComponent<Animator>();
+                Ui.Add<UI_LureBehaviour>(state).lureStateId = ProjectAssets.Get<Obvious.Soap.IntVariable>(method + "LureState");
+            }
+            Ui.Filled<UI_GearBreaked>("GearBroken", hud).gameObject.AddComponent<CanvasGroup>();
         }
     }
 }

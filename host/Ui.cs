@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
+using System.Reflection;
 using Michsky.UI.Heat;
 using TMPro;
 using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.UI;
 
 namespace GameHost
 {
@@ -26,6 +29,28 @@ namespace GameHost
         }
 
         public static T Add<T>(string name, Transform parent, bool active = true) where T : Component => Add<T>(Node(name, parent, active));
+
+        /// <summary>
+        /// Adds a UI component and gives each of its empty text, image, canvas group and transform fields a child object
+        /// named after the field, as the scene's child widgets; lists of images get two.
+        /// </summary>
+        public static T Filled<T>(string name, Transform parent, bool active = true) where T : Component
+        {
+            T c = Add<T>(name, parent, active);
+            for (Type t = typeof(T); t != null && t.Assembly == typeof(T).Assembly; t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.GetValue(c) is UnityEngine.Object o && o) continue;
+                    if (typeof(Transform).IsAssignableFrom(f.FieldType)) f.SetValue(c, Node(f.Name, c.transform).transform);
+                    else if (f.FieldType == typeof(GameObject)) f.SetValue(c, Node(f.Name, c.transform));
+                    else if (f.FieldType.IsSubclassOf(typeof(Component)) && f.FieldType.Namespace != null
+                        && (f.FieldType.Namespace.StartsWith("TMPro") || f.FieldType.Namespace == "UnityEngine.UI" || f.FieldType == typeof(CanvasGroup)))
+                        f.SetValue(c, Node(f.Name, c.transform).AddComponent(f.FieldType == typeof(TMP_Text) ? typeof(TextMeshProUGUI) : f.FieldType));
+                    else if (f.FieldType == typeof(List<Image>))
+                        f.SetValue(c, new List<Image> { Add<Image>(f.Name + "0", c.transform), Add<Image>(f.Name + "1", c.transform) });
+                }
+            return c;
+        }
 
         public static TextMeshProUGUI Text(string name, Transform parent, string text = "")
         {

@@ -8,8 +8,8 @@ using UnityEngine;
 /// The equipped rig built from a fishing set: rod and reel from their item prefabs, the line (with
 /// its lure, or bobber and hook) from FishingLineManager. It casts, pays out and winds line, works
 /// out the line tension, wears the gear under it, and hooks, lands and releases fish.
-/// Tension is in kg: a hooked fish pulls with its mass while the line is taut, harder when it swims
-/// away, when the line is wound or the rod lifted; past the drag setting the reel gives line.
+/// Tension is in kg: a hooked fish pulls with its mass, less as it tires, more while the line is wound
+/// or the rod lifted; past the drag setting the reel gives line.
 /// </summary>
 public class FishingSetController : MonoBehaviour
 {
@@ -118,14 +118,16 @@ public class FishingSetController : MonoBehaviour
     {
         AttachedLine.SetUnrolledLineValue(length);
         float line = AttachedLine.LineLength;
+        // With the bail open the spool lets line go freely, so the end is held only by what is on it.
+        float limit = _isBailOpen ? FishingSetData.Reel.maxLineOnSpool : line;
         if (attachedBobber != null)
         {
-            attachedBobber.GetComponent<ConfigurableJoint>().linearLimit = new SoftJointLimit { limit = line };
+            attachedBobber.GetComponent<ConfigurableJoint>().linearLimit = new SoftJointLimit { limit = limit };
             AttachedLure.SetLureJointDistance(Mathf.Max(0.1f, groundSetting.Value));
         }
         else
         {
-            AttachedLure.SetLureJointDistance(line);
+            AttachedLure.SetLureJointDistance(limit);
         }
 
         if (force)
@@ -232,15 +234,14 @@ public class FishingSetController : MonoBehaviour
     private void UpdateTension(float distance)
     {
         float tension = 0f;
-        bool isTaut = !_isBailOpen && distance >= AttachedLine.LineLength - 0.05f;
-        if (isTaut && HookedFish != null)
+        bool winding = _reeledThisStep < 0f;
+        if (HookedFish != null && !_isBailOpen)
         {
-            Vector3 away = (HookedFish.transform.position - AttachedRod.RodTipBone.position).normalized;
-            float swimAway = Mathf.Clamp01(Vector3.Dot(HookedFish.Velocity, away) / 2f);
-            float winding = _reeledThisStep < 0f ? 0.5f : 0f;
-            tension = HookedFish.Mass * (0.5f + swimAway + winding + rodPullValue * 0.5f);
+            // A hooked fish keeps the line taut: it pulls with its mass, less as it tires, more while
+            // the line is wound in or the rod lifted.
+            tension = HookedFish.Mass * (0.3f + 0.5f * HookedFish.stamina + (winding ? 0.3f : 0f) + rodPullValue * 0.3f);
         }
-        else if (isTaut && _reeledThisStep < 0f)
+        else if (winding && !_isBailOpen && distance >= AttachedLine.LineLength - 0.05f)
         {
             tension = 0.1f;
         }

@@ -27,10 +27,6 @@ public class PlayerComponenetsController : MonoBehaviour
         PlayerState.OnValueChanged -= PlayerStateOnOnValueChanged;
     }
 
-    /// <summary>
-    /// Every state outside the listed ones, vehicle and swimming among them, lands in the default
-    /// case and throws.
-    /// </summary>
     private void PlayerStateOnOnValueChanged(State state)
     {
         switch (state)
@@ -54,7 +50,7 @@ public class PlayerComponenetsController : MonoBehaviour
             case State.throwFish:
                 break;
             default:
-                throw new ArgumentOutOfRangeException(nameof(state), state, null);
+                break;
         }
     }
 }

@@ -48,13 +48,10 @@ public class TrajectoryThrow : MonoBehaviour
             Vector3 initialVelocity = dir * this.initialVelocity;
             Vector3 initialPosition = launchPoint.position;
 
-            Vector3 displacement = initialVelocity * t + 1f * gravity * t;
+            Vector3 displacement = initialVelocity * t + 0.5f * gravity * t * t;
             Vector3 position = initialPosition + displacement;
 
-
-            Vector3 height = position + displacement;
-
-            if (height.y <= 0)
+            if (position.y <= 0)
             {
                 // World y = 0 is treated as the ground plane.
                 position.y = 0;

@@ -50,7 +50,7 @@ public class UI_InventoryList : MonoBehaviour
         // Needs a panel named exactly "Shop". When none exists the index is -1 and the next line
         // throws.
         int shopPanelIndex = mainContent.panels.FindIndex(element => element.panelName == "Shop");
-        PanelManager shopPanels = mainContent.panels[shopPanelIndex].panelObject.GetComponentInChildren<PanelManager>();
+        PanelManager shopPanels = mainContent.panels[shopPanelIndex].panelObject.GetComponentInChildren<PanelManager>(true);
 
         mainContent.OpenPanel("Shop");
 

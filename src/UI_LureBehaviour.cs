@@ -1,4 +1,3 @@
-using Actions;
 using Obvious.Soap;
 using UnityEngine;
 

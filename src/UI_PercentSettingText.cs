@@ -17,6 +17,7 @@ public class UI_PercentSettingText : MonoBehaviour
 
     private void OnEnable()
     {
+        DragSetting_OnValueChanged(setting.Value);
         setting.OnValueChanged += DragSetting_OnValueChanged;
     }
 

@@ -12,7 +12,9 @@ public class UpdateManager : MonoBehaviour
     {
         BucketA,
         BucketB,
-        Always
+        Always,
+        Mode1 = BucketA,
+        Mode2 = BucketB,
     }
 
     public static UpdateManager Instance { get; private set; }

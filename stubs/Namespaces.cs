@@ -7,3 +7,5 @@ namespace Sirenix.Utilities { internal static class Placeholder { } }
 namespace TriInspector { internal static class Placeholder { } }
 namespace QFSW.QC.Actions { internal static class Placeholder { } }
 namespace UnityEngine.UIElements { internal static class Placeholder { } }
+namespace UnityEngine.XR { internal static class Placeholder { } }
+namespace Unity.Entities { internal static class Placeholder { } }

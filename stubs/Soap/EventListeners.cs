@@ -255,4 +255,11 @@ namespace Obvious.Soap
     public class EventListenerString : EventListenerGeneric<string>
     {
     }
+
+    /// <summary>
+    /// Calls a UnityEvent&lt;GameObject&gt; when a ScriptableEventGameObject is raised (responses via AddResponse).
+    /// </summary>
+    public class EventListenerGameObject : EventListenerGeneric<GameObject>
+    {
+    }
 }

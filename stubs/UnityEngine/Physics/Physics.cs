@@ -30,6 +30,8 @@ namespace UnityEngine
         internal const int DefaultRaycastLayers = ~(1 << 2), AllLayers = ~0;
         /// <summary>Solid colliders this close count as touching, so a resting body keeps its contact.</summary>
         const float ContactOffset = 0.01f;
+        /// <summary>Unity's default material friction.</summary>
+        const float Friction = 0.6f;
         static readonly Vector3 DefaultGravity = new Vector3(0f, -9.81f, 0f);
 
         internal static readonly List<Collider> Colliders = new List<Collider>();
@@ -180,14 +182,19 @@ namespace UnityEngine
             foreach (var kv in now) Notify(kv.Value, before.ContainsKey(kv.Key) ? "Stay" : "Enter");
         }
 
-        /// <summary>Pushes the dynamic side(s) apart along n (from b towards a), shared by inverse mass, and takes away the closing velocity.</summary>
+        /// <summary>
+        /// Pushes the dynamic side(s) apart along n (from b towards a), shared by inverse mass, takes away the closing
+        /// velocity (no bounce) and, by friction, up to Friction times that much of the sliding velocity.
+        /// </summary>
         static void Separate(List<Part> parts, Part a, Part b, Vector3 n, float depth)
         {
             float wa = a.Dynamic ? 1f / a.Body.mass : 0f, wb = b.Dynamic ? 1f / b.Body.mass : 0f, share = wa / (wa + wb);
             Vector3 va = a.Dynamic ? a.Body.linearVelocity : Vector3.zero, vb = b.Dynamic ? b.Body.linearVelocity : Vector3.zero;
-            float closing = Math.Min(0f, Vector3.Dot(va - vb, n));
-            if (a.Dynamic) Push(parts, a.Body, n * (depth * share), -n * (closing * share));
-            if (b.Dynamic) Push(parts, b.Body, -n * (depth * (1f - share)), n * (closing * (1f - share)));
+            Vector3 rel = va - vb, slide = rel - n * Vector3.Dot(rel, n);
+            float closing = Math.Min(0f, Vector3.Dot(rel, n)), speed = slide.magnitude;
+            Vector3 dv = n * closing + (speed > 1e-6f ? slide * (Math.Min(speed, -closing * Friction) / speed) : Vector3.zero);
+            if (a.Dynamic) Push(parts, a.Body, n * (depth * share), -dv * share);
+            if (b.Dynamic) Push(parts, b.Body, -n * (depth * (1f - share)), dv * (1f - share));
         }
 
         static void Push(List<Part> parts, Rigidbody body, Vector3 delta, Vector3 dv)

@@ -1,0 +1,296 @@
+using System.Linq;
+using System.Reflection;
+using Coffee.UIEffects;
+using GameHost;
+using Michsky.UI.Heat;
+using Obvious.Soap;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.Events;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>S1–S3, I1–I5, M7, M8: shop, inventory, fishing sets, play and settings, through the host's "Main Menu" scene.</summary>
+    public class ShopInventoryTests : TestGame
+    {
+        const string Home = "Canvas/Panels/Home", Shop = "Canvas/Panels/Shop", Items = "Canvas/Panels/Inventory/Items",
+            Slots = "Canvas/Panels/Inventory/Sets/Slots", Settings = "Canvas/Panels/Settings";
+
+        void NewGame()
+        {
+            Start();
+            CreateProfile("Anna");
+        }
+
+        /// <summary>Buys one item through the shop's details panel, back on the home panel after.</summary>
+        void Buy(string kind, string name)
+        {
+            Do($"click {Home}/Shop", $"click {Shop}/Tabs/{kind}");
+            Do($"click {Entry($"{Shop}/Kinds/{kind}/List", name)}", $"click {Shop}/Details/Buy", $"click {Shop}/Back");
+        }
+
+        /// <summary>The shown entries of a list: "name | price$", or the name alone while the price is hidden.</summary>
+        string[] Entries(string list) => Show().Split('\n').Where(l => l.StartsWith(list + "/Item(Clone) [item]: ")).Select(l => l.Substring(l.IndexOf("]: ") + 3).Trim()).ToArray();
+
+        string Entry(string list, string name) => $"{list}/Item(Clone)[{System.Array.FindIndex(Entries(list), e => e.Split(" | ")[0] == name)}]";
+
+        [Fact]
+        public void S1_BrowsesAKind_SearchesAndSortsByPrice()
+        {
+            NewGame();
+            Do($"click {Home}/Shop", $"click {Shop}/Tabs/Reels");
+            Assert.Equal(new[] { "Reel 2000 | 90$", "Reel 3000 | 140$" }, Entries($"{Shop}/Kinds/Reels/List"));
+            Do($"select {Shop}/TopBar/Sort 2");
+            Assert.Equal(new[] { "Reel 3000 | 140$", "Reel 2000 | 90$" }, Entries($"{Shop}/Kinds/Reels/List"));
+            Do($"type {Shop}/TopBar/Search 2000");
+            Assert.Equal(new[] { "Reel 2000 | 90$" }, Entries($"{Shop}/Kinds/Reels/List"));
+        }
+
+        [Fact]
+        public void S2_SelectingAnItemShowsItsNameAndStats()
+        {
+            NewGame();
+            Do($"click {Home}/Shop");
+            Assert.Contains($"{Shop}/Details/Name: Float 390", Show());
+            Do($"click {Entry($"{Shop}/Kinds/Rods/List", "Spin 210")}");
+            Assert.Contains($"{Shop}/Details/Name: Spin 210", Show());
+            Assert.Contains("<b>Length:</b> 2.1m", Show());
+        }
+
+        [Fact]
+        public void S3_BuyingTakesThePriceCountsTheMoneyBarAndKeepsTheRod()
+        {
+            NewGame();
+            Buy("Rods", "Spin 210");
+            Do("wait 0.5");
+            float shown = float.Parse(Show().Split('\n').First(l => l.StartsWith("Canvas/Header/MoneyBar/Money: ")).Split(": ")[1].TrimEnd('$', '\r'));
+            Assert.InRange(shown, 999880.01f, 999999.99f);
+            Do("wait 1");
+            Assert.Contains("Canvas/Header/MoneyBar/Money: 999880.00$", Show());
+
+            Start();
+            Do($"click {Home}/Inventory");
+            Assert.Equal(new[] { "Spin 210 | 120$" }, Entries($"{Items}/Rods/List"));
+            Assert.Equal(999880f, ES3.Load<float>("Money", "Anna.sav"));
+        }
+
+        [Fact]
+        public void S3_TooLittleMoneyBuysNothing()
+        {
+            NewGame();
+            Profile.Money = 100f;
+            Do($"click {Home}/Shop");
+            Do($"click {Entry($"{Shop}/Kinds/Rods/List", "Spin 210")}/Buy");
+            Assert.Contains("Canvas/Notices/NotEnoughMoney [window open]", Show());
+            Assert.Equal(100f, Profile.Money);
+            Assert.Empty(Profile.Inventory);
+        }
+
+        [Fact]
+        public void I1_ListsTheInventoryByKind_AnEmptyKindGoesToItsShop()
+        {
+            NewGame();
+            Buy("Reels", "Reel 3000");
+            Do($"click {Home}/Inventory");
+            Assert.Equal(new[] { "Reel 3000 | 140$" }, Entries($"{Items}/Reels/List"));
+            Assert.Contains($"{Items}/Lures/GoToShop [button]", Show());
+            Do($"click {Items}/Lures/GoToShop");
+            Assert.Contains("Canvas/Panels [panel]: Shop", Show());
+            Assert.Contains($"{Shop}/Kinds [panel]: Lures", Show());
+        }
+
+        [Fact]
+        public void I2_FillingSet1MakesASpinningSetThatSurvivesARestart_EmptyingASlotGivesTheItemBack()
+        {
+            NewGame();
+            Buy("Rods", "Spin 210");
+            Buy("Reels", "Reel 2000");
+            Buy("Lines", "Braid 0.12");
+            Buy("Lures", "Spinner 3");
+            Do($"click {Home}/Inventory", "click Canvas/Panels/Inventory/Sets/SetSelector/Set1", $"click {Slots}/Rod/Assign");
+            Assert.Equal(new[] { "Spin 210" }, Entries($"{Items}/Rods/List"));
+            Do($"click {Items}/Rods/List/Item(Clone)", $"click {Slots}/Reel/Assign", $"click {Items}/Reels/List/Item(Clone)");
+            Do($"click {Items}/Lines/List/Item(Clone)/Equip", $"click {Items}/Lures/List/Item(Clone)/Equip");
+            Assert.Contains($"{Slots}/Lure [item]: Spinner 3", Show());
+            Assert.Empty(Profile.Inventory);
+            Assert.Equal(FishingMethodType.Spinning, Profile.FishingSets[0].SetType);
+
+            Start();
+            Do($"click {Home}/Inventory");
+            Assert.Contains($"{Slots}/Rod [item]: Spin 210", Show());
+            Assert.True(Profile.FishingSets[0].IsSetArmed());
+            Do($"click {Slots}/Lure/Remove");
+            Assert.Equal(new[] { "Spinner 3 | 9$" }, Entries($"{Items}/Lures/List"));
+            Assert.Contains($"{Slots}/Lure/Assign [button]", Show());
+
+            Start();
+            Assert.Equal(FishingMethodType.NotComplete, Profile.FishingSets[0].SetType);
+            Assert.Equal("Spinner 3(Clone)", Profile.Inventory.Single().name);
+        }
+
+        [Fact]
+        public void I3_SellingAnItemPaysItsPriceAndSavesIt()
+        {
+            NewGame();
+            Buy("Lures", "Wobbler 9");
+            Do($"click {Home}/Inventory", $"click {Items}/Lures/List/Item(Clone)/Sell");
+            Assert.Equal(1000000f, Profile.Money);
+            Assert.Contains($"{Items}/Lures/GoToShop [button]", Show());
+            Assert.Empty(ES3.Load<object[]>("Inventory", "Anna.sav"));
+        }
+
+        [Fact]
+        public void I4_HoveringAnItemOrAFilledSlotShowsItsStats()
+        {
+            NewGame();
+            Buy("Bobbers", "Bobber 3g");
+            Do($"click {Home}/Inventory", $"hover {Items}/Bobbers/List/Item(Clone)");
+            Assert.Contains("Canvas/ItemWindow/Name: Bobber 3g", Show());
+            Do($"click {Slots}/Bobber/Assign", $"click {Items}/Bobbers/List/Item(Clone)", $"hover {Slots}/Bobber");
+            Assert.Contains("Canvas/ItemWindow [window open]", Show());
+            Assert.Contains("Canvas/ItemWindow/Stats: <b>Weight:</b> 3g", Show());
+        }
+
+        [Fact]
+        public void I5_TheSetsPanelEquipsTheChosenSet()
+        {
+            NewGame();
+            FishingSetData used = null;
+            ProjectAssets.Get<ScriptableEventFishingSetData>("onFishingSetEquip").OnRaised += s => used = s;
+            Do($"click {Home}/Sets", "click Canvas/Panels/Sets/Set(Clone)[1]/Use");
+            Assert.Same(Profile.FishingSets[1], used);
+        }
+
+        [Fact]
+        public void M7_PlaySavesTheChapterAndLoadsTheMap_ContinueLoadsItAgain()
+        {
+            NewGame();
+            Assert.Contains($"{Home}/Continue [button, disabled]", Show());
+            Do($"click {Home}/Play", "click Canvas/Panels/Play/Chapters/Lake/Play", "wait 0.1");
+            Assert.Equal(MapScene.Name, SceneManager.GetActiveScene().name);
+            Assert.Equal(MapScene.ChapterID, ES3.Load<string>("LastLoadedChapterID", "Anna.sav"));
+
+            Start();
+            Do($"click {Home}/Continue", "wait 0.1");
+            Assert.Equal(MapScene.Name, SceneManager.GetActiveScene().name);
+
+            Start();
+            BoolVariable inGameMenu = ProjectAssets.Get<BoolVariable>("IsInGameMainMenuEnabled");
+            inGameMenu.Value = true;
+            Do($"click {Home}/Continue");
+            Assert.False(inGameMenu.Value);
+            Assert.Equal("Main Menu", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void M7_ExitWindow_Background_LockedChapter_AndTheInventoryOpenReason()
+        {
+            NewGame();
+            Do($"click {Home}/Play");
+            GameObject lake = Commands.Find("Canvas/Panels/Play/Chapters/Lake");
+            Assert.Equal(ToneFilter.None, lake.GetComponent<UIEffect>().toneFilter);
+            lake.GetComponent<ChapterIdentifier>().isLocked = true;
+            Do("click Canvas/Panels/Play/Back", $"click {Home}/Play");
+            Assert.Equal(ToneFilter.Grayscale, lake.GetComponent<UIEffect>().toneFilter);
+            Do("click Canvas/Panels/Play/Back");
+
+            Do($"click {Home}/Exit");
+            Assert.Contains("Canvas/ExitWindow [window open]", Show());
+            Assert.Contains(Commands.Find("Water(Clone)"), ProjectAssets.Get<ScriptableListGameObject>("cullingObjectList"));
+
+            ProjectAssets.Get<ScriptableMenuOpenReasonVariable>("mainMenu_OpenReason").Value = MenuOpenReason.Inventory;
+            Do($"click {Home}/Shop", $"click {Shop}/Back");
+            Assert.Contains("Canvas/Panels [panel]: Inventory", Show());
+        }
+
+        [Fact]
+        public void M8_SettingsAreRestoredAppliedAndKeptInStep()
+        {
+            PlayerPrefs.SetInt("HorizontalSelector_Quality", 1);
+            PlayerPrefs.SetFloat("Slider_UnderwaterAudio", 0.5f);
+            PlayerPrefs.SetString("Switch_ReverseLook", "true");
+            QualitySettings.SetQualityLevel(0);
+            Start();
+            Do("wait 1.1");
+            Assert.Equal(1, QualitySettings.GetQualityLevel());
+            var mixer = (AudioMixer)typeof(GameSettingsEventsHandlers).GetField("audioMixer", BindingFlags.Instance | BindingFlags.NonPublic)
+                .GetValue(Commands.Find("Canvas/GameSettings").GetComponent<GameSettingsEventsHandlers>());
+            Assert.True(mixer.GetFloat("Underwater", out float db));
+            Assert.Equal(-6.02f, db, 2);
+
+            Do($"click {Home}/Settings");
+            string shown = Show();
+            Assert.Contains($"{Settings}/Quality [selector]: Medium", shown);
+            Assert.Contains($"{Settings}/ReverseLook [switch]: on", shown);
+            Assert.Contains($"{Settings}/UnderwaterAudio/Value: 50%", shown);
+            Do($"select {Settings}/Quality 3", $"click {Settings}/ReverseLook");
+            Assert.Contains("Canvas/PleaseWait [window open]", Show());
+            Do("wait 1.1");
+            Assert.Equal(3, QualitySettings.GetQualityLevel());
+            Assert.DoesNotContain("PleaseWait [window open]", Show());
+
+            QualitySettings.SetQualityLevel(0);
+            Start();
+            Do("wait 1.1");
+            Assert.Equal(3, QualitySettings.GetQualityLevel());
+            Assert.False(ProjectAssets.Get<BoolVariable>("ReverseLook").Value);
+        }
+
+        [Fact]
+        public void ASoldItemIsNotReturned_AndEquipDirectGivesTheReplacedPartBack()
+        {
+            NewGame();
+            Buy("Rods", "Spin 210");
+            Buy("Rods", "Float 390");
+            Do($"click {Home}/Inventory", "click Canvas/Panels/Inventory/Sets/SetSelector/Set1");
+            Do($"click {Entry($"{Items}/Rods/List", "Spin 210")}/Equip");
+            Do($"click {Items}/Rods/List/Item(Clone)/Equip");
+            Assert.Contains($"{Slots}/Rod [item]: Float 390", Show());
+            Assert.Equal(new[] { "Spin 210 | 120$" }, Entries($"{Items}/Rods/List"));
+
+            Do($"click {Items}/Rods/List/Item(Clone)/Sell");
+            Assert.Empty(Profile.Inventory);
+            Assert.Equal("Float 390(Clone)", Profile.FishingSets[0].Rod.name);
+        }
+
+        [Fact]
+        public void Set2IsEditedApartFromSet1()
+        {
+            NewGame();
+            Buy("Bobbers", "Bobber 3g");
+            Do($"click {Home}/Inventory", "click Canvas/Panels/Inventory/Sets/SetSelector/Set2", $"click {Slots}/Bobber/Assign", $"click {Items}/Bobbers/List/Item(Clone)");
+            Assert.Equal(FishingMethodType.Float, Profile.FishingSets[1].SetType);
+            Assert.Null(Profile.FishingSets[0].Bobber);
+            Do("click Canvas/Panels/Inventory/Sets/SetSelector/Set1");
+            Assert.Contains($"{Slots}/Bobber [item]: Bobber", Show());
+        }
+
+        [Fact]
+        public void TriggerEventAnswersOnlyItsTag()
+        {
+            Start();
+            int entered = 0;
+            var zone = new GameObject("Zone");
+            zone.AddComponent<BoxCollider>().isTrigger = true;
+            var trigger = zone.AddComponent<TriggerEvent>();
+            trigger.CheckTag = "Player";
+            var onEnter = new UnityEvent();
+            onEnter.AddListener(() => entered++);
+            ProjectAssets.Set(trigger, "_onEnter", onEnter);
+            ProjectAssets.Set(trigger, "_onExit", new UnityEvent());
+            foreach (string tag in new[] { "Untagged", "Player" })
+            {
+                var body = new GameObject(tag) { tag = tag };
+                body.transform.position = new Vector3(0f, 5f, 0f);
+                body.AddComponent<SphereCollider>();
+                body.AddComponent<Rigidbody>().isKinematic = true;
+                Engine.Step();
+                body.transform.position = Vector3.zero;
+                Engine.Step();
+            }
+            Assert.Equal(1, entered);
+        }
+    }
+}
