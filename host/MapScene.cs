@@ -45,6 +45,9 @@ namespace GameHost
 
             Player = BuildPlayer(m);
             Hud(m);
+            MapFish.Build(m);
+            MapWorld.Build(m);
+            MapEnvironment.Build(m);
             map.SetActive(true);
         }
 
