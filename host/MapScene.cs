@@ -45,10 +45,21 @@ namespace GameHost
 
             Player = BuildPlayer(m);
             Hud(m);
+            var menu = Ui.Add<InGameMenu>(Node("InGameMenu", m));
+            var menuKeys = Ui.Add<Obvious.Soap.EventListenerNoParam>(menu.gameObject);
+            menuKeys.AddResponse(ProjectAssets.Get<Obvious.Soap.ScriptableEventNoParam>("OnMainMenuButtonPressed"), Call(menu.Open));
+            menuKeys.AddResponse(ProjectAssets.Get<Obvious.Soap.ScriptableEventNoParam>("OnInventoryButtonPressed"), Call(menu.OpenInventory));
             MapFish.Build(m);
             MapWorld.Build(m);
             MapEnvironment.Build(m);
             map.SetActive(true);
+        }
+
+        static UnityEngine.Events.UnityEvent Call(UnityEngine.Events.UnityAction action)
+        {
+            var e = new UnityEngine.Events.UnityEvent();
+            Ui.On(e, action);
+            return e;
         }
 
         static GameObject Node(string name, Transform parent, Vector3 localPosition = default)

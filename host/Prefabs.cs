@@ -146,7 +146,8 @@ namespace GameHost
             if (isFloat)
             {
                 GameObject bobberGo = EndBody(go, "Bobber", 0.04f);
-                bobberGo.layer = 0;
+                bobberGo.layer = LayerMask.NameToLayer("Ignore Raycast");
+                bobberGo.GetComponent<Rigidbody>().linearDamping = 1f;
                 bobberGo.transform.localPosition = Vector3.zero;
                 Ui.Add<Buoyancy>(bobberGo);
                 var bobber = Ui.Add<BobberController>(bobberGo);

@@ -20,6 +20,6 @@ public class Buoyancy : MonoBehaviour
         float depth = targetSurface.transform.position.y - transform.position.y;
         if (depth <= 0f) return;
         float lift = Mathf.Clamp01(depth / depthBeforeSubmerged) * 2f * -Physics.gravity.y;
-        _body.AddForce(Vector3.up * lift - _body.linearVelocity * 2f, ForceMode.Acceleration);
+        _body.AddForce(Vector3.up * lift - _body.linearVelocity * 4f, ForceMode.Acceleration);
     }
 }

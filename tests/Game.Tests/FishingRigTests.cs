@@ -106,6 +106,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void F3_AFloatSetCastsItsBobber_WhichFloatsWithTheHookBelow()
+        {
+            StartInMap(floatSet: true);
+            Cast();
+            Do("wait 5");
+            Vector3 bobber = Rig.attachedBobber.transform.position;
+            Assert.InRange(bobber.y, -0.3f, 0.2f);
+            Assert.True(bobber.z > 3f);
+            Assert.True(Rig.AttachedLure.transform.position.y < bobber.y - 0.3f);
+        }
+
+        [Fact]
         public void F4_PreciseCastAimsThenThrowsToTheTarget()
         {
             StartInMap();

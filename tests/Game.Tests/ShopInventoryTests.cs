@@ -225,6 +225,10 @@ namespace Game.Tests
             Assert.Contains($"{Settings}/Quality [selector]: Medium", shown);
             Assert.Contains($"{Settings}/ReverseLook [switch]: on", shown);
             Assert.Contains($"{Settings}/UnderwaterAudio/Value: 50%", shown);
+            Assert.Contains($"{Settings}/MouseSensitivity/Value: 1", shown);
+            ProjectAssets.Get<IntVariable>("settingSelected").Value = 1;
+            Assert.Equal(100f, ((RectTransform)Commands.Find($"{Settings}/ReelSettingMarker").transform).anchoredPosition.x);
+            Assert.Same(Commands.Find("Canvas/MenuCamera"), ProjectAssets.Get<GameObjectVariable>("menuCamera").Value);
             Do($"select {Settings}/Quality 3", $"click {Settings}/ReverseLook");
             Assert.Contains("Canvas/PleaseWait [window open]", Show());
             Do("wait 1.1");
