@@ -13,7 +13,7 @@ namespace GameHost
     /// <summary>The typed commands that stand in for the devices, one a line (see README.md).</summary>
     public static class Commands
     {
-        public const string Help = "wait S | key K | down K | up K | hold K S | mouse DX DY | scroll D | click PATH | type PATH TEXT | select PATH N | hover PATH | show | quit";
+        public const string Help = "wait S | key K | down K | up K | hold K S | mouse DX DY | scroll D | click PATH | type PATH TEXT | select PATH N | hover PATH | slide PATH V | set NAME VALUE | console COMMAND | show | quit";
 
         public static string Execute(string line)
         {
@@ -35,6 +35,9 @@ namespace GameHost
                     case "type": return Type(w[1], string.Join(" ", w.Skip(2)));
                     case "select": return Select(w[1], int.Parse(w[2]));
                     case "show": return Show();
+                    case "slide": return Slide(w[1], F(w[2]));
+                    case "set": return ProjectAssets.SetValue(w[1], w[2]) ? Step() : $"no variable named '{w[1]}'";
+                    case "console": return (UnityEngine.Object.FindFirstObjectByType<QFSW.QC.QuantumConsole>() is QFSW.QC.QuantumConsole qc ? qc.InvokeCommand(string.Join(" ", w.Skip(1))) : "no console in this scene") + Step();
                     default: return $"unknown command '{w[0]}'. Commands: {Help}";
                 }
             }
@@ -44,6 +47,7 @@ namespace GameHost
             }
         }
 
+        static string N(float f) => f.ToString("0.##", CultureInfo.InvariantCulture);
         static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
         static KeyCode Key(string s) => (KeyCode)Enum.Parse(typeof(KeyCode), s, true);
 
@@ -76,6 +80,22 @@ namespace GameHost
             foreach (T h in go.GetComponents<T>()) act(h);
             Engine.Step();
             return "";
+        }
+
+        static string Step()
+        {
+            Engine.Step();
+            return "";
+        }
+
+        /// <summary>Drags a slider to a value (its own range applies).</summary>
+        static string Slide(string path, float value)
+        {
+            GameObject go = Find(path);
+            UnityEngine.UI.Slider slider = go == null ? null : go.GetComponent<SliderManager>()?.mainSlider ?? go.GetComponentInChildren<UnityEngine.UI.Slider>();
+            if (slider == null || !slider.interactable) return $"no slider at '{path}'";
+            slider.value = value;
+            return Step();
         }
 
         static string Type(string path, string text)
@@ -113,6 +133,7 @@ namespace GameHost
             var sb = new StringBuilder();
             foreach (Transform root in UnityEngine.Object.FindObjectsByType<Transform>(FindObjectsSortMode.None).Where(t => t.parent == null))
                 ShowTree(root, sb);
+            foreach (string label in GUI.Labels) sb.AppendLine($"[gui]: {label}");
             return sb.ToString().TrimEnd();
         }
 
@@ -135,6 +156,12 @@ namespace GameHost
                     case SliderManager m when m.mainSlider != null: sb.AppendLine($"{path} [slider]: {m.mainSlider.value.ToString("0.##", CultureInfo.InvariantCulture)}"); break;
                     case PanelManager p when p.panels.Count > 0: sb.AppendLine($"{path} [panel]: {p.panels[p.currentPanelIndex].panelName}"); break;
                     case ModalWindowManager m when m.isOn: sb.AppendLine($"{path} [window open]"); break;
+                    case Light l when l.enabled: sb.AppendLine($"{path} [light]: intensity {N(l.intensity)}, pitch {N(t.localEulerAngles.x)}"); break;
+                    case ParticleSystem p when p.isPlaying: sb.AppendLine($"{path} [particles playing]"); break;
+                    case UnityEngine.Rendering.Volume v when v.sharedProfile != null && v.sharedProfile.TryGet(out UnityEngine.Rendering.HighDefinition.Fog fog): sb.AppendLine($"{path} [fog]: {N(fog.meanFreePath.value)} m"); break;
+                    case UnityEngine.Rendering.HighDefinition.WaterSurface w: sb.AppendLine($"{path} [water]: colour {N(w.scatteringColor.r)} {N(w.scatteringColor.g)} {N(w.scatteringColor.b)}"); break;
+                    case UnityEngine.Rendering.HighDefinition.WaterDecal d: sb.AppendLine($"{path} [ripple]: {N(d.amplitude)}"); break;
+                    case UnityEngine.VFX.VisualEffect e when e.HasAnySystemAwake(): sb.AppendLine($"{path} [effect playing]"); break;
                 }
             foreach (Transform child in t) ShowTree(child, sb);
         }

@@ -195,6 +195,7 @@ namespace GameHost
             var hover = Ui.Add<EventListenerGameObject>("ItemWindowListener", c);
             hover.AddResponse(Get<ScriptableEventGameObject>("OnUIItemPointerEnter"), Call<GameObject>(stats.PointerEnterHandler));
             hover.AddResponse(Get<ScriptableEventGameObject>("OnUIItemPointerExit"), Call<GameObject>(stats.PointerExitHandler));
+            MapFish.Menu(inventory);
         }
 
         /// <summary>One inventory entry: in assign mode a click picks it; Equip puts it straight into the set; Sell sells it.</summary>
@@ -203,6 +204,8 @@ namespace GameHost
             GameObject go = Engine.NewPrefab("Item");
             var shopButton = Ui.Add<ShopButtonManager>(go);
             var b = Ui.Add<UI_InventoryButton>(go);
+            // The prefab holds a catalogue item, as the template asset did, so a spawned copy has data before Initialize.
+            b.ItemData = ProjectAssets.Profile.ItemDatabase.Items[0];
             Ui.On(shopButton.onClick, b.TryAssign);
             Ui.On(shopButton.onHover, b.PointerEnterHandler);
             Ui.On(shopButton.onLeave, b.PointerExitHandler);

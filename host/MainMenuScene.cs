@@ -95,6 +95,7 @@ namespace GameHost
             slotClicks.AddResponse(ProjectAssets.Get<ScriptableEventString>("On_LoadSlot_RemoveClicked"), Call<string>(modalDelete.OnLoadSlotRemoveClicked, _ => deleteConfirm.OpenWindow()));
 
             MainMenuGear.Build(panels, home.transform);
+            MainMenuMultiplayer.Build(panels, home.transform);
             canvas.SetActive(true);
         }
 

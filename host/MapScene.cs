@@ -52,6 +52,7 @@ namespace GameHost
             MapFish.Build(m);
             MapWorld.Build(m);
             MapEnvironment.Build(m);
+            MapMultiplayer.Build(m);
             map.SetActive(true);
         }
 

@@ -1,13 +1,315 @@
+using System.Collections.Generic;
+using Cinemachine;
+using Michsky.UI.Heat;
+using NWH.DWP2.ShipController;
+using Obvious.Soap;
+using TMPro;
+using UFS3;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.Rendering.HighDefinition;
+using UnityEngine.UI;
 
 namespace GameHost
 {
     /// <summary>The map scene's part for the player in the world: movement, boat and its parking spot, leave-area trigger, cameras, tent, flashlight, sounds, HUD (issue 6).</summary>
     public static class MapWorld
     {
+        /// <summary>Where the boat is called from, where it parks, and where the player steps ashore.</summary>
+        public static readonly Vector3 BoatSpawnPoint = new Vector3(6f, 1.2f, -2f), BoatParking = new Vector3(6f, 0f, 3f), BoatExit = new Vector3(6f, 0.2f, -3.5f);
+
+        static int Layer(string name) => LayerMask.NameToLayer(name);
+
         /// <summary>Called by MapScene.Build while the map root is still inactive.</summary>
         public static void Build(Transform map)
         {
+            GameObject player = MapScene.Player;
+            ProjectAssets.Get<GameObjectVariable>("Player").Value = player;
+            Transform tppRig = Node("TPPCameraRig", map, new Vector3(0f, 2f, -6f)).transform;
+            Player(player, map, tppRig);
+            Boat(map);
+            LeaveArea(map);
+            Cameras(map, player, tppRig);
+            Hud(map.Find("HUD"));
+            GameObject blockers = Node("WaterBlockers", map);
+            var blocker = Node("Blocker", blockers.transform, new Vector3(0f, 1f, 0.2f)).AddComponent<BoxCollider>();
+            blocker.size = new Vector3(60f, 3f, 0.4f);
+            blocker.gameObject.layer = Layer("Ignore Raycast");
+            Ui.Add<WaterBlockersController>(blockers);
+        }
+
+        static GameObject Node(string name, Transform parent, Vector3 localPosition = default, bool active = true)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            go.transform.localPosition = localPosition;
+            go.SetActive(active);
+            return go;
+        }
+
+        static AudioClip Sound(string name)
+        {
+            AudioClip clip = AudioClip.Create(name, 22050, 1, 44100, false);
+            Resources.Register("Sounds/" + name, clip);
+            return clip;
+        }
+
+        /// <summary>The body (capsule and kinematic rigidbody, as ECM2 needs), water checks, movement, boat use, leaving the area, flashlight and footsteps.</summary>
+        static void Player(GameObject player, Transform map, Transform tppRig)
+        {
+            Transform t = player.transform;
+            player.tag = "Player";
+            player.layer = Layer("Player");
+            var capsule = player.AddComponent<CapsuleCollider>();
+            capsule.center = new Vector3(0f, 0.9f, 0f);
+            capsule.height = 1.8f;
+            capsule.radius = 0.3f;
+            player.AddComponent<Rigidbody>().isKinematic = true;
+
+            WaterSurface water = map.Find("GameWater/WaterSurface").GetComponent<WaterSurface>();
+            var swim = Node("SwimChecker", t, new Vector3(0f, 0.8f, 0f)).AddComponent<WaterCheckComponent>();
+            var mid = Node("MidWaterChecker", t, new Vector3(0f, 0.4f, 0f)).AddComponent<WaterCheckComponent>();
+            swim.water = mid.water = water;
+            var movement = Ui.Add<PlayerMovementController>(player);
+            ProjectAssets.Set(movement, "_SwimChecker", swim);
+            ProjectAssets.Set(movement, "_MidWaterChecker", mid);
+            ProjectAssets.Set(movement, "_LeaveWaterChecker", Node("LeaveWaterChecker", t, new Vector3(0f, 1.2f, 0.8f)).transform);
+            ProjectAssets.Set(movement, "_CameraTPPTarget", tppRig);
+
+            var vehicle = Ui.Add<PlayerVehicleController>(player);
+            vehicle.RayCheckTarget = Node("RayCheckTarget", t, new Vector3(0f, 1f, 0.3f)).transform;
+            vehicle.RayDistance = 5f;
+            ProjectAssets.Set(vehicle, "_IK", player.GetComponentInChildren<PlayerIK>(true));
+            ProjectAssets.Set(vehicle, "_ExitBoatAction", Ui.Add<HoldAction>(Node("ExitBoatHold", t)));
+            ProjectAssets.Set(vehicle, "_ChangeSetAction", Ui.Add<HoldAction>(Node("ChangeSeatHold", t)));
+            ProjectAssets.Set(vehicle, "interactionMask", (LayerMask)LayerMask.GetMask("Interaction"));
+            ProjectAssets.Set(vehicle, "boatInteractionMask", (LayerMask)LayerMask.GetMask("BoatStatic"));
+            Ui.Add<PlayerLeaveAreaTeleporter>(player);
+
+            Node("Flashlight", t, new Vector3(0f, 1.6f, 0.2f)).AddComponent<Light>();
+            Ui.Add<FlashLight>(t.Find("Flashlight").gameObject);
+
+            // Footsteps: grass on the shore's terrain, sand in the strip by the water.
+            player.AddComponent<AudioSource>();
+            var steps = Ui.Add<FootstepSound>(player);
+            steps.leftFoot = Node("LeftFoot", t, new Vector3(-0.1f, 0.05f, 0f)).transform;
+            steps.rightFoot = Node("RightFoot", t, new Vector3(0.1f, 0.05f, 0f)).transform;
+            steps.terrainLayerClips = new[] { Sound("Footstep Grass"), Sound("Footstep Sand") };
+            steps.meshSurfaces = new List<FootstepSound.MeshSurface> { new FootstepSound.MeshSurface { tag = "Water", clip = Sound("Footstep Water") } };
+            var shore = map.Find("Shore");
+            var data = new TerrainData { size = new Vector3(60f, 2.4f, 50f), alphamapResolution = 4 };
+            var splat = new float[4, 4, 2];
+            for (int z = 0; z < 4; z++)
+                for (int x = 0; x < 4; x++)
+                    splat[z, x, z == 3 ? 1 : 0] = 1f;
+            data.SetAlphamaps(0, 0, splat);
+            shore.gameObject.AddComponent<Terrain>().terrainData = data;
+
+            // The head, hidden in first person.
+            Transform model = t.Find("Model");
+            var head = Ui.Add<HeadOcclude>(model.gameObject);
+            head.headObjects = new List<GameObject> { Node("Head", model, new Vector3(0f, 1.7f, 0f)) };
+            head.headRenderer = Node("Body", model).AddComponent<SkinnedMeshRenderer>();
+            head.headRenderer.sharedMaterials = new[] { new Material(Shader.Find("HDRP/Lit")) { name = "Skin" } };
+            head.slotsChange = new[] { new Material(Shader.Find("HDRP/Lit")) { name = "Skin Transparent" } };
+        }
+
+        /// <summary>
+        /// The boat manager on its own root (the game's singleton keeps itself across scene loads, and the boat with it),
+        /// the boat (hidden until called), its parking spot in the water, and the call post on the shore (E).
+        /// </summary>
+        static void Boat(Transform map)
+        {
+            var root = new GameObject("BoatManager");
+            root.SetActive(false);
+            var manager = Ui.Add<GameBoatManager>(root);
+
+            GameObject boat = Node("Boat", root.transform, default, false);
+            boat.layer = Layer("BoatStatic");
+            var body = boat.AddComponent<Rigidbody>();
+            body.useGravity = false;
+            body.freezeRotation = true;
+            body.linearDamping = 1f;
+            var hull = boat.AddComponent<BoxCollider>();
+            hull.center = new Vector3(0f, 0.6f, 0f);
+            hull.size = new Vector3(2f, 1.6f, 4f);
+            boat.AddComponent<AdvancedShipController>().vehicleRigidbody = body;
+            var controller = Ui.Add<BoatController>(boat);
+            controller.SteeringWheel = Node("SteeringWheel", boat.transform, new Vector3(0f, 1f, 0.6f)).transform;
+            controller.SteeringWheelLeftHand = Node("LeftHand", controller.SteeringWheel, new Vector3(-0.2f, 0f, 0f)).AddComponent<IKTarget>();
+            controller.SteeringWheelRightHand = Node("RightHand", controller.SteeringWheel, new Vector3(0.2f, 0f, 0f)).AddComponent<IKTarget>();
+            controller.SteeringWheelRightHand.BoneTarget = IKTarget.BoneConstraint.RightHand;
+            controller.SeatTarget = Node("Seat", boat.transform, new Vector3(0f, 0.3f, 0.2f)).transform;
+            controller.FishingTarget = Node("FishingSeat", boat.transform, new Vector3(0f, 0.3f, -1.4f)).transform;
+            controller.boatEmmisionLight = new Material(Shader.Find("HDRP/Lit")) { name = "Boat Lights" };
+            ProjectAssets.Set(controller, "lightsRoot", Node("Lights", boat.transform, new Vector3(0f, 1f, 1.8f), false));
+            ProjectAssets.Set(controller, "sonarPrefab", Engine.NewPrefab("Sonar"));
+            ProjectAssets.Set(controller, "sonarParent", boat.transform);
+            ProjectAssets.Set(controller, "boatColliderTransform", boat.transform);
+            // The static copy of the hull that the lure touches; a trigger here, so it does not push the hull it copies.
+            GameObject copy = Node("BoatStaticCollider", root.transform, default, false);
+            copy.layer = Layer("BoatStatic");
+            var copyBox = copy.AddComponent<BoxCollider>();
+            copyBox.center = hull.center;
+            copyBox.size = hull.size;
+            copyBox.isTrigger = true;
+            ProjectAssets.Set(controller, "coppiedColliderTransform", copy.transform);
+
+            GameObject parking = Node("BoatParking", map, BoatParking);
+            var spot = parking.AddComponent<BoxCollider>();
+            spot.center = hull.center;
+            spot.size = hull.size + new Vector3(0.4f, 0.2f, 0.4f);
+            spot.isTrigger = true;
+            ProjectAssets.Get<GameObjectVariable>("BoatParking").Value = parking;
+            ProjectAssets.Get<GameObjectVariable>("PlayerSpawn").Value = Node("BoatExit", map, BoatExit);
+            ProjectAssets.Set(manager, "_Boat", boat.transform);
+            ProjectAssets.Set(manager, "_AdvancedShip", controller);
+            ProjectAssets.Set(manager, "collisionDetectLayer", (LayerMask)LayerMask.GetMask("Default", "BoatStatic"));
+
+            GameObject post = Node("BoatSpawnPoint", map, BoatSpawnPoint);
+            post.layer = Layer("Interaction");
+            post.AddComponent<BoxCollider>().size = new Vector3(0.4f, 2f, 0.4f);
+            var interaction = Ui.Add<InteractionObject>(post);
+            interaction.paramGameObject = parking;
+            var horn = Ui.Add<MasterAudioPlayer>(post);
+            horn.soundName = "Boat Horn";
+            Sound("Boat Horn");
+            var call = new UnityEvent<GameObject>();
+            call.AddListener(spotObject => GameBoatManager.Instance.SpawnBoat(spotObject));
+            call.AddListener(spotObject => horn.PlaySound(post.transform));
+            Ui.Add<EventListenerGameObject>(post).AddResponse(interaction.OnEventGameObject, call);
+            root.SetActive(true);
+        }
+
+        /// <summary>
+        /// The south edge of the play area: crossing the register band stores the place to come back to, entering the
+        /// leave band (up to the map's south end) starts the 5 s count, stepping back out of it stops the count.
+        /// </summary>
+        static void LeaveArea(Transform map)
+        {
+            Trigger("LeaveAreaRegister", map, -16f, 2f, ProjectAssets.Get<ScriptableEventNoParam>("OnLeavingPositionRegister").Raise, null);
+            Trigger("LeaveArea", map, -35f, 30f, ProjectAssets.Get<ScriptableEventNoParam>("OnLeavingAreaEnter").Raise,
+                ProjectAssets.Get<ScriptableEventNoParam>("OnLeavingAreaExit").Raise);
+        }
+
+        static void Trigger(string name, Transform map, float z, float depth, UnityAction enter, UnityAction exit)
+        {
+            GameObject go = Node(name, map, new Vector3(0f, 1f, z));
+            var box = go.AddComponent<BoxCollider>();
+            box.size = new Vector3(200f, 10f, depth);
+            box.isTrigger = true;
+            var trigger = Ui.Add<TriggerEvent>(go);
+            trigger.CheckTag = "Player";
+            var onEnter = new UnityEvent();
+            var onExit = new UnityEvent();
+            Ui.On(onEnter, enter);
+            if (exit != null) Ui.On(onExit, exit);
+            ProjectAssets.Set(trigger, "_onEnter", onEnter);
+            ProjectAssets.Set(trigger, "_onExit", onExit);
+        }
+
+        /// <summary>The main camera with its brain and culling switcher, and the virtual cameras the camera manager ranks.</summary>
+        static void Cameras(Transform map, GameObject player, Transform tppRig)
+        {
+            Transform t = player.transform;
+            GameObject cams = Node("Cameras", map);
+            GameObject main = Node("MainCamera", cams.transform);
+            main.tag = "MainCamera";
+            main.AddComponent<Camera>();
+            var hd = main.AddComponent<HDAdditionalCameraData>();
+            main.AddComponent<CinemachineBrain>();
+            var culling = Ui.Add<CinemachineCullingMaskSwitcher>(main);
+
+            CinemachineVirtualCamera Vcam(string name, Transform parent, Transform follow, Transform look)
+            {
+                var v = Node(name, parent).AddComponent<CinemachineVirtualCamera>();
+                v.Follow = follow;
+                v.LookAt = look;
+                v.Priority = 0;
+                return v;
+            }
+            Transform head = Node("CamFPP", t, new Vector3(0f, 1.6f, 0.1f)).transform;
+            Transform look = Node("CamLook", t, new Vector3(0f, 1.6f, 5f)).transform;
+            var fpp = Vcam("FPPCamera", cams.transform, head, look);
+            var tpp = Vcam("TPPCamera", tppRig, t, head);
+            var inventory = Vcam("InventoryCamera", cams.transform, t, t);
+            Node("Body", inventory.transform).AddComponent<CinemachineOrbitalTransposer>();
+            var underwater = Vcam("UnderwaterCamera", cams.transform, null, null);
+            Node("Body", underwater.transform).AddComponent<CinemachineTransposer>().m_FollowOffset = new Vector3(0f, -1f, -3f);
+            underwater.gameObject.AddComponent<UnderwaterVCam>();
+            var bobber = Vcam("BobberCamera", head, null, null);
+            bobber.Priority = -1;
+            culling.vcamMasks = new[]
+            {
+                new CinemachineCullingMaskSwitcher.VCamCullingMask { virtualCamera = fpp, cullingMask = ~LayerMask.GetMask("Water Reflections") },
+                new CinemachineCullingMaskSwitcher.VCamCullingMask { virtualCamera = tpp, cullingMask = ~0 },
+                new CinemachineCullingMaskSwitcher.VCamCullingMask { virtualCamera = underwater, cullingMask = ~LayerMask.GetMask("Water") },
+            };
+
+            var manager = Ui.Add<CameraManager>(cams);
+            ProjectAssets.Set(manager, "mainCamera", hd);
+            ProjectAssets.Set(manager, "fppVCam", fpp);
+            ProjectAssets.Set(manager, "tppVCam", tpp);
+            ProjectAssets.Set(manager, "inventoryVCam", inventory);
+            ProjectAssets.Set(manager, "underwaterCam", underwater);
+            ProjectAssets.Set(manager, "bobberVCam", bobber);
+            ProjectAssets.Set(manager, "phoneCameraObj", Node("PhoneCamera", cams.transform, default, false));
+            manager.fppCamLook = look;
+            manager.vehicleCamLook = Node("CamVehicleLook", t, new Vector3(0f, 1.4f, 8f)).transform;
+            manager.vehicleCamTarget = Node("CamVehicleTarget", t, new Vector3(0f, 1.8f, -0.2f)).transform;
+            manager.FreeCameraObject = Node("FreeCamera", cams.transform, default, false);
+        }
+
+        /// <summary>The HUD's world part: hotkey hints, visibility and pop-ups, stamina, lure marker, map marker, position, help, cursor, notices.</summary>
+        static void Hud(Transform hud)
+        {
+            var hints = Ui.Filled<UI_HUDHotkeys>("Hotkeys", hud);
+            var labels = new Dictionary<string, string>
+            {
+                ["EnterBoat"] = "Hold E - Board", ["FishingSet1"] = "1 - Fishing set 1", ["FishingSet2"] = "2 - Fishing set 2",
+                ["CastFar"] = "Hold LMB - Cast", ["CastPrecise"] = "RMB - Precise cast", ["ExitBoat"] = "Hold E - Leave boat",
+                ["ChangeSeat"] = "Hold Q - Change seat", ["CallBoat"] = "E - Call boat", ["LeaveWater"] = "Space - Climb out",
+                ["cutLine"] = "Hold X - Cut line", ["cancelPreciseCast"] = "RMB - Cancel", ["doPreciseCast"] = "LMB - Throw",
+                ["zoom"] = "Z - Zoom", ["resetLine"] = "R - Reel in", ["boatLights"] = "F - Lights",
+            };
+            foreach (var kv in labels) Ui.Text("Label", hints.transform.Find(kv.Key), kv.Value);
+
+            var hudView = Ui.Add<UI_HUDInventoryDisabler>(hud.gameObject);
+            if (!hud.GetComponent<CanvasGroup>()) hud.gameObject.AddComponent<CanvasGroup>();
+            GameObject Notice(string name, string text)
+            {
+                GameObject n = Ui.Node(name, hud, false);
+                Ui.Text("Text", n.transform, text);
+                return n;
+            }
+            ProjectAssets.Set(hudView, "fishingSetUnassembledNotifyPanel", Notice("SetNotComplete", "This fishing set is not complete."));
+            ProjectAssets.Set(hudView, "menuNotAllowedPromtPanel", Notice("MenuNotAllowed", "The inventory cannot be opened now."));
+            ProjectAssets.Set(hudView, "yourGearIsDamaged", Notice("GearDamaged", "Your gear is damaged."));
+            var ground = Ui.Add<SliderManager>("GroundSetting", hud);
+            ground.mainSlider = Ui.Add<Slider>("Slider", ground.transform);
+            ProjectAssets.Set(hudView, "groundSettingSlider", ground);
+
+            Ui.Filled<UI_PlayerStaminaIndicator>("Stamina", hud).gameObject.AddComponent<CanvasGroup>();
+            Ui.Add<UI_AttachmentDistance>("LureMarker", hud).gameObject.AddComponent<CanvasGroup>();
+            Ui.Add<UI_PlayerGeoPoint>("MapMarker", hud).scale = new Vector3(2f, 1f, 2f);
+            Ui.Add<UI_PlayerPositionText>(Ui.Text("Position", hud).gameObject);
+            Ui.Add<UI_ControlsHelpHUD>(Ui.Text("Help", hud,
+                "W/S/A/D - Walk, Shift - Run, Space - Jump / climb out, C - Camera, F - Flashlight / boat lights, U - Underwater camera, Z - Zoom, E - Call boat / hold to board or leave, Q - Hold to change seat, 1/2 - Fishing sets").gameObject);
+            var cursor = Ui.Add<UI_Cursor>("Cursor", hud, false);
+            cursor.speed = 10f;
+            cursor.xClamp = new Vector2(0f, Screen.width);
+            cursor.yClamp = new Vector2(0f, Screen.height);
+            Ui.Add<UI_DamageIndicatorController>("DamageIndicator", hud);
+            Ui.Add<CustomMaskUI>("MapMask", hud);
+
+            // The notice that fades out when the parking spot is taken.
+            GameObject occupied = Notice("ParkingOccupied", "The parking spot is occupied.");
+            occupied.SetActive(true);
+            occupied.AddComponent<CanvasGroup>().alpha = 0f;
+            var fade = Ui.Add<UI_Enabler>(occupied);
+            var play = new UnityEvent();
+            Ui.On(play, fade.Play);
+            Ui.Add<EventListenerNoParam>("ParkingListener", hud).AddResponse(ProjectAssets.Get<ScriptableEventNoParam>("onParkingOccupied"), play);
         }
     }
 }

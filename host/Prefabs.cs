@@ -17,14 +17,17 @@ namespace GameHost
 
         public static void Register()
         {
-            Resources.Register("FishingSet", Build("FishingSet", go => Ui.Add<FishingSetController>(go)));
-            Resources.Register("Prefabs/Rod", Rod());
-            Resources.Register("Prefabs/Reel", Reel());
-            Resources.Register("Prefabs/FishModel", FishModel());
-            Resources.Register("Fish", Fish());
+            // The item catalogue's prefabs come first: wiring a component to the profile loads the catalogue,
+            // which takes its prefabs by name at that moment.
             foreach (string model in new[] { "Lure", "Bobber", "Bait", "Line" })
                 Resources.Register("Prefabs/" + model, Engine.NewPrefab(model, typeof(MeshRenderer)));
             Resources.Register("Prefabs/Hook", Build("Hook", go => ProjectAssets.Set(Ui.Add<Hook>(go), "_baitPlace", Child(go, "BaitPlace"))));
+            Resources.Register("Prefabs/Rod", Rod());
+            Resources.Register("Prefabs/Reel", Reel());
+            Resources.Register("FishingSet", Build("FishingSet", go => Ui.Add<FishingSetController>(go)));
+            Resources.Register("Prefabs/FishModel", FishModel());
+            Resources.Register("Fish", Fish());
+            MapMultiplayer.Prefabs();
             foreach (string sound in new[] { "Reeling 2", "hand throw", "Cast Fishing Rod", "splash lure", "gather splash" })
                 Resources.Register("Sounds/" + sound, AudioClip.Create(sound, 44100, 1, 44100, false));
             Solver = Build("ObiSolver", go => go.AddComponent<ObiSolver>()).GetComponent<ObiSolver>();
@@ -89,6 +92,7 @@ namespace GameHost
             Ui.Add<WaterBody>(go);
             ProjectAssets.Set(Ui.Add<FishAI>(go), "lureCheckLayerMask", (LayerMask)LayerMask.GetMask("Lure"));
             Ui.Add<FishController>(go).fishState.UseLocal = true;
+            Ui.Add<FishDebug>(go);
             return go;
         }
 
@@ -137,6 +141,13 @@ namespace GameHost
             var lure = Ui.Add<Lure>(lureGo);
             ProjectAssets.Set(lure, "isHeadingAttach", true);
             ProjectAssets.Set(lure, "joint", lureGo.GetComponent<ConfigurableJoint>());
+            if (!isFloat)
+            {
+                // The spinning lure is a suspending one: it hangs where it sank to, for the fish to find.
+                var floater = lureGo.GetComponent<WaterFloater>();
+                floater.useDisplacement = true;
+                floater.displacementAmount = lureGo.GetComponent<Rigidbody>().mass * 9.81f;
+            }
             var line = Ui.Add<FishingLine>(go);
             ProjectAssets.Set(line, "startParticleAttachment", attachment);
             ProjectAssets.Set(line, "isLureConnect", !isFloat);

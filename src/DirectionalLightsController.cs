@@ -99,6 +99,7 @@ public class DirectionalLightsController : MonoBehaviour, IBatchUpdate
         
     }
     
+    [Command]
     [CommandDescription("Set Value beetween 0 - 24")]
     public void SetDayTime(float time) => DayTime.Value = Mathf.Clamp(time, 0, 24);
 

@@ -1,4 +1,3 @@
-using Assets.Code.Scripts.Core;
 using Obvious.Soap;
 using UFS3.Management;
 using UnityEngine;

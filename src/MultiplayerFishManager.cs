@@ -123,7 +123,7 @@ public class MultiplayerFishManager : MonoBehaviour
 
     private bool IsFishInInteractionWithLocalPlayer(FishController fish)
     {
-        return fish.fishState.Value != SoapCustomVariable.FishState.none
+        return fish.fishState.Value != SoapCustomVariable.FishState.idle
             && fish.fishState.Value != SoapCustomVariable.FishState.patrol;
     }
 
@@ -223,7 +223,7 @@ public class MultiplayerFishManager : MonoBehaviour
     //Structs
     //--------------------------------
 
-    private struct FishSyncData
+    public struct FishSyncData
     {
         public int ID;
         public float weight; //Get mass and re initialize everytime it's different
@@ -234,7 +234,7 @@ public class MultiplayerFishManager : MonoBehaviour
     /// childIndex points into FishSystemManager's children. The fish in the list are matched by
     /// order.
     /// </summary>
-    private struct FishZoneSyncData : IBroadcast
+    public struct FishZoneSyncData : IBroadcast
     {
         public int childIndex; //Fish zone child index
         public List<FishSyncData> fishSyncDatas;

@@ -10,7 +10,6 @@ using Obvious.Soap;
 using Sirenix.Utilities;
 using UFS3;
 using UnityEngine;
-using UFS3.Interactions;
 using static UnityEngine.Debug;
 
 /// <summary>

@@ -63,8 +63,8 @@ public class PlayerFishCatchController : MonoBehaviour
     }
 
     /// <summary>
-    /// The fish reference is read after Destroy, which only takes effect at the end of the frame,
-    /// so its mass is still readable here.
+    /// The fish lets go of the lure and is destroyed, which only takes effect at the end of the
+    /// frame, so its mass is still readable here.
     /// </summary>
     private void OnFishBarCollectApplyOnOnRaised()
     {
@@ -74,7 +74,7 @@ public class PlayerFishCatchController : MonoBehaviour
         // The large negative value pays line back out so the lure is released from the fish it was
         // held against.
         _PlayerGear.EquipedFishingSet.UnwindLine(-1000f);
-        Destroy(_FishOnHook.gameObject);
+        _FishOnHook.FishDestroy();
         // Pays 10 per unit of mass rounded to two decimals, for example a mass of 1.234 gives
         // 12.34.
         Money.Value += (float)Math.Round(10 * _FishOnHook.Mass, 2);

@@ -60,7 +60,7 @@ public class UI_ChangeDayTime : MonoBehaviour
     private void ChangeTime(float time)
     {
         // A full-day value wraps back to midnight so the text never reads 24:00.
-        if(time >= 24)
+        if(time >= 1)
         {
             sliderManager.mainSlider.value = 0;
             _dayTime = 0;

@@ -139,11 +139,11 @@ public class UI_InventoryButton : MonoBehaviour
 
     /// <summary>
     /// Only items of the type being assigned swap between hidden and shown price; other items keep
-    /// their state. Does nothing until ItemData is set (a freshly spawned button is enabled first).
+    /// their state. ItemData must be set, or the cast throws.
     /// </summary>
     private void RefreshState(bool value)
     {
-        if (ItemData == null || ((IItemType) ItemData).ItemType != SelectedItemTypeToAssign.Value) return;
+        if (((IItemType) ItemData).ItemType != SelectedItemTypeToAssign.Value) return;
 
         if (_ShopButtonManager == null)
         {

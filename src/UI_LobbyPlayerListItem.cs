@@ -34,7 +34,7 @@ public class UI_LobbyPlayerListItem : MonoBehaviour
     /// </summary>
     private void Refresh()
     {
-        if(lobbyMemberData == null)
+        if(!lobbyMemberData.user.IsValid)
             return;
 
         shopButtonManager.SetText(lobbyMemberData.user.Name);

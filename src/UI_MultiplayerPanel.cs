@@ -184,8 +184,8 @@ public class UI_MultiplayerPanel : MonoBehaviour
         ChapterManager chapterManager = FindFirstObjectByType<ChapterManager>(FindObjectsInactive.Include);
         if (chapterManager != null)
         {
-            chapterManager.chapters.Where((element) => element.defaultState == ChapterManager.ChapterState.Unlocked);
-            ChapterManager.ChapterItem chapter = chapterManager.chapters[locationDropdown.index];
+            // The dropdown lists only the chapters that are not locked, so its index counts those.
+            ChapterManager.ChapterItem chapter = chapterManager.chapters.Where((element) => element.defaultState != ChapterManager.ChapterState.Locked).ElementAt(locationDropdown.index);
             LobbyManager.createArguments.metadata.Add(new MetadataTemplate()
             {
                 key = "Map",

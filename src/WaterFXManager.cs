@@ -231,7 +231,7 @@ public sealed partial class WaterFXManager : MonoBehaviour, IBatchUpdate
     //A burst-compiled job that runs in parallel for each FX instance and re-calculates its culling state
     #region Visibility Check Job (Burst-Compiled)
     [BurstCompile(CompileSynchronously = true)]
-    private struct CalculateFXVisibilityJob : IJobFor
+    internal struct CalculateFXVisibilityJob : IJobFor
     {
         [ReadOnly] public NativeArray<float3> Positions;
         [ReadOnly] public NativeArray<int> Hashes;

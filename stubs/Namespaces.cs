@@ -8,4 +8,5 @@ namespace TriInspector { internal static class Placeholder { } }
 namespace QFSW.QC.Actions { internal static class Placeholder { } }
 namespace UnityEngine.UIElements { internal static class Placeholder { } }
 namespace UnityEngine.XR { internal static class Placeholder { } }
-namespace Unity.Entities { internal static class Placeholder { } }
+namespace UnityEngine.Assertions { internal static class Placeholder { } }
+namespace UnityEngine.InputSystem { internal static class Placeholder { } }

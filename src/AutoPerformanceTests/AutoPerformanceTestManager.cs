@@ -48,6 +48,7 @@ namespace AutoPerformanceTests
         /// Player input and look are turned off for the run and turned back on at the end of
         /// IterateOverPoints.
         /// </summary>
+        [Command]
         public void StartPerformanceTest(string testName)
         {
             AutoPerformanceTestSetup setup = GetTestSetup(testName);

@@ -1,4 +1,3 @@
-using Assets.Code.Scripts.Utility;
 using UnityEngine;
 
 namespace AutoPerformanceTests

@@ -77,6 +77,8 @@ namespace Michsky.UI.Heat
         public string buttonDescription = "";
         public string priceText = "";
         public bool isInteractable = true;
+        /// <summary>The text that shows the description, if any.</summary>
+        public TMPro.TMP_Text descriptionObj;
 
         public UnityEvent onClick = new UnityEvent();
         public UnityEvent onHover = new UnityEvent();
@@ -106,9 +108,10 @@ namespace Michsky.UI.Heat
             UpdateUI();
         }
 
-        /// <summary>Applies the content to the visuals; nothing is drawn here.</summary>
+        /// <summary>Applies the content to the visuals: the description to its text, if one is set.</summary>
         public void UpdateUI()
         {
+            if (descriptionObj != null) descriptionObj.text = buttonDescription;
         }
 
         public void OnPointerClick(PointerEventData eventData)

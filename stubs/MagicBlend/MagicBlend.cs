@@ -15,7 +15,30 @@ namespace SOLRIVEX.MagicBlend.Runtime
 
         void Awake() => BlendAsset ??= ScriptableObject.CreateInstance<MagicBlendAsset>();
 
+        /// <summary>The blend data of the last UpdateMagicBlendAsset call.</summary>
+        public MagicBlendingData BlendingData;
+
         public void SetMagicBlendAsset(MagicBlendAsset asset) => BlendAsset = asset;
+
+        /// <summary>Switches to the asset with the given blend time (an asset already playing is kept unless forced).</summary>
+        public void UpdateMagicBlendAsset(MagicBlendAsset newAsset, MagicBlendingData blendingData = default, bool ignoreBlending = false)
+        {
+            if (newAsset == null || (newAsset == BlendAsset && !ignoreBlending)) return;
+            BlendAsset = newAsset;
+            BlendingData = blendingData;
+        }
+    }
+
+    public struct MagicBlendingData
+    {
+        public float blendTime;
+        public bool useLinear;
+    }
+
+    /// <summary>One bone's stream handle in a blend job.</summary>
+    public struct BlendStreamAtom
+    {
+        public UnityEngine.Animations.TransformStreamHandle handle;
     }
 }
 

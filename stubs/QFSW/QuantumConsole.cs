@@ -1,18 +1,52 @@
-// Stand-in for QFSW Quantum Console: command attributes, inert here (there is no console).
+// Stand-in for QFSW Quantum Console: the command attributes and a console that runs [Command] methods of live objects.
 using System;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
 
 namespace QFSW.QC
 {
     [AttributeUsage(AttributeTargets.Method | AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = true)]
     public sealed class CommandAttribute : Attribute
     {
+        public readonly string Alias;
         public CommandAttribute() { }
-        public CommandAttribute(string alias) { }
+        public CommandAttribute(string alias) { Alias = alias; }
     }
 
     [AttributeUsage(AttributeTargets.Method | AttributeTargets.Property | AttributeTargets.Field)]
     public sealed class CommandDescriptionAttribute : Attribute
     {
         public CommandDescriptionAttribute(string description) { }
+    }
+
+    /// <summary>
+    /// The console: InvokeCommand("name arg...") calls the [Command] method of that name (its alias, else
+    /// its method name) on the first live object that has it, arguments converted to the parameter types.
+    /// </summary>
+    public class QuantumConsole : MonoBehaviour
+    {
+        public bool IsActive { get; private set; }
+
+        public void Activate() => IsActive = true;
+
+        public void Deactivate() => IsActive = false;
+
+        public string InvokeCommand(string command)
+        {
+            string[] w = command.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (w.Length == 0) return "";
+            foreach (MonoBehaviour mb in FindObjectsByType<MonoBehaviour>(FindObjectsSortMode.None))
+                foreach (MethodInfo m in mb.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    ParameterInfo[] ps = m.GetParameters();
+                    if (ps.Length != w.Length - 1 || !m.GetCustomAttributes<CommandAttribute>().Any(a => (a.Alias ?? m.Name) == w[0])) continue;
+                    object[] args = ps.Select((p, i) => p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, w[i + 1], true)
+                        : Convert.ChangeType(w[i + 1], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
+                    return m.Invoke(mb, args)?.ToString() ?? "";
+                }
+            return $"No command '{w[0]}' with {w.Length - 1} arguments.";
+        }
     }
 }

@@ -115,6 +115,13 @@ namespace Unity.Jobs
             return default;
         }
 
+        /// <summary>Runs Execute for each index 0..arrayLength-1 on the calling thread.</summary>
+        public static void Run<T>(this T jobData, int arrayLength) where T : struct, IJobFor
+        {
+            for (int i = 0; i < arrayLength; i++)
+                jobData.Execute(i);
+        }
+
         /// <summary>Nothing to prepare: jobs are plain calls here.</summary>
         public static void EarlyJobInit<T>() where T : struct, IJobFor { }
     }
@@ -144,9 +151,10 @@ namespace Unity.Profiling.Memory
 {
     public static class MemoryProfiler
     {
-        /// <summary>Writes a small text snapshot (managed heap figures) to path, then calls finishCallback(path, success).</summary>
+        /// <summary>Writes a small text snapshot (managed heap figures) to path (a relative one in the data folder), then calls finishCallback(path, success).</summary>
         public static void TakeSnapshot(string path, Action<string, bool> finishCallback)
         {
+            path = Path.Combine(UnityEngine.Application.persistentDataPath, path);
             bool success;
             try
             {

@@ -185,6 +185,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void M7_InTheMapIOpensTheInventoryMenu_ContinueClosesIt()
+        {
+            NewGame();
+            Buy("Rods", "Spin 210");
+            Do($"click {Home}/Play", "click Canvas/Panels/Play/Chapters/Lake/Play", "wait 1", "key I", "wait 0.5");
+            Assert.Contains("Canvas/Panels [panel]: Inventory", Show());
+            Do($"click {Items}/Rods/List/Item(Clone)/Equip", "click Canvas/Panels/Inventory/Back", $"click {Home}/Continue", "wait 0.5");
+            Assert.Equal("Spin 210(Clone)", Profile.FishingSets[UI_FishingSlotsController.CurrentInventorySlotNumber].Rod.name);
+            Assert.False(ProjectAssets.Get<BoolVariable>("IsInGameMainMenuEnabled").Value);
+            Assert.Null(Commands.Find("Canvas/Panels"));
+        }
+
+        [Fact]
         public void M7_ExitWindow_Background_LockedChapter_AndTheInventoryOpenReason()
         {
             NewGame();

@@ -53,6 +53,8 @@ namespace UnityEngine
             ResumeCoroutines(y => !(y is WaitForFixedUpdate) && !(y is WaitForEndOfFrame));
             DG.Tweening.DOTween.ManualUpdate(Time.deltaTime, Time.unscaledDeltaTime);
             foreach (MonoBehaviour mb in Snapshot()) if (Live(mb)) Messages.Call(mb, "LateUpdate");
+            GUI.Labels.Clear();
+            foreach (MonoBehaviour mb in Snapshot()) if (Live(mb)) Messages.Call(mb, "OnGUI");
             ResumeCoroutines(y => y is WaitForEndOfFrame);
             FrameEnded?.Invoke();
             Input.EndFrame();
@@ -77,6 +79,7 @@ namespace UnityEngine
             DG.Tweening.DOTween.KillAll();
             SceneManager.ResetAll();
             Time.ResetAll();
+            Random.InitState(0);
             Input.ResetAll();
             Physics.ResetAll();
             Resources.ResetCache();

@@ -6,7 +6,7 @@ namespace UnityEngine
         /// <summary>The project's layers: index = layer number.</summary>
         static readonly string[] Layers =
         {
-            "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "Terrain", "Fish", "Lure", "BoatStatic", "Water Reflections",
+            "Default", "TransparentFX", "Ignore Raycast", "Player", "Water", "UI", "Terrain", "Fish", "Lure", "BoatStatic", "Water Reflections", "Interaction",
         };
 
         int m_Mask;

@@ -163,6 +163,7 @@ namespace UnityEngine
                 {
                     Part b = parts[j];
                     if (j == i || ReferenceEquals(a.Body, b.Body) || (b.Body != null && j < i)) continue;
+                    if (!LayersCollide(a.C.gameObject.layer, b.C.gameObject.layer)) continue;
                     bool trigger = a.C.isTrigger || b.C.isTrigger;
                     if (!trigger && !a.Dynamic && !b.Dynamic) continue;
                     float margin = trigger ? 0f : ContactOffset;
@@ -180,6 +181,13 @@ namespace UnityEngine
             _touching = now;
             foreach (var kv in before) if (!now.ContainsKey(kv.Key)) Notify(kv.Value, "Exit");
             foreach (var kv in now) Notify(kv.Value, before.ContainsKey(kv.Key) ? "Stay" : "Enter");
+        }
+
+        /// <summary>The project's layer collision matrix: a fish and a lure (whose sphere grows as the fish's sight of it) pass through each other.</summary>
+        static bool LayersCollide(int a, int b)
+        {
+            int fish = LayerMask.NameToLayer("Fish"), lure = LayerMask.NameToLayer("Lure");
+            return !(a == fish && b == lure || a == lure && b == fish);
         }
 
         /// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine Screen, Resolution, QualitySettings, Cursor, ScreenCapture and UnityEngine.Profiling.Profiler: holders of what is set.
+// Stand-in for UnityEngine Screen, Resolution, QualitySettings, Cursor (holders of what is set), ScreenCapture and UnityEngine.Profiling.Profiler (files in the data folder).
 namespace UnityEngine
 {
     public struct Resolution
@@ -52,19 +52,68 @@ namespace UnityEngine
         public static CursorLockMode lockState { get; set; } = CursorLockMode.None;
     }
 
-    /// <summary>Nothing is rendered, so no file is written.</summary>
+    /// <summary>Nothing is rendered, so the shot is a blank PNG of the screen's size; a relative name lands in the data folder.</summary>
     public static class ScreenCapture
     {
-        public static void CaptureScreenshot(string filename) { }
+        public static void CaptureScreenshot(string filename)
+        {
+            string path = System.IO.Path.Combine(Application.persistentDataPath, filename);
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(path)));
+            var raw = new System.IO.MemoryStream();
+            using (var z = new System.IO.Compression.ZLibStream(raw, System.IO.Compression.CompressionLevel.Fastest, true))
+            {
+                byte[] row = new byte[1 + 3 * Screen.width];
+                for (int y = 0; y < Screen.height; y++) z.Write(row, 0, row.Length);
+            }
+            using var f = System.IO.File.Create(path);
+            f.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
+            byte[] header = new byte[13];
+            System.Buffers.Binary.BinaryPrimitives.WriteInt32BigEndian(header, Screen.width);
+            System.Buffers.Binary.BinaryPrimitives.WriteInt32BigEndian(System.MemoryExtensions.AsSpan(header, 4), Screen.height);
+            header[8] = 8; header[9] = 2;
+            Chunk(f, "IHDR", header);
+            Chunk(f, "IDAT", raw.ToArray());
+            Chunk(f, "IEND", new byte[0]);
+        }
+
+        static void Chunk(System.IO.Stream f, string type, byte[] data)
+        {
+            byte[] b = new byte[12 + data.Length];
+            System.Buffers.Binary.BinaryPrimitives.WriteInt32BigEndian(b, data.Length);
+            System.Text.Encoding.ASCII.GetBytes(type, 0, 4, b, 4);
+            data.CopyTo(b, 8);
+            uint crc = 0xFFFFFFFF;
+            for (int i = 4; i < 8 + data.Length; i++)
+            {
+                crc ^= b[i];
+                for (int k = 0; k < 8; k++) crc = (crc >> 1) ^ (0xEDB88320 & (0 - (crc & 1)));
+            }
+            System.Buffers.Binary.BinaryPrimitives.WriteUInt32BigEndian(System.MemoryExtensions.AsSpan(b, 8 + data.Length), ~crc);
+            f.Write(b);
+        }
     }
 }
 
 namespace UnityEngine.Profiling
 {
+    /// <summary>
+    /// While enabled with the binary log on, each frame appends a line (frame, time, frame seconds, managed
+    /// bytes) to logFile, ".raw" added when missing; a relative name lands in the data folder.
+    /// </summary>
     public static class Profiler
     {
         public static string logFile { get; set; } = "";
         public static bool enableBinaryLog { get; set; }
         public static bool enabled { get; set; }
+
+        static Profiler() => Engine.FrameEnded += Record;
+
+        static void Record()
+        {
+            if (!enabled || !enableBinaryLog || string.IsNullOrEmpty(logFile)) return;
+            string path = System.IO.Path.Combine(Application.persistentDataPath, logFile.EndsWith(".raw") ? logFile : logFile + ".raw");
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(path)));
+            System.IO.File.AppendAllText(path, System.FormattableString.Invariant($"{Time.frameCount} {Time.time:0.###} {Time.unscaledDeltaTime:0.####} {System.GC.GetTotalMemory(false)}\n"));
+        }
     }
 }

@@ -20,9 +20,11 @@ namespace UnityEngine
         public static void DrawSphere(Vector3 center, float radius) { }
     }
 
+    /// <summary>Immediate-mode GUI: the labels drawn in this frame's OnGUI calls are kept for the host to show.</summary>
     public static class GUI
     {
-        public static void Label(Rect position, string text) { }
+        public static readonly System.Collections.Generic.List<string> Labels = new System.Collections.Generic.List<string>();
+        public static void Label(Rect position, string text) => Labels.Add(text);
         public static void DrawTexture(Rect position, Texture image) { }
     }
 }

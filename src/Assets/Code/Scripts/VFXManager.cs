@@ -213,7 +213,7 @@ namespace Assets.Code.Scripts
         /// distance and hidden at or beyond it.
         /// </summary>
         [BurstCompile(CompileSynchronously = true)]
-        private struct CalculateVFXToCameraDistanceJob : IJobFor
+        internal struct CalculateVFXToCameraDistanceJob : IJobFor
         {
             [ReadOnly] public NativeArray<VFXInstanceData> InstanceData;
             [ReadOnly] public float3 CameraPosition;

@@ -1,0 +1,142 @@
+using FishNet.Component.Transforming;
+using FishNet.Object;
+using Obvious.Soap;
+using RootMotion.FinalIK;
+using SOLRIVEX.MagicBlend.Runtime;
+using TankAndHealerStudioAssets;
+using TMPro;
+using UnityEngine;
+using static GameHost.ProjectAssets;
+
+namespace GameHost
+{
+    /// <summary>
+    /// The map's multiplayer part: the four spawners, the host's fish sync, the chat box and the name labels;
+    /// and the network prefabs by the names the spawners request (the player proxy each connection gets,
+    /// the mirrored avatar, fishing set, boat and hooked fish).
+    /// </summary>
+    public static class MapMultiplayer
+    {
+        public static void Build(Transform map)
+        {
+            GameObject net = new GameObject("Multiplayer");
+            net.transform.SetParent(map, false);
+            Ui.Add<MultiplayerPlayerAvatarSpawner>(net);
+            Ui.Add<MultiplayerFishingSetSpawner>(net);
+            Ui.Add<MultiplayerBoatControllerSpawner>(net);
+            Ui.Add<MultiplayerFishControllerSpawner>(net);
+            Ui.Add<MultiplayerFishManager>(net);
+
+            GameObject chat = Ui.Node("Chat", map);
+            var box = Ui.Add<UltimateChatBox>(chat);
+            box.InputField = Ui.Add<TMP_InputField>("Input", chat.transform);
+            var chatbox = Ui.Add<UI_MultiplayerChatbox>(chat);
+            Set(chatbox, "ultimateChatBox", box);
+            Set(chatbox, "chatCanvasGroup", Ui.Add<CanvasGroup>(chat));
+            Transform fading = Ui.Node("Fading", chat.transform).transform;
+            Set(chatbox, "fadingMessageParent", fading);
+            Set(chatbox, "fadingMessage", Ui.Add<TextMeshProUGUI>("FadingMessage", fading, false));
+
+            // Leaving the server, or losing it, returns to the main menu.
+            var leave = Ui.Add<EventListenerNoParam>(net);
+            var toMenu = new UnityEngine.Events.UnityEvent();
+            toMenu.AddListener(() => UnityEngine.SceneManagement.SceneManager.LoadScene("Main Menu"));
+            leave.AddResponse(Get<ScriptableEventNoParam>("OnLeavingServer"), toMenu);
+            leave.AddResponse(Get<ScriptableEventNoParam>("OnConnectionLost"), toMenu);
+
+            GameObject labels = Ui.Node("NameLabels", map);
+            var nicks = Ui.Add<UI_MultiplayerNickDisplay>(labels);
+            TextMeshProUGUI label = Ui.Text("Label", labels.transform);
+            Ui.Add<UnityEngine.UI.Image>("Crown", label.transform);
+            // The template stays active and empty: the boat labels look up its crown before showing the copy.
+            Set(nicks, "textTemplate", label);
+        }
+
+        /// <summary>The network prefabs, registered by name.</summary>
+        public static void Prefabs()
+        {
+            Resources.Register("FishNetSpawnerProxy", Net("FishNetSpawnerProxy", go => Ui.Add<FishNetSpawnerProxy>(go)));
+            Resources.Register("MultiplayerAvatarControler", Net("MultiplayerAvatarControler", Avatar));
+            Resources.Register("MultiplayerFishingSetControler", Net("MultiplayerFishingSetControler", go =>
+                Set(Ui.Add<MultiplayerFishingSetControler>(go), "lineRenderer", go.AddComponent<LineRenderer>())));
+            Resources.Register("MultiplayerBoatController", Net("MultiplayerBoatController", Boat));
+            Resources.Register("MultiplayerFishController", Net("MultiplayerFishController", Fish));
+        }
+
+        static GameObject Net(string name, System.Action<GameObject> add)
+        {
+            GameObject go = Engine.NewPrefab(name, typeof(NetworkObject));
+            add(go);
+            return go;
+        }
+
+        static GameObject Child(GameObject parent, string name, Vector3 at = default)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent.transform, false);
+            go.transform.localPosition = at;
+            return go;
+        }
+
+        /// <summary>A body with the first-person rig's animator layers, IK, a flashlight and the scale.</summary>
+        static void Avatar(GameObject go)
+        {
+            go.AddComponent<NetworkTransform>();
+            GameObject model = Child(go, "Model");
+            model.AddComponent<MeshRenderer>();
+            model.AddComponent<Animator>().LayerNames = new[] { "Base Layer", "Torso", "R Arm" };
+            var blend = model.AddComponent<MagicBlending>();
+            blend.BlendAsset = ScriptableObject.CreateInstance<MagicBlendAsset>();
+            model.AddComponent<LookAtIK>();
+            model.AddComponent<AimIK>();
+            model.AddComponent<FullBodyBipedIK>();
+            model.AddComponent<ArmIK>();
+            var ik = Ui.Add<PlayerIK>(model);
+            Set(ik, "_LeftHandTransform", Child(model, "LeftHand", new Vector3(-0.3f, 1.2f, 0.3f)).transform);
+            var avatar = Ui.Add<MultiplayerAvatarControler>(go);
+            Set(avatar, "model", model.transform);
+            Set(avatar, "eye", Child(go, "Eye", new Vector3(0f, 1.6f, 0f)).transform);
+            Set(avatar, "rodParent", Child(model, "RodParent", new Vector3(0.3f, 1.2f, 0.3f)).transform);
+            Set(avatar, "handCatchTarget", Child(go, "HandCatchTarget", new Vector3(0f, 1.2f, 0.5f)).transform);
+            Set(avatar, "flashLight", Child(go, "FlashLight", new Vector3(0f, 1.6f, 0.2f)).AddComponent<Light>());
+            Set(avatar, "playerIK", ik);
+            GameObject waga = Child(go, "Waga", new Vector3(0f, 1.2f, 0.6f));
+            waga.AddComponent<Rigidbody>().isKinematic = true;
+            waga.SetActive(false);
+            var scale = Ui.Add<Waga>(waga);
+            scale.hookRbody = Child(waga, "Hook").AddComponent<Rigidbody>();
+            scale.hookRbody.isKinematic = true;
+            Set(scale, "textMesh", Child(waga, "Weight").AddComponent<TextMeshPro>());
+            Set(avatar, "waga", scale);
+            Set(avatar, "PrecisePickBone", Child(go, "PrecisePickBone", new Vector3(0.3f, 1.4f, 0.4f)).AddComponent<Rigidbody>());
+            Set(avatar, "magicBlending", blend);
+            Set(avatar, "distanceSource", Child(go, "DistanceSource"));
+        }
+
+        /// <summary>A boat body with lights, propeller and engine sound; its colliders only for the overlap test.</summary>
+        static void Boat(GameObject go)
+        {
+            go.AddComponent<NetworkTransform>();
+            var boat = Ui.Add<MultiplayerBoatController>(go);
+            GameObject model = Child(go, "Model");
+            model.AddComponent<MeshRenderer>();
+            Set(boat, "model", model.transform);
+            Set(boat, "collisionCollider", go.AddComponent<CapsuleCollider>());
+            Set(boat, "overlapCollider", go.AddComponent<BoxCollider>());
+            Set(boat, "boatLights", Child(go, "boat lights root").transform);
+            Set(boat, "propeller", Child(go, "Propeller", new Vector3(0f, -0.3f, -2f)).transform);
+            Set(boat, "audioSource", go.AddComponent<AudioSource>());
+        }
+
+        /// <summary>The hooked fish as others see it: synced pose, a kinematic body and the joint to the scale.</summary>
+        static void Fish(GameObject go)
+        {
+            var fish = Ui.Add<MultiplayerFishController>(go);
+            Set(fish, "networkTransform", go.AddComponent<NetworkTransform>());
+            Rigidbody rb = go.AddComponent<Rigidbody>();
+            rb.isKinematic = true;
+            Set(fish, "rb", rb);
+            Set(fish, "joint", go.AddComponent<ConfigurableJoint>());
+        }
+    }
+}

@@ -1,0 +1,228 @@
+using System.Linq;
+using GameHost;
+using Obvious.Soap;
+using SoapCustomVariable;
+using UFS3;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>X1–X7: the fish in the host's map scene, with a spinning set in the profile's slot 1.</summary>
+    public class FishTests : TestGame
+    {
+        PlayerFishingGearController _gear;
+        FishingSetController Rig => _gear.EquipedFishingSet;
+        static State PlayerState => ProjectAssets.Get<FSMVariable>("PlayerState").Value;
+        static FishZoneObject Zone => Object.FindObjectOfType<FishZoneObject>(true);
+        static FishController[] Fish => Zone.FishControllers.Where(f => f).ToArray();
+
+        static T Item<T>(string name = null) where T : BaseItemData
+            => (T)Object.Instantiate(Profile.ItemDatabase.Items.OfType<T>().First(i => name == null || i.name == name));
+
+        void StartInMap()
+        {
+            Start();
+            Assert.True(Profile.TryCreateProfile("Fish"));
+            FishingSetData set = Profile.FishingSets[0];
+            set.Rod = Item<RodData>();
+            set.Reel = Item<ReelData>();
+            set.Line = Item<LineData>();
+            set.SetType = FishingMethodType.Spinning;
+            set.Lure = Item<LureData>("Spinner 3");
+            SceneManager.LoadScene(MapScene.Name);
+            Engine.Run(1f);
+            _gear = MapScene.Player.GetComponent<PlayerFishingGearController>();
+        }
+
+        /// <summary>Casts into the zone and waits for a bite.</summary>
+        FishController Bite()
+        {
+            Do("key Alpha1", "hold Mouse0 1", "wait 3");
+            for (int i = 0; i < 3000 && PlayerState != State.fight; i++) Engine.Step();
+            Assert.Equal(State.fight, PlayerState);
+            return Rig.HookedFish;
+        }
+
+        /// <summary>Reels the hooked fish in until it is landed.</summary>
+        FishController Land()
+        {
+            FishController fish = Bite();
+            Do("down Mouse0");
+            for (int i = 0; i < 3000 && PlayerState == State.fight; i++) Engine.Step();
+            Do("up Mouse0", "wait 2");
+            Assert.Equal(State.collectFish, PlayerState);
+            return fish;
+        }
+
+        [Fact]
+        public void X1_TheZoneFillsWithPresetFishNearThePlayer_RefillsAndIsCulledFarAway()
+        {
+            StartInMap();
+            Assert.Equal(6, Fish.Length);
+            Assert.All(Fish, f => Assert.Matches(@"^(Perch|Roach|Pike)\(Clone\) [\d.]+kg$", f.name));
+            Assert.All(Fish, f => Assert.InRange(f.Mass, 0.05f, 6f));
+            Object.Destroy(Fish[0].gameObject);
+            Engine.RunFrames(2);
+            Assert.Equal(6, Fish.Length);
+
+            MapScene.Player.transform.position = new Vector3(0f, 0.2f, -200f);
+            Engine.Run(0.5f);
+            Assert.False(Zone.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void X2_FishIdleAndPatrolUnderWater()
+        {
+            StartInMap();
+            var start = Fish.Select(f => f.transform.position).ToArray();
+            var states = new System.Collections.Generic.HashSet<FishState>();
+            for (int i = 0; i < 300; i++)
+            {
+                Engine.Step();
+                foreach (FishController f in Fish) states.Add(f.fishState.Value);
+            }
+            Assert.Equal(new[] { FishState.idle, FishState.patrol }, states.OrderBy(s => s));
+            Assert.All(Fish, f => Assert.True(f.inWater && f.transform.position.y < 0f));
+            Assert.True(Fish.Select((f, i) => Vector3.Distance(f.transform.position, start[i])).Max() > 1f);
+        }
+
+        [Fact]
+        public void X3_APerchChasesTheSpinner_APikeRefusesIt()
+        {
+            StartInMap();
+            int refused = 0;
+            ProjectAssets.Get<ScriptableEventNoParam>("onLureIsTooLargeForFish").OnRaised += () => refused++;
+            Do("key Alpha1", "hold Mouse0 1", "wait 3");
+            Lure lure = Rig.AttachedLure;
+            var pike = Object.Instantiate(Resources.Load<FishController>("Fish"), lure.transform.position + new Vector3(0f, 0f, 2f), Quaternion.LookRotation(Vector3.back));
+            pike.Initialize(Profile.FishDatabase.GetNewInstanceByID(1), null, 2f);
+            FishAI chaser = null;
+            for (int i = 0; i < 1500 && (chaser == null || refused == 0); i++)
+            {
+                Engine.Step();
+                chaser = chaser ?? Fish.Select(f => f.GetComponent<FishAI>()).FirstOrDefault(ai => ai.lure == lure);
+            }
+            Assert.NotNull(chaser);
+            Assert.Equal("Perch", chaser.fishData.FishName);
+            Assert.True(refused > 0);
+            Assert.Null(pike.GetComponent<FishAI>().lure);
+        }
+
+        [Fact]
+        public void X4_AFishBitesAndFights_ReelingTiresIt()
+        {
+            StartInMap();
+            FishController fish = Bite();
+            Assert.Same(fish.gameObject, fish.currentFightFishObject.Value);
+            Assert.True(fish.isFightMode);
+            Do("hold Mouse0 1");
+            Assert.Equal(FishState.fight, fish.fishState.Value);
+            Assert.True(Rig.Tension > 0f);
+            Assert.True(fish.stamina < 1f);
+        }
+
+        [Fact]
+        public void X5_ALandedFishIsWeighed_HoldingKeepPutsItInTheNetPaysAndRecordsIt()
+        {
+            StartInMap();
+            FishController fish = Land();
+            float money = Profile.Money;
+            string show = Show();
+            Assert.Contains($"CatchPanel/FishName/Text2: {fish.FishData.FishName.ToUpper()}", show);
+            Assert.Contains($"CatchPanel/FishWeight/Text0: {fish.Mass:0.00} kg", show);
+            Assert.Contains($"Waga/Weight: {fish.Mass:F2} kg", show);
+            Assert.Contains("BuyPanel/Keep/Label", show);
+
+            Do("hold Mouse0 2.5");
+            Assert.False(fish);
+            Assert.Equal(State.idle, PlayerState);
+            Assert.Equal(fish.Mass, Profile.FishInNet.Single().Weight, 3);
+            Assert.Equal(money + (float)System.Math.Round(10 * fish.Mass, 2), Profile.Money, 2);
+            Assert.Equal(fish.Mass, Profile.FishRecords.Single().Weight, 3);
+            Assert.Null(Rig.HookedFish);
+            Assert.DoesNotContain("CatchPanel/FishName", Show());
+            Engine.Step();
+            Assert.Equal(6, Fish.Length);
+        }
+
+        [Fact]
+        public void X5_HoldingReleaseThrowsTheFishBack()
+        {
+            StartInMap();
+            FishController fish = Land();
+            Do("hold Mouse1 2.5", "wait 3");
+            Assert.True(fish);
+            Assert.Equal(State.idle, PlayerState);
+            Assert.Empty(Profile.FishInNet);
+            Assert.Null(Rig.HookedFish);
+            Assert.Null(fish.currentFightFishObject.Value);
+            Assert.Contains(fish.fishState.Value, new[] { FishState.idle, FishState.patrol });
+            Assert.True(fish.inWater);
+        }
+
+        [Fact]
+        public void X6_TheMenuShowsTheRecord_TheKeepNetSellsTheFish()
+        {
+            Start();
+            CreateProfile("Book");
+            FishData perch = Profile.FishDatabase.GetNewInstanceByID(0);
+            perch.Weight = 1.5f;
+            Profile.AddFish(perch);
+            Profile.CheckFishRecord(perch);
+            float money = Profile.Money;
+            Do("click Canvas/Panels/Home/Inventory");
+            string show = Show();
+            Assert.Contains("FishBook/List/Record(Clone)Perch(Clone) [item]: Perch", show);
+            Assert.Contains("FishBook/List/Record(Clone)Perch(Clone)/Weight: 1.50 kg", show);
+            Assert.Contains("FishNet/List/Fish(Clone)Perch(Clone) [item]: Perch | 18.00$", show);
+
+            Do("click Canvas/Panels/Inventory/FishNet/List/Fish(Clone)Perch(Clone)/Sell");
+            Assert.Empty(Profile.FishInNet);
+            Assert.Equal(money + 1.5f, Profile.Money, 2);
+            Assert.Contains("FishNet/Empty: The keep net is empty.", Show());
+            Assert.Single(Profile.FishRecords);
+        }
+
+        [Fact]
+        public void X7_TheSonarReadsTheDepthAndMarksFish()
+        {
+            StartInMap();
+            Engine.Run(3f);
+            Assert.Equal(5f, Object.FindObjectOfType<FishFinderController>().CurrentSonarDepth.Value, 2);
+            Assert.Contains("Map/HUD/Sonar/Depth: Depth: 5.0 m", Show());
+            Assert.NotEmpty(Object.FindObjectsOfType<SonarViewObject>().Where(s => s.name.StartsWith("FishMark") && s.Enabled));
+        }
+
+        [Fact]
+        public void Rules_LuresAndBaits_RecordsOnlyWhenHeavier_NetSale()
+        {
+            Start();
+            Assert.True(Profile.TryCreateProfile("Rules"));
+            FishDatabase db = Profile.FishDatabase;
+            int spinner = Profile.ItemDatabase.Items.IndexOf(Profile.ItemDatabase.Items.First(i => i.name == "Spinner 3"));
+            int maggots = Profile.ItemDatabase.Items.IndexOf(Profile.ItemDatabase.Items.First(i => i.name == "Maggots"));
+            Assert.True(db.GetNewInstanceByID(0).CheckLure(spinner));
+            Assert.False(db.GetNewInstanceByID(1).CheckLure(spinner));
+            Assert.True(db.GetNewInstanceByID(2).CheckBait(maggots));
+            Assert.False(db.GetNewInstanceByID(1).CheckBait(maggots));
+
+            FishData perch = db.GetNewInstanceByID(0);
+            perch.Weight = 1f;
+            Profile.CheckFishRecord(perch);
+            perch.Weight = 0.5f;
+            Profile.CheckFishRecord(perch);
+            Assert.Equal(1f, Profile.FishRecords.Single().Weight);
+            perch.Weight = 1.2f;
+            Profile.CheckFishRecord(perch);
+            Assert.Equal(1.2f, Profile.FishRecords.Single().Weight);
+
+            Profile.AddFish(perch);
+            float money = Profile.Money;
+            Profile.SellFish(0);
+            Assert.Equal(money + 1.2f, Profile.Money, 2);
+            Assert.Empty(Profile.FishInNet);
+        }
+    }
+}

@@ -1,0 +1,170 @@
+using GameHost;
+using Obvious.Soap;
+using SoapCustomVariable;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>W1–W7: the player in the host's map scene: walking, swimming, the boat, the play area, cameras, light, HUD.</summary>
+    public class WorldTests : TestGame
+    {
+        static State PlayerState => ProjectAssets.Get<FSMVariable>("PlayerState").Value;
+        static Transform Player => MapScene.Player.transform;
+
+        void StartInMap()
+        {
+            Start();
+            Assert.True(Profile.TryCreateProfile("World"));
+            SceneManager.LoadScene(MapScene.Name);
+            Engine.Run(0.5f);
+        }
+
+        void PlaceAt(Vector3 position, float yaw)
+        {
+            Player.SetPositionAndRotation(position, Quaternion.Euler(0f, yaw, 0f));
+            Engine.Run(0.2f);
+        }
+
+        [Fact]
+        public void W1_WalksRunsJumpsSwimsAndClimbsOut()
+        {
+            StartInMap();
+            float z = Player.position.z;
+            Do("down W");
+            Assert.Equal(State.move, PlayerState);
+            Do("wait 0.2", "up W");
+            float walked = Player.position.z - z;
+            Assert.True(walked > 0.3f, $"walked {walked}");
+            z = Player.position.z;
+            Do("down LeftShift", "down S", "wait 0.2", "up S", "up LeftShift");
+            Assert.True(z - Player.position.z > walked * 1.5f, "running is faster");
+            Assert.Equal(State.idle, PlayerState);
+
+            Do("down Space", "wait 0.3");
+            Assert.True(Player.position.y > 0.5f);
+            Do("up Space", "wait 1.5");
+            Assert.Equal(0.2f, Player.position.y, 2);
+
+            // Off the shore into the lake: the player swims, and climbs out at the edge.
+            Do("hold W 2", "wait 2");
+            Assert.Equal(State.swiming, PlayerState);
+            Assert.True(Player.position.y > -1f);
+            Player.rotation = Quaternion.Euler(0f, 180f, 0f);
+            PlaceAt(new Vector3(0f, Player.position.y, 0.3f), 180f);
+            Assert.True(ProjectAssets.Get<BoolVariable>("IsLeaveWaterPossible").Value);
+            Do("key Space");
+            Assert.Equal(State.idle, PlayerState);
+            Assert.True(Player.position.y > 0f);
+
+            ProjectAssets.Get<BoolVariable>("IsFlyModeEnabled").Value = true;
+            Do("hold Space 1");
+            Assert.Equal(State.flyModeDebug, PlayerState);
+            Assert.True(Player.position.y > 0.5f);
+        }
+
+        [Fact]
+        public void W2_CallsTheBoat_BoardsDrivesChangesSeatAndLeaves()
+        {
+            StartInMap();
+            PlaceAt(MapWorld.BoatExit, 0f);
+            Assert.True(ProjectAssets.Get<BoolVariable>("IsBoatSpawnInRange").Value);
+            Do("key E", "wait 0.1");
+            var boat = Object.FindObjectOfType<BoatController>();
+            Assert.Equal(MapWorld.BoatParking, boat.transform.position);
+            Assert.True(ProjectAssets.Get<BoolVariable>("IsBoatInRange").Value);
+
+            Do("hold E 1.2");
+            Assert.Equal(State.vehicle, PlayerState);
+            Assert.Equal(boat.transform, Player.parent);
+
+            Do("hold W 2");
+            Assert.True(boat.transform.position.z > MapWorld.BoatParking.z + 1f);
+            Assert.True(Player.position.z > MapWorld.BoatParking.z + 1f);
+
+            Do("hold Q 1.2");
+            Assert.Equal(State.vehicleFishing, PlayerState);
+            Do("hold E 1.2");
+            Assert.Equal(State.idle, PlayerState);
+            Assert.Null(Player.parent);
+            Assert.True(Vector3.Distance(MapWorld.BoatExit, Player.position) < 0.01f);
+        }
+
+        [Fact]
+        public void W2_AnOccupiedParkingSpotRefusesTheBoat()
+        {
+            StartInMap();
+            PlaceAt(MapWorld.BoatExit, 0f);
+            Do("key E", "wait 0.1");
+            var boat = Object.FindObjectOfType<BoatController>().transform;
+            boat.position += Vector3.right;
+            Do("wait 0.1");
+            PlaceAt(MapWorld.BoatExit + Vector3.left * 3f, 0f);
+            Player.position = MapWorld.BoatExit;
+            Do("key E", "wait 0.1");
+            Assert.Equal(MapWorld.BoatParking + Vector3.right, boat.position);
+            Assert.Contains("The parking spot is occupied.", Show());
+        }
+
+        [Fact]
+        public void W3_LeavingTheAreaBringsThePlayerBackAfter5s()
+        {
+            StartInMap();
+            PlaceAt(new Vector3(0f, 0.2f, -14f), 180f);
+            Do("down W", "wait 3", "up W");
+            float outside = Player.position.z;
+            Assert.True(outside < -19f);
+            Do("wait 5");
+            Assert.True(Player.position.z > -16f, $"back at {Player.position.z}");
+        }
+
+        [Fact]
+        public void W5_CameraSwitchesBetweenFirstAndThirdPerson()
+        {
+            StartInMap();
+            Assert.Equal(CameraViewType.FPP, ProjectAssets.Get<CameraViewTypeVariable>("CameraViewType").Value);
+            Assert.False(Player.Find("Model/Head").gameObject.activeSelf);
+            Do("key C");
+            Assert.Equal(CameraViewType.TPP, ProjectAssets.Get<CameraViewTypeVariable>("CameraViewType").Value);
+            Assert.True(Player.Find("Model/Head").gameObject.activeSelf);
+            Assert.Equal(~0, Camera.main.cullingMask);
+            Do("key C");
+            Assert.Equal(~LayerMask.GetMask("Water Reflections"), Camera.main.cullingMask);
+        }
+
+        [Fact]
+        public void W6_FlashlightTogglesAndALandingStepSounds()
+        {
+            StartInMap();
+            var light = Player.Find("Flashlight").GetComponent<Light>();
+            Do("key F");
+            Assert.True(light.enabled);
+            Do("key F");
+            Assert.False(light.enabled);
+
+            var steps = MapScene.Player.GetComponent<AudioSource>();
+            Do("down Space", "wait 0.2", "up Space", "wait 1.5");
+            Assert.Equal("Footstep Grass", steps.LastOneShot.name);
+        }
+
+        [Fact]
+        public void W7_HotkeyHintsFollowTheStateAndF1ShowsTheHelp()
+        {
+            StartInMap();
+            string hud = Show();
+            Assert.Contains("1 - Fishing set 1", hud);
+            Assert.DoesNotContain("Hold E - Leave boat", hud);
+            Assert.Contains("F1 - Controls", hud);
+            Do("key F1");
+            Assert.Contains("W/S/A/D - Walk", Show());
+
+            PlaceAt(MapWorld.BoatExit, 0f);
+            Do("key E", "wait 0.1", "hold E 1.2");
+            hud = Show();
+            Assert.True(hud.Contains("Hold E - Leave boat"), PlayerState + hud);
+            Assert.Contains("F - Lights", hud);
+            Assert.DoesNotContain("1 - Fishing set 1", hud);
+        }
+    }
+}
