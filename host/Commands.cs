@@ -156,7 +156,7 @@ namespace GameHost
                     case SliderManager m when m.mainSlider != null: sb.AppendLine($"{path} [slider]: {m.mainSlider.value.ToString("0.##", CultureInfo.InvariantCulture)}"); break;
                     case PanelManager p when p.panels.Count > 0: sb.AppendLine($"{path} [panel]: {p.panels[p.currentPanelIndex].panelName}"); break;
                     case ModalWindowManager m when m.isOn: sb.AppendLine($"{path} [window open]"); break;
-                    case Light l when l.enabled: sb.AppendLine($"{path} [light]: intensity {N(l.intensity)}, pitch {N(t.localEulerAngles.x)}"); break;
+                    case Light l when l.enabled: sb.AppendLine($"{path} [light]: intensity {N(l.intensity)}, elevation {N(Mathf.Asin(Mathf.Clamp(-t.forward.y, -1f, 1f)) * Mathf.Rad2Deg)}"); break;
                     case ParticleSystem p when p.isPlaying: sb.AppendLine($"{path} [particles playing]"); break;
                     case UnityEngine.Rendering.Volume v when v.sharedProfile != null && v.sharedProfile.TryGet(out UnityEngine.Rendering.HighDefinition.Fog fog): sb.AppendLine($"{path} [fog]: {N(fog.meanFreePath.value)} m"); break;
                     case UnityEngine.Rendering.HighDefinition.WaterSurface w: sb.AppendLine($"{path} [water]: colour {N(w.scatteringColor.r)} {N(w.scatteringColor.g)} {N(w.scatteringColor.b)}"); break;

@@ -25,6 +25,7 @@ namespace GameHost
         public static void Boot(string firstScene = "Main Menu")
         {
             Engine.Reset();
+            Unity.Entities.World.DisposeAllWorlds();
             ProjectAssets.Reset();
             Prefabs.Register();
             ES3Settings.defaultSettings.path = "SaveFile.es3";

@@ -48,7 +48,6 @@ namespace GameHost
             var nicks = Ui.Add<UI_MultiplayerNickDisplay>(labels);
             TextMeshProUGUI label = Ui.Text("Label", labels.transform);
             Ui.Add<UnityEngine.UI.Image>("Crown", label.transform);
-            // The template stays active and empty: the boat labels look up its crown before showing the copy.
             Set(nicks, "textTemplate", label);
         }
 

@@ -86,7 +86,7 @@ namespace GameHost
         {
             GameObject player = Node("Player", parent, new Vector3(0f, 0.2f, -2f));
             Ui.Add<PlayerInput>(player);
-            Ui.Add<Character>(player);
+            Ui.Add<ECM2.Examples.FirstPerson.FirstPersonCharacter>(player);
             Ui.Add<CharacterLook>(player);
 
             GameObject model = Node("Model", player.transform);

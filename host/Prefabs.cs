@@ -27,6 +27,7 @@ namespace GameHost
             Resources.Register("FishingSet", Build("FishingSet", go => Ui.Add<FishingSetController>(go)));
             Resources.Register("Prefabs/FishModel", FishModel());
             Resources.Register("Fish", Fish());
+            MapEnvironment.RegisterPrefabs();
             MapMultiplayer.Prefabs();
             foreach (string sound in new[] { "Reeling 2", "hand throw", "Cast Fishing Rod", "splash lure", "gather splash" })
                 Resources.Register("Sounds/" + sound, AudioClip.Create(sound, 44100, 1, 44100, false));

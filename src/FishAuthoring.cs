@@ -65,19 +65,6 @@ public class FishSpawnerBaker : Baker<FishSpawnerAuthoring>
 
 ///////////
 
-// === // COMPONENT
-
-public struct FishSpawner : IComponentData
-{
-    public Entity prefab;
-    public int spawnCount;
-    public float3 areaSize;
-
-    public float3 position;
-}
-
-////////
-
 public partial class FishSpawnerSystem : SystemBase
 {
     private bool spawned;
@@ -101,6 +88,7 @@ public partial class FishSpawnerSystem : SystemBase
                     SpawnEntities(spawner.prefab, spawner.spawnCount, 1, spawner.position);
                 })
                 .WithoutBurst()
+                .WithStructuralChanges()
                 .Run();
             spawned = true;
         

@@ -222,8 +222,9 @@ public class UI_MultiplayerNickDisplay : MonoBehaviour
                     if (remoteBoat.text == null)
                     {
                         remoteBoat.text = Object.Instantiate(textTemplate, textTemplate.transform.parent);
-                        remoteBoat.crown = remoteBoat.text.GetComponentInChildren<Image>();
+                        // Shown before the crown lookup, which skips an inactive copy of the hidden template.
                         remoteBoat.text.gameObject.SetActive(value: true);
+                        remoteBoat.crown = remoteBoat.text.GetComponentInChildren<Image>();
                     }
                     remoteBoat.text.text = "Property of " + remoteBoat.proxy.ProfileName;
                     // Boat labels reuse the player template but never show the crown.

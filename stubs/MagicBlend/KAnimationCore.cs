@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace SOLRIVEX.KAnimationCore.Runtime.Rig
 {
-    /// <summary>The character's rig bones; empty until set, when it takes the whole hierarchy under it.</summary>
+    /// <summary>The rig's bones in order; with none listed, the whole hierarchy under it.</summary>
     public class KRigComponent : MonoBehaviour
     {
         [SerializeField] private List<Transform> hierarchy = new List<Transform>();

@@ -1,5 +1,5 @@
 // Stand-in for KINEMATION Magic Blend (here under the SOLRIVEX namespaces): the blending component and its asset,
-// holders of the blend weight.
+// holders of the blend weight and of the last blend data.
 using UnityEngine;
 
 namespace SOLRIVEX.MagicBlend.Runtime
@@ -20,11 +20,12 @@ namespace SOLRIVEX.MagicBlend.Runtime
 
         public void SetMagicBlendAsset(MagicBlendAsset asset) => BlendAsset = asset;
 
-        /// <summary>Switches to the asset with the given blend time (an asset already playing is kept unless forced).</summary>
+        /// <summary>Switches to the asset over the data's blend time (at once when ignoreBlending); null is ignored.</summary>
         public void UpdateMagicBlendAsset(MagicBlendAsset newAsset, MagicBlendingData blendingData = default, bool ignoreBlending = false)
         {
-            if (newAsset == null || (newAsset == BlendAsset && !ignoreBlending)) return;
+            if (newAsset == null) return;
             BlendAsset = newAsset;
+            if (ignoreBlending) blendingData.blendTime = 0f;
             BlendingData = blendingData;
         }
     }

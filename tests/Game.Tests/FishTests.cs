@@ -117,10 +117,14 @@ namespace Game.Tests
             FishController fish = Bite();
             Assert.Same(fish.gameObject, fish.currentFightFishObject.Value);
             Assert.True(fish.isFightMode);
+            Vector3 bitten = fish.transform.position;
             Do("hold Mouse0 1");
             Assert.Equal(FishState.fight, fish.fishState.Value);
             Assert.True(Rig.Tension > 0f);
             Assert.True(fish.stamina < 1f);
+            Do("wait 1");
+            Assert.True(Mathf.Abs(fish.transform.position.x - bitten.x) > 1f);
+            Assert.InRange(Vector3.Distance(fish.transform.position, Rig.AttachedRod.RodTipBone.position), 0f, Rig.AttachedLine.LineLength + 0.5f);
         }
 
         [Fact]
@@ -152,7 +156,7 @@ namespace Game.Tests
         {
             StartInMap();
             FishController fish = Land();
-            Do("hold Mouse1 2.5", "wait 3");
+            Do("hold Mouse1 2.5", "wait 1");
             Assert.True(fish);
             Assert.Equal(State.idle, PlayerState);
             Assert.Empty(Profile.FishInNet);
@@ -186,13 +190,18 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void X7_TheSonarReadsTheDepthAndMarksFish()
+        public void X7_TheSonarReadsTheDepthAndMarksFish_TheDebugOverlayNamesThem()
         {
             StartInMap();
             Engine.Run(3f);
             Assert.Equal(5f, Object.FindObjectOfType<FishFinderController>().CurrentSonarDepth.Value, 2);
             Assert.Contains("Map/HUD/Sonar/Depth: Depth: 5.0 m", Show());
             Assert.NotEmpty(Object.FindObjectsOfType<SonarViewObject>().Where(s => s.name.StartsWith("FishMark") && s.Enabled));
+
+            Assert.DoesNotContain("[gui]", Show());
+            ProjectAssets.Get<BoolVariable>("ISeeFishDebug").Value = true;
+            Engine.Step();
+            Assert.Contains($"[gui]: {Fish[0].name.Replace("(Clone)", "")}", Show());
         }
 
         [Fact]

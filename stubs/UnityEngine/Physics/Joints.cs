@@ -29,6 +29,16 @@ namespace UnityEngine
         /// <summary>How far the anchor may stray from the connected point: 0 locked, infinity free.</summary>
         internal virtual float Reach => float.PositiveInfinity;
 
+        /// <summary>The body and the free bodies locked to it.</summary>
+        static System.Collections.Generic.IEnumerable<Rigidbody> Riders(Rigidbody rb)
+        {
+            yield return rb;
+            foreach (Joint j in Physics.Joints)
+                if (j._connectedBody == rb && j.Reach <= 0f && !j._destroyed && j.gameObject.activeInHierarchy
+                    && j.GetComponent<Rigidbody>() is Rigidbody rider && !rider.isKinematic)
+                    yield return rider;
+        }
+
         /// <summary>Moves the body back within reach and takes away the velocity that leads further out.</summary>
         internal void Hold()
         {
@@ -49,17 +59,29 @@ namespace UnityEngine
             }
             Vector3 off = at - target;
             float dist = off.magnitude;
-            if (reach <= 0f)
+            if (reach <= 0f && other != null && !other.isKinematic)
+            {
+                // Two free bodies locked together meet where their masses put them and move on as one.
+                float share = other.mass / (rb.mass + other.mass);
+                transform.position -= off * share;
+                other.transform.position += off * (1f - share);
+                rb.linearVelocity = other.linearVelocity = (rb.linearVelocity * rb.mass + other.linearVelocity * other.mass) / (rb.mass + other.mass);
+            }
+            else if (reach <= 0f)
             {
                 transform.position -= off;
                 rb.linearVelocity = otherVelocity;
             }
             else if (dist > reach)
             {
+                // What is locked to this body is held back with it.
                 Vector3 n = off / dist;
-                transform.position -= n * (dist - reach);
-                float outward = Vector3.Dot(rb.linearVelocity - otherVelocity, n);
-                if (outward > 0f) rb.linearVelocity -= n * outward;
+                foreach (Rigidbody body in Riders(rb))
+                {
+                    body.transform.position -= n * (dist - reach);
+                    float outward = Vector3.Dot(body.linearVelocity - otherVelocity, n);
+                    if (outward > 0f) body.linearVelocity -= n * outward;
+                }
             }
         }
     }

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Physics: the fixed step (bodies, joints, contacts, collision and trigger messages) and ray and overlap queries.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -49,7 +50,8 @@ namespace UnityEngine
             Bodies.RemoveAll(b => b._destroyed);
             Joints.RemoveAll(j => j._destroyed);
             foreach (Rigidbody rb in Bodies) if (Live(rb)) rb.Integrate(step);
-            foreach (Joint j in Joints) if (Live(j)) j.Hold();
+            // Locked pairs first, then the limits, which carry what is locked to their bodies.
+            foreach (Joint j in Joints.OrderBy(j => j.Reach > 0f ? 1 : 0).ToList()) if (Live(j)) j.Hold();
             Contacts();
         }
 
