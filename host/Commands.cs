@@ -13,7 +13,7 @@ namespace GameHost
     /// <summary>The typed commands that stand in for the devices, one a line (see README.md).</summary>
     public static class Commands
     {
-        public const string Help = "wait S | key K | down K | up K | hold K S | mouse DX DY | scroll D | click PATH | type PATH TEXT | select PATH N | hover PATH | slide PATH V | set NAME VALUE | console COMMAND | show | quit";
+        public const string Help = "wait S | key K | down K | up K | hold K S | mouse DX DY | scroll D | click PATH | rclick PATH | drag PATH to PATH | type PATH TEXT | select PATH N | hover PATH | slide PATH V | set NAME VALUE | console COMMAND | peer ... | show | quit";
 
         public static string Execute(string line)
         {
@@ -31,10 +31,13 @@ namespace GameHost
                     case "mouse": Input.AddMouseDelta(F(w[1]), F(w[2])); Engine.Step(); return "";
                     case "scroll": Input.AddScroll(F(w[1])); Engine.Step(); return "";
                     case "click": return Pointer<IPointerClickHandler>(string.Join(" ", w.Skip(1)), h => h.OnPointerClick(new PointerEventData(null)));
+                    case "rclick": return Pointer<IPointerClickHandler>(string.Join(" ", w.Skip(1)), h => h.OnPointerClick(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Right }));
+                    case "drag": return Drag(string.Join(" ", w.Skip(1)).Split(" to "));
                     case "hover": return Pointer<IPointerEnterHandler>(string.Join(" ", w.Skip(1)), h => h.OnPointerEnter(new PointerEventData(null)));
                     case "type": return Type(w[1], string.Join(" ", w.Skip(2)));
                     case "select": return Select(w[1], int.Parse(w[2]));
                     case "show": return Show();
+                    case "peer": return MainMenuMultiplayer.Peer(w.Skip(1).ToArray());
                     case "slide": return Slide(w[1], F(w[2]));
                     case "set": return ProjectAssets.SetValue(w[1], w[2]) ? Step() : $"no variable named '{w[1]}'";
                     case "console": return (UnityEngine.Object.FindFirstObjectByType<QFSW.QC.QuantumConsole>() is QFSW.QC.QuantumConsole qc ? qc.InvokeCommand(string.Join(" ", w.Skip(1))) : "no console in this scene") + Step();
@@ -96,6 +99,23 @@ namespace GameHost
             if (slider == null || !slider.interactable) return $"no slider at '{path}'";
             slider.value = value;
             return Step();
+        }
+
+        /// <summary>Drags the object at the first path and drops it with the pointer on the middle of the second.</summary>
+        static string Drag(string[] paths)
+        {
+            GameObject from = paths.Length == 2 ? Find(paths[0]) : null, to = paths.Length == 2 ? Find(paths[1]) : null;
+            if (from == null || !(to?.transform is RectTransform target)) return "drag needs 'PATH to PATH', two active UI objects";
+            var corners = new Vector3[4];
+            target.GetWorldCorners(corners);
+            Vector3 middle = (corners[0] + corners[2]) / 2f;
+            var data = new PointerEventData(EventSystem.current) { position = middle };
+            Input.mousePosition = middle;
+            foreach (IBeginDragHandler h in from.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(data);
+            foreach (IDragHandler h in from.GetComponents<IDragHandler>()) h.OnDrag(data);
+            foreach (IEndDragHandler h in from.GetComponents<IEndDragHandler>()) h.OnEndDrag(data);
+            Engine.Step();
+            return "";
         }
 
         static string Type(string path, string text)

@@ -24,7 +24,7 @@ namespace GameHost
         public static void Build(PanelManager panels, Transform home)
         {
             Transform c = panels.transform.parent;
-            if (Object.FindFirstObjectByType<EventSystem>(FindObjectsInactive.Include) == null) Ui.Add<EventSystem>("EventSystem", c);
+            if (Object.FindFirstObjectByType<EventSystem>() == null) new GameObject("EventSystem").AddComponent<EventSystem>();
 
             GameObject bag = Ui.Node("Bag", panels.transform, false);
             panels.panels.Add(new PanelManager.PanelItem { panelName = "Bag", panelObject = bag });
@@ -34,7 +34,7 @@ namespace GameHost
             var tooltip = Ui.Filled<UI_ItemTooltip>("Tooltip", bag.transform);
             Ui.Add<CanvasGroup>(tooltip.gameObject).blocksRaycasts = false;
 
-            GameObject caseGo = Ui.Node("Case", bag.transform, false);
+            GameObject caseGo = Ui.Node("Case", bag.transform);
             TopLeft(caseGo);
             Transform cells = Ui.Node("Cells", caseGo.transform).transform;
             Ui.Add<CellLayout>(cells.gameObject);
@@ -49,7 +49,6 @@ namespace GameHost
             Set(inventoryCase, "itemCellTemplate", cell);
             Set(inventoryCase, "itemBagGridParent", (RectTransform)cells);
             inventoryCase.itemsInBag = new List<BaseItemData>(Get<ItemDatabase>("ItemDatabase").Items);
-            caseGo.SetActive(true);
 
             var refused = Ui.Add<ModalWindowManager>("GearRefused", c.Find("Notices"), false);
             Ui.Text("Text", refused.transform, "The rod already holds gear of this kind.");

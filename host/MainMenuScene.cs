@@ -96,6 +96,7 @@ namespace GameHost
 
             MainMenuGear.Build(panels, home.transform);
             MainMenuMultiplayer.Build(panels, home.transform);
+            MainMenuLegacyInventory.Build(panels, home.transform);
             canvas.SetActive(true);
         }
 

@@ -61,11 +61,18 @@ namespace GameHost
             return go;
         }
 
-        static AnimationCurve Curve(params float[] timeValue)
+        /// <summary>A smooth curve through (time, value) pairs: each key's slope runs from its left to its right neighbour.</summary>
+        static AnimationCurve Curve(params float[] tv)
         {
-            var curve = new AnimationCurve();
-            for (int i = 0; i < timeValue.Length; i += 2) curve.AddKey(timeValue[i], timeValue[i + 1]);
-            return curve;
+            int n = tv.Length / 2;
+            var keys = new Keyframe[n];
+            for (int i = 0; i < n; i++)
+            {
+                int a = Mathf.Max(i - 1, 0), b = Mathf.Min(i + 1, n - 1);
+                float slope = (tv[2 * b + 1] - tv[2 * a + 1]) / (tv[2 * b] - tv[2 * a]);
+                keys[i] = new Keyframe(tv[2 * i], tv[2 * i + 1], slope, slope);
+            }
+            return new AnimationCurve(keys);
         }
 
         /// <summary>

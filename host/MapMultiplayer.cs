@@ -37,7 +37,8 @@ namespace GameHost
             Set(chatbox, "fadingMessageParent", fading);
             Set(chatbox, "fadingMessage", Ui.Add<TextMeshProUGUI>("FadingMessage", fading, false));
 
-            // Leaving the server, or losing it, returns to the main menu.
+            // The in-game menu's Leave server; leaving, or losing the server, returns to the main menu.
+            Ui.Button("LeaveServer", net.transform, "Leave server", Get<ScriptableEventNoParam>("onServerDisconnectClick").Raise);
             var leave = Ui.Add<EventListenerNoParam>(net);
             var toMenu = new UnityEngine.Events.UnityEvent();
             toMenu.AddListener(() => UnityEngine.SceneManagement.SceneManager.LoadScene("Main Menu"));
@@ -120,8 +121,8 @@ namespace GameHost
             GameObject model = Child(go, "Model");
             model.AddComponent<MeshRenderer>();
             Set(boat, "model", model.transform);
-            Set(boat, "collisionCollider", go.AddComponent<CapsuleCollider>());
-            Set(boat, "overlapCollider", go.AddComponent<BoxCollider>());
+            Set(boat, "collisionCollider", Child(go, "Collision").AddComponent<CapsuleCollider>());
+            Set(boat, "overlapCollider", Child(go, "Overlap").AddComponent<BoxCollider>());
             Set(boat, "boatLights", Child(go, "boat lights root").transform);
             Set(boat, "propeller", Child(go, "Propeller", new Vector3(0f, -0.3f, -2f)).transform);
             Set(boat, "audioSource", go.AddComponent<AudioSource>());

@@ -269,7 +269,7 @@ namespace GameHost
                 ["EnterBoat"] = "Hold E - Board", ["FishingSet1"] = "1 - Fishing set 1", ["FishingSet2"] = "2 - Fishing set 2",
                 ["CastFar"] = "Hold LMB - Cast", ["CastPrecise"] = "RMB - Precise cast", ["ExitBoat"] = "Hold E - Leave boat",
                 ["ChangeSeat"] = "Hold Q - Change seat", ["CallBoat"] = "E - Call boat", ["LeaveWater"] = "Space - Climb out",
-                ["cutLine"] = "Hold X - Cut line", ["cancelPreciseCast"] = "RMB - Cancel", ["doPreciseCast"] = "LMB - Throw",
+                ["cutLine"] = "Hold Q - Cut line", ["cancelPreciseCast"] = "RMB - Cancel", ["doPreciseCast"] = "LMB - Throw",
                 ["zoom"] = "Z - Zoom", ["resetLine"] = "R - Reel in", ["boatLights"] = "F - Lights",
             };
             foreach (var kv in labels) Ui.Text("Label", hints.transform.Find(kv.Key), kv.Value);

@@ -181,8 +181,8 @@ namespace FishNet.Managing
                 owner.Objects.Add(no);
             }
             Spawned.Add(no);
-            if (ClientManager.Started) no.StartClient();
             if (Peer != null && owner != Peer) MakePeerView(no);
+            if (ClientManager.Started) no.StartClient();
         }
 
         /// <summary>The peer's copy of an object: not owned, sharing the original's SyncVars and pose.</summary>
@@ -353,7 +353,7 @@ namespace FishNet.Managing.Client
 
 namespace FishNet.Object
 {
-    [AttributeUsage(AttributeTargets.Method)] public class ServerRpcAttribute : Attribute { public bool RequireOwnership = true; }
+    [AttributeUsage(AttributeTargets.Method)] public class ServerRpcAttribute : Attribute { }
 
     /// <summary>Marks a GameObject as networked: its owner and spawned state.</summary>
     public class NetworkObject : MonoBehaviour
@@ -393,8 +393,6 @@ namespace FishNet.Object
         public NetworkConnection Owner => NetworkObject ? NetworkObject.Owner : null;
         public bool IsSpawned => NetworkObject && NetworkObject.IsSpawned;
         public FishNet.Managing.NetworkManager NetworkManager => NetworkObject ? NetworkObject.Manager : null;
-        /// <summary>True on the copies this process's client sees (not the peer's views).</summary>
-        public bool IsClientInitialized => NetworkObject && NetworkObject.ClientStarted;
         public virtual void OnStartClient() { }
         public virtual void OnStopClient() { }
         public void Despawn() { if (NetworkObject) NetworkObject.Despawn(); }

@@ -20,9 +20,9 @@ namespace Steamworks
         public override string ToString() => m_SteamID.ToString();
     }
 
-    public enum EResult { k_EResultOK = 1, k_EResultFail = 2, k_EResultDuplicateName = 14 }
-    public enum ELobbyType { k_ELobbyTypePrivate, k_ELobbyTypeFriendsOnly, k_ELobbyTypePublic, k_ELobbyTypeInvisible }
-    public enum EChatRoomEnterResponse { k_EChatRoomEnterResponseSuccess = 1, k_EChatRoomEnterResponseDoesntExist = 2, k_EChatRoomEnterResponseFull = 4, k_EChatRoomEnterResponseError = 5 }
+    public enum EResult { k_EResultOK = 1, k_EResultFail = 2 }
+    public enum ELobbyType { k_ELobbyTypePrivate = 0, k_ELobbyTypePublic = 2 }
+    public enum EChatRoomEnterResponse { k_EChatRoomEnterResponseSuccess = 1, k_EChatRoomEnterResponseDoesntExist = 2, k_EChatRoomEnterResponseFull = 4 }
 }
 
 namespace Heathen.Steamworks { internal static class Placeholder { } }
@@ -188,7 +188,7 @@ namespace Heathen.SteamworksIntegration
         }
 
         /// <summary>Public lobbies, fewest first up to max, as a search returns them.</summary>
-        internal static LobbyData[] Search(int max) =>
+        public static LobbyData[] Search(int max) =>
             Lobbies.Where(kv => kv.Value.Type == ELobbyType.k_ELobbyTypePublic).Take(max).Select(kv => new LobbyData(kv.Key)).ToArray();
     }
 

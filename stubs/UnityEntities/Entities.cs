@@ -55,17 +55,15 @@ namespace Unity.Entities
     public class EntityManager
     {
         readonly Dictionary<int, Dictionary<Type, object>> _entities = new Dictionary<int, Dictionary<Type, object>>();
-        readonly Dictionary<int, int> _versions = new Dictionary<int, int>();
         int _next = 1;
         internal int StructuralLock;
 
-        public bool Exists(Entity entity) => _versions.TryGetValue(entity.Index, out int v) && v == entity.Version && _entities.ContainsKey(entity.Index);
+        public bool Exists(Entity entity) => entity.Version == 1 && _entities.ContainsKey(entity.Index);
 
         public Entity CreateEntity()
         {
             CheckStructural();
             var e = new Entity { Index = _next++, Version = 1 };
-            _versions[e.Index] = e.Version;
             _entities[e.Index] = new Dictionary<Type, object>();
             return e;
         }
@@ -86,23 +84,7 @@ namespace Unity.Entities
             return e;
         }
 
-        public void DestroyEntity(Entity entity)
-        {
-            CheckStructural();
-            Components(entity);
-            _entities.Remove(entity.Index);
-            _versions[entity.Index]++;
-        }
-
         public bool HasComponent<T>(Entity entity) => Exists(entity) && _entities[entity.Index].ContainsKey(typeof(T));
-
-        public bool AddComponentData<T>(Entity entity, T componentData) where T : unmanaged, IComponentData
-        {
-            CheckStructural();
-            bool added = !HasComponent<T>(entity);
-            Components(entity)[typeof(T)] = componentData;
-            return added;
-        }
 
         public T GetComponentData<T>(Entity entity) where T : unmanaged, IComponentData
             => Components(entity).TryGetValue(typeof(T), out object value) ? (T)value
@@ -123,7 +105,7 @@ namespace Unity.Entities
 
         internal List<Entity> Matching(IEnumerable<Type> types)
             => _entities.Where(p => !p.Value.ContainsKey(typeof(Prefab)) && types.All(p.Value.ContainsKey))
-                .Select(p => new Entity { Index = p.Key, Version = _versions[p.Key] }).ToList();
+                .Select(p => new Entity { Index = p.Key, Version = 1 }).ToList();
 
         internal object Get(Entity entity, Type type) => Components(entity)[type];
 
@@ -146,36 +128,29 @@ namespace Unity.Entities
         static World _default;
         readonly List<SystemBase> _systems = new List<SystemBase>();
 
-        public string Name { get; }
-        public EntityManager EntityManager { get; } = new EntityManager();
-        public bool IsCreated { get; private set; } = true;
+        bool _disposed;
 
-        public World(string name) { Name = name; }
+        public EntityManager EntityManager { get; } = new EntityManager();
 
         public static World DefaultGameObjectInjectionWorld
         {
             get
             {
                 if (_default != null) return _default;
-                _default = new World("Default World");
+                _default = new World();
                 foreach (Type t in AppDomain.CurrentDomain.GetAssemblies().SelectMany(Types))
                     if (t.IsSubclassOf(typeof(SystemBase)) && !t.IsAbstract && !t.ContainsGenericParameters)
                         _default.CreateSystemManaged(t);
                 Engine.FrameEnded += _default.Update;
                 return _default;
             }
-            set => _default = value;
         }
 
-        static IEnumerable<Type> Types(System.Reflection.Assembly a)
+        internal static IEnumerable<Type> Types(System.Reflection.Assembly a)
         {
             try { return a.GetTypes(); }
             catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); }
         }
-
-        public IReadOnlyList<SystemBase> Systems => _systems;
-
-        public T GetExistingSystemManaged<T>() where T : SystemBase => _systems.OfType<T>().FirstOrDefault();
 
         SystemBase CreateSystemManaged(Type type)
         {
@@ -189,7 +164,7 @@ namespace Unity.Entities
         /// <summary>Runs each system that should run: one without queries always, one with queries while any matches.</summary>
         public void Update()
         {
-            if (!IsCreated) return;
+            if (_disposed) return;
             foreach (SystemBase system in _systems.ToList()) system.Update();
         }
 
@@ -202,10 +177,9 @@ namespace Unity.Entities
 
         public void Dispose()
         {
-            if (!IsCreated) return;
-            IsCreated = false;
+            if (_disposed) return;
+            _disposed = true;
             Engine.FrameEnded -= Update;
-            foreach (SystemBase system in _systems) system.Destroy();
             _systems.Clear();
         }
 
@@ -222,11 +196,8 @@ namespace Unity.Entities
     public enum TransformUsageFlags
     {
         None = 0,
-        Renderable = 1,
         Dynamic = 2,
         WorldSpace = 4,
-        NonUniformScale = 8,
-        ManualOverride = 16,
     }
 
     internal class BakingContext
@@ -287,7 +258,7 @@ namespace Unity.Entities
             if (_bakers == null)
             {
                 _bakers = new Dictionary<Type, List<Type>>();
-                foreach (Type t in AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => { try { return a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(x => x != null).ToArray(); } }))
+                foreach (Type t in AppDomain.CurrentDomain.GetAssemblies().SelectMany(World.Types))
                     if (!t.IsAbstract && t.BaseType != null && t.BaseType.IsGenericType && t.BaseType.GetGenericTypeDefinition() == typeof(Baker<>))
                     {
                         Type a = t.BaseType.GetGenericArguments()[0];
@@ -340,16 +311,12 @@ namespace Unity.Entities
 
         public World World { get; internal set; }
         public EntityManager EntityManager => World.EntityManager;
-        public bool Enabled { get; set; } = true;
 
         /// <summary>The Entities.ForEach builder.</summary>
         protected ForEachLambdaJobDescription Entities => new ForEachLambdaJobDescription(this);
 
         protected virtual void OnCreateForCompiler() { }
-        protected virtual void OnCreate() { }
         protected virtual void OnStartRunning() { }
-        protected virtual void OnStopRunning() { }
-        protected virtual void OnDestroy() { }
         protected abstract void OnUpdate();
 
         protected EntityQuery GetEntityQuery(params ComponentType[] componentTypes)
@@ -360,28 +327,17 @@ namespace Unity.Entities
             return q;
         }
 
-        internal void Create()
-        {
-            OnCreateForCompiler();
-            OnCreate();
-        }
+        internal void Create() => OnCreateForCompiler();
 
         internal void Update()
         {
-            bool shouldRun = Enabled && (_queries.Count == 0 || _queries.Any(q => !q.IsEmpty));
-            if (!shouldRun)
+            if (_queries.Count > 0 && _queries.All(q => q.IsEmpty))
             {
-                if (_running) { _running = false; OnStopRunning(); }
+                _running = false;
                 return;
             }
             if (!_running) { _running = true; OnStartRunning(); }
             OnUpdate();
-        }
-
-        internal void Destroy()
-        {
-            if (_running) { _running = false; OnStopRunning(); }
-            OnDestroy();
         }
 
         internal EntityQuery QueryOf(IEnumerable<Type> types) => GetEntityQuery(types.Select(t => (ComponentType)t).ToArray());

@@ -152,6 +152,7 @@ namespace UFS3.Old {
                         new Vector3(rectTransform.anchoredPosition.x, rectTransform.anchoredPosition.y, 0);
 
                     gridPos = itemCell.GridPosition;
+                    itemData.GridPosition = gridPos;
                 }
             }
 

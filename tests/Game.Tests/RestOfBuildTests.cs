@@ -1,0 +1,165 @@
+using System.Linq;
+using GameHost;
+using Obvious.Soap;
+using SOLRIVEX.MagicBlend.Runtime;
+using UFS3;
+using Unity.Collections;
+using Unity.Entities;
+using Unity.Transforms;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using VelraNor.RAM;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>T1–T3 and I6: the DOTS spawner and spawn test, vendor pieces, quests, the legacy grid inventory.</summary>
+    public class RestOfBuildTests : TestGame
+    {
+        const string Case = "Canvas/Panels/Bag/Case/";
+        static string Cell(int x, int y) => $"{Case}Cells/Cell(Clone) {x} {y}";
+        static GameObject Item(string name) => Commands.Find(Case + name);
+        static bool Taken(int x, int y) => !Commands.Find(Cell(x, y)).GetComponent<UI_ItemCell>().IsEmpty;
+        static BaseItemData Rod => ProjectAssets.Get<ItemDataVariable>("currentRod").Value;
+
+        [Fact]
+        public void T1_DotsSpawnerFillsAGrid_AndTheSpawnTestBuildsItsGrid()
+        {
+            Start();
+            GameObject fish = Engine.NewPrefab("FishEntity", typeof(FishAuthoring));
+            GameObject spawner = Engine.NewPrefab("Spawner");
+            var authoring = spawner.AddComponent<FishSpawnerAuthoring>();
+            authoring.fishPrefabGO = fish;
+            authoring.spawnCount = 10;
+            spawner.transform.position = new Vector3(5f, 0f, 5f);
+            World world = World.DefaultGameObjectInjectionWorld;
+            Do("wait 0.1");
+            world.BakeSubScene(spawner);
+            Do("wait 0.1");
+
+            EntityManager em = world.EntityManager;
+            using NativeArray<Entity> spawned = em.CreateEntityQuery(typeof(FishTag), typeof(LocalTransform)).ToEntityArray(Allocator.Temp);
+            var cells = Enumerable.Range(0, spawned.Length).Select(i => (Vector3)em.GetComponentData<LocalTransform>(spawned[i]).Position).ToList();
+            Assert.Equal(10, cells.Count);
+            Assert.Equal(10, cells.Distinct().Count());
+            Assert.All(cells, p => Assert.True(p.x >= 5f && p.x <= 7f && p.y <= 2f && p.z >= 5f && p.z <= 7f));
+            Assert.Contains(new Vector3(5f, 0f, 5f), cells);
+            Assert.Contains(new Vector3(6f, 0f, 5f), cells);
+
+            var test = new GameObject("SpawnTest").AddComponent<FishSpawnTest>();
+            test.fishPrefab = Engine.NewPrefab("Fishy");
+            test.fishCount = 10;
+            test.area = new Vector3(0f, 1f, 0f);
+            Do("wait 0.1");
+            var copies = Object.FindObjectsByType<Transform>(FindObjectsSortMode.None).Where(t => t.name == "Fishy(Clone)").Select(t => t.position).ToList();
+            Assert.Equal(10, copies.Distinct().Count());
+            Assert.Contains(new Vector3(1f, 1f, 0f), copies);
+            Assert.DoesNotContain(new Vector3(1f, 1f, 1f), copies);
+        }
+
+        [Fact]
+        public void T2_VendorPiecesRunWhereCalled()
+        {
+            Start();
+            var animator = new GameObject("Avatar").AddComponent<Animator>();
+            var blending = animator.gameObject.AddComponent<MagicBlending>();
+            var state = ScriptableObject.CreateInstance<MagicBlendState>();
+            var asset = ScriptableObject.CreateInstance<MagicBlendAsset>();
+            ProjectAssets.Set(state, "magicBlendAsset", asset);
+            animator.CrossFade("Hold", 0.25f);
+            state.OnStateEnter(animator, default, 0);
+            Assert.Same(asset, blending.BlendAsset);
+            Assert.Equal(0.25f, blending.BlendingData.blendTime);
+
+            var rock = new GameObject("Rock");
+            LodSystemGenerator.GenerateLodSystem(rock, null, rock.AddComponent<MeshFilter>(), false, UnityEngine.Rendering.ShadowCastingMode.Off, true, new Vector4(10, 20, 40, 80), 0.5f);
+            var lod = rock.GetComponentInChildren<GPULodManager>();
+            Assert.Equal("Rock- MeshPartLOD_GPU", lod.name);
+            Assert.Equal(80f, lod.LODDistance.w);
+            Assert.Same(rock.GetComponent<MeshFilter>(), lod.SourceMeshFilter);
+        }
+
+        [Fact]
+        public void T3_AQuestCountsItsActionAndCompletes()
+        {
+            Start();
+            Assert.True(Profile.TryCreateProfile("Quest"));
+            SceneManager.LoadScene(MapScene.Name);
+            Engine.Run(0.5f);
+            var quest = ScriptableObject.CreateInstance<QuestData>();
+            quest.questType = QuestType.DoSomethingRequiredAmount;
+            quest.requiredActionAmount = 3;
+            quest.onRequiredActionPush = ProjectAssets.Get<ScriptableEventNoParam>("OnJumpButtonPressed");
+            int completed = 0;
+            quest.onQuestComplete += q => completed++;
+            var handlers = Ui.Add<MonoEventHandlers>(Ui.Node("Quest", null, false));
+            Ui.On(handlers.OnEnableRaised, quest.ApplyEventsToHandler);
+            Ui.On(handlers.OnDisableRaised, quest.RevertEventsToHandler);
+            handlers.gameObject.SetActive(true);
+
+            Do("key Space", "key Space");
+            Assert.Equal((1, 0), (quest.requiredActionAmount, completed));
+            Do("key Space");
+            Assert.Equal((0, 1), (quest.requiredActionAmount, completed));
+            handlers.gameObject.SetActive(false);
+            Do("key Space");
+            Assert.Equal(1, completed);
+        }
+
+        void OpenBag()
+        {
+            Start();
+            Do("click Canvas/Panels/Home/Bag", "wait 0.1");
+        }
+
+        [Fact]
+        public void I6_DragEquipAttachAndUseInTheLegacyGrid()
+        {
+            OpenBag();
+            Assert.Equal(Profile.ItemDatabase.Items.Count, Object.FindObjectsByType<UFS3.Old.UI_Item>(FindObjectsSortMode.None).Length);
+            Assert.True(Taken(2, 0) && !Taken(5, 2));
+
+            Do($"drag {Case}Reel 2000 to {Cell(5, 2)}");
+            Assert.True(Taken(5, 2) && !Taken(2, 0));
+            Assert.Equal(new Vector2(500f, -200f), ((RectTransform)Item("Reel 2000").transform).anchoredPosition);
+
+            Do($"rclick {Case}Spin 210");
+            Assert.Equal("Spin 210(Clone)", Rod.name);
+            Assert.True(Item("Spin 210").transform.Find("Equipped").gameObject.activeSelf);
+
+            Do($"rclick {Case}Reel 2000", $"rclick {Case}Mono 0.20", $"rclick {Case}Spinner 3");
+            var rod = (RodData)Rod;
+            Assert.True(rod.IsGearReadyToFishing());
+            Assert.Null(Item("Reel 2000"));
+            Assert.False(Taken(5, 2));
+            Assert.True(Item("Spin 210").GetComponentsInChildren<Image>().Where(i => i.transform.parent.name == "Sockets").All(i => i.enabled));
+            Assert.Contains("Spin 210 | reel: Reel 2000 | line: Mono 0.20 | lure: Spinner 3", Show());
+
+            BaseItemData used = null;
+            ProjectAssets.Get<ScriptableEventItemData>("onUsePlacementItem").OnRaised += i => used = i;
+            Do($"rclick {Case}Hook 10");
+            Assert.Equal("Hook 10(Clone)", used?.name);
+        }
+
+        [Fact]
+        public void I6_Rules_BusyCellsRefuseADrop_ASecondReelIsRefused_RightClickUnequips()
+        {
+            OpenBag();
+            Do($"drag {Case}Reel 2000 to {Cell(0, 0)}");
+            Assert.Equal(new Vector2(200f, 0f), ((RectTransform)Item("Reel 2000").transform).anchoredPosition);
+            Assert.True(Taken(2, 0));
+
+            Do($"rclick {Case}Reel 2000");
+            Assert.Null(Rod);
+            Assert.NotNull(Item("Reel 2000"));
+
+            Do($"rclick {Case}Spin 210", $"rclick {Case}Reel 2000", $"rclick {Case}Reel 3000");
+            Assert.Contains("Canvas/Notices/GearRefused [window open]", Show());
+            Assert.NotNull(Item("Reel 3000"));
+            Do($"rclick {Case}Spin 210");
+            Assert.Null(Rod);
+            Assert.False(Item("Spin 210").transform.Find("Equipped").gameObject.activeSelf);
+        }
+    }
+}
