@@ -15,9 +15,9 @@ namespace GameHost
 {
     /// <summary>
     /// The legacy grid inventory of the "Main Menu" scene (the "Bag" panel): UI_InventoryCase with its cell and
-    /// item templates, the tooltip and the rod's gear sockets, filled with the catalogue's items; the scene's
-    /// EventSystem that the drag raycasts use. Cells and items are 100 units square, laid out from the case's
-    /// top-left corner.
+    /// item templates, the tooltip and the rod's gear sockets, filled with the catalogue's items; the old
+    /// equipment strip; the scene's EventSystem that the drag raycasts use. Cells and items are 100 units
+    /// square, laid out from the case's top-left corner.
     /// </summary>
     public static class MainMenuLegacyInventory
     {
@@ -49,6 +49,13 @@ namespace GameHost
             Set(inventoryCase, "itemCellTemplate", cell);
             Set(inventoryCase, "itemBagGridParent", (RectTransform)cells);
             inventoryCase.itemsInBag = new List<BaseItemData>(Get<ItemDatabase>("ItemDatabase").Items);
+
+            // The old equipment strip: the profile's items in boxes, padded with empty ones.
+            var equipment = Ui.Add<UI_EquipmentPanel_OLD>("Equipment", bag.transform);
+            var box = Ui.Filled<UI_ItemBox>("Box", equipment.transform, false);
+            Ui.Add<Image>(box.gameObject);
+            Set(box, "emptyColor", Color.gray);
+            Set(box, "occupiedColor", Color.white);
 
             var refused = Ui.Add<ModalWindowManager>("GearRefused", c.Find("Notices"), false);
             Ui.Text("Text", refused.transform, "The rod already holds gear of this kind.");
@@ -96,19 +103,21 @@ namespace GameHost
     }
 
     /// <summary>
-    /// Stands in for the item's icon art: names the grid item after its item and shows the name, with a rod's
-    /// attached reel, line and lure.
+    /// Stands in for the item's icon art: names the grid item after its item and shows the name, its cell, and a
+    /// rod's attached reel, line and lure.
     /// </summary>
     public class ItemLabel : MonoBehaviour
     {
         static readonly FieldInfo DataField = typeof(UI_Item).GetField("itemData", BindingFlags.Instance | BindingFlags.NonPublic);
         public TextMeshProUGUI label;
 
+        void OnEnable() => LateUpdate();
+
         void LateUpdate()
         {
             if (!(DataField.GetValue(GetComponent<UI_Item>()) is BaseItemData data)) return;
             name = data.name.Replace("(Clone)", "");
-            string text = name;
+            string text = $"{name} ({data.GridPosition.x},{data.GridPosition.y})";
             if (data is RodData rod)
                 foreach ((string kind, BaseItemData gear) in new[] { ("reel", rod.AttachedReel), ("line", rod.AttachedLine), ("lure", rod.AttachedLure) })
                     if (gear != null) text += $" | {kind}: {gear.name.Replace("(Clone)", "")}";

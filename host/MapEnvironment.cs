@@ -61,15 +61,16 @@ namespace GameHost
             return go;
         }
 
-        /// <summary>A smooth curve through (time, value) pairs: each key's slope runs from its left to its right neighbour.</summary>
+        /// <summary>A smooth curve through (time, value) pairs that never overshoots them: each key takes the gentler of its two side slopes, flat at a turn or an end.</summary>
         static AnimationCurve Curve(params float[] tv)
         {
             int n = tv.Length / 2;
             var keys = new Keyframe[n];
             for (int i = 0; i < n; i++)
             {
-                int a = Mathf.Max(i - 1, 0), b = Mathf.Min(i + 1, n - 1);
-                float slope = (tv[2 * b + 1] - tv[2 * a + 1]) / (tv[2 * b] - tv[2 * a]);
+                float left = i > 0 ? (tv[2 * i + 1] - tv[2 * i - 1]) / (tv[2 * i] - tv[2 * i - 2]) : 0f;
+                float right = i < n - 1 ? (tv[2 * i + 3] - tv[2 * i + 1]) / (tv[2 * i + 2] - tv[2 * i]) : 0f;
+                float slope = left * right <= 0f ? 0f : Mathf.Sign(left) * Mathf.Min(Mathf.Abs(left), Mathf.Abs(right));
                 keys[i] = new Keyframe(tv[2 * i], tv[2 * i + 1], slope, slope);
             }
             return new AnimationCurve(keys);
