@@ -230,6 +230,10 @@ namespace GameHost
             }
             Transform head = Node("CamFPP", t, new Vector3(0f, 1.6f, 0.1f)).transform;
             Transform look = Node("CamLook", t, new Vector3(0f, 1.6f, 5f)).transform;
+            // The first-person view pitches with the mouse; it is the eye and the camera a placed item aims from.
+            t.GetComponent<ECM2.Examples.FirstPerson.FirstPersonCharacter>().cameraParent = head;
+            foreach (string eye in new[] { "eyeObject", "placementCamGameObject" })
+                ProjectAssets.Set(Ui.Add<GameObjectBinder>(head.gameObject), "gameObjectVar", ProjectAssets.Get<GameObjectVariable>(eye));
             var fpp = Vcam("FPPCamera", cams.transform, head, look);
             var tpp = Vcam("TPPCamera", tppRig, t, head);
             var inventory = Vcam("InventoryCamera", cams.transform, t, t);
@@ -261,8 +265,23 @@ namespace GameHost
         }
 
         /// <summary>The HUD's world part: hotkey hints, visibility and pop-ups, stamina, lure marker, map marker, position, help, cursor, notices.</summary>
+        /// <summary>The tent an item places: a preview that follows the eye's aim until F fixes it; its spawner point is where teleporting to it leads.</summary>
+        public static GameObject Tent()
+        {
+            GameObject go = Engine.NewPrefab("Tent", typeof(MeshRenderer));
+            go.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("HDRP/Lit"));
+            var box = go.AddComponent<BoxCollider>();
+            box.size = new Vector3(2f, 1.2f, 2f);
+            box.center = new Vector3(0f, 0.6f, 0f);
+            box.isTrigger = true;
+            Ui.Add<TentController>(go).spawnerPoint = Node("Spawner", go.transform, new Vector3(0f, 0.2f, -1.5f)).transform;
+            return go;
+        }
+
         static void Hud(Transform hud)
         {
+            var teleport = Ui.Button("TeleportToTent", hud, "Teleport to tent");
+            Ui.On(teleport.onClick, ProjectAssets.Get<ScriptableEventNoParam>("OnTeleport").Raise);
             var hints = Ui.Filled<UI_HUDHotkeys>("Hotkeys", hud);
             var labels = new Dictionary<string, string>
             {

@@ -28,6 +28,7 @@ namespace GameHost
             Resources.Register("Prefabs/FishModel", FishModel());
             Resources.Register("Fish", Fish());
             MapEnvironment.RegisterPrefabs();
+            Resources.Register("Prefabs/Tent", MapWorld.Tent());
             MapMultiplayer.Prefabs();
             foreach (string sound in new[] { "Reeling 2", "hand throw", "Cast Fishing Rod", "splash lure", "gather splash" })
                 Resources.Register("Sounds/" + sound, AudioClip.Create(sound, 44100, 1, 44100, false));

@@ -1,6 +1,7 @@
 using GameHost;
 using Obvious.Soap;
 using SoapCustomVariable;
+using UFS3;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -120,6 +121,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void W4_ATentUsedFromTheBagIsPlacedWithF_TeleportLeadsBackToIt()
+        {
+            StartInMap();
+            Do("key Escape", "wait 0.2", "click Canvas/Panels/Home/Bag", "rclick Canvas/Panels/Bag/Case/Tent");
+            Do("click Canvas/Panels/Bag/Back", "click Canvas/Panels/Home/Continue", "wait 0.2");
+            TentController tent = Object.FindFirstObjectByType<TentController>();
+            Assert.Same(Player, tent.transform.parent);
+            Do("mouse 0 -70", "wait 0.2", "key F");
+            Assert.Null(tent.transform.parent);
+            Assert.Equal(0.2f, tent.transform.position.y, 2);
+
+            PlaceAt(new Vector3(5f, 0.2f, -8f), 0f);
+            Do("click Map/HUD/TeleportToTent");
+            Assert.True(Vector3.Distance(Player.position, tent.spawnerPoint.position) < 0.01f);
+        }
+
+        [Fact]
         public void W5_CameraSwitchesBetweenFirstAndThirdPerson()
         {
             StartInMap();
@@ -131,6 +149,27 @@ namespace Game.Tests
             Assert.Equal(~0, Camera.main.cullingMask);
             Do("key C");
             Assert.Equal(~LayerMask.GetMask("Water Reflections"), Camera.main.cullingMask);
+        }
+
+        [Fact]
+        public void W5_UWatchesTheLureUnderwater_ZZoomsOnTheBobber()
+        {
+            StartInMap();
+            FishingSetData set = Profile.FishingSets[0];
+            set.SetType = FishingMethodType.Float;
+            foreach (var item in Profile.ItemDatabase.Items)
+                if (item is RodData r && !set.Rod) set.Rod = r; else if (item is ReelData e && !set.Reel) set.Reel = e;
+                else if (item is LineData l && !set.Line) set.Line = l; else if (item is BobberData b && !set.Bobber) set.Bobber = b;
+                else if (item is HookData h && !set.Hook) set.Hook = h; else if (item is BaitData t && !set.Bait) set.Bait = t;
+            Do("key Alpha1", "hold Mouse0 1", "wait 4");
+            Assert.Equal(State.fishing, PlayerState);
+            var brain = Object.FindFirstObjectByType<Cinemachine.CinemachineBrain>();
+            Do("key U");
+            Assert.Equal("UnderwaterCamera", brain.ActiveVirtualCamera.VirtualCameraGameObject.name);
+            Do("key U", "down Z", "wait 0.1");
+            Assert.Equal("BobberCamera", brain.ActiveVirtualCamera.VirtualCameraGameObject.name);
+            Do("up Z", "wait 0.1");
+            Assert.Equal("FPPCamera", brain.ActiveVirtualCamera.VirtualCameraGameObject.name);
         }
 
         [Fact]
