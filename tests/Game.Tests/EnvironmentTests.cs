@@ -18,21 +18,7 @@ namespace Game.Tests
         static Light Sun => Commands.Find("Map/Environment/Sun").GetComponent<Light>();
         static float DayTime => ProjectAssets.Get<FloatVariable>("dayTime").Value;
 
-        void StartInMap()
-        {
-            Start();
-            Assert.True(Profile.TryCreateProfile("Env"));
-            FishingSetData set = Profile.FishingSets[0];
-            set.Rod = Item<RodData>();
-            set.Reel = Item<ReelData>();
-            set.Line = Item<LineData>();
-            set.Lure = Item<LureData>();
-            set.SetType = FishingMethodType.Spinning;
-            SceneManager.LoadScene(MapScene.Name);
-            Engine.Run(1f);
-        }
-
-        static T Item<T>() where T : BaseItemData => (T)Object.Instantiate(Profile.ItemDatabase.Items.OfType<T>().First());
+        void StartInMap() => StartWithSetInMap(profile: "Env");
 
         [Fact]
         public void E1_TheClockMovesTheTextAndSun_CountsDays_TheTWindowSetsTheTime()

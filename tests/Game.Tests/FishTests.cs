@@ -18,21 +18,9 @@ namespace Game.Tests
         static FishZoneObject Zone => Object.FindObjectOfType<FishZoneObject>(true);
         static FishController[] Fish => Zone.FishControllers.Where(f => f).ToArray();
 
-        static T Item<T>(string name = null) where T : BaseItemData
-            => (T)Object.Instantiate(Profile.ItemDatabase.Items.OfType<T>().First(i => name == null || i.name == name));
-
         void StartInMap()
         {
-            Start();
-            Assert.True(Profile.TryCreateProfile("Fish"));
-            FishingSetData set = Profile.FishingSets[0];
-            set.Rod = Item<RodData>();
-            set.Reel = Item<ReelData>();
-            set.Line = Item<LineData>();
-            set.SetType = FishingMethodType.Spinning;
-            set.Lure = Item<LureData>("Spinner 3");
-            SceneManager.LoadScene(MapScene.Name);
-            Engine.Run(1f);
+            StartWithSetInMap(profile: "Fish");
             _gear = MapScene.Player.GetComponent<PlayerFishingGearController>();
         }
 

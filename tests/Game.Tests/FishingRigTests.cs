@@ -17,29 +17,9 @@ namespace Game.Tests
         FishingSetController Rig => _gear.EquipedFishingSet;
         static State PlayerState => ProjectAssets.Get<FSMVariable>("PlayerState").Value;
 
-        static T Item<T>() where T : BaseItemData => (T)Object.Instantiate(Profile.ItemDatabase.Items.OfType<T>().First());
-
         void StartInMap(bool floatSet = false)
         {
-            Start();
-            Assert.True(Profile.TryCreateProfile("Rig"));
-            FishingSetData set = Profile.FishingSets[0];
-            set.Rod = Item<RodData>();
-            set.Reel = Item<ReelData>();
-            set.Line = Item<LineData>();
-            set.SetType = floatSet ? FishingMethodType.Float : FishingMethodType.Spinning;
-            if (floatSet)
-            {
-                set.Bobber = Item<BobberData>();
-                set.Hook = Item<HookData>();
-                set.Bait = Item<BaitData>();
-            }
-            else
-            {
-                set.Lure = Item<LureData>();
-            }
-            SceneManager.LoadScene(MapScene.Name);
-            Engine.Run(1f);
+            StartWithSetInMap(floatSet);
             _gear = MapScene.Player.GetComponent<PlayerFishingGearController>();
         }
 

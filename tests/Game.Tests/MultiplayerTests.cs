@@ -59,8 +59,6 @@ namespace Game.Tests
             return peer;
         }
 
-        static T Item<T>() where T : UFS3.BaseItemData => (T)Object.Instantiate(Profile.ItemDatabase.Items.OfType<T>().First());
-
         static T SpawnFor<T>(NetworkConnection owner, string prefab, Vector3 at) where T : Component
         {
             GameObject go = Object.Instantiate(Resources.Load<GameObject>(prefab), at, Quaternion.identity);

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using GameHost;
 using UnityEngine;
 using Xunit;
@@ -22,6 +23,32 @@ namespace Game.Tests
         }
 
         protected void Start(string scene = "Main Menu") => GameHost.Game.Boot(scene);
+
+        protected static T Item<T>() where T : UFS3.BaseItemData => (T)UnityEngine.Object.Instantiate(Profile.ItemDatabase.Items.OfType<T>().First());
+
+        /// <summary>Starts with a new profile whose set 1 is complete (spinning with the first lure, or float), in the map.</summary>
+        protected void StartWithSetInMap(bool floatSet = false, string profile = "Rig")
+        {
+            Start();
+            Assert.True(Profile.TryCreateProfile(profile));
+            FishingSetData set = Profile.FishingSets[0];
+            set.Rod = Item<UFS3.RodData>();
+            set.Reel = Item<UFS3.ReelData>();
+            set.Line = Item<UFS3.LineData>();
+            set.SetType = floatSet ? FishingMethodType.Float : FishingMethodType.Spinning;
+            if (floatSet)
+            {
+                set.Bobber = Item<UFS3.BobberData>();
+                set.Hook = Item<UFS3.HookData>();
+                set.Bait = Item<UFS3.BaitData>();
+            }
+            else
+            {
+                set.Lure = Item<UFS3.LureData>();
+            }
+            UnityEngine.SceneManagement.SceneManager.LoadScene(GameHost.MapScene.Name);
+            Engine.Run(1f);
+        }
 
         protected string Do(params string[] commands)
         {

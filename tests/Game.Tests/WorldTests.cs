@@ -1,7 +1,6 @@
 using GameHost;
 using Obvious.Soap;
 using SoapCustomVariable;
-using UFS3;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -154,13 +153,7 @@ namespace Game.Tests
         [Fact]
         public void W5_UWatchesTheLureUnderwater_ZZoomsOnTheBobber()
         {
-            StartInMap();
-            FishingSetData set = Profile.FishingSets[0];
-            set.SetType = FishingMethodType.Float;
-            foreach (var item in Profile.ItemDatabase.Items)
-                if (item is RodData r && !set.Rod) set.Rod = r; else if (item is ReelData e && !set.Reel) set.Reel = e;
-                else if (item is LineData l && !set.Line) set.Line = l; else if (item is BobberData b && !set.Bobber) set.Bobber = b;
-                else if (item is HookData h && !set.Hook) set.Hook = h; else if (item is BaitData t && !set.Bait) set.Bait = t;
+            StartWithSetInMap(floatSet: true);
             Do("key Alpha1", "hold Mouse0 1", "wait 4");
             Assert.Equal(State.fishing, PlayerState);
             var brain = Object.FindFirstObjectByType<Cinemachine.CinemachineBrain>();
