@@ -256,9 +256,8 @@ public class FishAI : MonoBehaviour
                 else
                 {
                     // This event is raised for any rejection, including an undersized or
-                    // unaccepted item, not just an oversized one; the fish then looks away for the cooldown.
+                    // unaccepted item, not just an oversized one.
                     onLureIsTooLargeForFish.Raise();
-                    SetCheckLureCooldown();
 
                     string lureStatus = lure.lureSize >= isTooLarge ? "large" : "small";
 
