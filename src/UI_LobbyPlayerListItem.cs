@@ -34,7 +34,7 @@ public class UI_LobbyPlayerListItem : MonoBehaviour
     /// </summary>
     private void Refresh()
     {
-        if(!lobbyMemberData.user.IsValid)
+        if(lobbyMemberData == null)
             return;
 
         shopButtonManager.SetText(lobbyMemberData.user.Name);

@@ -56,10 +56,16 @@ namespace Heathen.SteamworksIntegration
         public static bool operator !=(UserData a, UserData b) => a.id != b.id;
     }
 
-    public struct LobbyMemberData
+    public struct LobbyMemberData : System.IEquatable<LobbyMemberData>
     {
         public LobbyData lobby;
         public UserData user;
+
+        public bool Equals(LobbyMemberData other) => lobby.Equals(other.lobby) && user.Equals(other.user);
+        public override bool Equals(object obj) => obj is LobbyMemberData other && Equals(other);
+        public override int GetHashCode() => System.HashCode.Combine(lobby, user);
+        public static bool operator ==(LobbyMemberData a, LobbyMemberData b) => a.Equals(b);
+        public static bool operator !=(LobbyMemberData a, LobbyMemberData b) => !a.Equals(b);
     }
 
     public struct MetadataTemplate
