@@ -83,8 +83,21 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>The 2D collider type named by trigger messages; the stand-in simulates no 2D physics.</summary>
-    public class Collider2D : Behaviour { }
+    /// <summary>A 2D collider: no 2D bodies are simulated, but overlapping colliders raise the 2D trigger messages.</summary>
+    public class Collider2D : Behaviour
+    {
+        public Collider2D() { Physics.Colliders2D.Add(this); }
+        public bool isTrigger { get; set; }
+        public Vector2 offset { get; set; }
+        internal virtual Vector2 HalfSize => Vector2.zero;
+    }
+
+    /// <summary>An axis-aligned box in the x/y plane, sized by its transform's scale.</summary>
+    public class BoxCollider2D : Collider2D
+    {
+        public Vector2 size { get; set; } = Vector2.one;
+        internal override Vector2 HalfSize => new Vector2(size.x * transform.lossyScale.x, size.y * transform.lossyScale.y) * 0.5f;
+    }
 
     public struct ContactPoint
     {

@@ -39,6 +39,8 @@ namespace UnityEngine
         internal static readonly List<Rigidbody> Bodies = new List<Rigidbody>();
         internal static readonly List<Joint> Joints = new List<Joint>();
         static Dictionary<(int, int), Pair> _touching = new Dictionary<(int, int), Pair>();
+        internal static readonly List<Collider2D> Colliders2D = new List<Collider2D>();
+        static HashSet<(Collider2D, Collider2D)> _touching2D = new HashSet<(Collider2D, Collider2D)>();
 
         public static Vector3 gravity { get; set; } = DefaultGravity;
 
@@ -53,11 +55,37 @@ namespace UnityEngine
             // Locked pairs first, then the limits, which carry what is locked to their bodies.
             foreach (Joint j in Joints.OrderBy(j => j.Reach > 0f ? 1 : 0).ToList()) if (Live(j)) j.Hold();
             Contacts();
+            Triggers2D();
+        }
+
+        /// <summary>OnTriggerEnter2D / OnTriggerExit2D for 2D boxes that start or stop overlapping, one of them a trigger.</summary>
+        static void Triggers2D()
+        {
+            Colliders2D.RemoveAll(c => c._destroyed);
+            var live = Colliders2D.Where(c => Live(c) && c.enabled).ToList();
+            var now = new HashSet<(Collider2D, Collider2D)>();
+            for (int i = 0; i < live.Count; i++)
+                for (int j = i + 1; j < live.Count; j++)
+                {
+                    Collider2D a = live[i], b = live[j];
+                    Vector2 d = (Vector2)(a.transform.position - b.transform.position) + a.offset - b.offset, reach = a.HalfSize + b.HalfSize;
+                    if ((a.isTrigger || b.isTrigger) && Mathf.Abs(d.x) <= reach.x && Mathf.Abs(d.y) <= reach.y) now.Add((a, b));
+                }
+            foreach (var (a, b) in _touching2D.Where(p => !now.Contains(p)).ToList())
+            {
+                if (!a._destroyed && !b._destroyed) { Send(a.gameObject, "OnTriggerExit2D", b); Send(b.gameObject, "OnTriggerExit2D", a); }
+            }
+            foreach (var (a, b) in now.Where(p => !_touching2D.Contains(p)).ToList())
+            {
+                Send(a.gameObject, "OnTriggerEnter2D", b);
+                Send(b.gameObject, "OnTriggerEnter2D", a);
+            }
+            _touching2D = now;
         }
 
         internal static void ResetAll()
         {
-            Colliders.Clear(); Bodies.Clear(); Joints.Clear(); _touching.Clear();
+            Colliders.Clear(); Bodies.Clear(); Joints.Clear(); _touching.Clear(); Colliders2D.Clear(); _touching2D.Clear();
             gravity = DefaultGravity;
         }
 
