@@ -97,7 +97,7 @@ namespace GameHost
             var keepSort = Ui.Add<BindIntVariableToUnityEvent>(sort.gameObject);
             Set(keepSort, "_IntToCheck", Get<IntVariable>("_Shop_Sort"));
             Set(keepSort, "_CheckOnAwake", true);
-            Set(keepSort, "OnValueChanged", Call<int>(sort.ChangeDropdownInfo));
+            Set(keepSort, "OnValueChanged", Ui.Call<int>(sort.ChangeDropdownInfo));
             Set(bar, "_SearchField", search);
             Set(bar, "_SearchButton", Ui.Button("SearchButton", bar.transform, "Search", bar.OnSearchButtonClick));
             Set(bar, "_SortDropdown", sort);
@@ -126,7 +126,7 @@ namespace GameHost
             var poor = Ui.Add<ModalWindowManager>("NotEnoughMoney", notices, false);
             Ui.Text("Text", poor.transform, "Not enough money.");
             Ui.Button("Close", poor.transform, "OK", poor.CloseWindow);
-            Ui.Add<EventListenerNoParam>("ShopListener", notices).AddResponse(Get<ScriptableEventNoParam>("OnNotRequiredMoneyHave"), Call(poor.OpenWindow));
+            Ui.Add<EventListenerNoParam>("ShopListener", notices).AddResponse(Get<ScriptableEventNoParam>("OnNotRequiredMoneyHave"), Ui.Call(poor.OpenWindow));
         }
 
         /// <summary>One shop entry: click selects it, Buy buys it.</summary>
@@ -150,8 +150,8 @@ namespace GameHost
             Ui.Add<UI_Inventory>(inventory.gameObject);
             var shown = Ui.Add<MonoEventHandlers>(inventory.gameObject);
             BoolVariable enabled = Get<BoolVariable>("isInventoryEnabled");
-            shown.OnEnableRaised = Call(() => enabled.Value = true);
-            shown.OnDisableRaised = Call(() => enabled.Value = false);
+            shown.OnEnableRaised = Ui.Call(() => enabled.Value = true);
+            shown.OnDisableRaised = Ui.Call(() => enabled.Value = false);
 
             Transform items = Ui.Node("Items", inventory).transform;
             for (int i = 0; i < Kinds.Length; i++)
@@ -178,7 +178,7 @@ namespace GameHost
                 UnityEventTools.AddIntPersistentListener(Ui.Button("Set" + (i + 1), selector.transform, "Set " + (i + 1)).onClick, selector.SelectSet, i);
 
             var sell = Ui.Add<EventListenerItemData>("InventoryListener", c);
-            sell.AddResponse(Get<ScriptableEventItemData>("OnSellItemFromInventory"), Call<BaseItemData>(Profile.SellItemFromInventory));
+            sell.AddResponse(Get<ScriptableEventItemData>("OnSellItemFromInventory"), Ui.Call<BaseItemData>(Profile.SellItemFromInventory));
 
             // The item window shown on hover over an inventory item or a slot.
             var window = Ui.Add<ModalWindowManager>("ItemWindow", c, false);
@@ -193,8 +193,8 @@ namespace GameHost
             Set(stats, "XpositionOffsetForItemPanel", 320f);
             Set(stats, "XpositionOffsetForSetPanel", -320f);
             var hover = Ui.Add<EventListenerGameObject>("ItemWindowListener", c);
-            hover.AddResponse(Get<ScriptableEventGameObject>("OnUIItemPointerEnter"), Call<GameObject>(stats.PointerEnterHandler));
-            hover.AddResponse(Get<ScriptableEventGameObject>("OnUIItemPointerExit"), Call<GameObject>(stats.PointerExitHandler));
+            hover.AddResponse(Get<ScriptableEventGameObject>("OnUIItemPointerEnter"), Ui.Call<GameObject>(stats.PointerEnterHandler));
+            hover.AddResponse(Get<ScriptableEventGameObject>("OnUIItemPointerExit"), Ui.Call<GameObject>(stats.PointerExitHandler));
             MapFish.Menu(inventory);
         }
 
@@ -294,8 +294,8 @@ namespace GameHost
             Ui.Text("Text", wait.transform, "Please wait...");
             var waitBind = Ui.Add<BindBoolVariableToUnityEvent>(settings);
             Set(waitBind, "boolToCheck", Get<BoolVariable>("pleaseWait_IsOpen"));
-            Set(waitBind, "onCheckTrue", Call(wait.OpenWindow));
-            Set(waitBind, "onCheckFalse", Call(wait.CloseWindow));
+            Set(waitBind, "onCheckTrue", Ui.Call(wait.OpenWindow));
+            Set(waitBind, "onCheckFalse", Ui.Call(wait.CloseWindow));
 
             Transform panel = Panel(panels, "Settings");
             Selector(panel, "Quality", quality, "Low", "Medium", "High", "Ultra");
@@ -346,22 +346,9 @@ namespace GameHost
             var keep = Ui.Add<BindFloatVariableToUnityEvent>(manager.gameObject);
             Set(keep, "_FloatToCheck", value);
             Set(keep, "_CheckOnAwake", true);
-            Set(keep, "OnValueChanged", Call<float>(v => manager.mainSlider.value = v));
+            Set(keep, "OnValueChanged", Ui.Call<float>(v => manager.mainSlider.value = v));
             return Ui.Text("Value", manager.transform);
         }
 
-        static UnityEvent Call(UnityAction call)
-        {
-            var e = new UnityEvent();
-            Ui.On(e, call);
-            return e;
-        }
-
-        static UnityEvent<T> Call<T>(UnityAction<T> call)
-        {
-            var e = new UnityEvent<T>();
-            Ui.On(e, call);
-            return e;
-        }
     }
 }

@@ -43,8 +43,8 @@ namespace GameHost
             Ui.Text("Text", exists.transform, "A profile with this name already exists, or the profile was not found.");
             Ui.Button("Close", exists.transform, "OK", exists.CloseWindow);
             var noticeListener = Ui.Add<EventListenerNoParam>("NoticeListener", notices);
-            noticeListener.AddResponse(ProjectAssets.Get<ScriptableEventNoParam>("invalidCharacters"), Call(invalid.OpenWindow));
-            noticeListener.AddResponse(ProjectAssets.Get<ScriptableEventNoParam>("OnPlayerProfileNameExist"), Call(exists.OpenWindow));
+            noticeListener.AddResponse(ProjectAssets.Get<ScriptableEventNoParam>("invalidCharacters"), Ui.Call(invalid.OpenWindow));
+            noticeListener.AddResponse(ProjectAssets.Get<ScriptableEventNoParam>("OnPlayerProfileNameExist"), Ui.Call(exists.OpenWindow));
 
             // Panels: home and the load-game list.
             var panels = Ui.Add<PanelManager>("Panels", c);
@@ -91,8 +91,8 @@ namespace GameHost
             Ui.Button("Cancel", deleteConfirm.transform, "Cancel", deleteConfirm.CloseWindow);
 
             var slotClicks = Ui.Add<EventListenerString>("SlotClickListener", c);
-            slotClicks.AddResponse(ProjectAssets.Get<ScriptableEventString>("On_LoadSlot_LoadClicked"), Call<string>(modalLoad.OnLoadSlotLoadClicked, _ => loadConfirm.OpenWindow()));
-            slotClicks.AddResponse(ProjectAssets.Get<ScriptableEventString>("On_LoadSlot_RemoveClicked"), Call<string>(modalDelete.OnLoadSlotRemoveClicked, _ => deleteConfirm.OpenWindow()));
+            slotClicks.AddResponse(ProjectAssets.Get<ScriptableEventString>("On_LoadSlot_LoadClicked"), Ui.Call<string>(modalLoad.OnLoadSlotLoadClicked, _ => loadConfirm.OpenWindow()));
+            slotClicks.AddResponse(ProjectAssets.Get<ScriptableEventString>("On_LoadSlot_RemoveClicked"), Ui.Call<string>(modalDelete.OnLoadSlotRemoveClicked, _ => deleteConfirm.OpenWindow()));
 
             MainMenuGear.Build(panels, home.transform);
             MainMenuMultiplayer.Build(panels, home.transform);
@@ -116,23 +116,10 @@ namespace GameHost
             ProjectAssets.Set(slot, "_DeleteButton", delete);
             Ui.On(slot.OnLoadProfile, loadGame.OnLoadSlot_ProfileLoaded);
             var confirms = Ui.Add<EventListenerString>(go);
-            confirms.AddResponse(ProjectAssets.Get<ScriptableEventString>("On_ModalProfileLoad_ConfirmClicked"), Call<string>(slot.LoadProfile));
-            confirms.AddResponse(ProjectAssets.Get<ScriptableEventString>("On_ModalProfileDelete_ConfirmClicked"), Call<string>(slot.RemoveProfile));
+            confirms.AddResponse(ProjectAssets.Get<ScriptableEventString>("On_ModalProfileLoad_ConfirmClicked"), Ui.Call<string>(slot.LoadProfile));
+            confirms.AddResponse(ProjectAssets.Get<ScriptableEventString>("On_ModalProfileDelete_ConfirmClicked"), Ui.Call<string>(slot.RemoveProfile));
             return slot;
         }
 
-        static UnityEvent Call(params UnityAction[] calls)
-        {
-            var e = new UnityEvent();
-            Ui.On(e, calls);
-            return e;
-        }
-
-        static UnityEvent<string> Call<T>(params UnityAction<string>[] calls)
-        {
-            var e = new UnityEvent<string>();
-            Ui.On(e, calls);
-            return e;
-        }
     }
 }

@@ -43,7 +43,7 @@ namespace GameHost
         /// <summary>Called by MapScene.Build while the map root is still inactive.</summary>
         public static void Build(Transform map)
         {
-            Transform env = Node("Environment", map).transform;
+            Transform env = Ui.Place("Environment", map).transform;
             Transform hud = map.Find("HUD");
             Transform camera = map.GetComponentsInChildren<Camera>(true).FirstOrDefault(c => c.CompareTag("MainCamera"))?.transform ?? MapScene.Player.transform;
             Ui.Add<FrameRateManager>(env.gameObject);
@@ -51,14 +51,6 @@ namespace GameHost
             Water(map, env);
             Effects(env, camera);
             PerformanceWalk(map, env, hud);
-        }
-
-        static GameObject Node(string name, Transform parent, Vector3 localPosition = default)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent, false);
-            go.transform.localPosition = localPosition;
-            return go;
         }
 
         /// <summary>A smooth curve through (time, value) pairs that never overshoots them: each key takes the gentler of its two side slopes, flat at a turn or an end.</summary>
@@ -83,13 +75,13 @@ namespace GameHost
         /// </summary>
         static void Clock(Transform env, Transform hud)
         {
-            GameObject sunGo = Node("Sun", env);
+            GameObject sunGo = Ui.Place("Sun", env);
             var sun = sunGo.AddComponent<Light>();
             var lights = sunGo.AddComponent<DirectionalLightsController>();
             ProjectAssets.Set(lights, "_HDLight", sunGo.AddComponent<HDAdditionalLightData>());
             ProjectAssets.Wire(lights);
             lights.TimeScale = ClockSpeed;
-            var moon = Node("Moon", env).AddComponent<Light>();
+            var moon = Ui.Place("Moon", env).AddComponent<Light>();
             moon.transform.localEulerAngles = new Vector3(60f, 180f, 0f);
 
             // Its clock stands still (the authored timeScale is 0): the lights controller keeps the time.
@@ -142,16 +134,16 @@ namespace GameHost
             water.curves.SetKeys(
                 new[] { new GradientColorKey(new Color(0.02f, 0.05f, 0.1f), 0f), new GradientColorKey(new Color(0f, 0.35f, 0.3f), 0.5f), new GradientColorKey(new Color(0.02f, 0.05f, 0.1f), 1f) },
                 new[] { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) });
-            GameObject surface = Node("WaterLayer", water.WaterSurface.transform, new Vector3(0f, -0.5f, 50f));
+            GameObject surface = Ui.Place("WaterLayer", water.WaterSurface.transform, new Vector3(0f, -0.5f, 50f));
             surface.layer = LayerMask.NameToLayer("Water");
             var box = surface.AddComponent<BoxCollider>();
             box.size = new Vector3(60f, 1f, 100f);
             box.isTrigger = true;
 
-            GameObject rain = Node("Rain", env, new Vector3(0f, 20f, 0f));
+            GameObject rain = Ui.Place("Rain", env, new Vector3(0f, 20f, 0f));
             ProjectAssets.Set(Ui.Add<RainFX>(rain), "_particleSystem", rain.AddComponent<ParticleSystem>());
 
-            GameObject volumeGo = Node("GlobalVolume", env);
+            GameObject volumeGo = Ui.Place("GlobalVolume", env);
             var volume = volumeGo.AddComponent<Volume>();
             volume.sharedProfile = ScriptableObject.CreateInstance<VolumeProfile>();
             volume.sharedProfile.components.Add(ScriptableObject.CreateInstance<Fog>());
@@ -168,22 +160,22 @@ namespace GameHost
         /// </summary>
         static void Effects(Transform env, Transform camera)
         {
-            GameObject fx = Node("WaterFXManager", env);
+            GameObject fx = Ui.Place("WaterFXManager", env);
             var manager = fx.AddComponent<WaterFXManager>();
             ProjectAssets.Set(manager, "_splashPrefab", _splash);
             ProjectAssets.Set(manager, "_playerCameraTransform", camera);
             ProjectAssets.Wire(manager);
-            var line = Node("FishingLineFX", env).AddComponent<FishingLineFX>();
+            var line = Ui.Place("FishingLineFX", env).AddComponent<FishingLineFX>();
             ProjectAssets.Set(line, "_gearController", MapScene.Player.GetComponent<PlayerFishingGearController>());
             ProjectAssets.Set(line, "_decalPrefab", _ripple);
             ProjectAssets.Set(line, "_splashPrefab", _splash);
 
-            GameObject ambient = Node("AmbientVFX", env);
+            GameObject ambient = Ui.Place("AmbientVFX", env);
             var holders = new List<VFXInstanceDataHolder>();
             foreach ((Vector3 at, VFXPrefab[] prefabs) in new[] { (new Vector3(4f, -1f, 8f), new[] { VFXPrefab.BubblesStream }),
                 (new Vector3(-10f, -1f, 30f), new[] { VFXPrefab.BubblesStream, VFXPrefab.TestVFX }), (new Vector3(0f, -1f, 70f), new[] { VFXPrefab.BubblesStream }) })
             {
-                var holder = Node("Bubbles", ambient.transform, at).AddComponent<VFXInstanceDataHolder>();
+                var holder = Ui.Place("Bubbles", ambient.transform, at).AddComponent<VFXInstanceDataHolder>();
                 holder.Prefabs = prefabs;
                 holder.Initialize();
                 holders.Add(holder);
@@ -193,7 +185,7 @@ namespace GameHost
             data.Prefabs = _ambient;
             data.InstanceData = holders.Select(h => h.InstanceData).ToArray();
             data.PrefabMap = holders.Select(h => new PrefabMap { PrefabIndices = h.Prefabs.Select(p => (int)p).ToArray() }).ToArray();
-            var vfx = Node("VFXManager", env).AddComponent<VFXManager>();
+            var vfx = Ui.Place("VFXManager", env).AddComponent<VFXManager>();
             ProjectAssets.Set(vfx, "_dataSource", data);
             ProjectAssets.Set(vfx, "_cullingDistance", 30f);
             ProjectAssets.Set(vfx, "_updateMode", UpdateManager.UpdateMode.Always);
@@ -205,16 +197,16 @@ namespace GameHost
         /// </summary>
         static void PerformanceWalk(Transform map, Transform env, Transform hud)
         {
-            var console = Node("QuantumConsole", env).AddComponent<QuantumConsole>();
+            var console = Ui.Place("QuantumConsole", env).AddComponent<QuantumConsole>();
             var monitor = Ui.Add<PerformanceMonitor>(env.gameObject);
             monitor.performanceText = Ui.Text("Performance", hud);
             monitor.performanceText.gameObject.SetActive(false);
 
-            GameObject walk = Node("PerformanceWalk", env);
+            GameObject walk = Ui.Place("PerformanceWalk", env);
             var setup = walk.AddComponent<AutoPerformanceTestSetup>();
             ProjectAssets.Set(setup, "<TestName>k__BackingField", "Lake");
             ProjectAssets.Set(setup, "_pointsToWalkAlong", new[] { new Vector3(0f, 0.2f, -4f), new Vector3(-8f, 0.2f, -8f), new Vector3(8f, 0.2f, -14f), new Vector3(0f, 0.2f, -6f) }
-                .Select((p, i) => Node("Point" + i, walk.transform, p).transform).ToArray());
+                .Select((p, i) => Ui.Place("Point" + i, walk.transform, p).transform).ToArray());
             var manager = walk.AddComponent<AutoPerformanceTestManager>();
             ProjectAssets.Set(manager, "_console", console);
             ProjectAssets.Set(manager, "_character", MapScene.Player.GetComponent<ECM2.Character>());

@@ -24,11 +24,11 @@ namespace GameHost
             MapScene.Player.GetComponentInChildren<Waga>(true).gameObject.AddComponent<Rigidbody>().isKinematic = true;
 
             // The zone: a sphere of spawn points 8 m out and 2.5 m down, above the lake bed (top at y = -5).
-            var system = Ui.Add<FishSystemManager>(Node("FishSystem", map, Vector3.zero));
+            var system = Ui.Add<FishSystemManager>(Ui.Place("FishSystem", map, Vector3.zero));
             system.fishControllerPrefab = Resources.Load<FishController>("Fish");
             system.FishPreset = Resources.Load<FishOnMapPreset>("FishOnMapPreset");
             system.terrainMask = LayerMask.GetMask("Terrain");
-            GameObject zoneGo = Node("FishZone", system.transform, new Vector3(0f, -2.5f, 10f));
+            GameObject zoneGo = Ui.Place("FishZone", system.transform, new Vector3(0f, -2.5f, 10f));
             var sampler = zoneGo.AddComponent<SpherePointSampler>();
             sampler.radius = 5f;
             sampler.spacing = Vector3.one;
@@ -44,14 +44,6 @@ namespace GameHost
             Transform hud = map.Find("HUD");
             CatchPanel(hud);
             Sonar(map, hud);
-        }
-
-        static GameObject Node(string name, Transform parent, Vector3 localPosition)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent, false);
-            go.transform.localPosition = localPosition;
-            return go;
         }
 
         /// <summary>The catch announcement: name, weight, record titles, and the buy panel with its two hold bars.</summary>
@@ -93,7 +85,7 @@ namespace GameHost
         static void Sonar(Transform map, Transform hud)
         {
             GameObject screen = Ui.Node("Sonar", hud);
-            var finder = Ui.Add<FishFinderController>(Node("FishFinder", map, new Vector3(0f, 0f, 10f)));
+            var finder = Ui.Add<FishFinderController>(Ui.Place("FishFinder", map, new Vector3(0f, 0f, 10f)));
             Set(finder, "_fishView", SonarMark("FishMark", screen.transform));
             Set(finder, "_ground", SonarMark("GroundMark", screen.transform));
             var depth = Ui.Add<BindTextMeshPro>(Ui.Text("Depth", screen.transform).gameObject);

@@ -70,13 +70,7 @@ namespace GameHost
             return go;
         }
 
-        static GameObject Child(GameObject parent, string name, Vector3 at = default)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            go.transform.localPosition = at;
-            return go;
-        }
+        static GameObject Child(GameObject parent, string name, Vector3 at = default) => Ui.Place(name, parent.transform, at);
 
         /// <summary>A body with the first-person rig's animator layers, IK, a flashlight and the scale.</summary>
         static void Avatar(GameObject go)

@@ -30,25 +30,25 @@ namespace GameHost
             Transform m = map.transform;
 
             // Water and ground.
-            var water = Ui.Add<GameWater>(Node("GameWater", m));
-            water.WaterSurface = Node("WaterSurface", water.transform).AddComponent<WaterSurface>();
+            var water = Ui.Add<GameWater>(Ui.Place("GameWater", m));
+            water.WaterSurface = Ui.Place("WaterSurface", water.transform).AddComponent<WaterSurface>();
             Ground("Shore", m, new Vector3(0f, -1f, -25f), new Vector3(60f, 2.4f, 50f));
             Ground("LakeBed", m, new Vector3(0f, -6f, 50f), new Vector3(60f, 2f, 100f));
 
             // Lines and their solvers.
-            GameObject lines = Node("FishingLineManager", m);
+            GameObject lines = Ui.Place("FishingLineManager", m);
             var manager = Ui.Add<FishingLineManager>(lines);
             ProjectAssets.Set(manager, "solverTemplate", Prefabs.Solver);
             ProjectAssets.Set(manager, "setSpinningObj", Prefabs.SpinningLine);
             ProjectAssets.Set(manager, "setFloatLineObj", Prefabs.FloatLine);
-            ProjectAssets.Set(manager, "_ObiUpdater", Node("ObiUpdater", lines.transform).AddComponent<ObiUpdater>());
+            ProjectAssets.Set(manager, "_ObiUpdater", Ui.Place("ObiUpdater", lines.transform).AddComponent<ObiUpdater>());
 
             Player = BuildPlayer(m);
             Hud(m);
-            var menu = Ui.Add<InGameMenu>(Node("InGameMenu", m));
+            var menu = Ui.Add<InGameMenu>(Ui.Place("InGameMenu", m));
             var menuKeys = Ui.Add<Obvious.Soap.EventListenerNoParam>(menu.gameObject);
-            menuKeys.AddResponse(ProjectAssets.Get<Obvious.Soap.ScriptableEventNoParam>("OnMainMenuButtonPressed"), Call(menu.Open));
-            menuKeys.AddResponse(ProjectAssets.Get<Obvious.Soap.ScriptableEventNoParam>("OnInventoryButtonPressed"), Call(menu.OpenInventory));
+            menuKeys.AddResponse(ProjectAssets.Get<Obvious.Soap.ScriptableEventNoParam>("OnMainMenuButtonPressed"), Ui.Call(menu.Open));
+            menuKeys.AddResponse(ProjectAssets.Get<Obvious.Soap.ScriptableEventNoParam>("OnInventoryButtonPressed"), Ui.Call(menu.OpenInventory));
             MapFish.Build(m);
             MapWorld.Build(m);
             MapEnvironment.Build(m);
@@ -56,24 +56,9 @@ namespace GameHost
             map.SetActive(true);
         }
 
-        static UnityEngine.Events.UnityEvent Call(UnityEngine.Events.UnityAction action)
-        {
-            var e = new UnityEngine.Events.UnityEvent();
-            Ui.On(e, action);
-            return e;
-        }
-
-        static GameObject Node(string name, Transform parent, Vector3 localPosition = default)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent, false);
-            go.transform.localPosition = localPosition;
-            return go;
-        }
-
         static void Ground(string name, Transform parent, Vector3 center, Vector3 size)
         {
-            GameObject go = Node(name, parent, center);
+            GameObject go = Ui.Place(name, parent, center);
             go.layer = LayerMask.NameToLayer("Terrain");
             go.AddComponent<BoxCollider>().size = size;
         }
@@ -84,12 +69,12 @@ namespace GameHost
         /// </summary>
         static GameObject BuildPlayer(Transform parent)
         {
-            GameObject player = Node("Player", parent, new Vector3(0f, 0.2f, -2f));
+            GameObject player = Ui.Place("Player", parent, new Vector3(0f, 0.2f, -2f));
             Ui.Add<PlayerInput>(player);
             Ui.Add<ECM2.Examples.FirstPerson.FirstPersonCharacter>(player);
             Ui.Add<CharacterLook>(player);
 
-            GameObject model = Node("Model", player.transform);
+            GameObject model = Ui.Place("Model", player.transform);
             var animator = model.AddComponent<Animator>();
             animator.LayerNames = new[] { "Base Layer", "Torso", "R Arm" };
             model.AddComponent<MagicBlending>();
@@ -98,43 +83,43 @@ namespace GameHost
             model.AddComponent<FullBodyBipedIK>();
             model.AddComponent<ArmIK>();
             var ik = Ui.Add<PlayerIK>(model);
-            ProjectAssets.Set(ik, "_LeftHandTransform", Node("LeftHand", model.transform, new Vector3(-0.3f, 1.2f, 0.3f)).transform);
-            Transform rodRoot = Node("RodRoot", model.transform, new Vector3(0.3f, 1.2f, 0.3f)).transform;
+            ProjectAssets.Set(ik, "_LeftHandTransform", Ui.Place("LeftHand", model.transform, new Vector3(-0.3f, 1.2f, 0.3f)).transform);
+            Transform rodRoot = Ui.Place("RodRoot", model.transform, new Vector3(0.3f, 1.2f, 0.3f)).transform;
 
-            var holdCast = Ui.Add<HoldAction>(Node("CastHold", player.transform));
-            var holdCut = Ui.Add<HoldAction>(Node("CutLineHold", player.transform));
+            var holdCast = Ui.Add<HoldAction>(Ui.Place("CastHold", player.transform));
+            var holdCut = Ui.Add<HoldAction>(Ui.Place("CutLineHold", player.transform));
             var gear = Ui.Add<PlayerFishingGearController>(player);
             ProjectAssets.Set(gear, "rodRoot", rodRoot);
             ProjectAssets.Set(gear, "cutLineAction", holdCut);
 
-            var waga = Ui.Add<Waga>(Node("Waga", player.transform, new Vector3(0f, 1.2f, 0.6f)));
-            waga.hookRbody = Node("Hook", waga.transform).AddComponent<Rigidbody>();
+            var waga = Ui.Add<Waga>(Ui.Place("Waga", player.transform, new Vector3(0f, 1.2f, 0.6f)));
+            waga.hookRbody = Ui.Place("Hook", waga.transform).AddComponent<Rigidbody>();
             waga.hookRbody.isKinematic = true;
-            ProjectAssets.Set(waga, "textMesh", Node("Weight", waga.transform).AddComponent<TextMeshPro>());
+            ProjectAssets.Set(waga, "textMesh", Ui.Place("Weight", waga.transform).AddComponent<TextMeshPro>());
             waga.gameObject.SetActive(false);
 
-            var trajectory = Ui.Add<TrajectoryThrow>(Node("Trajectory", player.transform, new Vector3(0f, 1.5f, 0f)));
+            var trajectory = Ui.Add<TrajectoryThrow>(Ui.Place("Trajectory", player.transform, new Vector3(0f, 1.5f, 0f)));
             trajectory.launchPoint = trajectory.transform;
-            trajectory.lookTarget = Node("LookTarget", player.transform, new Vector3(0f, 1.5f, 10f)).transform;
-            trajectory.targetCylinder = Node("TargetCylinder", parent).transform;
-            var aim = Ui.Add<AimTarget>(Node("AimTarget", player.transform, new Vector3(0f, 1.5f, 2f)));
+            trajectory.lookTarget = Ui.Place("LookTarget", player.transform, new Vector3(0f, 1.5f, 10f)).transform;
+            trajectory.targetCylinder = Ui.Place("TargetCylinder", parent).transform;
+            var aim = Ui.Add<AimTarget>(Ui.Place("AimTarget", player.transform, new Vector3(0f, 1.5f, 2f)));
             ProjectAssets.Set(aim, "root", aim.transform);
-            ProjectAssets.Set(aim, "defaultAimTarget", Node("Default", aim.transform, new Vector3(0f, 0f, 1f)).transform);
-            ProjectAssets.Set(aim, "debugAimTarget", Node("Debug", aim.transform).transform);
-            ProjectAssets.Set(aim, "pullAimTarget", Node("Pull", aim.transform, new Vector3(0f, 1f, 0.5f)).transform);
+            ProjectAssets.Set(aim, "defaultAimTarget", Ui.Place("Default", aim.transform, new Vector3(0f, 0f, 1f)).transform);
+            ProjectAssets.Set(aim, "debugAimTarget", Ui.Place("Debug", aim.transform).transform);
+            ProjectAssets.Set(aim, "pullAimTarget", Ui.Place("Pull", aim.transform, new Vector3(0f, 1f, 0.5f)).transform);
 
             var hands = Ui.Add<PlayerHandsController>(player);
             ProjectAssets.Set(hands, "_HoldAction", holdCast);
             hands.waga = waga;
             hands.aimTarget = aim;
-            hands.HandPreciseThrowTarget = Node("PreciseThrowTarget", player.transform, new Vector3(0.3f, 1.6f, 0.2f)).transform;
-            hands.PrecisePickBone = Node("PrecisePickBone", player.transform, new Vector3(0.3f, 1.4f, 0.4f)).AddComponent<Rigidbody>();
+            hands.HandPreciseThrowTarget = Ui.Place("PreciseThrowTarget", player.transform, new Vector3(0.3f, 1.6f, 0.2f)).transform;
+            hands.PrecisePickBone = Ui.Place("PrecisePickBone", player.transform, new Vector3(0.3f, 1.4f, 0.4f)).AddComponent<Rigidbody>();
             hands.PrecisePickBone.isKinematic = true;
 
             var catcher = Ui.Add<PlayerFishCatchController>(player);
-            ProjectAssets.Set(catcher, "_HandCatchTarget", Node("HandCatchTarget", player.transform, new Vector3(0f, 1.2f, 0.5f)).transform);
-            ProjectAssets.Set(catcher, "_RigTarget", Node("RigTarget", player.transform).transform);
-            ProjectAssets.Set(catcher, "_FishTarget", Node("FishTarget", player.transform).transform);
+            ProjectAssets.Set(catcher, "_HandCatchTarget", Ui.Place("HandCatchTarget", player.transform, new Vector3(0f, 1.2f, 0.5f)).transform);
+            ProjectAssets.Set(catcher, "_RigTarget", Ui.Place("RigTarget", player.transform).transform);
+            ProjectAssets.Set(catcher, "_FishTarget", Ui.Place("FishTarget", player.transform).transform);
             ProjectAssets.Set(catcher, "_PlayerIK", ik);
             Ui.Add<PlayerComponenetsController>(player);
 

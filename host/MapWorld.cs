@@ -25,26 +25,17 @@ namespace GameHost
         {
             GameObject player = MapScene.Player;
             ProjectAssets.Get<GameObjectVariable>("Player").Value = player;
-            Transform tppRig = Node("TPPCameraRig", map, new Vector3(0f, 2f, -6f)).transform;
+            Transform tppRig = Ui.Place("TPPCameraRig", map, new Vector3(0f, 2f, -6f)).transform;
             Player(player, map, tppRig);
             Boat(map);
             LeaveArea(map);
             Cameras(map, player, tppRig);
             Hud(map.Find("HUD"));
-            GameObject blockers = Node("WaterBlockers", map);
-            var blocker = Node("Blocker", blockers.transform, new Vector3(0f, 1f, 0.2f)).AddComponent<BoxCollider>();
+            GameObject blockers = Ui.Place("WaterBlockers", map);
+            var blocker = Ui.Place("Blocker", blockers.transform, new Vector3(0f, 1f, 0.2f)).AddComponent<BoxCollider>();
             blocker.size = new Vector3(60f, 3f, 0.4f);
             blocker.gameObject.layer = Layer("Ignore Raycast");
             Ui.Add<WaterBlockersController>(blockers);
-        }
-
-        static GameObject Node(string name, Transform parent, Vector3 localPosition = default, bool active = true)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent, false);
-            go.transform.localPosition = localPosition;
-            go.SetActive(active);
-            return go;
         }
 
         static AudioClip Sound(string name)
@@ -67,33 +58,33 @@ namespace GameHost
             player.AddComponent<Rigidbody>().isKinematic = true;
 
             WaterSurface water = map.Find("GameWater/WaterSurface").GetComponent<WaterSurface>();
-            var swim = Node("SwimChecker", t, new Vector3(0f, 0.8f, 0f)).AddComponent<WaterCheckComponent>();
-            var mid = Node("MidWaterChecker", t, new Vector3(0f, 0.4f, 0f)).AddComponent<WaterCheckComponent>();
+            var swim = Ui.Place("SwimChecker", t, new Vector3(0f, 0.8f, 0f)).AddComponent<WaterCheckComponent>();
+            var mid = Ui.Place("MidWaterChecker", t, new Vector3(0f, 0.4f, 0f)).AddComponent<WaterCheckComponent>();
             swim.water = mid.water = water;
             var movement = Ui.Add<PlayerMovementController>(player);
             ProjectAssets.Set(movement, "_SwimChecker", swim);
             ProjectAssets.Set(movement, "_MidWaterChecker", mid);
-            ProjectAssets.Set(movement, "_LeaveWaterChecker", Node("LeaveWaterChecker", t, new Vector3(0f, 1.2f, 0.8f)).transform);
+            ProjectAssets.Set(movement, "_LeaveWaterChecker", Ui.Place("LeaveWaterChecker", t, new Vector3(0f, 1.2f, 0.8f)).transform);
             ProjectAssets.Set(movement, "_CameraTPPTarget", tppRig);
 
             var vehicle = Ui.Add<PlayerVehicleController>(player);
-            vehicle.RayCheckTarget = Node("RayCheckTarget", t, new Vector3(0f, 1f, 0.3f)).transform;
+            vehicle.RayCheckTarget = Ui.Place("RayCheckTarget", t, new Vector3(0f, 1f, 0.3f)).transform;
             vehicle.RayDistance = 5f;
             ProjectAssets.Set(vehicle, "_IK", player.GetComponentInChildren<PlayerIK>(true));
-            ProjectAssets.Set(vehicle, "_ExitBoatAction", Ui.Add<HoldAction>(Node("ExitBoatHold", t)));
-            ProjectAssets.Set(vehicle, "_ChangeSetAction", Ui.Add<HoldAction>(Node("ChangeSeatHold", t)));
+            ProjectAssets.Set(vehicle, "_ExitBoatAction", Ui.Add<HoldAction>(Ui.Place("ExitBoatHold", t)));
+            ProjectAssets.Set(vehicle, "_ChangeSetAction", Ui.Add<HoldAction>(Ui.Place("ChangeSeatHold", t)));
             ProjectAssets.Set(vehicle, "interactionMask", (LayerMask)LayerMask.GetMask("Interaction"));
             ProjectAssets.Set(vehicle, "boatInteractionMask", (LayerMask)LayerMask.GetMask("BoatStatic"));
             Ui.Add<PlayerLeaveAreaTeleporter>(player);
 
-            Node("Flashlight", t, new Vector3(0f, 1.6f, 0.2f)).AddComponent<Light>();
+            Ui.Place("Flashlight", t, new Vector3(0f, 1.6f, 0.2f)).AddComponent<Light>();
             Ui.Add<FlashLight>(t.Find("Flashlight").gameObject);
 
             // Footsteps: grass on the shore's terrain, sand in the strip by the water.
             player.AddComponent<AudioSource>();
             var steps = Ui.Add<FootstepSound>(player);
-            steps.leftFoot = Node("LeftFoot", t, new Vector3(-0.1f, 0.05f, 0f)).transform;
-            steps.rightFoot = Node("RightFoot", t, new Vector3(0.1f, 0.05f, 0f)).transform;
+            steps.leftFoot = Ui.Place("LeftFoot", t, new Vector3(-0.1f, 0.05f, 0f)).transform;
+            steps.rightFoot = Ui.Place("RightFoot", t, new Vector3(0.1f, 0.05f, 0f)).transform;
             steps.terrainLayerClips = new[] { Sound("Footstep Grass"), Sound("Footstep Sand") };
             steps.meshSurfaces = new List<FootstepSound.MeshSurface> { new FootstepSound.MeshSurface { tag = "Water", clip = Sound("Footstep Water") } };
             var shore = map.Find("Shore");
@@ -108,8 +99,8 @@ namespace GameHost
             // The head, hidden in first person.
             Transform model = t.Find("Model");
             var head = Ui.Add<HeadOcclude>(model.gameObject);
-            head.headObjects = new List<GameObject> { Node("Head", model, new Vector3(0f, 1.7f, 0f)) };
-            head.headRenderer = Node("Body", model).AddComponent<SkinnedMeshRenderer>();
+            head.headObjects = new List<GameObject> { Ui.Place("Head", model, new Vector3(0f, 1.7f, 0f)) };
+            head.headRenderer = Ui.Place("Body", model).AddComponent<SkinnedMeshRenderer>();
             head.headRenderer.sharedMaterials = new[] { new Material(Shader.Find("HDRP/Lit")) { name = "Skin" } };
             head.slotsChange = new[] { new Material(Shader.Find("HDRP/Lit")) { name = "Skin Transparent" } };
         }
@@ -124,7 +115,7 @@ namespace GameHost
             root.SetActive(false);
             var manager = Ui.Add<GameBoatManager>(root);
 
-            GameObject boat = Node("Boat", root.transform, default, false);
+            GameObject boat = Ui.Place("Boat", root.transform, default, false);
             boat.layer = Layer("BoatStatic");
             var body = boat.AddComponent<Rigidbody>();
             body.useGravity = false;
@@ -135,19 +126,19 @@ namespace GameHost
             hull.size = new Vector3(2f, 1.6f, 4f);
             boat.AddComponent<AdvancedShipController>().vehicleRigidbody = body;
             var controller = Ui.Add<BoatController>(boat);
-            controller.SteeringWheel = Node("SteeringWheel", boat.transform, new Vector3(0f, 1f, 0.6f)).transform;
-            controller.SteeringWheelLeftHand = Node("LeftHand", controller.SteeringWheel, new Vector3(-0.2f, 0f, 0f)).AddComponent<IKTarget>();
-            controller.SteeringWheelRightHand = Node("RightHand", controller.SteeringWheel, new Vector3(0.2f, 0f, 0f)).AddComponent<IKTarget>();
+            controller.SteeringWheel = Ui.Place("SteeringWheel", boat.transform, new Vector3(0f, 1f, 0.6f)).transform;
+            controller.SteeringWheelLeftHand = Ui.Place("LeftHand", controller.SteeringWheel, new Vector3(-0.2f, 0f, 0f)).AddComponent<IKTarget>();
+            controller.SteeringWheelRightHand = Ui.Place("RightHand", controller.SteeringWheel, new Vector3(0.2f, 0f, 0f)).AddComponent<IKTarget>();
             controller.SteeringWheelRightHand.BoneTarget = IKTarget.BoneConstraint.RightHand;
-            controller.SeatTarget = Node("Seat", boat.transform, new Vector3(0f, 0.3f, 0.2f)).transform;
-            controller.FishingTarget = Node("FishingSeat", boat.transform, new Vector3(0f, 0.3f, -1.4f)).transform;
+            controller.SeatTarget = Ui.Place("Seat", boat.transform, new Vector3(0f, 0.3f, 0.2f)).transform;
+            controller.FishingTarget = Ui.Place("FishingSeat", boat.transform, new Vector3(0f, 0.3f, -1.4f)).transform;
             controller.boatEmmisionLight = new Material(Shader.Find("HDRP/Lit")) { name = "Boat Lights" };
-            ProjectAssets.Set(controller, "lightsRoot", Node("Lights", boat.transform, new Vector3(0f, 1f, 1.8f), false));
+            ProjectAssets.Set(controller, "lightsRoot", Ui.Place("Lights", boat.transform, new Vector3(0f, 1f, 1.8f), false));
             ProjectAssets.Set(controller, "sonarPrefab", Engine.NewPrefab("Sonar"));
             ProjectAssets.Set(controller, "sonarParent", boat.transform);
             ProjectAssets.Set(controller, "boatColliderTransform", boat.transform);
             // The static copy of the hull that the lure touches; a trigger here, so it does not push the hull it copies.
-            GameObject copy = Node("BoatStaticCollider", root.transform, default, false);
+            GameObject copy = Ui.Place("BoatStaticCollider", root.transform, default, false);
             copy.layer = Layer("BoatStatic");
             var copyBox = copy.AddComponent<BoxCollider>();
             copyBox.center = hull.center;
@@ -155,18 +146,18 @@ namespace GameHost
             copyBox.isTrigger = true;
             ProjectAssets.Set(controller, "coppiedColliderTransform", copy.transform);
 
-            GameObject parking = Node("BoatParking", map, BoatParking);
+            GameObject parking = Ui.Place("BoatParking", map, BoatParking);
             var spot = parking.AddComponent<BoxCollider>();
             spot.center = hull.center;
             spot.size = hull.size + new Vector3(0.4f, 0.2f, 0.4f);
             spot.isTrigger = true;
             ProjectAssets.Get<GameObjectVariable>("BoatParking").Value = parking;
-            ProjectAssets.Get<GameObjectVariable>("PlayerSpawn").Value = Node("BoatExit", map, BoatExit);
+            ProjectAssets.Get<GameObjectVariable>("PlayerSpawn").Value = Ui.Place("BoatExit", map, BoatExit);
             ProjectAssets.Set(manager, "_Boat", boat.transform);
             ProjectAssets.Set(manager, "_AdvancedShip", controller);
             ProjectAssets.Set(manager, "collisionDetectLayer", (LayerMask)LayerMask.GetMask("Default", "BoatStatic"));
 
-            GameObject post = Node("BoatSpawnPoint", map, BoatSpawnPoint);
+            GameObject post = Ui.Place("BoatSpawnPoint", map, BoatSpawnPoint);
             post.layer = Layer("Interaction");
             post.AddComponent<BoxCollider>().size = new Vector3(0.4f, 2f, 0.4f);
             var interaction = Ui.Add<InteractionObject>(post);
@@ -194,7 +185,7 @@ namespace GameHost
 
         static void Trigger(string name, Transform map, float z, float depth, UnityAction enter, UnityAction exit)
         {
-            GameObject go = Node(name, map, new Vector3(0f, 1f, z));
+            GameObject go = Ui.Place(name, map, new Vector3(0f, 1f, z));
             var box = go.AddComponent<BoxCollider>();
             box.size = new Vector3(200f, 10f, depth);
             box.isTrigger = true;
@@ -212,8 +203,8 @@ namespace GameHost
         static void Cameras(Transform map, GameObject player, Transform tppRig)
         {
             Transform t = player.transform;
-            GameObject cams = Node("Cameras", map);
-            GameObject main = Node("MainCamera", cams.transform);
+            GameObject cams = Ui.Place("Cameras", map);
+            GameObject main = Ui.Place("MainCamera", cams.transform);
             main.tag = "MainCamera";
             main.AddComponent<Camera>();
             var hd = main.AddComponent<HDAdditionalCameraData>();
@@ -222,14 +213,14 @@ namespace GameHost
 
             CinemachineVirtualCamera Vcam(string name, Transform parent, Transform follow, Transform look)
             {
-                var v = Node(name, parent).AddComponent<CinemachineVirtualCamera>();
+                var v = Ui.Place(name, parent).AddComponent<CinemachineVirtualCamera>();
                 v.Follow = follow;
                 v.LookAt = look;
                 v.Priority = 0;
                 return v;
             }
-            Transform head = Node("CamFPP", t, new Vector3(0f, 1.6f, 0.1f)).transform;
-            Transform look = Node("CamLook", t, new Vector3(0f, 1.6f, 5f)).transform;
+            Transform head = Ui.Place("CamFPP", t, new Vector3(0f, 1.6f, 0.1f)).transform;
+            Transform look = Ui.Place("CamLook", t, new Vector3(0f, 1.6f, 5f)).transform;
             // The first-person view pitches with the mouse; it is the eye and the camera a placed item aims from.
             t.GetComponent<ECM2.Examples.FirstPerson.FirstPersonCharacter>().cameraParent = head;
             foreach (string eye in new[] { "eyeObject", "placementCamGameObject" })
@@ -237,9 +228,9 @@ namespace GameHost
             var fpp = Vcam("FPPCamera", cams.transform, head, look);
             var tpp = Vcam("TPPCamera", tppRig, t, head);
             var inventory = Vcam("InventoryCamera", cams.transform, t, t);
-            Node("Body", inventory.transform).AddComponent<CinemachineOrbitalTransposer>();
+            Ui.Place("Body", inventory.transform).AddComponent<CinemachineOrbitalTransposer>();
             var underwater = Vcam("UnderwaterCamera", cams.transform, null, null);
-            Node("Body", underwater.transform).AddComponent<CinemachineTransposer>().m_FollowOffset = new Vector3(0f, -1f, -3f);
+            Ui.Place("Body", underwater.transform).AddComponent<CinemachineTransposer>().m_FollowOffset = new Vector3(0f, -1f, -3f);
             underwater.gameObject.AddComponent<UnderwaterVCam>();
             var bobber = Vcam("BobberCamera", head, null, null);
             bobber.Priority = -1;
@@ -257,11 +248,11 @@ namespace GameHost
             ProjectAssets.Set(manager, "inventoryVCam", inventory);
             ProjectAssets.Set(manager, "underwaterCam", underwater);
             ProjectAssets.Set(manager, "bobberVCam", bobber);
-            ProjectAssets.Set(manager, "phoneCameraObj", Node("PhoneCamera", cams.transform, default, false));
+            ProjectAssets.Set(manager, "phoneCameraObj", Ui.Place("PhoneCamera", cams.transform, default, false));
             manager.fppCamLook = look;
-            manager.vehicleCamLook = Node("CamVehicleLook", t, new Vector3(0f, 1.4f, 8f)).transform;
-            manager.vehicleCamTarget = Node("CamVehicleTarget", t, new Vector3(0f, 1.8f, -0.2f)).transform;
-            manager.FreeCameraObject = Node("FreeCamera", cams.transform, default, false);
+            manager.vehicleCamLook = Ui.Place("CamVehicleLook", t, new Vector3(0f, 1.4f, 8f)).transform;
+            manager.vehicleCamTarget = Ui.Place("CamVehicleTarget", t, new Vector3(0f, 1.8f, -0.2f)).transform;
+            manager.FreeCameraObject = Ui.Place("FreeCamera", cams.transform, default, false);
         }
 
         /// <summary>The HUD's world part: hotkey hints, visibility and pop-ups, stamina, lure marker, map marker, position, help, cursor, notices.</summary>
@@ -274,7 +265,7 @@ namespace GameHost
             box.size = new Vector3(2f, 1.2f, 2f);
             box.center = new Vector3(0f, 0.6f, 0f);
             box.isTrigger = true;
-            Ui.Add<TentController>(go).spawnerPoint = Node("Spawner", go.transform, new Vector3(0f, 0.2f, -1.5f)).transform;
+            Ui.Add<TentController>(go).spawnerPoint = Ui.Place("Spawner", go.transform, new Vector3(0f, 0.2f, -1.5f)).transform;
             return go;
         }
 

@@ -44,13 +44,7 @@ namespace GameHost
             return go;
         }
 
-        static Transform Child(GameObject parent, string name, Vector3 localPosition = default)
-        {
-            var child = new GameObject(name).transform;
-            child.SetParent(parent.transform, false);
-            child.localPosition = localPosition;
-            return child;
-        }
+        static Transform Child(GameObject parent, string name, Vector3 localPosition = default) => Ui.Place(name, parent.transform, localPosition).transform;
 
         /// <summary>A 2 m rod along +z: guides, a kinematic tip body and the reel seat.</summary>
         static GameObject Rod()

@@ -21,6 +21,31 @@ namespace GameHost
             return go;
         }
 
+        /// <summary>A plain (non-UI) object at a local position under its parent.</summary>
+        public static GameObject Place(string name, Transform parent, Vector3 localPosition = default, bool active = true)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            go.transform.localPosition = localPosition;
+            go.SetActive(active);
+            return go;
+        }
+
+        /// <summary>An event (a Soap listener's response) calling the given methods, stored as the scene stores them.</summary>
+        public static UnityEvent Call(params UnityAction[] calls)
+        {
+            var e = new UnityEvent();
+            On(e, calls);
+            return e;
+        }
+
+        public static UnityEvent<T> Call<T>(params UnityAction<T>[] calls)
+        {
+            var e = new UnityEvent<T>();
+            On(e, calls);
+            return e;
+        }
+
         public static T Add<T>(GameObject go) where T : Component
         {
             T c = go.AddComponent<T>();

@@ -6,6 +6,13 @@ namespace DG.Tweening
     /// <summary>Chained settings and callbacks (set them right after creating the tween).</summary>
     public static class TweenSettingsExtensions
     {
+        /// <summary>Applies a setting to a live tween; a killed one is left as it is.</summary>
+        static T Set<T>(T t, System.Action<T> apply) where T : Tween
+        {
+            if (t != null && t.active) apply(t);
+            return t;
+        }
+
         public static T SetDelay<T>(this T t, float delay) where T : Tween
         {
             if (t != null && t.active && !t.started)
@@ -16,14 +23,7 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T SetEase<T>(this T t, Ease ease) where T : Tween
-        {
-            if (t != null && t.active)
-            {
-                t.ease = ease;
-            }
-            return t;
-        }
+        public static T SetEase<T>(this T t, Ease ease) where T : Tween => Set(t, x => x.ease = ease);
 
         /// <summary>-1 loops forever; Yoyo plays every second loop backwards.</summary>
         public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween
@@ -37,82 +37,26 @@ namespace DG.Tweening
         }
 
         /// <summary>The object DOTween.Kill(target) and safe mode look at.</summary>
-        public static T SetTarget<T>(this T t, object target) where T : Tween
-        {
-            if (t != null && t.active)
-            {
-                t.target = target;
-            }
-            return t;
-        }
+        public static T SetTarget<T>(this T t, object target) where T : Tween => Set(t, x => x.target = target);
 
         /// <summary>Kills the tween when the GameObject is destroyed.</summary>
-        public static T SetLink<T>(this T t, GameObject gameObject) where T : Tween
-        {
-            if (t != null && t.active)
-            {
-                t.link = gameObject;
-            }
-            return t;
-        }
+        public static T SetLink<T>(this T t, GameObject gameObject) where T : Tween => Set(t, x => x.link = gameObject);
 
         /// <summary>true: runs on unscaled time (ignores Time.timeScale).</summary>
-        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween
-        {
-            if (t != null && t.active)
-            {
-                t.isIndependentUpdate = isIndependentUpdate;
-            }
-            return t;
-        }
+        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween => Set(t, x => x.isIndependentUpdate = isIndependentUpdate);
 
         /// <summary>false keeps the tween alive (inactive, not playing) once complete.</summary>
-        public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion) where T : Tween
-        {
-            if (t != null && t.active)
-            {
-                t.autoKill = autoKillOnCompletion;
-            }
-            return t;
-        }
+        public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion) where T : Tween => Set(t, x => x.autoKill = autoKillOnCompletion);
 
         /// <summary>Runs once, when the tween first plays after its delay.</summary>
-        public static T OnStart<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (t != null && t.active)
-            {
-                t.onStart = action;
-            }
-            return t;
-        }
+        public static T OnStart<T>(this T t, TweenCallback action) where T : Tween => Set(t, x => x.onStart = action);
 
         /// <summary>Runs after each update that moved the tween (not during its delay).</summary>
-        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (t != null && t.active)
-            {
-                t.onUpdate = action;
-            }
-            return t;
-        }
+        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween => Set(t, x => x.onUpdate = action);
 
-        public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (t != null && t.active)
-            {
-                t.onComplete = action;
-            }
-            return t;
-        }
+        public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween => Set(t, x => x.onComplete = action);
 
-        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (t != null && t.active)
-            {
-                t.onKill = action;
-            }
-            return t;
-        }
+        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween => Set(t, x => x.onKill = action);
 
         /// <summary>Adds a tween at the end of the sequence (after its own delay).</summary>
         public static Sequence Append(this Sequence s, Tween t)
