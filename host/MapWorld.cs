@@ -5,6 +5,7 @@ using NWH.DWP2.ShipController;
 using Obvious.Soap;
 using TMPro;
 using UFS3;
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Rendering.HighDefinition;
@@ -255,7 +256,17 @@ namespace GameHost
             manager.FreeCameraObject = Ui.Place("FreeCamera", cams.transform, default, false);
         }
 
-        /// <summary>The HUD's world part: hotkey hints, visibility and pop-ups, stamina, lure marker, map marker, position, help, cursor, notices.</summary>
+        /// <summary>A BindBoolVariableToUnityEvent on its own object under the HUD, joined to a shared variable before it wakes.</summary>
+        static void Bind(Transform hud, string variable, UnityEvent onTrue, UnityEvent onFalse)
+        {
+            GameObject go = Ui.Node(variable + "Binding", hud, false);
+            var bind = go.AddComponent<BindBoolVariableToUnityEvent>();
+            ProjectAssets.Set(bind, "boolToCheck", ProjectAssets.Get<BoolVariable>(variable));
+            ProjectAssets.Set(bind, "onCheckTrue", onTrue);
+            ProjectAssets.Set(bind, "onCheckFalse", onFalse);
+            go.SetActive(true);
+        }
+
         /// <summary>The tent an item places: a preview that follows the eye's aim until F fixes it; its spawner point is where teleporting to it leads.</summary>
         public static GameObject Tent()
         {
@@ -269,6 +280,7 @@ namespace GameHost
             return go;
         }
 
+        /// <summary>The HUD's world part: hotkey hints, visibility and pop-ups, stamina, lure marker, map marker, position, help, cursor, notices.</summary>
         static void Hud(Transform hud)
         {
             var teleport = Ui.Button("TeleportToTent", hud, "Teleport to tent");
@@ -301,16 +313,36 @@ namespace GameHost
 
             Ui.Filled<UI_PlayerStaminaIndicator>("Stamina", hud).gameObject.AddComponent<CanvasGroup>();
             Ui.Add<UI_AttachmentDistance>("LureMarker", hud).gameObject.AddComponent<CanvasGroup>();
-            Ui.Add<UI_PlayerGeoPoint>("MapMarker", hud).scale = new Vector3(2f, 1f, 2f);
             Ui.Add<UI_PlayerPositionText>(Ui.Text("Position", hud).gameObject);
             Ui.Add<UI_ControlsHelpHUD>(Ui.Text("Help", hud,
                 "W/S/A/D - Walk, Shift - Run, Space - Jump / climb out, C - Camera, F - Flashlight / boat lights, U - Underwater camera, Z - Zoom, E - Call boat / hold to board or leave, Q - Hold to change seat, 1/2 - Fishing sets").gameObject);
-            var cursor = Ui.Add<UI_Cursor>("Cursor", hud, false);
+            Ui.Add<UI_DamageIndicatorController>("DamageIndicator", hud);
+
+            // The map: M (isPhonePressed) puts the player's marker on it.
+            var marker = Ui.Add<UI_PlayerGeoPoint>("MapMarker", Ui.Add<CustomMaskUI>("MapMask", hud).transform);
+            marker.scale = new Vector3(2f, 1f, 2f);
+            Bind(hud, "isPhonePressed", Ui.Call(marker.UpdatePlayerPosition), Ui.Call());
+
+            // The pause menu, shown while the in-game menu is open: the mouse moves a cursor box, LMB clicks the button under it.
+            GameObject pause = Ui.Node("PauseMenu", hud, false);
+            var resume = Ui.Add<Button>("Continue", pause.transform);
+            resume.gameObject.layer = LayerMask.NameToLayer("UI");
+            resume.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(200f, 60f);
+            resume.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f + 100f, 0f);
+            resume.targetGraphic = Ui.Add<Image>(resume.gameObject);
+            Ui.On(resume.onClick, Ui.Add<UI_ContinueGame>(resume.gameObject).OnButtonClick);
+            Ui.Text("Text", resume.transform, "Continue");
+            var cursor = Ui.Add<UI_Cursor>("Cursor", pause.transform);
             cursor.speed = 10f;
             cursor.xClamp = new Vector2(0f, Screen.width);
             cursor.yClamp = new Vector2(0f, Screen.height);
-            Ui.Add<UI_DamageIndicatorController>("DamageIndicator", hud);
-            Ui.Add<CustomMaskUI>("MapMask", hud);
+            cursor.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+            cursor.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+            var shown = new UnityEvent();
+            var hidden = new UnityEvent();
+            UnityEventTools.AddBoolPersistentListener(shown, pause.SetActive, true);
+            UnityEventTools.AddBoolPersistentListener(hidden, pause.SetActive, false);
+            Bind(hud, "IsInGameMainMenuEnabled", shown, hidden);
 
             // The notice that fades out when the parking spot is taken.
             GameObject occupied = Notice("ParkingOccupied", "The parking spot is occupied.");

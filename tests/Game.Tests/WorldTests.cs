@@ -198,5 +198,28 @@ namespace Game.Tests
             Assert.Contains("F - Lights", hud);
             Assert.DoesNotContain("1 - Fishing set 1", hud);
         }
+
+        [Fact]
+        public void W7_MPutsThePlayerOnTheMap()
+        {
+            StartInMap();
+            Player.position = new Vector3(3f, 0.2f, -4f);
+            Do("key M");
+            Vector2 marker = Commands.Find("Map/HUD/MapMask/MapMarker").GetComponent<RectTransform>().anchoredPosition;
+            Assert.Equal(6f, marker.x, 1);
+            Assert.Equal(-8f, marker.y, 1);
+        }
+
+        [Fact]
+        public void W7_ThePauseCursorClicksOnlyTheButtonItIsOver()
+        {
+            StartInMap();
+            BoolVariable menu = ProjectAssets.Get<BoolVariable>("IsInGameMainMenuEnabled");
+            Do("key Escape", "wait 0.5", "key Mouse0", "mouse 0 10", "mouse 0 -10", "key Mouse0");
+            Assert.True(menu.Value);
+            Do("mouse 0 10", "key Mouse0", "wait 0.5");
+            Assert.False(menu.Value);
+            Assert.Null(Commands.Find("Map/HUD/PauseMenu"));
+        }
     }
 }
