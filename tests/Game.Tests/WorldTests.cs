@@ -78,10 +78,17 @@ namespace Game.Tests
             Do("hold E 1.2");
             Assert.Equal(State.vehicle, PlayerState);
             Assert.Equal(boat.transform, Player.parent);
+            Do("key F");
+            Assert.True(boat.transform.Find("Lights").gameObject.activeSelf);
 
             Do("hold W 2");
             Assert.True(boat.transform.position.z > MapWorld.BoatParking.z + 1f);
             Assert.True(Player.position.z > MapWorld.BoatParking.z + 1f);
+            Do("key Escape", "wait 0.5");
+            Do("down W", "wait 0.5");
+            Assert.Equal(0f, boat.GetComponent<NWH.DWP2.ShipController.AdvancedShipController>().input.Throttle);
+            Do("up W");
+            Do("click Canvas/Panels/Home/Continue", "wait 0.2");
 
             Do("hold Q 1.2");
             Assert.Equal(State.vehicleFishing, PlayerState);
