@@ -292,10 +292,7 @@ namespace GameHost
             };
             var wait = Ui.Add<ModalWindowManager>("PleaseWait", c, false);
             Ui.Text("Text", wait.transform, "Please wait...");
-            var waitBind = Ui.Add<BindBoolVariableToUnityEvent>(settings);
-            Set(waitBind, "boolToCheck", Get<BoolVariable>("pleaseWait_IsOpen"));
-            Set(waitBind, "onCheckTrue", Ui.Call(wait.OpenWindow));
-            Set(waitBind, "onCheckFalse", Ui.Call(wait.CloseWindow));
+            Ui.Bind(settings, Get<BoolVariable>("pleaseWait_IsOpen"), Ui.Call(wait.OpenWindow), Ui.Call(wait.CloseWindow));
 
             Transform panel = Panel(panels, "Settings");
             Selector(panel, "Quality", quality, "Low", "Medium", "High", "Ultra");

@@ -256,17 +256,6 @@ namespace GameHost
             manager.FreeCameraObject = Ui.Place("FreeCamera", cams.transform, default, false);
         }
 
-        /// <summary>A BindBoolVariableToUnityEvent on its own object under the HUD, joined to a shared variable before it wakes.</summary>
-        static void Bind(Transform hud, string variable, UnityEvent onTrue, UnityEvent onFalse)
-        {
-            GameObject go = Ui.Node(variable + "Binding", hud, false);
-            var bind = go.AddComponent<BindBoolVariableToUnityEvent>();
-            ProjectAssets.Set(bind, "boolToCheck", ProjectAssets.Get<BoolVariable>(variable));
-            ProjectAssets.Set(bind, "onCheckTrue", onTrue);
-            ProjectAssets.Set(bind, "onCheckFalse", onFalse);
-            go.SetActive(true);
-        }
-
         /// <summary>The tent an item places: a preview that follows the eye's aim until F fixes it; its spawner point is where teleporting to it leads.</summary>
         public static GameObject Tent()
         {
@@ -321,7 +310,7 @@ namespace GameHost
             // The map: M (isPhonePressed) puts the player's marker on it.
             var marker = Ui.Add<UI_PlayerGeoPoint>("MapMarker", Ui.Add<CustomMaskUI>("MapMask", hud).transform);
             marker.scale = new Vector3(2f, 1f, 2f);
-            Bind(hud, "isPhonePressed", Ui.Call(marker.UpdatePlayerPosition), Ui.Call());
+            Ui.Bind(marker.gameObject, ProjectAssets.Get<BoolVariable>("isPhonePressed"), Ui.Call(marker.UpdatePlayerPosition), Ui.Call());
 
             // The pause menu, shown while the in-game menu is open: the mouse moves a cursor box, LMB clicks the button under it.
             GameObject pause = Ui.Node("PauseMenu", hud, false);
@@ -342,7 +331,7 @@ namespace GameHost
             var hidden = new UnityEvent();
             UnityEventTools.AddBoolPersistentListener(shown, pause.SetActive, true);
             UnityEventTools.AddBoolPersistentListener(hidden, pause.SetActive, false);
-            Bind(hud, "IsInGameMainMenuEnabled", shown, hidden);
+            Ui.Bind(hud.gameObject, ProjectAssets.Get<BoolVariable>("IsInGameMainMenuEnabled"), shown, hidden);
 
             // The notice that fades out when the parking spot is taken.
             GameObject occupied = Notice("ParkingOccupied", "The parking spot is occupied.");

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using Michsky.UI.Heat;
+using Obvious.Soap;
 using TMPro;
 using UnityEditor.Events;
 using UnityEngine;
@@ -91,6 +92,15 @@ namespace GameHost
             b.SetText(label);
             On(b.onClick, onClick);
             return b;
+        }
+
+        /// <summary>A BindBoolVariableToUnityEvent on the object: the variable turning true or false calls the one event or the other.</summary>
+        public static void Bind(GameObject go, BoolVariable variable, UnityEvent onTrue, UnityEvent onFalse)
+        {
+            var bind = Add<BindBoolVariableToUnityEvent>(go);
+            ProjectAssets.Set(bind, "boolToCheck", variable);
+            ProjectAssets.Set(bind, "onCheckTrue", onTrue);
+            ProjectAssets.Set(bind, "onCheckFalse", onFalse);
         }
 
         /// <summary>Joins calls to an event as the scene would: a component's method as a persistent call, other code as a listener.</summary>
