@@ -48,6 +48,18 @@ namespace GameHost
             {
                 return $"bad command '{line.Trim()}': {e.Message}";
             }
+            catch (Exception e)
+            {
+                Engine.LogException(e);
+                return "";
+            }
+        }
+
+        /// <summary>One call into the game from a device event: an exception is logged and the next call goes on, as Unity does.</summary>
+        static void Safely(Action call)
+        {
+            try { call(); }
+            catch (Exception e) { Engine.LogException(e); }
         }
 
         static string N(float f) => f.ToString("0.##", CultureInfo.InvariantCulture);
@@ -80,7 +92,7 @@ namespace GameHost
             if (go == null) return $"no active object at '{path}'";
             for (Transform t = go.transform; t != null; t = t.parent)
                 if (t.GetComponent<CanvasGroup>() is CanvasGroup g && !g.blocksRaycasts) return $"'{path}' does not take the pointer now";
-            foreach (T h in go.GetComponents<T>()) act(h);
+            foreach (T h in go.GetComponents<T>()) Safely(() => act(h));
             Engine.Step();
             return "";
         }
@@ -97,7 +109,7 @@ namespace GameHost
             GameObject go = Find(path);
             UnityEngine.UI.Slider slider = go == null ? null : go.GetComponent<SliderManager>()?.mainSlider ?? go.GetComponentInChildren<UnityEngine.UI.Slider>();
             if (slider == null || !slider.interactable) return $"no slider at '{path}'";
-            slider.value = value;
+            Safely(() => slider.value = value);
             return Step();
         }
 
@@ -111,9 +123,9 @@ namespace GameHost
             Vector3 middle = (corners[0] + corners[2]) / 2f;
             var data = new PointerEventData(EventSystem.current) { position = middle };
             Input.mousePosition = middle;
-            foreach (IBeginDragHandler h in from.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(data);
-            foreach (IDragHandler h in from.GetComponents<IDragHandler>()) h.OnDrag(data);
-            foreach (IEndDragHandler h in from.GetComponents<IEndDragHandler>()) h.OnEndDrag(data);
+            foreach (IBeginDragHandler h in from.GetComponents<IBeginDragHandler>()) Safely(() => h.OnBeginDrag(data));
+            foreach (IDragHandler h in from.GetComponents<IDragHandler>()) Safely(() => h.OnDrag(data));
+            foreach (IEndDragHandler h in from.GetComponents<IEndDragHandler>()) Safely(() => h.OnEndDrag(data));
             Engine.Step();
             return "";
         }
@@ -123,9 +135,9 @@ namespace GameHost
             GameObject go = Find(path);
             TMP_InputField field = go == null ? null : go.GetComponent<TMP_InputField>() ?? go.GetComponentInChildren<TMP_InputField>();
             if (field == null || !field.interactable) return $"no open input field at '{path}'";
-            field.text = text;
-            field.onSubmit.Invoke(text);
-            field.onEndEdit.Invoke(text);
+            Safely(() => field.text = text);
+            Safely(() => field.onSubmit.Invoke(text));
+            Safely(() => field.onEndEdit.Invoke(text));
             Engine.Step();
             return "";
         }
@@ -138,10 +150,9 @@ namespace GameHost
             {
                 // Steps as the arrows do, so the selector saves its choice and raises its events.
                 if (index < 0 || index >= hs.items.Count) return $"no item {index} at '{path}'";
-                while (hs.index < index) hs.NextItem();
-                while (hs.index > index) hs.PreviousItem();
+                Safely(() => { while (hs.index < index) hs.NextItem(); while (hs.index > index) hs.PreviousItem(); });
             }
-            else if (go.GetComponent<Dropdown>() is Dropdown dd) dd.ChangeDropdownInfo(index);
+            else if (go.GetComponent<Dropdown>() is Dropdown dd) Safely(() => dd.ChangeDropdownInfo(index));
             else return $"no selector or dropdown at '{path}'";
             Engine.Step();
             return "";

@@ -77,6 +77,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void S2_X6_AfterARestartTheShopBuysTheItemClicked_AndTheBookAndNetShowTheSavedFish()
+        {
+            NewGame();
+            FishData perch = Profile.FishDatabase.GetNewInstanceByID(0);
+            perch.Weight = 1.5f;
+            Profile.AddFish(perch);
+            Profile.CheckFishRecord(perch);
+
+            Start();
+            Do($"click {Home}/Shop", $"click {Shop}/Tabs/Lures");
+            Do($"click {Entry($"{Shop}/Kinds/Lures/List", "Wobbler 9")}");
+            Assert.Contains($"{Shop}/Details/Name: Wobbler 9", Show());
+            Do($"click {Shop}/Details/Buy", $"click {Shop}/Back");
+
+            Start();
+            Do($"click {Home}/Inventory");
+            Assert.Equal("Wobbler 9", Entries($"{Items}/Lures/List").Single().Split(" | ")[0]);
+            Assert.Contains("FishBook/List/Record(Clone)Perch(Clone)/Weight: 1.50 kg", Show());
+            Assert.Contains("FishNet/List/Fish(Clone)Perch(Clone) [item]: Perch | 18.00$", Show());
+        }
+
+        [Fact]
         public void S3_TooLittleMoneyBuysNothing()
         {
             NewGame();

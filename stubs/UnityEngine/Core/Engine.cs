@@ -113,7 +113,8 @@ namespace UnityEngine
         static int Order(MonoBehaviour mb)
             => mb.GetType().GetCustomAttributes(typeof(DefaultExecutionOrder), true).FirstOrDefault() is DefaultExecutionOrder o ? o.order : 0;
 
-        internal static void LogException(Exception e)
+        /// <summary>Logs an exception thrown into the engine's or the host's call, as Unity does, and keeps it.</summary>
+        public static void LogException(Exception e)
         {
             if (e is System.Reflection.TargetInvocationException t && t.InnerException != null) e = t.InnerException;
             Exceptions.Add(e);
