@@ -164,6 +164,9 @@ namespace GameHost
             var sb = new StringBuilder();
             foreach (Transform root in UnityEngine.Object.FindObjectsByType<Transform>(FindObjectsSortMode.None).Where(t => t.parent == null))
                 ShowTree(root, sb);
+            int fishObjects = UnityEngine.Object.FindObjectsByType<FishAuthoring>(FindObjectsSortMode.None).Length;
+            int fishEntities = Unity.Entities.World.DefaultGameObjectInjectionWorld.EntityManager.CreateEntityQuery(typeof(FishTag)).CalculateEntityCount();
+            if (fishObjects + fishEntities > 0) sb.AppendLine($"[fish]: {fishObjects} objects, {fishEntities} entities");
             foreach (string label in GUI.Labels) sb.AppendLine($"[gui]: {label}");
             return sb.ToString().TrimEnd();
         }

@@ -18,6 +18,7 @@ namespace GameHost
         {
             ["Main Menu"] = MainMenuScene.Build,
             [MapScene.Name] = MapScene.Build,
+            [SpawnTestScene.Name] = SpawnTestScene.Build,
         };
 
         static bool _hooked;
@@ -28,6 +29,7 @@ namespace GameHost
             Unity.Entities.World.DisposeAllWorlds();
             ProjectAssets.Reset();
             Prefabs.Register();
+            _ = Unity.Entities.World.DefaultGameObjectInjectionWorld; // made at start with the game's systems (loaded by now), as Unity makes it
             ES3Settings.defaultSettings.path = "SaveFile.es3";
             if (!_hooked)
             {

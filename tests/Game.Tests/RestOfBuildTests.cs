@@ -24,38 +24,20 @@ namespace Game.Tests
         static BaseItemData Rod => ProjectAssets.Get<ItemDataVariable>("currentRod").Value;
 
         [Fact]
-        public void T1_DotsSpawnerFillsAGrid_AndTheSpawnTestBuildsItsGrid()
+        public void T1_SpawnTestSceneFillsTheEntityGridOnce_AndBuildsItsObjectGrid()
         {
-            Start();
-            GameObject fish = Engine.NewPrefab("FishEntity", typeof(FishAuthoring));
-            GameObject spawner = Engine.NewPrefab("Spawner");
-            var authoring = spawner.AddComponent<FishSpawnerAuthoring>();
-            authoring.fishPrefabGO = fish;
-            authoring.spawnCount = 10;
-            spawner.transform.position = new Vector3(5f, 0f, 5f);
-            World world = World.DefaultGameObjectInjectionWorld;
-            Do("wait 0.1");
-            world.BakeSubScene(spawner);
-            Do("wait 0.1");
+            Start(SpawnTestScene.Name);
+            Do("wait 1");
+            Assert.Contains("[fish]: 64 objects, 100 entities", Show());
 
-            EntityManager em = world.EntityManager;
-            using NativeArray<Entity> spawned = em.CreateEntityQuery(typeof(FishTag), typeof(LocalTransform)).ToEntityArray(Allocator.Temp);
+            EntityManager em = World.DefaultGameObjectInjectionWorld.EntityManager;
+            using NativeArray<Entity> spawned = em.CreateEntityQuery(typeof(FishTag)).ToEntityArray(Allocator.Temp);
             var cells = Enumerable.Range(0, spawned.Length).Select(i => (Vector3)em.GetComponentData<LocalTransform>(spawned[i]).Position).ToList();
-            Assert.Equal(10, cells.Count);
-            Assert.Equal(10, cells.Distinct().Count());
-            Assert.All(cells, p => Assert.True(p.x >= 5f && p.x <= 7f && p.y <= 2f && p.z >= 5f && p.z <= 7f));
-            Assert.Contains(new Vector3(5f, 0f, 5f), cells);
-            Assert.Contains(new Vector3(6f, 0f, 5f), cells);
-
-            var test = new GameObject("SpawnTest").AddComponent<FishSpawnTest>();
-            test.fishPrefab = Engine.NewPrefab("Fishy");
-            test.fishCount = 10;
-            test.area = new Vector3(0f, 1f, 0f);
-            Do("wait 0.1");
-            var copies = Object.FindObjectsByType<Transform>(FindObjectsSortMode.None).Where(t => t.name == "Fishy(Clone)").Select(t => t.position).ToList();
-            Assert.Equal(10, copies.Distinct().Count());
-            Assert.Contains(new Vector3(1f, 1f, 0f), copies);
-            Assert.DoesNotContain(new Vector3(1f, 1f, 1f), copies);
+            Assert.Equal(100, cells.Distinct().Count());
+            Assert.All(cells, p => Assert.True(p.x >= 0f && p.x <= 4f && p.y >= 0f && p.y <= 4f && p.z >= 0f && p.z <= 4f));
+            var copies = Object.FindObjectsByType<FishAuthoring>(FindObjectsSortMode.None).Select(f => f.transform.position).ToList();
+            Assert.Equal(64, copies.Distinct().Count());
+            Assert.Contains(new Vector3(13f, 3f, 3f), copies);
         }
 
         [Fact]
