@@ -193,6 +193,10 @@ namespace GameHost
                     case UnityEngine.Rendering.HighDefinition.WaterSurface w: sb.AppendLine($"{path} [water]: colour {N(w.scatteringColor.r)} {N(w.scatteringColor.g)} {N(w.scatteringColor.b)}"); break;
                     case UnityEngine.Rendering.HighDefinition.WaterDecal d: sb.AppendLine($"{path} [ripple]: {N(d.amplitude)}"); break;
                     case UnityEngine.VFX.VisualEffect e when e.HasAnySystemAwake(): sb.AppendLine($"{path} [effect playing]"); break;
+                    case ProgressBar p: sb.AppendLine($"{path} [progress]: {N(p.currentValue)}"); break;
+                    // A sonar mark is on the fish finder's screen until it scrolls past its left edge.
+                    case SonarViewObject s when s.Enabled && ((RectTransform)t).anchoredPosition.x >= s.DestroyXPos:
+                        sb.AppendLine($"{path} [sonar mark]: x {N(((RectTransform)t).anchoredPosition.x)}, depth {N(s.Depth)}"); break;
                 }
             foreach (Transform child in t) ShowTree(child, sb);
         }

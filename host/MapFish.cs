@@ -10,7 +10,7 @@ namespace GameHost
 {
     /// <summary>
     /// The map scene's part for the fish (issue 5): the fish system with one zone in the water in front
-    /// of the shore, the fish finder over it, the catch panel with its keep and release hold bars; and
+    /// of the shore, the boat's sonar, the catch panel with its keep and release hold bars; and
     /// the main menu inventory's fish book and keep net.
     /// </summary>
     public static class MapFish
@@ -41,9 +41,7 @@ namespace GameHost
             zone.terrainMask = system.terrainMask;
             Set(zone, "fishControllers", new List<FishController>());
 
-            Transform hud = map.Find("HUD");
-            CatchPanel(hud);
-            Sonar(map, hud);
+            CatchPanel(map.Find("HUD"));
         }
 
         /// <summary>The catch announcement: name, weight, record titles, and the buy panel with its two hold bars.</summary>
@@ -76,23 +74,26 @@ namespace GameHost
             var hold = Ui.Add<HoldAction>(go);
             var bar = Ui.Add<UI_FishCollectBar>(go);
             hold.holdDuration = bar.HoldDuration;
+            Ui.On(hold.OnValueChanged, progress.SetValue);
             bar.HoldButton = Get<BoolVariable>(button);
             bar.OnComplete = Get<ScriptableEventNoParam>(onComplete);
             Ui.Text("Label", go.transform, label);
         }
 
-        /// <summary>A fish finder on a buoy over the zone; its screen scrolls ground and fish marks.</summary>
-        static void Sonar(Transform map, Transform hud)
+        /// <summary>The sonar the boat brings (its sonarPrefab): the fish finder with its screen, which scrolls ground and fish marks and reads the depth.</summary>
+        public static GameObject SonarPrefab()
         {
-            GameObject screen = Ui.Node("Sonar", hud);
-            var finder = Ui.Add<FishFinderController>(Ui.Place("FishFinder", map, new Vector3(0f, 0f, 10f)));
-            Set(finder, "_fishView", SonarMark("FishMark", screen.transform));
-            Set(finder, "_ground", SonarMark("GroundMark", screen.transform));
-            var depth = Ui.Add<BindTextMeshPro>(Ui.Text("Depth", screen.transform).gameObject);
+            GameObject sonar = Engine.NewPrefab("Sonar");
+            var finder = Ui.Add<FishFinderController>(sonar);
+            Transform screen = Ui.Node("Screen", sonar.transform).transform;
+            Set(finder, "_fishView", SonarMark("FishMark", screen));
+            Set(finder, "_ground", SonarMark("GroundMark", screen));
+            var depth = Ui.Add<BindTextMeshPro>(Ui.Text("Depth", screen).gameObject);
             depth.floatVariable = finder.CurrentSonarDepth;
             depth.prefix = "Depth: ";
             depth.suffix = " m";
             depth.format = "0.0";
+            return sonar;
         }
 
         static SonarViewObject SonarMark(string name, Transform parent)

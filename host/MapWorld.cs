@@ -135,7 +135,7 @@ namespace GameHost
             controller.FishingTarget = Ui.Place("FishingSeat", boat.transform, new Vector3(0f, 0.3f, -1.4f)).transform;
             controller.boatEmmisionLight = new Material(Shader.Find("HDRP/Lit")) { name = "Boat Lights" };
             ProjectAssets.Set(controller, "lightsRoot", Ui.Place("Lights", boat.transform, new Vector3(0f, 1f, 1.8f), false));
-            ProjectAssets.Set(controller, "sonarPrefab", Engine.NewPrefab("Sonar"));
+            ProjectAssets.Set(controller, "sonarPrefab", MapFish.SonarPrefab());
             ProjectAssets.Set(controller, "sonarParent", boat.transform);
             ProjectAssets.Set(controller, "boatColliderTransform", boat.transform);
             // The static copy of the hull that the lure touches; a trigger here, so it does not push the hull it copies.

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using UnityEngine.Events;
 
 /// <summary>
 /// A hold-to-confirm action: each frame Hold() is called the value rises by the frame time over
@@ -12,7 +13,20 @@ public class HoldAction : MonoBehaviour
 
     public event Action OnComplete;
 
-    public float CurrentValue { get; private set; }
+    /// <summary>Hands each new value on, as the fill of the progress bar on the same object.</summary>
+    public UnityEvent<float> OnValueChanged = new UnityEvent<float>();
+
+    private float _value;
+
+    public float CurrentValue
+    {
+        get => _value;
+        private set
+        {
+            _value = value;
+            OnValueChanged.Invoke(value);
+        }
+    }
 
     private bool _isHeld;
 

@@ -77,7 +77,7 @@ public class PlayerFishCatchController : MonoBehaviour
         _FishOnHook.FishDestroy();
         // Pays 10 per unit of mass rounded to two decimals, for example a mass of 1.234 gives
         // 12.34.
-        Money.Value += (float)Math.Round(10 * _FishOnHook.Mass, 2);
+        PlayerProfile.Money += (float)Math.Round(10 * _FishOnHook.Mass, 2);
         _FishOnHook = null;
         PlayerState.Value = _IsInVehicle ? State.vehicleFishing : State.idle;
     }

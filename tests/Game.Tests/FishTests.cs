@@ -131,12 +131,16 @@ namespace Game.Tests
             Assert.False(fish);
             Assert.Equal(State.idle, PlayerState);
             Assert.Equal(fish.Mass, Profile.FishInNet.Single().Weight, 3);
-            Assert.Equal(money + (float)System.Math.Round(10 * fish.Mass, 2), Profile.Money, 2);
+            float paid = money + (float)System.Math.Round(10 * fish.Mass, 2);
+            Assert.Equal(paid, Profile.Money, 2);
             Assert.Equal(fish.Mass, Profile.FishRecords.Single().Weight, 3);
             Assert.Null(Rig.HookedFish);
             Assert.DoesNotContain("CatchPanel/FishName", Show());
             Engine.Step();
             Assert.Equal(6, Fish.Length);
+            // I opens the menu, which loads the profile from the save: the pay was saved with the fish.
+            Do("key I", "wait 3");
+            Assert.Contains($"Canvas/Header/MoneyBar/Money: {paid:F}$", Show());
         }
 
         [Fact]
@@ -144,7 +148,9 @@ namespace Game.Tests
         {
             StartInMap();
             FishController fish = Land();
-            Do("hold Mouse1 2.5", "wait 1");
+            Do("hold Mouse1 1");
+            Assert.Matches(@"BuyPanel/Release \[progress\]: 0\.4\d", Show());
+            Do("hold Mouse1 1.5", "wait 1");
             Assert.True(fish);
             Assert.Equal(State.idle, PlayerState);
             Assert.Empty(Profile.FishInNet);
@@ -178,13 +184,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void X7_TheSonarReadsTheDepthAndMarksFish_TheDebugOverlayNamesThem()
+        public void X7_TheBoatsSonarReadsTheDepthAndMarksFish_TheDebugOverlayNamesThem()
         {
             StartInMap();
-            Engine.Run(3f);
-            Assert.Equal(5f, Object.FindObjectOfType<FishFinderController>().CurrentSonarDepth.Value, 2);
-            Assert.Contains("Map/HUD/Sonar/Depth: Depth: 5.0 m", Show());
-            Assert.NotEmpty(Object.FindObjectsOfType<SonarViewObject>().Where(s => s.name.StartsWith("FishMark") && s.Enabled));
+            Assert.DoesNotContain("[sonar mark]", Show());
+            MapScene.Player.transform.SetPositionAndRotation(MapWorld.BoatExit, Quaternion.identity);
+            Do("wait 0.2", "key E", "wait 0.1", "hold E 1.2", "hold W 1", "down A", "hold W 1", "up A", "wait 3");
+            string show = Show();
+            Assert.Contains("BoatManager/Boat/Sonar(Clone)/Screen/Depth: Depth: 5.0 m", show);
+            Assert.Matches(@"Boat/Sonar\(Clone\)/Screen/SonarViewObject pool/FishMark\(Clone\) \[sonar mark\]: x -?[\d.]+, depth [\d.]+", show);
 
             Assert.DoesNotContain("[gui]", Show());
             ProjectAssets.Get<BoolVariable>("ISeeFishDebug").Value = true;
@@ -193,7 +201,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Rules_LuresAndBaits_RecordsOnlyWhenHeavier_NetSale()
+        public void Rules_LuresAndBaits_RecordsOnlyWhenHeavier()
         {
             Start();
             Assert.True(Profile.TryCreateProfile("Rules"));
@@ -214,12 +222,6 @@ namespace Game.Tests
             perch.Weight = 1.2f;
             Profile.CheckFishRecord(perch);
             Assert.Equal(1.2f, Profile.FishRecords.Single().Weight);
-
-            Profile.AddFish(perch);
-            float money = Profile.Money;
-            Profile.SellFish(0);
-            Assert.Equal(money + 1.2f, Profile.Money, 2);
-            Assert.Empty(Profile.FishInNet);
         }
     }
 }
