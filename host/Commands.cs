@@ -170,7 +170,8 @@ namespace GameHost
 
         static void ShowTree(Transform t, StringBuilder sb)
         {
-            if (!t.gameObject.activeInHierarchy) return;
+            // Nothing under a CanvasGroup at alpha 0 is on screen.
+            if (!t.gameObject.activeInHierarchy || t.GetComponent<CanvasGroup>() is CanvasGroup g && g.enabled && g.alpha == 0f) return;
             string path = PathOf(t);
             foreach (Component c in t.GetComponents<Component>())
                 switch (c)

@@ -88,7 +88,11 @@ namespace GameHost
             steps.rightFoot = Ui.Place("RightFoot", t, new Vector3(0.1f, 0.05f, 0f)).transform;
             steps.terrainLayerClips = new[] { Sound("Footstep Grass"), Sound("Footstep Sand") };
             steps.meshSurfaces = new List<FootstepSound.MeshSurface> { new FootstepSound.MeshSurface { tag = "Water", clip = Sound("Footstep Water") } };
+            // A terrain is laid out from its corner: the shore's object moves there, its collider stays in place.
             var shore = map.Find("Shore");
+            Vector3 half = new Vector3(30f, 0f, 25f);
+            shore.position -= half;
+            shore.GetComponent<BoxCollider>().center = half;
             var data = new TerrainData { size = new Vector3(60f, 2.4f, 50f), alphamapResolution = 4 };
             var splat = new float[4, 4, 2];
             for (int z = 0; z < 4; z++)
@@ -125,7 +129,10 @@ namespace GameHost
             var hull = boat.AddComponent<BoxCollider>();
             hull.center = new Vector3(0f, 0.6f, 0f);
             hull.size = new Vector3(2f, 1.6f, 4f);
-            boat.AddComponent<AdvancedShipController>().vehicleRigidbody = body;
+            var ship = boat.AddComponent<AdvancedShipController>();
+            ship.vehicleRigidbody = body;
+            // Keyboard drive is off until the player boards.
+            ship.input.autoSetInput = false;
             var controller = Ui.Add<BoatController>(boat);
             controller.SteeringWheel = Ui.Place("SteeringWheel", boat.transform, new Vector3(0f, 1f, 0.6f)).transform;
             controller.SteeringWheelLeftHand = Ui.Place("LeftHand", controller.SteeringWheel, new Vector3(-0.2f, 0f, 0f)).AddComponent<IKTarget>();
@@ -157,6 +164,8 @@ namespace GameHost
             ProjectAssets.Set(manager, "_Boat", boat.transform);
             ProjectAssets.Set(manager, "_AdvancedShip", controller);
             ProjectAssets.Set(manager, "collisionDetectLayer", (LayerMask)LayerMask.GetMask("Default", "BoatStatic"));
+            // Boarding turns the keys on, leaving stops the boat and turns them off.
+            Ui.Add<EventListenerBool>(root).AddResponse(ProjectAssets.Get<ScriptableEventBool>("OnVehicleEnter"), Ui.Call<bool>(manager.ResetBoat));
 
             GameObject post = Ui.Place("BoatSpawnPoint", map, BoatSpawnPoint);
             post.layer = Layer("Interaction");
@@ -298,6 +307,10 @@ namespace GameHost
             ProjectAssets.Set(hudView, "yourGearIsDamaged", Notice("GearDamaged", "Your gear is damaged."));
             var ground = Ui.Add<SliderManager>("GroundSetting", hud);
             ground.mainSlider = Ui.Add<Slider>("Slider", ground.transform);
+            // The float's depth in metres, down to the lake bed; dragging it sets the depth.
+            ground.mainSlider.minValue = 0.1f;
+            ground.mainSlider.maxValue = 5f;
+            Ui.On(ground.onValueChanged, v => hudView.groundSetting.Value = v);
             ProjectAssets.Set(hudView, "groundSettingSlider", ground);
 
             Ui.Filled<UI_PlayerStaminaIndicator>("Stamina", hud).gameObject.AddComponent<CanvasGroup>();

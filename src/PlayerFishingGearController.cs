@@ -284,6 +284,7 @@ public class PlayerFishingGearController : MonoBehaviour
         
         var distance = Vector3.Distance(equipedFishingSet.AttachedRod.RodTipBone.position,equipedFishingSet.AttachedLure.transform.position);
         AttachmentDistance.Value = distance;
+        AttachmentPosition.Value = equipedFishingSet.AttachedLure.transform.position;
 
         var methodType = equipedFishingSet.FishingSetData.SetType;
         var lure = equipedFishingSet.AttachedLure;

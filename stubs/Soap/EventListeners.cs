@@ -243,6 +243,13 @@ namespace Obvious.Soap
     }
 
     /// <summary>
+    /// Calls a UnityEvent&lt;bool&gt; when a ScriptableEventBool is raised (responses via AddResponse).
+    /// </summary>
+    public class EventListenerBool : EventListenerGeneric<bool>
+    {
+    }
+
+    /// <summary>
     /// Calls a UnityEvent&lt;int&gt; when a ScriptableEventInt is raised (responses via AddResponse).
     /// </summary>
     public class EventListenerInt : EventListenerGeneric<int>

@@ -99,19 +99,34 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void W2_TheEmptyBoatStaysWhileThePlayerWalks()
+        {
+            StartInMap();
+            PlaceAt(MapWorld.BoatExit, 0f);
+            Do("key E", "wait 0.1", "hold S 0.3");
+            var boat = Object.FindObjectOfType<BoatController>().transform;
+            Assert.Equal(MapWorld.BoatParking, boat.position);
+            Do("hold W 0.3", "hold E 1.2", "hold E 1.2", "hold S 1", "hold W 1", "hold E 1.2");
+            Assert.Equal(State.vehicle, PlayerState);
+            Assert.Equal(MapWorld.BoatParking.z, boat.position.z, 2);
+        }
+
+        [Fact]
         public void W2_AnOccupiedParkingSpotRefusesTheBoat()
         {
             StartInMap();
             PlaceAt(MapWorld.BoatExit, 0f);
             Do("key E", "wait 0.1");
             var boat = Object.FindObjectOfType<BoatController>().transform;
-            boat.position += Vector3.right;
+            // Still on the spot, but out of the player's sight, so E calls the boat again.
+            boat.position += Vector3.right * 1.5f;
             Do("wait 0.1");
-            PlaceAt(MapWorld.BoatExit + Vector3.left * 3f, 0f);
-            Player.position = MapWorld.BoatExit;
+            Assert.DoesNotContain("The parking spot is occupied.", Show());
             Do("key E", "wait 0.1");
-            Assert.Equal(MapWorld.BoatParking + Vector3.right, boat.position);
+            Assert.Equal(MapWorld.BoatParking + Vector3.right * 1.5f, boat.position);
             Assert.Contains("The parking spot is occupied.", Show());
+            Do("wait 5");
+            Assert.DoesNotContain("The parking spot is occupied.", Show());
         }
 
         [Fact]
@@ -202,6 +217,9 @@ namespace Game.Tests
 
             var steps = MapScene.Player.GetComponent<AudioSource>();
             Do("down Space", "wait 0.2", "up Space", "wait 1.5");
+            Assert.Equal("Footstep Sand", steps.LastOneShot.name);
+            PlaceAt(new Vector3(0f, 0.2f, -20f), 0f);
+            Do("down Space", "wait 0.2", "up Space", "wait 1.5");
             Assert.Equal("Footstep Grass", steps.LastOneShot.name);
         }
 
@@ -222,6 +240,18 @@ namespace Game.Tests
             Assert.True(hud.Contains("Hold E - Leave boat"), PlayerState + hud);
             Assert.Contains("F - Lights", hud);
             Assert.DoesNotContain("1 - Fishing set 1", hud);
+        }
+
+        [Fact]
+        public void W7_TheLureMarkerFollowsTheLure_TheGroundSliderSetsTheFloatsDepth()
+        {
+            StartWithSetInMap(floatSet: true);
+            Do("key Alpha1", "slide Map/HUD/GroundSetting 2", "hold Mouse0 1", "wait 4");
+            FishingSetController set = Player.GetComponent<PlayerFishingGearController>().EquipedFishingSet;
+            Vector3 lure = set.AttachedLure.transform.position;
+            Assert.Equal(2f, set.attachedBobber.transform.position.y - lure.y, 1);
+            Vector3 marker = Commands.Find("Map/HUD/LureMarker").transform.position - Camera.main.WorldToScreenPoint(lure);
+            Assert.True(Vector3.Distance(Vector3.up * 35f, marker) < 1f, $"marker off by {marker}");
         }
 
         [Fact]
