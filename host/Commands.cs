@@ -86,12 +86,21 @@ namespace GameHost
 
         public static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 
+        /// <summary>The object the last hover put the pointer over; it gets OnPointerExit when a hover or click moves the pointer off it.</summary>
+        static GameObject _hovered;
+
         static string Pointer<T>(string path, Action<T> act)
         {
             GameObject go = Find(path);
             if (go == null) return $"no active object at '{path}'";
             for (Transform t = go.transform; t != null; t = t.parent)
                 if (t.GetComponent<CanvasGroup>() is CanvasGroup g && !g.blocksRaycasts) return $"'{path}' does not take the pointer now";
+            if (_hovered != null && !go.transform.IsChildOf(_hovered.transform))
+            {
+                foreach (IPointerExitHandler h in _hovered.GetComponents<IPointerExitHandler>()) Safely(() => h.OnPointerExit(new PointerEventData(null)));
+                _hovered = null;
+            }
+            if (typeof(T) == typeof(IPointerEnterHandler)) _hovered = go;
             foreach (T h in go.GetComponents<T>()) Safely(() => act(h));
             Engine.Step();
             return "";
@@ -193,6 +202,7 @@ namespace GameHost
                     case UnityEngine.Rendering.HighDefinition.WaterSurface w: sb.AppendLine($"{path} [water]: colour {N(w.scatteringColor.r)} {N(w.scatteringColor.g)} {N(w.scatteringColor.b)}"); break;
                     case UnityEngine.Rendering.HighDefinition.WaterDecal d: sb.AppendLine($"{path} [ripple]: {N(d.amplitude)}"); break;
                     case UnityEngine.VFX.VisualEffect e when e.HasAnySystemAwake(): sb.AppendLine($"{path} [effect playing]"); break;
+                    case Coffee.UIEffects.UIEffect e when e.toneFilter == Coffee.UIEffects.ToneFilter.Grayscale: sb.AppendLine($"{path} [greyed]"); break;
                 }
             foreach (Transform child in t) ShowTree(child, sb);
         }

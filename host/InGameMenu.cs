@@ -7,7 +7,8 @@ namespace GameHost
     /// <summary>
     /// The map's in-game menu as the scene's listeners join it: Esc (OnMainMenuButtonPressed) and I
     /// (OnInventoryButtonPressed, with the Inventory open reason) set IsInGameMainMenuEnabled, which loads
-    /// "Main Menu" over the map and blocks play input; the flag going false (Continue) unloads it again.
+    /// "Main Menu" over the map through the game's own scene manager and blocks play input; the flag going
+    /// false (Continue) unloads it again.
     /// </summary>
     public class InGameMenu : MonoBehaviour
     {
@@ -30,8 +31,8 @@ namespace GameHost
         void MenuChanged(bool open)
         {
             IsInventoryEnabled.Value = open;
-            if (open) SceneManager.LoadScene("Main Menu", LoadSceneMode.Additive);
-            else SceneManager.UnloadSceneAsync("Main Menu");
+            if (open) UFS3.Management.SceneManager.LoadAsync("Main Menu", LoadSceneMode.Additive);
+            else UFS3.Management.SceneManager.UnloadScene("Main Menu");
         }
     }
 }

@@ -123,10 +123,16 @@ namespace GameHost
             Set(details, "_PurchaseButtonBackground", Ui.Add<Image>(Ui.Button("Buy", details.transform, "Buy", details.AddItem).gameObject));
             Set(details, "_ItemButtonParameters", looks);
 
-            var poor = Ui.Add<ModalWindowManager>("NotEnoughMoney", notices, false);
-            Ui.Text("Text", poor.transform, "Not enough money.");
-            Ui.Button("Close", poor.transform, "OK", poor.CloseWindow);
-            Ui.Add<EventListenerNoParam>("ShopListener", notices).AddResponse(Get<ScriptableEventNoParam>("OnNotRequiredMoneyHave"), Ui.Call(poor.OpenWindow));
+            Notice(notices, "NotEnoughMoney", "Not enough money.", "OnNotRequiredMoneyHave");
+        }
+
+        /// <summary>A notice window that the named event opens, with its listener beside it.</summary>
+        static void Notice(Transform notices, string name, string text, string raisedBy)
+        {
+            var window = Ui.Add<ModalWindowManager>(name, notices, false);
+            Ui.Text("Text", window.transform, text);
+            Ui.Button("Close", window.transform, "OK", window.CloseWindow);
+            Ui.Add<EventListenerNoParam>(name + "Listener", notices).AddResponse(Get<ScriptableEventNoParam>(raisedBy), Ui.Call(window.OpenWindow));
         }
 
         /// <summary>One shop entry: click selects it, Buy buys it.</summary>
@@ -177,6 +183,7 @@ namespace GameHost
             for (int i = 0; i < 2; i++)
                 UnityEventTools.AddIntPersistentListener(Ui.Button("Set" + (i + 1), selector.transform, "Set " + (i + 1)).onClick, selector.SelectSet, i);
 
+            Notice(c.Find("Notices"), "SetInHand", "The set in hand can't be changed: put it away first.", "onPlayerEquipedNotifyCanAssignItem");
             var sell = Ui.Add<EventListenerItemData>("InventoryListener", c);
             sell.AddResponse(Get<ScriptableEventItemData>("OnSellItemFromInventory"), Ui.Call<BaseItemData>(Profile.SellItemFromInventory));
 
@@ -242,22 +249,33 @@ namespace GameHost
             return bar;
         }
 
-        /// <summary>The chapter list (the map's Play loads it through the loading screen) and Continue on the home panel.</summary>
+        /// <summary>
+        /// The chapter list (the map's Play loads it through the loading screen; the second chapter is locked and has no
+        /// map) and Continue on the home panel. Each entry's identifier takes its chapter's default state, as the
+        /// chapter manager gives it.
+        /// </summary>
         static void Chapters(PanelManager panels, Transform home, Transform c)
         {
             Ui.Add<LSS_Manager>("LoadingScreen", c);
             var loader = Get<SO_SceneLoader>("SceneLoader " + MapScene.Name);
             loader.SceneName = MapScene.Name;
-            var chapter = new ChapterManager.ChapterItem { chapterID = MapScene.ChapterID, title = MapScene.Name };
-            Ui.On(chapter.onPlay, loader.LoadScene);
             var chapters = Ui.Add<ChapterManager>("Chapters", Panel(panels, "Play"));
-            chapters.chapters.Add(chapter);
-            GameObject item = Ui.Node(MapScene.Name, chapters.transform);
-            var identifier = Ui.Add<UI_ChapterIdentifier>(item);
-            Set(identifier, "chapterIdentifier", Ui.Add<ChapterIdentifier>(item));
-            Set(identifier, "uiEffect", Ui.Add<UIEffect>(item));
-            Ui.Text("Title", item.transform, chapter.title);
-            Ui.Button("Play", item.transform, "Play", () => { chapters.currentChapterIndex = 0; chapter.onPlay.Invoke(); });
+            chapters.chapters.Add(new ChapterManager.ChapterItem { chapterID = MapScene.ChapterID, title = MapScene.Name });
+            chapters.chapters.Add(new ChapterManager.ChapterItem { chapterID = "river", title = "River", defaultState = ChapterManager.ChapterState.Locked });
+            Ui.On(chapters.chapters[0].onPlay, loader.LoadScene);
+            for (int i = 0; i < chapters.chapters.Count; i++)
+            {
+                int index = i;
+                ChapterManager.ChapterItem chapter = chapters.chapters[i];
+                GameObject item = Ui.Node(chapter.title, chapters.transform);
+                var identifier = Ui.Add<UI_ChapterIdentifier>(item);
+                var state = Ui.Add<ChapterIdentifier>(item);
+                state.isLocked = chapter.defaultState == ChapterManager.ChapterState.Locked;
+                Set(identifier, "chapterIdentifier", state);
+                Set(identifier, "uiEffect", Ui.Add<UIEffect>(item));
+                Ui.Text("Title", item.transform, chapter.title);
+                Ui.Button("Play", item.transform, "Play", () => { chapters.currentChapterIndex = index; chapter.onPlay.Invoke(); }).Interactable(!state.isLocked);
+            }
 
             var resume = Ui.Add<BoxButtonManager>("Continue", home);
             Ui.On(resume.onClick, Ui.Add<UI_ContinueGame>(resume.gameObject).OnButtonClick);

@@ -68,10 +68,10 @@ namespace GameHost
             Ui.Button("NewProfile", home.transform, "New Profile", newWindow.OpenWindow);
             Ui.Button("AddProfile", slots, "+ New Profile", newWindow.OpenWindow);
 
-            // The list of profiles lives on the always-on menu object; its slots go into the load-game panel.
+            // The list of profiles lives on the load-game panel, so it is built each time the panel opens.
             GameObject fade = Ui.Node("Fade", c, false);
             Ui.Add<CanvasGroup>(fade).alpha = 0f;
-            var loadGame = Ui.Add<UI_LoadGame>("LoadGameList", c);
+            var loadGame = Ui.Add<UI_LoadGame>(loadPanel);
             UI_LoadSlotButton slot = SlotTemplate(templates, loadGame);
             ProjectAssets.Set(loadGame, "_SlotTemplate", slot);
             ProjectAssets.Set(loadGame, "_SlotTemplateParent", slots);

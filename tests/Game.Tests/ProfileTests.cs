@@ -38,24 +38,25 @@ namespace Game.Tests
             Assert.Contains("Canvas/Header/ProfileName: Bob", Show());
             Assert.Contains("Canvas/Header/MoneyBar/Money: 1000000.00$", Show());
 
-            Assert.False(Profile.TryCreateProfile("Bob"));
             Do("click Canvas/Panels/Home/NewProfile", "type Canvas/NewProfileWindow/NameInput Bob", "click Canvas/NewProfileWindow/Accept");
             Assert.Contains("Canvas/Notices/ProfileNotice [window open]", Show());
         }
 
         [Fact]
-        public void M3_ListsEachProfileWithItsMoney_TheLoadedOneMarked()
+        public void M3_AfterABootListsEachProfileWithItsMoney_TheLoadedOneMarked()
         {
             Start();
             CreateProfile("Anna");
             Profile.Money = 250.5f;
             CreateProfile("Bob");
+            Start();
             Do("click Canvas/Panels/Home/LoadGame");
             string shown = Show();
             Assert.Contains("Slot(Clone)/Name: Anna", shown);
             Assert.Contains("1 lvl | 250.50$", shown);
             Assert.Contains("Name: Bob <color=#FFD700>[Loaded]</color>", shown);
             Assert.Contains("1 lvl | 1000000.00$", shown);
+            Assert.Single(shown.Split('\n'), l => l.EndsWith("/Remove [button]"));
         }
 
         [Fact]

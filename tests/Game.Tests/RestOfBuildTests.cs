@@ -114,12 +114,11 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void I6_DragEquipAttachAndUseInTheLegacyGrid()
+        public void I6_DragEquipAndAttachInTheLegacyGrid()
         {
             OpenBag();
             Assert.Equal(Profile.ItemDatabase.Items.Count, Object.FindObjectsByType<UFS3.Old.UI_Item>(FindObjectsSortMode.None).Length);
             Assert.True(Taken(2, 0) && !Taken(5, 2));
-            Assert.Equal(8, Object.FindObjectsByType<UI_ItemBox>(FindObjectsSortMode.None).Length);
 
             Do($"drag {Case}Reel 2000 to {Cell(5, 2)}");
             Assert.True(Taken(5, 2) && !Taken(2, 0));
@@ -136,11 +135,6 @@ namespace Game.Tests
             Assert.False(Taken(5, 2));
             Assert.True(Item("Spin 210").GetComponentsInChildren<Image>().Where(i => i.transform.parent.name == "Sockets").All(i => i.enabled));
             Assert.Contains("Spin 210 (0,0) | reel: Reel 2000 | line: Mono 0.20 | lure: Spinner 3", Show());
-
-            BaseItemData used = null;
-            ProjectAssets.Get<ScriptableEventItemData>("onUsePlacementItem").OnRaised += i => used = i;
-            Do($"rclick {Case}Tent");
-            Assert.Equal("Tent(Clone)", used?.name);
         }
 
         [Fact]

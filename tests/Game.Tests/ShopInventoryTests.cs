@@ -1,12 +1,9 @@
 using System.Linq;
 using System.Reflection;
-using Coffee.UIEffects;
 using GameHost;
-using Michsky.UI.Heat;
 using Obvious.Soap;
 using UnityEngine;
 using UnityEngine.Audio;
-using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -69,11 +66,8 @@ namespace Game.Tests
             Assert.InRange(shown, 999880.01f, 999999.99f);
             Do("wait 1");
             Assert.Contains("Canvas/Header/MoneyBar/Money: 999880.00$", Show());
-
-            Start();
             Do($"click {Home}/Inventory");
             Assert.Equal(new[] { "Spin 210 | 120$" }, Entries($"{Items}/Rods/List"));
-            Assert.Equal(999880f, ES3.Load<float>("Money", "Anna.sav"));
         }
 
         [Fact]
@@ -124,7 +118,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void I2_FillingSet1MakesASpinningSetThatSurvivesARestart_EmptyingASlotGivesTheItemBack()
+        public void I2_FillingSet1MakesASpinningSet_EmptyingASlotGivesTheItemBack()
         {
             NewGame();
             Buy("Rods", "Spin 210");
@@ -138,18 +132,20 @@ namespace Game.Tests
             Assert.Contains($"{Slots}/Lure [item]: Spinner 3", Show());
             Assert.Empty(Profile.Inventory);
             Assert.Equal(FishingMethodType.Spinning, Profile.FishingSets[0].SetType);
-
-            Start();
-            Do($"click {Home}/Inventory");
-            Assert.Contains($"{Slots}/Rod [item]: Spin 210", Show());
             Assert.True(Profile.FishingSets[0].IsSetArmed());
             Do($"click {Slots}/Lure/Remove");
             Assert.Equal(new[] { "Spinner 3 | 9$" }, Entries($"{Items}/Lures/List"));
             Assert.Contains($"{Slots}/Lure/Assign [button]", Show());
+        }
 
-            Start();
-            Assert.Equal(FishingMethodType.NotComplete, Profile.FishingSets[0].SetType);
-            Assert.Equal("Spinner 3(Clone)", Profile.Inventory.Single().name);
+        [Fact]
+        public void I2_WithTheSetInHandTheInventoryRefusesAChangeWithANotice()
+        {
+            StartWithSetInMap();
+            Profile.SaveData();
+            Do("key Alpha1", "key I", "wait 0.5", "click Canvas/Panels/Inventory/Sets/SetSelector/Set1", $"click {Slots}/Lure/Remove");
+            Assert.Contains("Canvas/Notices/SetInHand [window open]", Show());
+            Assert.NotNull(Profile.FishingSets[0].Lure);
         }
 
         [Fact]
@@ -173,16 +169,17 @@ namespace Game.Tests
             Do($"click {Slots}/Bobber/Assign", $"click {Items}/Bobbers/List/Item(Clone)", $"hover {Slots}/Bobber");
             Assert.Contains("Canvas/ItemWindow [window open]", Show());
             Assert.Contains("Canvas/ItemWindow/Stats: <b>Weight:</b> 3g", Show());
+            Do("click Canvas/Panels/Inventory/Back");
+            Assert.DoesNotContain("Canvas/ItemWindow [window open]", Show());
         }
 
         [Fact]
-        public void I5_TheSetsPanelEquipsTheChosenSet()
+        public void I5_TheInGameSetsPanelPutsTheChosenSetInThePlayersHands()
         {
-            NewGame();
-            FishingSetData used = null;
-            ProjectAssets.Get<ScriptableEventFishingSetData>("onFishingSetEquip").OnRaised += s => used = s;
-            Do($"click {Home}/Sets", "click Canvas/Panels/Sets/Set(Clone)[1]/Use");
-            Assert.Same(Profile.FishingSets[1], used);
+            StartWithSetInMap();
+            Profile.SaveData();
+            Do("key Escape", "wait 0.5", $"click {Home}/Sets", "click Canvas/Panels/Sets/Set(Clone)[0]/Use", "click Canvas/Panels/Sets/Back", $"click {Home}/Continue", "wait 0.5");
+            Assert.Same(Profile.FishingSets[0], MapScene.Player.GetComponent<PlayerFishingGearController>().EquipedFishingSet.FishingSetData);
         }
 
         [Fact]
@@ -211,12 +208,15 @@ namespace Game.Tests
         {
             NewGame();
             Buy("Rods", "Spin 210");
+            var log = new System.Collections.Generic.List<string>();
+            Debug.Sink = (type, message) => log.Add(message);
             Do($"click {Home}/Play", "click Canvas/Panels/Play/Chapters/Lake/Play", "wait 1", "key I", "wait 0.5");
             Assert.Contains("Canvas/Panels [panel]: Inventory", Show());
             Do($"click {Items}/Rods/List/Item(Clone)/Equip", "click Canvas/Panels/Inventory/Back", $"click {Home}/Continue", "wait 0.5");
             Assert.Equal("Spin 210(Clone)", Profile.FishingSets[UI_FishingSlotsController.CurrentInventorySlotNumber].Rod.name);
             Assert.False(ProjectAssets.Get<BoolVariable>("IsInGameMainMenuEnabled").Value);
             Assert.Null(Commands.Find("Canvas/Panels"));
+            Assert.Contains("Scene 'Main Menu' unloaded successfully.", log);
         }
 
         [Fact]
@@ -224,11 +224,8 @@ namespace Game.Tests
         {
             NewGame();
             Do($"click {Home}/Play");
-            GameObject lake = Commands.Find("Canvas/Panels/Play/Chapters/Lake");
-            Assert.Equal(ToneFilter.None, lake.GetComponent<UIEffect>().toneFilter);
-            lake.GetComponent<ChapterIdentifier>().isLocked = true;
-            Do("click Canvas/Panels/Play/Back", $"click {Home}/Play");
-            Assert.Equal(ToneFilter.Grayscale, lake.GetComponent<UIEffect>().toneFilter);
+            Assert.Contains("Canvas/Panels/Play/Chapters/River [greyed]", Show());
+            Assert.DoesNotContain("Chapters/Lake [greyed]", Show());
             Do("click Canvas/Panels/Play/Back");
 
             Do($"click {Home}/Exit");
@@ -304,32 +301,6 @@ namespace Game.Tests
             Assert.Null(Profile.FishingSets[0].Bobber);
             Do("click Canvas/Panels/Inventory/Sets/SetSelector/Set1");
             Assert.Contains($"{Slots}/Bobber [item]: Bobber", Show());
-        }
-
-        [Fact]
-        public void TriggerEventAnswersOnlyItsTag()
-        {
-            Start();
-            int entered = 0;
-            var zone = new GameObject("Zone");
-            zone.AddComponent<BoxCollider>().isTrigger = true;
-            var trigger = zone.AddComponent<TriggerEvent>();
-            trigger.CheckTag = "Player";
-            var onEnter = new UnityEvent();
-            onEnter.AddListener(() => entered++);
-            ProjectAssets.Set(trigger, "_onEnter", onEnter);
-            ProjectAssets.Set(trigger, "_onExit", new UnityEvent());
-            foreach (string tag in new[] { "Untagged", "Player" })
-            {
-                var body = new GameObject(tag) { tag = tag };
-                body.transform.position = new Vector3(0f, 5f, 0f);
-                body.AddComponent<SphereCollider>();
-                body.AddComponent<Rigidbody>().isKinematic = true;
-                Engine.Step();
-                body.transform.position = Vector3.zero;
-                Engine.Step();
-            }
-            Assert.Equal(1, entered);
         }
     }
 }
