@@ -190,7 +190,8 @@ namespace GameHost
                     case Light l when l.enabled: sb.AppendLine($"{path} [light]: intensity {N(l.intensity)}, elevation {N(Mathf.Asin(Mathf.Clamp(-t.forward.y, -1f, 1f)) * Mathf.Rad2Deg)}"); break;
                     case ParticleSystem p when p.isPlaying: sb.AppendLine($"{path} [particles playing]"); break;
                     case UnityEngine.Rendering.Volume v when v.sharedProfile != null && v.sharedProfile.TryGet(out UnityEngine.Rendering.HighDefinition.Fog fog): sb.AppendLine($"{path} [fog]: {N(fog.meanFreePath.value)} m"); break;
-                    case UnityEngine.Rendering.HighDefinition.WaterSurface w: sb.AppendLine($"{path} [water]: colour {N(w.scatteringColor.r)} {N(w.scatteringColor.g)} {N(w.scatteringColor.b)}"); break;
+                    case UnityEngine.Rendering.HighDefinition.WaterSurface w: sb.AppendLine($"{path} [water]: colour {N(w.scatteringColor.r)} {N(w.scatteringColor.g)} {N(w.scatteringColor.b)}, foam {(int)w.foamResolution}"); break;
+                    case UnityEngine.Rendering.HighDefinition.HDAdditionalCameraData h: sb.AppendLine($"{path} [camera]: at {t.position}, anti-aliasing {h.antialiasing}"); break;
                     case UnityEngine.Rendering.HighDefinition.WaterDecal d: sb.AppendLine($"{path} [ripple]: {N(d.amplitude)}"); break;
                     case UnityEngine.VFX.VisualEffect e when e.HasAnySystemAwake(): sb.AppendLine($"{path} [effect playing]"); break;
                 }

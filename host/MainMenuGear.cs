@@ -272,6 +272,8 @@ namespace GameHost
             var underwater = Get<FloatVariable>("settings_audio_underwater");
             var sensitivity = Get<FloatVariable>("MouseSensitivity");
             var reverseLook = Get<BoolVariable>("ReverseLook");
+            var waterQuality = Get<IntVariable>("settings_waterQuality");
+            var antialiasing = Get<IntVariable>("settings_antialiasing");
 
             GameObject settings = Ui.Node("GameSettings", c);
             var handlers = Ui.Add<GameSettingsEventsHandlers>(settings);
@@ -289,6 +291,8 @@ namespace GameHost
                 new() { type = GameSettingBinder.SettingsPrefs.SettingsType.Slider, prefsKey = "UnderwaterAudio", soapFloatVariableToUpdate = underwater, eventBinds = new() },
                 new() { type = GameSettingBinder.SettingsPrefs.SettingsType.Slider, prefsKey = "MouseSensitivity", soapFloatVariableToUpdate = sensitivity, eventBinds = new() },
                 new() { type = GameSettingBinder.SettingsPrefs.SettingsType.Switch, prefsKey = "ReverseLook", soapBoolVariableToUpdate = reverseLook, eventBinds = new() },
+                new() { type = GameSettingBinder.SettingsPrefs.SettingsType.HorizontalSelector, prefsKey = "WaterQuality", soapVariableToUpdate = waterQuality, eventBinds = new() },
+                new() { type = GameSettingBinder.SettingsPrefs.SettingsType.HorizontalSelector, prefsKey = "Antialiasing", soapVariableToUpdate = antialiasing, eventBinds = new() },
             };
             var wait = Ui.Add<ModalWindowManager>("PleaseWait", c, false);
             Ui.Text("Text", wait.transform, "Please wait...");
@@ -297,6 +301,8 @@ namespace GameHost
             Transform panel = Panel(panels, "Settings");
             Selector(panel, "Quality", quality, "Low", "Medium", "High", "Ultra");
             Selector(panel, "DrawDistance", drawDistance, "Near", "Middle", "Far", "Farthest");
+            Selector(panel, "WaterQuality", waterQuality, "Low", "Medium", "High", "Very high");
+            Selector(panel, "Antialiasing", antialiasing, "Off", "FXAA", "TAA", "SMAA");
             var look = Ui.Add<SwitchManager>("ReverseLook", panel);
             look.saveValue = true;
             look.saveKey = "ReverseLook";

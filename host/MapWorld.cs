@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using Cinemachine;
 using Michsky.UI.Heat;
 using NWH.DWP2.ShipController;
+using NWH.DWP2.WaterData;
+using NWH.DWP2.WaterObjects;
 using Obvious.Soap;
 using TMPro;
 using UFS3;
@@ -108,7 +110,8 @@ namespace GameHost
 
         /// <summary>
         /// The boat manager on its own root (the game's singleton keeps itself across scene loads, and the boat with it),
-        /// the boat (hidden until called), its parking spot in the water, and the call post on the shore (E).
+        /// the boat (hidden until called; its water object floats it at the height the water's data provider gives),
+        /// its parking spot in the water, and the call post on the shore (E).
         /// </summary>
         static void Boat(Transform map)
         {
@@ -119,13 +122,15 @@ namespace GameHost
             GameObject boat = Ui.Place("Boat", root.transform, default, false);
             boat.layer = Layer("BoatStatic");
             var body = boat.AddComponent<Rigidbody>();
-            body.useGravity = false;
             body.freezeRotation = true;
             body.linearDamping = 1f;
             var hull = boat.AddComponent<BoxCollider>();
             hull.center = new Vector3(0f, 0.6f, 0f);
             hull.size = new Vector3(2f, 1.6f, 4f);
             boat.AddComponent<AdvancedShipController>().vehicleRigidbody = body;
+            boat.AddComponent<WaterObject>();
+            WaterSurface water = map.Find("GameWater/WaterSurface").GetComponent<WaterSurface>();
+            water.gameObject.AddComponent<WaterSurfaceDataProvider>().targetSurface = water;
             var controller = Ui.Add<BoatController>(boat);
             controller.SteeringWheel = Ui.Place("SteeringWheel", boat.transform, new Vector3(0f, 1f, 0.6f)).transform;
             controller.SteeringWheelLeftHand = Ui.Place("LeftHand", controller.SteeringWheel, new Vector3(-0.2f, 0f, 0f)).AddComponent<IKTarget>();

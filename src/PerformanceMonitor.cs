@@ -14,6 +14,7 @@ public class PerformanceMonitor : MonoBehaviour
     /// </summary>
     private bool _isEnabled;
 
+    [QFSW.QC.Command]
     void EnableFPSCounter(bool set)
     {
         _isEnabled = set;

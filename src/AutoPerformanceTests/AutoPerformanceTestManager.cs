@@ -201,7 +201,7 @@ namespace AutoPerformanceTests
 
             if (Vector2.Distance(currentPos, destination2d) < 1)
             {
-                movementDirection = Vector3.zero;
+                _character.SetMovementDirection(Vector3.zero);
                 return true;
             }
 

@@ -1,4 +1,4 @@
-// Stand-in for Cinemachine 2.x: virtual cameras hold priority and targets; the brain's live camera is the top priority one.
+// Stand-in for Cinemachine 2.x: virtual cameras hold priority and targets; the brain's live camera is the top priority one, and the brain puts its camera there.
 using System;
 using UnityEngine;
 using UnityEngine.Events;
@@ -23,6 +23,14 @@ namespace Cinemachine
         public GameObject VirtualCameraGameObject => this == null ? null : gameObject;
 
         void OnEnable() => enableOrder = ++_enables;
+
+        /// <summary>The camera's pose: at Follow (plus a transposer's world offset), else here; facing LookAt, else as this object.</summary>
+        internal void State(out Vector3 position, out Quaternion rotation)
+        {
+            CinemachineTransposer body = GetComponentInChildren<CinemachineTransposer>(true);
+            position = Follow == null ? transform.position : Follow.position + (body == null ? Vector3.zero : body.m_FollowOffset);
+            rotation = LookAt == null || LookAt.position == position ? transform.rotation : Quaternion.LookRotation(LookAt.position - position);
+        }
     }
 
     public class CinemachineVirtualCamera : CinemachineVirtualCameraBase
@@ -90,10 +98,17 @@ namespace Cinemachine
             }
         }
 
+        /// <summary>Each frame the camera on this object takes the live virtual camera's pose.</summary>
         void LateUpdate()
         {
             var live = (CinemachineVirtualCameraBase)ActiveVirtualCamera;
-            if (live == null || ReferenceEquals(live, _live))
+            if (live == null)
+            {
+                return;
+            }
+            live.State(out Vector3 position, out Quaternion rotation);
+            transform.SetPositionAndRotation(position, rotation);
+            if (ReferenceEquals(live, _live))
             {
                 return;
             }

@@ -7,7 +7,7 @@ namespace NWH.DWP2.ShipController
     /// <summary>
     /// Each fixed step: with autoSetInput the input is read from the keys (Vertical = throttle, Horizontal = steering);
     /// throttle pushes the body along its forward (maxThrust as acceleration), and steering (scaled by forward speed)
-    /// plus the bow thruster turn it about the vertical axis. Floating is not simulated: the body keeps its height.
+    /// plus the bow thruster turn it about the vertical axis. A WaterObject on the body floats it.
     /// </summary>
     public class AdvancedShipController : MonoBehaviour
     {

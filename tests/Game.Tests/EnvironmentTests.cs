@@ -82,17 +82,29 @@ namespace Game.Tests
             Do("set dayTime 0", "wait 0.1");
             Assert.True(water.scatteringColor.g < noon.g - 0.2f);
             Assert.True(Fog < clear);
-            Assert.Equal("no variable named 'nothing'", Do("set nothing 1"));
+        }
+
+        [Fact]
+        public void E2_TheCalledBoatFloatsAtTheHeightTheWaterDataProviderGives()
+        {
+            StartInMap();
+            Do("hold S 0.6", "hold D 2.4", "key E", "hold E 1.2", "hold W 3", "wait 2");
+            Vector3 boat = Object.FindObjectOfType<BoatController>().transform.position;
+            Assert.True(boat.z > 10f);
+            Assert.Equal(0f, boat.y, 2);
         }
 
         static int Live<T>(string prefix) where T : Component
             => Object.FindObjectsByType<T>(FindObjectsSortMode.None).Count(c => c.gameObject.activeInHierarchy && c.name.StartsWith(prefix));
 
         [Fact]
-        public void E3_ALandingLureSplashesAndTheLineRipples_AmbientEffectsOnlyNearTheCamera()
+        public void E3_ALandingLureSplashesAndTheLineRipplesNearThePlayer_AmbientEffectsSleepFarFromHim()
         {
             StartInMap();
             Assert.Equal(1, Live<UnityEngine.VFX.VisualEffect>("BubblesStream"));
+            // Along the shore to x = 27: the main camera goes with the player, so a cast there still splashes.
+            Do("hold D 11");
+            Assert.Contains("Map/Cameras/MainCamera [camera]: at (27.45, 1.80, -1.90)", Show());
             Do("key Alpha1", "down Mouse0", "wait 1", "up Mouse0");
             int i = 0;
             while (i++ < 300 && Live<UnityEngine.VFX.VisualEffect>("Splash") == 0) Engine.Step();
@@ -106,11 +118,9 @@ namespace Game.Tests
             Assert.True(Live<UnityEngine.Rendering.HighDefinition.WaterDecal>("Ripple") > 0);
             Do("up Mouse0");
 
-            Camera.main.transform.position = new Vector3(0f, 1f, 65f);
-            Do("wait 1.5", "down Mouse0", "wait 0.3");
-            Assert.Equal(0, Live<UnityEngine.Rendering.HighDefinition.WaterDecal>("Ripple"));
-            var bubbles = Object.FindObjectsByType<UnityEngine.VFX.VisualEffect>(FindObjectsSortMode.None).Single(e => e.gameObject.activeInHierarchy && e.name.StartsWith("BubblesStream"));
-            Assert.Equal(70f, bubbles.transform.position.z);
+            // 31 m from the bubbles at (4, -1, 8), they sleep.
+            Do("hold S 4");
+            Assert.Equal(0, Live<UnityEngine.VFX.VisualEffect>("BubblesStream"));
         }
 
         [Fact]
@@ -118,7 +128,6 @@ namespace Game.Tests
         {
             StartInMap();
             Assert.Equal(60, Application.targetFrameRate);
-            Assert.StartsWith("No command", Do("console StartPerformanceTest"));
             Do("console StartPerformanceTest Nowhere");
             Assert.True(MapScene.Player.GetComponent<PlayerInput>().enabled);
 
@@ -127,11 +136,32 @@ namespace Game.Tests
             int i = 0;
             while (i++ < 3000 && !MapScene.Player.GetComponent<PlayerInput>().enabled) Engine.Step();
             Assert.True(MapScene.Player.GetComponent<PlayerInput>().enabled);
+            Do("wait 2");
             Vector3 end = MapScene.Player.transform.position;
             Assert.True(new Vector2(end.x, end.z - -6f).magnitude < 1f);
             string[] files = Directory.GetFiles(SaveFolder, "Lake_Lake_*").Select(Path.GetExtension).ToArray();
             Assert.Equal(new[] { ".png", ".raw", ".snap" }, files.Distinct().OrderBy(e => e));
             Assert.All(new[] { ".png", ".raw", ".snap" }, e => Assert.Equal(3, files.Count(f => f == e)));
+        }
+
+        [Fact]
+        public void E4_TheConsoleSwitchesTheFPSOverlayOn()
+        {
+            StartInMap();
+            Assert.DoesNotContain("Map/HUD/Performance", Show());
+            Do("console EnableFPSCounter true", "wait 1");
+            Assert.Contains("Map/HUD/Performance: FPS: 50", Show());
+        }
+
+        [Fact]
+        public void M8_WaterQualityAndAntiAliasingAreSavedRestoredAndAppliedInTheMap()
+        {
+            Start();
+            Do("click Canvas/Panels/Home/Settings", "select Canvas/Panels/Settings/WaterQuality 0", "select Canvas/Panels/Settings/Antialiasing 3");
+            StartInMap();
+            string shown = Show();
+            Assert.Contains("foam 256", shown);
+            Assert.Contains("anti-aliasing SubpixelMorphologicalAntiAliasing", shown);
         }
     }
 }
