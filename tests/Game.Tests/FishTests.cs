@@ -187,17 +187,18 @@ namespace Game.Tests
         public void X7_TheBoatsSonarReadsTheDepthAndMarksFish_TheDebugOverlayNamesThem()
         {
             StartInMap();
+            Assert.DoesNotContain("[gui]", Show());
+            ProjectAssets.Get<BoolVariable>("ISeeFishDebug").Value = true;
+            Engine.Step();
+            Assert.Matches(@"\[gui\]: (Perch|Pike|Roach) [\d.]+kg", Show());
+            ProjectAssets.Get<BoolVariable>("ISeeFishDebug").Value = false;
+
             Assert.DoesNotContain("[sonar mark]", Show());
             MapScene.Player.transform.SetPositionAndRotation(MapWorld.BoatExit, Quaternion.identity);
             Do("wait 0.2", "key E", "wait 0.1", "hold E 1.2", "hold W 1", "down A", "hold W 1", "up A", "wait 3");
             string show = Show();
             Assert.Contains("BoatManager/Boat/Sonar(Clone)/Screen/Depth: Depth: 5.0 m", show);
             Assert.Matches(@"Boat/Sonar\(Clone\)/Screen/SonarViewObject pool/FishMark\(Clone\) \[sonar mark\]: x -?[\d.]+, depth [\d.]+", show);
-
-            Assert.DoesNotContain("[gui]", Show());
-            ProjectAssets.Get<BoolVariable>("ISeeFishDebug").Value = true;
-            Engine.Step();
-            Assert.Contains($"[gui]: {Fish[0].name.Replace("(Clone)", "")}", Show());
         }
 
         [Fact]
