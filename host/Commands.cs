@@ -193,6 +193,8 @@ namespace GameHost
                     case UnityEngine.Rendering.HighDefinition.WaterSurface w: sb.AppendLine($"{path} [water]: colour {N(w.scatteringColor.r)} {N(w.scatteringColor.g)} {N(w.scatteringColor.b)}"); break;
                     case UnityEngine.Rendering.HighDefinition.WaterDecal d: sb.AppendLine($"{path} [ripple]: {N(d.amplitude)}"); break;
                     case UnityEngine.VFX.VisualEffect e when e.HasAnySystemAwake(): sb.AppendLine($"{path} [effect playing]"); break;
+                    case UnityEngine.UI.Image i when i.GetComponentInParent<UI_ActionCounter>(): sb.AppendLine($"{path} [fill]: {N(i.fillAmount)}"); break;
+                    case Cinemachine.CinemachineBrain b when b.ActiveVirtualCamera != null: sb.AppendLine($"{path} [camera]: {b.ActiveVirtualCamera.VirtualCameraGameObject.name}"); break;
                 }
             foreach (Transform child in t) ShowTree(child, sb);
         }

@@ -149,9 +149,11 @@ namespace GameHost
             Ui.Add<CanvasGroup>(inventory.gameObject);
             Ui.Add<UI_Inventory>(inventory.gameObject);
             var shown = Ui.Add<MonoEventHandlers>(inventory.gameObject);
-            BoolVariable enabled = Get<BoolVariable>("isInventoryEnabled");
-            shown.OnEnableRaised = Ui.Call(() => enabled.Value = true);
-            shown.OnDisableRaised = Ui.Call(() => enabled.Value = false);
+            // The in-game menu holds this flag on over the map; UI_Inventory shows the panel when it turns on, so
+            // the panel turns it on afresh, and leaving the panel keeps it on while the menu is still open.
+            BoolVariable enabled = Get<BoolVariable>("isInventoryEnabled"), inGameMenu = Get<BoolVariable>("IsInGameMainMenuEnabled");
+            shown.OnEnableRaised = Ui.Call(() => { enabled.Value = false; enabled.Value = true; });
+            shown.OnDisableRaised = Ui.Call(() => enabled.Value = inGameMenu.Value);
 
             Transform items = Ui.Node("Items", inventory).transform;
             for (int i = 0; i < Kinds.Length; i++)

@@ -87,6 +87,7 @@ namespace GameHost
             Transform rodRoot = Ui.Place("RodRoot", model.transform, new Vector3(0.3f, 1.2f, 0.3f)).transform;
 
             var holdCast = Ui.Add<HoldAction>(Ui.Place("CastHold", player.transform));
+            holdCast.holdButton = ProjectAssets.Get<Obvious.Soap.BoolVariable>("IsLeftMouseButtonPressed");
             var holdCut = Ui.Add<HoldAction>(Ui.Place("CutLineHold", player.transform));
             var gear = Ui.Add<PlayerFishingGearController>(player);
             ProjectAssets.Set(gear, "rodRoot", rodRoot);
@@ -100,13 +101,14 @@ namespace GameHost
 
             var trajectory = Ui.Add<TrajectoryThrow>(Ui.Place("Trajectory", player.transform, new Vector3(0f, 1.5f, 0f)));
             trajectory.launchPoint = trajectory.transform;
-            trajectory.lookTarget = Ui.Place("LookTarget", player.transform, new Vector3(0f, 1.5f, 10f)).transform;
             trajectory.targetCylinder = Ui.Place("TargetCylinder", parent).transform;
             var aim = Ui.Add<AimTarget>(Ui.Place("AimTarget", player.transform, new Vector3(0f, 1.5f, 2f)));
             ProjectAssets.Set(aim, "root", aim.transform);
             ProjectAssets.Set(aim, "defaultAimTarget", Ui.Place("Default", aim.transform, new Vector3(0f, 0f, 1f)).transform);
             ProjectAssets.Set(aim, "debugAimTarget", Ui.Place("Debug", aim.transform).transform);
             ProjectAssets.Set(aim, "pullAimTarget", Ui.Place("Pull", aim.transform, new Vector3(0f, 1f, 0.5f)).transform);
+            ProjectAssets.Set(aim, "pullLeftTarget", Ui.Place("PullLeft", aim.transform, new Vector3(-1f, 1f, 0.5f)).transform);
+            ProjectAssets.Set(aim, "pullRightTarget", Ui.Place("PullRight", aim.transform, new Vector3(1f, 1f, 0.5f)).transform);
 
             var hands = Ui.Add<PlayerHandsController>(player);
             ProjectAssets.Set(hands, "_HoldAction", holdCast);
@@ -132,7 +134,11 @@ namespace GameHost
         static void Hud(Transform parent)
         {
             Transform hud = Ui.Node("HUD", parent).transform;
-            Ui.Filled<UI_ActionCounter>("CastPower", hud).gameObject.AddComponent<CanvasGroup>();
+            // The cast-power meter: its bar fills inside the counter object that shows while the cast charges.
+            var power = Ui.Add<UI_ActionCounter>("CastPower", hud);
+            GameObject meter = Ui.Node("Meter", power.transform);
+            ProjectAssets.Set(power, "counterObject", meter);
+            ProjectAssets.Set(power, "barImage", Ui.Add<UnityEngine.UI.Image>("Bar", meter.transform));
             Ui.Filled<UI_ReelMapping>("Reel", hud);
             Ui.Filled<UI_ReelingSpeed>("ReelingSpeed", hud);
             Ui.Filled<UI_ReelDragNotifyPanel>("DragNotify", hud).gameObject.AddComponent<CanvasGroup>();

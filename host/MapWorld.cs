@@ -224,6 +224,8 @@ namespace GameHost
             Transform look = Ui.Place("CamLook", t, new Vector3(0f, 1.6f, 5f)).transform;
             // The first-person view pitches with the mouse; it is the eye and the camera a placed item aims from.
             t.GetComponent<ECM2.Examples.FirstPerson.FirstPersonCharacter>().cameraParent = head;
+            // The precise cast aims where the view looks.
+            t.GetComponentInChildren<TrajectoryThrow>(true).lookTarget = Ui.Place("LookTarget", head, new Vector3(0f, 0f, 10f)).transform;
             foreach (string eye in new[] { "eyeObject", "placementCamGameObject" })
                 ProjectAssets.Set(Ui.Add<GameObjectBinder>(head.gameObject), "gameObjectVar", ProjectAssets.Get<GameObjectVariable>(eye));
             var fpp = Vcam("FPPCamera", cams.transform, head, look);
@@ -281,7 +283,7 @@ namespace GameHost
                 ["CastFar"] = "Hold LMB - Cast", ["CastPrecise"] = "RMB - Precise cast", ["ExitBoat"] = "Hold E - Leave boat",
                 ["ChangeSeat"] = "Hold Q - Change seat", ["CallBoat"] = "E - Call boat", ["LeaveWater"] = "Space - Climb out",
                 ["cutLine"] = "Hold Q - Cut line", ["cancelPreciseCast"] = "RMB - Cancel", ["doPreciseCast"] = "LMB - Throw",
-                ["zoom"] = "Z - Zoom", ["resetLine"] = "R - Reel in", ["boatLights"] = "F - Lights",
+                ["zoom"] = "Z - Zoom", ["resetLine"] = "Hold LMB - Reel in", ["boatLights"] = "F - Lights",
             };
             foreach (var kv in labels) Ui.Text("Label", hints.transform.Find(kv.Key), kv.Value);
 

@@ -9,7 +9,7 @@ using UnityEngine;
 /// its lure, or bobber and hook) from FishingLineManager. It casts, pays out and winds line, works
 /// out the line tension, wears the gear under it, and hooks, lands and releases fish.
 /// Tension is in kg: a hooked fish pulls with its mass, less as it tires, more while the line is wound
-/// or the rod lifted; past the drag setting the reel gives line.
+/// or the rod lifted; past the drag (the drag setting's share of the reel's maximum drag) the reel gives line.
 /// </summary>
 public class FishingSetController : MonoBehaviour
 {
@@ -41,10 +41,13 @@ public class FishingSetController : MonoBehaviour
 
     public float rodPullValue;
     public float Tension { get; private set; }
+    /// <summary>The drag as a share (0..1) of the reel's maximum drag.</summary>
     public float DragSetting { get; private set; }
 
     /// <summary>From the rod tip to the end of the line: the lure, or the bobber of a float set.</summary>
     public float LureDistance => Vector3.Distance(AttachedRod.RodTipBone.position, LineEnd.position);
+
+    private float DragKg => DragSetting * FishingSetData.Reel.MaxDrag;
 
     private Transform LineEnd => attachedBobber != null ? attachedBobber.transform : AttachedLure.transform;
 
@@ -91,7 +94,7 @@ public class FishingSetController : MonoBehaviour
         AttachedLure.OnFishEat += Lure_OnFishEat;
         AttachedLure.OnFishSpit += Lure_OnFishSpit;
 
-        DragSetting = fishingSetData.Reel.MaxDrag * 0.5f;
+        DragSetting = 0.5f;
         SetLineLength(MinLineLength);
     }
 
@@ -145,7 +148,7 @@ public class FishingSetController : MonoBehaviour
     /// </summary>
     public void UnwindLine(float amount)
     {
-        if (amount < 0f && HookedFish != null && Tension >= DragSetting)
+        if (amount < 0f && HookedFish != null && Tension >= DragKg)
         {
             amount = 0f;
         }
@@ -157,11 +160,11 @@ public class FishingSetController : MonoBehaviour
     }
 
     /// <summary>
-    /// Changes the drag by the given kg, between 0 and the reel's maximum drag.
+    /// Changes the drag by the given share of the reel's maximum drag, between none and all of it.
     /// </summary>
     public void AddDrag(float amount)
     {
-        DragSetting = Mathf.Clamp(DragSetting + amount, 0f, FishingSetData.Reel.MaxDrag);
+        DragSetting = Mathf.Clamp01(DragSetting + amount);
         OnDragSettingChanged?.Invoke(DragSetting);
     }
 
@@ -247,10 +250,10 @@ public class FishingSetController : MonoBehaviour
         }
 
         // Past the drag the reel gives line, so the pull on the gear stays at the drag setting.
-        if (tension > DragSetting)
+        if (tension > DragKg)
         {
-            SetLineLength(AttachedLine.LineLength + (tension - DragSetting) * Time.deltaTime);
-            tension = DragSetting;
+            SetLineLength(AttachedLine.LineLength + (tension - DragKg) * Time.deltaTime);
+            tension = DragKg;
         }
 
         if (!Mathf.Approximately(tension, Tension))

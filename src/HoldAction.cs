@@ -1,24 +1,31 @@
 using System;
+using Obvious.Soap;
 using UnityEngine;
 
 /// <summary>
 /// A hold-to-confirm action: each frame Hold() is called the value rises by the frame time over
 /// holdDuration; frames without Hold() let it fall back at the same rate. OnComplete fires once when
-/// the value reaches 1; ResetHold starts again from 0. A disabled action does not fill.
+/// the value reaches 1; ResetHold starts again from 0. A disabled action does not fill. With a hold
+/// button, the action is back at zero only once the button has been let go.
 /// </summary>
 public class HoldAction : MonoBehaviour
 {
     public float holdDuration = 1f;
+
+    /// <summary>The button that holds this action, if any.</summary>
+    public BoolVariable holdButton;
 
     public event Action OnComplete;
 
     public float CurrentValue { get; private set; }
 
     private bool _isHeld;
+    private bool _wasButtonDown;
 
+    /// <summary>The value has fallen to 0 and the hold button, if any, was up last frame: a button held on does not count as a new hold.</summary>
     public bool IsZero()
     {
-        return CurrentValue <= 0f;
+        return CurrentValue <= 0f && !_wasButtonDown;
     }
 
     public void ResetHold()
@@ -50,5 +57,6 @@ public class HoldAction : MonoBehaviour
         }
 
         _isHeld = false;
+        _wasButtonDown = holdButton != null && holdButton.Value;
     }
 }

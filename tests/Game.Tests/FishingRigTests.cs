@@ -39,14 +39,24 @@ namespace Game.Tests
             Assert.Equal(1f, ProjectAssets.Get<Vector2Variable>("MovementDirection").Value.y);
             Do("up W");
 
-            ProjectAssets.Get<BoolVariable>("IsInventoryEnabled").Value = true;
-            Do("key Alpha1", "down Mouse0");
+            Profile.SaveData(); // the menu over the map reloads the profile from its save
+            Do("key I", "wait 0.5", "key Alpha1", "down Mouse0");
+            Assert.Contains("Canvas/Panels [panel]: Inventory", Show());
             Assert.False(Rig);
             Assert.False(ProjectAssets.Get<BoolVariable>("IsLeftMouseButtonPressed").Value);
 
-            ProjectAssets.Get<BoolVariable>("IsInventoryEnabled").Value = false;
-            Do("up Mouse0", "key Alpha1");
+            Do("up Mouse0", "click Canvas/Panels/Inventory/Back", "click Canvas/Panels/Home/Continue", "wait 0.5", "key Alpha1");
             Assert.True(Rig);
+        }
+
+        [Fact]
+        public void F1_UnderTheMenuUDoesNotTurnTheCamera_TheReelInHintNamesTheLeftButton()
+        {
+            StartInMap();
+            Cast();
+            Assert.Contains("HUD/Hotkeys/resetLine/Label: Hold LMB - Reel in", Show());
+            Do("key Escape", "wait 0.5", "key U");
+            Assert.Contains("MainCamera [camera]: FPPCamera", Show());
         }
 
         [Fact]
@@ -63,10 +73,8 @@ namespace Game.Tests
             Assert.False(Rig);
             Assert.False(_gear.IsEquipped.Value);
 
-            int refused = 0;
-            _gear.OnFishingSetNotArmed.OnRaised += _ => refused++;
             Do("key Alpha2");
-            Assert.Equal(1, refused);
+            Assert.Contains("HUD/SetNotComplete/Text: This fishing set is not complete.", Show());
             Assert.False(Rig);
         }
 
@@ -76,6 +84,7 @@ namespace Game.Tests
             StartInMap();
             Do("key Alpha1", "down Mouse0", "wait 0.5");
             Assert.Equal(State.casting, PlayerState);
+            Assert.Matches(@"HUD/CastPower/Meter/Bar \[fill\]: 0\.[1-9]", Show());
             Do("wait 0.5", "up Mouse0");
             Assert.True(ProjectAssets.Get<FloatVariable>("ThrowDistance").Value > 10f);
             Do("wait 3");
@@ -83,6 +92,8 @@ namespace Game.Tests
             Assert.True(Rig.AttachedLure.isInWater);
             Assert.True(DistanceOut > 5f);
             Assert.True(Rig.AttachedLine.LineLength > 5f);
+            Do("hold Q 1.5");
+            Assert.DoesNotContain("CastPower/Meter", Show());
         }
 
         [Fact]
@@ -98,40 +109,42 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void F4_PreciseCastAimsThenThrowsToTheTarget()
+        public void F4_PreciseCastAimsWhereTheViewLooks_ThenThrowsToTheTarget()
         {
             StartInMap();
-            Do("key Alpha1", "key Mouse1");
+            Do("key Alpha1", "key Mouse1", "mouse 0 30");
             Assert.Equal(State.preciseCastIdle, PlayerState);
             Do("key Mouse0", "wait 2.5");
             Assert.Equal(State.fishing, PlayerState);
-            Assert.True(DistanceOut > 3f);
+            Assert.True(DistanceOut > 15f);
         }
 
         [Fact]
-        public void F5_WindingShortensTheLine_TheWheelSetsTheDrag_TheHudShowsThem()
+        public void F5_WindingWithTheRodLiftedInAFight_TheWheelSetsTheDragShare_TheHudShowsThem()
         {
             StartInMap();
             Cast();
+            Bite();
             float line = Rig.AttachedLine.LineLength;
-            Do("hold Mouse0 0.5");
+            Do("down Mouse0", "down Mouse1", "wait 1");
+            Assert.True(Rig.rodPullValue > 0.5f);
+            Do("up Mouse1", "up Mouse0");
             Assert.True(Rig.AttachedLine.LineLength < line - 0.5f);
 
-            float drag = Rig.DragSetting;
-            Do("scroll 50");
-            Assert.Equal(drag + 0.75f, Rig.DragSetting, 3);
+            Do("scroll 10");
+            Assert.Equal(0.65f, Rig.DragSetting, 3);
             Assert.Equal(Rig.DragSetting, ProjectAssets.Get<FloatVariable>("DragSetting").Value);
-            Assert.Contains($"HUD/Reel/_LineLengthText: {Rig.AttachedLine.LineLength:F1}m /", Show());
+            string show = Show();
+            Assert.Contains("HUD/DragNotify/percentText: 65%", show);
+            Assert.Contains($"HUD/Reel/_LineLengthText: {Rig.AttachedLine.LineLength:F1}m /", show);
         }
 
         [Fact]
-        public void F6_WoundInGoesBackToIdle_HoldingQCutsTheLine()
+        public void F6_WoundInGoesBackToIdle_EvenWithTheButtonHeld_HoldingQCutsTheLine()
         {
             StartInMap();
             Cast();
-            Do("down Mouse0");
-            for (int i = 0; i < 500 && PlayerState != State.idle; i++) Engine.Step();
-            Do("up Mouse0");
+            Do("hold Mouse0 6");
             Assert.Equal(State.idle, PlayerState);
             Assert.Equal(0.5f, Rig.AttachedLine.LineLength);
 
@@ -143,17 +156,20 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void F7_GearWornOutByAHeavyFishBreaks_PartsGoBackToTheInventory()
+        public void F7_GearWornOutByAHeavyFishWhileWindingBreaks_PartsGoBackToTheInventory()
         {
             StartInMap();
+            // The float rod wears past 2 kg; the wobbler is the lure the zone's pike takes.
+            FishingSetData set = Profile.FishingSets[0];
+            set.Rod = Object.Instantiate(Profile.ItemDatabase.Items.OfType<RodData>().Last());
+            set.Lure = Object.Instantiate(Profile.ItemDatabase.Items.OfType<LureData>().Last());
+            Do("wait 2");
             Cast();
-            FishController fish = HookFish(10f);
-            Assert.Same(fish, Rig.HookedFish);
-            Assert.Equal(State.fight, PlayerState);
+            Assert.Equal("Pike", Bite().FishData.FishName);
             int warnings = 0;
             ProjectAssets.Get<ScriptableEventNoParam>("onGearDamaged").OnRaised += () => warnings++;
 
-            Do("scroll 1000", "wait 6");
+            Do("scroll 200", "hold Mouse0 6");
             Assert.False(Rig);
             Assert.Equal(1, warnings);
             Assert.Equal(State.idle, PlayerState);
@@ -161,17 +177,16 @@ namespace Game.Tests
             Assert.True(Profile.Inventory.OfType<RodData>().Single().Durabilty < 1f);
             Assert.Null(Profile.FishingSets[0].Rod);
             Assert.Equal(4, ES3.Load<System.Collections.Generic.List<object>>("Inventory", "Rig.sav").Count);
+            Do("hold W 0.5");
+            Assert.True(MapScene.Player.transform.position.z > -1.5f);
         }
 
-        /// <summary>A fish of the given mass takes the lure where it lies.</summary>
-        FishController HookFish(float mass)
+        /// <summary>Waits for a fish of the zone to take the lure.</summary>
+        FishController Bite()
         {
-            Vector3 at = Rig.AttachedLure.transform.position;
-            FishController fish = Object.Instantiate(Resources.Load<FishController>("Fish"), at, Quaternion.identity);
-            fish.Initialize(Profile.FishDatabase.GetNewInstanceByID(1), null, mass);
-            fish.AttachLure(Rig.AttachedLure.RBody);
-            Engine.Step();
-            return fish;
+            for (int i = 0; i < 3000 && PlayerState != State.fight; i++) Engine.Step();
+            Assert.Equal(State.fight, PlayerState);
+            return Rig.HookedFish;
         }
 
         [Fact]
@@ -184,18 +199,17 @@ namespace Game.Tests
             Rig.SetLineLength(1000f);
             Assert.Equal(100f, Rig.AttachedLine.LineLength);
 
-            ReelData reel = Profile.FishingSets[0].Reel;
             Rig.AddDrag(100f);
-            Assert.Equal(reel.MaxDrag, Rig.DragSetting);
+            Assert.Equal(1f, Rig.DragSetting);
             Rig.AddDrag(-100f);
             Assert.Equal(0f, Rig.DragSetting);
 
             Rig.SetLineLength(Vector3.Distance(Rig.AttachedRod.RodTipBone.position, Rig.AttachedLure.transform.position));
-            HookFish(2f);
-            Rig.AddDrag(1f);
+            Bite();
+            Rig.AddDrag(0.05f);
             float line = Rig.AttachedLine.LineLength;
             Do("wait 1");
-            Assert.Equal(1f, Rig.Tension, 3);
+            Assert.Equal(0.2f, Rig.Tension, 3);
             Assert.True(Rig.AttachedLine.LineLength > line);
             Assert.Equal(1f, Profile.FishingSets[0].Rod.Durabilty);
         }
