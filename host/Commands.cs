@@ -212,6 +212,8 @@ namespace GameHost
                     case SonarViewObject s when s.Enabled && ((RectTransform)t).anchoredPosition.x >= s.DestroyXPos:
                         sb.AppendLine($"{path} [sonar mark]: x {N(((RectTransform)t).anchoredPosition.x)}, depth {N(s.Depth)}"); break;
                     case Coffee.UIEffects.UIEffect e when e.toneFilter == Coffee.UIEffects.ToneFilter.Grayscale: sb.AppendLine($"{path} [greyed]"); break;
+                    case UnityEngine.UI.Image i when i.GetComponentInParent<UI_ActionCounter>(): sb.AppendLine($"{path} [fill]: {N(i.fillAmount)}"); break;
+                    case Cinemachine.CinemachineBrain b when b.ActiveVirtualCamera != null: sb.AppendLine($"{path} [camera]: {b.ActiveVirtualCamera.VirtualCameraGameObject.name}"); break;
                 }
             foreach (Transform child in t) ShowTree(child, sb);
         }
