@@ -13,7 +13,7 @@ namespace GameHost
     /// <summary>The typed commands that stand in for the devices, one a line (see README.md).</summary>
     public static class Commands
     {
-        public const string Help = "wait S | key K | down K | up K | hold K S | mouse DX DY | scroll D | click PATH | rclick PATH | drag PATH to PATH | type PATH TEXT | select PATH N | hover PATH | slide PATH V | set NAME VALUE | console COMMAND | peer ... | show | quit";
+        public const string Help = "wait S | key K | down K | up K | hold K S | mouse DX DY | scroll D | click PATH | rclick PATH | drag PATH to PATH | type PATH TEXT | select PATH N | hover PATH | slide PATH V | set NAME VALUE | console COMMAND | peer COMMAND | show | quit";
 
         public static string Execute(string line)
         {
@@ -37,7 +37,7 @@ namespace GameHost
                     case "type": return Type(w[1], string.Join(" ", w.Skip(2)));
                     case "select": return Select(w[1], int.Parse(w[2]));
                     case "show": return Show();
-                    case "peer": return MainMenuMultiplayer.Peer(w.Skip(1).ToArray());
+                    case "peer": return Peer.Run(string.Join(" ", w.Skip(1)));
                     case "slide": return Slide(w[1], F(w[2]));
                     case "set": return ProjectAssets.SetValue(w[1], w[2]) ? Step() : $"no variable named '{w[1]}'";
                     case "console": return (UnityEngine.Object.FindFirstObjectByType<QFSW.QC.QuantumConsole>() is QFSW.QC.QuantumConsole qc ? qc.InvokeCommand(string.Join(" ", w.Skip(1))) : "no console in this scene") + Step();
@@ -193,6 +193,7 @@ namespace GameHost
                     case UnityEngine.Rendering.HighDefinition.WaterSurface w: sb.AppendLine($"{path} [water]: colour {N(w.scatteringColor.r)} {N(w.scatteringColor.g)} {N(w.scatteringColor.b)}"); break;
                     case UnityEngine.Rendering.HighDefinition.WaterDecal d: sb.AppendLine($"{path} [ripple]: {N(d.amplitude)}"); break;
                     case UnityEngine.VFX.VisualEffect e when e.HasAnySystemAwake(): sb.AppendLine($"{path} [effect playing]"); break;
+                    case LineRenderer l when l.enabled && l.positionCount > 1: sb.AppendLine($"{path} [line]: {l.positionCount} points"); break;
                 }
             foreach (Transform child in t) ShowTree(child, sb);
         }

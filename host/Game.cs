@@ -33,6 +33,8 @@ namespace GameHost
             {
                 _hooked = true;
                 SceneManager.sceneLoaded += OnSceneLoaded;
+                Engine.FrameEnded += Peer.StepPartner;
+                Engine.Resetting += Peer.End;
                 RunStartupMethods();
             }
             SceneManager.LoadScene(firstScene);

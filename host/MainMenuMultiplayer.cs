@@ -1,4 +1,3 @@
-using System.Linq;
 using FishNet.Managing;
 using Heathen.SteamworksIntegration;
 using Michsky.UI.Heat;
@@ -48,6 +47,7 @@ namespace GameHost
 
             Ui.Button("Refresh", browse.transform, "Refresh", panel.LobbyListRefreshClick);
             Ui.Button("QuickJoin", browse.transform, "Quick Join", panel.LobbyListQuickJoinClick);
+            MapMultiplayer.Notice(c.Find("Notices"), "LobbyJoinFailed", "No lobby could be joined.", "OnLobbyJoinFail");
             var code = Ui.Add<TMP_InputField>("Code", browse.transform);
             Ui.On(code.onSubmit, panel.LobbyListCodeOnSubmit);
             var sort = Ui.Add<Dropdown>("Sort", browse.transform);
@@ -98,11 +98,11 @@ namespace GameHost
             Set(panel, "leaveServerButton", Ui.Button("LeaveServer", roomKeys.transform, "Leave server", Get<ScriptableEventNoParam>("onServerDisconnectClick").Raise));
         }
 
-        /// <summary>The kept network object; built once per run, with a fresh Steam of this process.</summary>
+        /// <summary>The kept network object; built once per run, signed in to Steam as this copy's user.</summary>
         static void Network()
         {
             if (GameObject.Find("Network")) return;
-            SteamBackend.Reset();
+            SteamBackend.SignIn(Peer.SteamName);
             GameObject n = Ui.Node("Network", null, false);
             Object.DontDestroyOnLoad(n);
             var nm = Ui.Add<NetworkManager>(n);
@@ -134,62 +134,6 @@ namespace GameHost
             Set(item, "stateInLobby", Ui.Node("InLobby", go.transform));
             Set(item, "stateInGame", Ui.Node("InGame", go.transform, false));
             return item;
-        }
-
-        static UserData _peer;
-
-        /// <summary>
-        /// The "peer" command: a second player of this process. peer lobby NAME (he creates a lobby on this map),
-        /// peer join (he joins ours; once we host in the map he connects, with his avatar), peer host (he starts the server of his lobby),
-        /// peer say TEXT (he chats), peer leave (he leaves lobby and session).
-        /// </summary>
-        public static string Peer(string[] w)
-        {
-            if (!_peer.IsValid) _peer = SteamBackend.AddUser("Bob");
-            NetworkManager net = NetworkManager.Instances.Count > 0 ? NetworkManager.Instances[0] : null;
-            LobbyManager mine = Object.FindFirstObjectByType<LobbyManager>();
-            LobbyData lobby = mine && mine.HasLobby ? mine.Lobby : default;
-            switch (w.Length > 0 ? w[0] : "")
-            {
-                case "lobby":
-                    SteamBackend.Create(_peer, string.Join(" ", w.Skip(1)), Steamworks.ELobbyType.k_ELobbyTypePublic, 10,
-                        new[] { new MetadataTemplate { key = "Map", value = MapScene.ChapterID } });
-                    break;
-                case "join":
-                    if (!lobby.IsValid) return "we are in no lobby";
-                    SteamBackend.Join(_peer, lobby);
-                    if (net && net.IsServerStarted) Identify(net.ConnectPeer());
-                    break;
-                case "host":
-                    if (!net) return "no network";
-                    net.PeerStartServer();
-                    Identify(net.Peer);
-                    break;
-                case "say":
-                    if (!lobby.IsValid) return "we are in no lobby";
-                    SteamBackend.SendChat(_peer, lobby, JsonUtility.ToJson(new UI_MultiplayerChatbox.ChatMessageData(_peer.Name, string.Join(" ", w.Skip(1)), TankAndHealerStudioAssets.UltimateChatBoxStyles.boldUsername)));
-                    break;
-                case "leave":
-                    foreach (LobbyData l in SteamBackend.Search(100)) SteamBackend.Leave(_peer, l);
-                    if (net) net.DisconnectPeer();
-                    break;
-                default:
-                    return "peer lobby NAME | peer join | peer host | peer say TEXT | peer leave";
-            }
-            Engine.Step();
-            return "";
-        }
-
-        /// <summary>His proxy, as his own client would fill it in, with an avatar at the shore.</summary>
-        static void Identify(FishNet.Connection.NetworkConnection c)
-        {
-            if (c == null || c.FirstObject == null) return;
-            var proxy = c.FirstObject.GetComponent<FishNetSpawnerProxy>();
-            proxy.steamID.Value = _peer.SteamId;
-            proxy.profileName.Value = _peer.Name;
-            if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != MapScene.Name) return;
-            GameObject avatar = Object.Instantiate(Resources.Load<GameObject>("MultiplayerAvatarControler"), new Vector3(2f, 0.2f, 1f), Quaternion.identity);
-            NetworkManager.Instances[0].ServerManager.Spawn(avatar, c);
         }
 
         static void Open(string name, Transform parent, PanelManager panels, string panel)

@@ -33,7 +33,8 @@ namespace GameHost
             var chatbox = Ui.Add<UI_MultiplayerChatbox>(chat);
             Set(chatbox, "ultimateChatBox", box);
             Set(chatbox, "chatCanvasGroup", Ui.Add<CanvasGroup>(chat));
-            Transform fading = Ui.Node("Fading", chat.transform).transform;
+            // Lines of a closed chat rise and fade outside it.
+            Transform fading = Ui.Node("ChatFading", map).transform;
             Set(chatbox, "fadingMessageParent", fading);
             Set(chatbox, "fadingMessage", Ui.Add<TextMeshProUGUI>("FadingMessage", fading, false));
 
@@ -44,12 +45,22 @@ namespace GameHost
             toMenu.AddListener(() => UnityEngine.SceneManagement.SceneManager.LoadScene("Main Menu"));
             leave.AddResponse(Get<ScriptableEventNoParam>("OnLeavingServer"), toMenu);
             leave.AddResponse(Get<ScriptableEventNoParam>("OnConnectionLost"), toMenu);
+            Notice(net.transform, "ConnectionWarning", "The server does not answer.", "OnConnectionTimeout");
 
             GameObject labels = Ui.Node("NameLabels", map);
             var nicks = Ui.Add<UI_MultiplayerNickDisplay>(labels);
             TextMeshProUGUI label = Ui.Text("Label", labels.transform);
             Ui.Add<UnityEngine.UI.Image>("Crown", label.transform);
             Set(nicks, "textTemplate", label);
+        }
+
+        /// <summary>A notice window that the Soap event opens, with its OK button.</summary>
+        public static void Notice(Transform parent, string name, string text, string evt)
+        {
+            var window = Ui.Add<Michsky.UI.Heat.ModalWindowManager>(name, parent, false);
+            Ui.Text("Text", window.transform, text);
+            Ui.Button("Close", window.transform, "OK", window.CloseWindow);
+            Ui.Add<EventListenerNoParam>(parent.gameObject).AddResponse(Get<ScriptableEventNoParam>(evt), Ui.Call(window.OpenWindow));
         }
 
         /// <summary>The network prefabs, registered by name.</summary>
@@ -117,12 +128,12 @@ namespace GameHost
             Set(boat, "model", model.transform);
             Set(boat, "collisionCollider", Child(go, "Collision").AddComponent<CapsuleCollider>());
             Set(boat, "overlapCollider", Child(go, "Overlap").AddComponent<BoxCollider>());
-            Set(boat, "boatLights", Child(go, "boat lights root").transform);
+            Set(boat, "boatLights", Child(go, "boat lights root", new Vector3(0f, 1f, 1.8f)).AddComponent<Light>().transform);
             Set(boat, "propeller", Child(go, "Propeller", new Vector3(0f, -0.3f, -2f)).transform);
             Set(boat, "audioSource", go.AddComponent<AudioSource>());
         }
 
-        /// <summary>The hooked fish as others see it: synced pose, a kinematic body and the joint to the scale.</summary>
+        /// <summary>The hooked fish as others see it: synced pose, a kinematic body and the joint that holds it to the scale.</summary>
         static void Fish(GameObject go)
         {
             var fish = Ui.Add<MultiplayerFishController>(go);
@@ -130,7 +141,9 @@ namespace GameHost
             Rigidbody rb = go.AddComponent<Rigidbody>();
             rb.isKinematic = true;
             Set(fish, "rb", rb);
-            Set(fish, "joint", go.AddComponent<ConfigurableJoint>());
+            var joint = go.AddComponent<ConfigurableJoint>();
+            joint.xMotion = joint.yMotion = joint.zMotion = ConfigurableJointMotion.Locked;
+            Set(fish, "joint", joint);
         }
     }
 }

@@ -134,7 +134,9 @@ namespace GameHost
             controller.SeatTarget = Ui.Place("Seat", boat.transform, new Vector3(0f, 0.3f, 0.2f)).transform;
             controller.FishingTarget = Ui.Place("FishingSeat", boat.transform, new Vector3(0f, 0.3f, -1.4f)).transform;
             controller.boatEmmisionLight = new Material(Shader.Find("HDRP/Lit")) { name = "Boat Lights" };
-            ProjectAssets.Set(controller, "lightsRoot", Ui.Place("Lights", boat.transform, new Vector3(0f, 1f, 1.8f), false));
+            GameObject lights = Ui.Place("boat lights root", boat.transform, new Vector3(0f, 1f, 1.8f), false);
+            lights.AddComponent<Light>();
+            ProjectAssets.Set(controller, "lightsRoot", lights);
             ProjectAssets.Set(controller, "sonarPrefab", Engine.NewPrefab("Sonar"));
             ProjectAssets.Set(controller, "sonarParent", boat.transform);
             ProjectAssets.Set(controller, "boatColliderTransform", boat.transform);

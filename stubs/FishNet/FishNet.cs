@@ -1,4 +1,5 @@
-// Stand-in for FishNet networking: one in-process server and clients; spawns instantiate, ServerRpcs are plain calls, SyncVars are shared cells.
+// Stand-in for FishNet networking: each copy of the game in this process has its server and client, and they talk in plain messages
+// on the wire (connect, spawn by prefab name, despawn, SyncVar changes, poses, broadcasts); ServerRpcs are plain calls in the owner's copy.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,6 +11,10 @@ using FishNet.Managing.Transporting;
 using FishNet.Object;
 using FishNet.Serializing;
 using FishNet.Transporting;
+using FishNet.Component.Transforming;
+using FishNet.Object.Synchronizing;
+using InProcess;
+using Newtonsoft.Json;
 using UnityEngine;
 
 namespace FishNet { internal static class Placeholder { } }
@@ -31,7 +36,7 @@ namespace FishNet.Transporting
         public int ConnectionId;
         public RemoteConnectionStateArgs(RemoteConnectionState state, int id) { ConnectionState = state; ConnectionId = id; }
     }
-    /// <summary>A transport component; in-process all transports reach the same server.</summary>
+    /// <summary>A transport component.</summary>
     public abstract class Transport : MonoBehaviour { }
 }
 
@@ -61,7 +66,9 @@ namespace FishNet.Connection
         public bool IsValid { get; internal set; } = true;
         public HashSet<NetworkObject> Objects { get; } = new HashSet<NetworkObject>();
         public NetworkObject FirstObject { get; internal set; }
-        public NetworkConnection(int id) { ClientId = id; }
+        /// <summary>Server side: the address of the client's copy; null for the host's own client.</summary>
+        internal string Address;
+        internal NetworkConnection(int id) { ClientId = id; }
         public override string ToString() => $"Connection {ClientId}";
     }
 }
@@ -69,9 +76,9 @@ namespace FishNet.Connection
 namespace FishNet.Managing
 {
     /// <summary>
-    /// The network manager. Host-facing: a second player of this process ("the peer") joins with
-    /// ConnectPeer when this side hosts, or hosts with PeerStartServer so this side joins it as a client.
-    /// The peer's view of every object spawned for another owner is a non-owner copy, so what it sees runs too.
+    /// The network manager of one copy of the game. Its server takes the clients of other copies over the wire; its
+    /// client joins this copy's own server, or the copy at the FishySteamworks address (the lobby owner's Steam id).
+    /// Each copy has its own instance of every spawned object.
     /// </summary>
     public class NetworkManager : MonoBehaviour
     {
@@ -86,18 +93,8 @@ namespace FishNet.Managing
 
         /// <summary>Host-facing: the prefab spawned for each client connection (FishNet's PlayerSpawner).</summary>
         public GameObject PlayerPrefab;
-        /// <summary>Host-facing: network prefabs by name, for spawns requested by name.</summary>
-        public readonly Dictionary<string, GameObject> Prefabs = new Dictionary<string, GameObject>();
-
-        internal bool ServerRunning => ServerManager.Started || PeerHosts;
-        /// <summary>Host-facing: true while the peer runs the server.</summary>
-        public bool PeerHosts { get; private set; }
-        /// <summary>Host-facing: the peer's connection, while it is connected.</summary>
-        public NetworkConnection Peer { get; internal set; }
-        /// <summary>Host-facing: every broadcast the peer received, decoded.</summary>
-        public readonly List<object> PeerBroadcasts = new List<object>();
-        internal readonly List<NetworkObject> Spawned = new List<NetworkObject>();
-        int _nextId;
+        /// <summary>This copy's instance of each spawned object, by object id.</summary>
+        internal readonly Dictionary<int, NetworkObject> Spawned = new Dictionary<int, NetworkObject>();
 
         private void Awake()
         {
@@ -108,71 +105,11 @@ namespace FishNet.Managing
 
         private void OnDestroy() => _instances.Remove(this);
 
-        internal NetworkConnection NewConnection() => new NetworkConnection(_nextId++);
-
-        /// <summary>Host-facing: the peer connects to this side's server (this side must host).</summary>
-        public NetworkConnection ConnectPeer()
+        /// <summary>An object of this copy joins the spawned ones: owned by the connection, its SyncVars bound.</summary>
+        internal void Track(NetworkObject no, int id, NetworkConnection owner)
         {
-            if (!ServerManager.Started || Peer != null) return null;
-            Peer = NewConnection();
-            AddClient(Peer);
-            return Peer;
-        }
-
-        /// <summary>Host-facing: the peer starts the server; this side may then join it as a client.</summary>
-        public void PeerStartServer()
-        {
-            if (ServerRunning) return;
-            PeerHosts = true;
-            Peer = NewConnection();
-            AddClient(Peer);
-        }
-
-        /// <summary>Host-facing: the peer leaves (and stops its server if it hosted).</summary>
-        public void DisconnectPeer()
-        {
-            if (Peer == null) return;
-            NetworkConnection p = Peer;
-            RemoveClient(p);
-            Peer = null;
-            if (PeerHosts)
-            {
-                PeerHosts = false;
-                foreach (NetworkConnection c in ServerManager.Clients.Values.ToList()) RemoveClient(c);
-                if (ClientManager.Started) ClientManager.StopConnection();
-            }
-        }
-
-        /// <summary>Host-facing: the peer's server broadcasts to this side's client.</summary>
-        public void PeerBroadcast<T>(T message) => ClientManager.Receive(Writer.Roundtrip(message));
-
-        internal void AddClient(NetworkConnection c)
-        {
-            ServerManager.Clients[c.ClientId] = c;
-            ClientManager.Clients[c.ClientId] = c;
-            if (c != ClientManager.Connection && ClientManager.Started)
-                ClientManager.RaiseRemote(new RemoteConnectionStateArgs(RemoteConnectionState.Started, c.ClientId));
-            if (PlayerPrefab != null) Spawn(Instantiate(PlayerPrefab), c);
-            if (c == Peer)
-                foreach (NetworkObject no in Spawned.ToList()) MakePeerView(no);
-        }
-
-        internal void RemoveClient(NetworkConnection c)
-        {
-            foreach (NetworkObject no in c.Objects.ToList()) no.Despawn();
-            c.IsValid = false;
-            ServerManager.Clients.Remove(c.ClientId);
-            ClientManager.Clients.Remove(c.ClientId);
-            if (c != ClientManager.Connection && ClientManager.Started)
-                ClientManager.RaiseRemote(new RemoteConnectionStateArgs(RemoteConnectionState.Stopped, c.ClientId));
-        }
-
-        /// <summary>Spawns an instantiated object for its owner on every started client.</summary>
-        internal void Spawn(GameObject go, NetworkConnection owner)
-        {
-            NetworkObject no = go.GetComponent<NetworkObject>() ?? go.AddComponent<NetworkObject>();
-            if (no.IsSpawned || !ServerRunning) return;
             no.Manager = this;
+            no.ObjectId = id;
             no.Owner = owner;
             no.IsSpawned = true;
             if (owner != null)
@@ -180,61 +117,53 @@ namespace FishNet.Managing
                 owner.FirstObject ??= no;
                 owner.Objects.Add(no);
             }
-            Spawned.Add(no);
-            if (Peer != null && owner != Peer) MakePeerView(no);
-            if (ClientManager.Started) no.StartClient();
+            Spawned[id] = no;
+            no.BindSyncVars();
         }
 
-        /// <summary>The peer's copy of an object: not owned, sharing the original's SyncVars and pose.</summary>
-        void MakePeerView(NetworkObject original)
+        /// <summary>This copy's instance is despawned: its client side stops and it is destroyed.</summary>
+        internal void Untrack(NetworkObject no)
         {
-            if (original.Owner == Peer || original.PeerView != null || original.IsPeerView) return;
-            GameObject copy = Instantiate(original.gameObject);
-            copy.name = original.gameObject.name + " (peer view)";
-            NetworkObject view = copy.GetComponent<NetworkObject>();
-            view.Manager = this;
-            view.Owner = original.Owner;
-            view.IsSpawned = true;
-            view.IsPeerView = true;
-            view.Original = original;
-            original.PeerView = view;
-            NetworkBehaviour[] a = original.GetComponentsInChildren<NetworkBehaviour>(true);
-            NetworkBehaviour[] b = copy.GetComponentsInChildren<NetworkBehaviour>(true);
-            for (int i = 0; i < a.Length && i < b.Length; i++) SyncVarLink.Link(a[i], b[i]);
-            view.StartClient();
-        }
-
-        internal void Despawn(NetworkObject no)
-        {
+            Spawned.Remove(no.ObjectId);
             if (!no.IsSpawned) return;
             no.IsSpawned = false;
-            Spawned.Remove(no);
             if (no.Owner != null)
             {
                 no.Owner.Objects.Remove(no);
                 if (no.Owner.FirstObject == no) no.Owner.FirstObject = no.Owner.Objects.FirstOrDefault();
             }
-            if (no.PeerView != null) { no.PeerView.IsSpawned = false; no.PeerView.StopClient(); Destroy(no.PeerView.gameObject); }
+            if (!no) return;
             no.StopClient();
             Destroy(no.gameObject);
         }
 
-        /// <summary>Every started client receives the message through the writer and reader.</summary>
-        internal void Broadcast<T>(T message)
+        /// <summary>A change of an object (SyncVar, pose): the server sends it to its other clients, a client to its server.</summary>
+        internal void Send(Packet p, string except = null)
         {
-            if (ClientManager.Started) ClientManager.Receive(Writer.Roundtrip(message));
-            if (Peer != null && !PeerHosts) PeerBroadcasts.Add(Writer.Roundtrip(message));
+            if (ServerManager.Started) ServerManager.SendAll(p, except);
+            else if (ClientManager.Started) ClientManager.SendServer(p);
         }
-    }
 
-    static class SyncVarLink
-    {
-        internal static void Link(object a, object b)
+        /// <summary>A message from another copy.</summary>
+        internal static void Receive(Packet p)
         {
-            for (Type t = a.GetType(); t != null && t != typeof(NetworkBehaviour); t = t.BaseType)
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (f.GetValue(a) is FishNet.Object.Synchronizing.ISyncVar sa && f.GetValue(b) is FishNet.Object.Synchronizing.ISyncVar sb)
-                        sb.ShareWith(sa);
+            if (_instances.Count == 0) return;
+            NetworkManager nm = _instances[0];
+            NetworkObject no = nm.Spawned.TryGetValue(p.Id, out NetworkObject found) && found ? found : null;
+            switch (p.Kind)
+            {
+                case "connect": nm.ServerManager.Accept(p.From); break;
+                case "disconnect": nm.ServerManager.Drop(p.From); break;
+                case "spawn request": nm.ServerManager.SpawnRequested(p); break;
+                case "despawn request": if (no && nm.IsServerStarted) no.Despawn(); break;
+                case "syncvar":
+                case "pose":
+                    if (no && p.Kind == "pose") no.GetComponentInChildren<NetworkTransform>()?.Apply(p.Position, p.Rotation);
+                    else if (no) no.Apply(p.Name, p.Data);
+                    if (nm.IsServerStarted) nm.ServerManager.SendAll(p, p.From);
+                    break;
+                default: nm.ClientManager.Receive(p, no); break;
+            }
         }
     }
 }
@@ -244,29 +173,33 @@ namespace FishNet.Managing.Server
     public class ServerManager
     {
         readonly NetworkManager _nm;
+        int _nextClient, _nextObject;
         internal ServerManager(NetworkManager nm) { _nm = nm; }
         public bool Started { get; private set; }
         public Dictionary<int, NetworkConnection> Clients { get; } = new Dictionary<int, NetworkConnection>();
         public event Action<ServerConnectionStateArgs> OnServerConnectionState;
 
-        /// <summary>Starts this side's server; false while the peer hosts or it already runs.</summary>
+        /// <summary>Starts this copy's server.</summary>
         public bool StartConnection()
         {
-            if (Started || _nm.PeerHosts) return false;
+            if (Started) return false;
             OnServerConnectionState?.Invoke(new ServerConnectionStateArgs { ConnectionState = LocalConnectionState.Starting });
             Started = true;
             OnServerConnectionState?.Invoke(new ServerConnectionStateArgs { ConnectionState = LocalConnectionState.Started });
             return true;
         }
 
-        /// <summary>Stops the server: every client is dropped and every object despawned.</summary>
+        /// <summary>Stops the server: every client is dropped (the other copies' are told) and every object despawned.</summary>
         public bool StopConnection(bool sendDisconnectMessage)
         {
             if (!Started) return false;
             foreach (NetworkConnection c in Clients.Values.ToList())
-                if (c != _nm.ClientManager.Connection) _nm.RemoveClient(c);
-            _nm.Peer = null;
-            foreach (NetworkObject no in _nm.Spawned.ToList()) no.Despawn();
+                if (c.Address != null)
+                {
+                    Wire.Send(c.Address, new Packet { Kind = "stop" });
+                    Drop(c);
+                }
+            foreach (NetworkObject no in _nm.Spawned.Values.ToList()) _nm.Untrack(no);
             Started = false;
             if (_nm.ClientManager.Started) _nm.ClientManager.StopConnection();
             Clients.Clear();
@@ -274,10 +207,104 @@ namespace FishNet.Managing.Server
             return true;
         }
 
-        public void Broadcast<T>(T message, bool requireAuthenticated = true, Channel channel = Channel.Reliable) => _nm.Broadcast(message);
+        internal NetworkConnection NewConnection() => new NetworkConnection(_nextClient++);
 
-        /// <summary>Spawns an instantiated object with the given owner.</summary>
-        public void Spawn(GameObject go, NetworkConnection ownerConnection = null) => _nm.Spawn(go, ownerConnection);
+        /// <summary>Sends to every client in another copy but the one at the given address.</summary>
+        internal void SendAll(Packet p, string except = null)
+        {
+            foreach (NetworkConnection c in Clients.Values.ToList())
+                if (c.Address != null && c.Address != except) Wire.Send(c.Address, p);
+        }
+
+        /// <summary>Another copy's client connects: it gets the clients and objects there are, then its player object.</summary>
+        internal void Accept(string address)
+        {
+            if (!Started)
+            {
+                Wire.Send(address, new Packet { Kind = "refused" });
+                return;
+            }
+            NetworkConnection c = NewConnection();
+            c.Address = address;
+            var items = Clients.Keys.Select(id => new Packet { Kind = "client", Id = id }).Concat(_nm.Spawned.Values.Where(no => no).Select(Describe));
+            Wire.Send(address, new Packet { Kind = "welcome", Id = c.ClientId, Items = items.ToList() });
+            AddClient(c);
+        }
+
+        internal void AddClient(NetworkConnection c)
+        {
+            SendAll(new Packet { Kind = "connected", Id = c.ClientId }, c.Address);
+            Clients[c.ClientId] = c;
+            ClientManager client = _nm.ClientManager;
+            if (client.Started)
+            {
+                client.Clients[c.ClientId] = c;
+                if (c != client.Connection) client.RaiseRemote(RemoteConnectionState.Started, c.ClientId);
+            }
+            if (_nm.PlayerPrefab != null) Spawn(UnityEngine.Object.Instantiate(_nm.PlayerPrefab), c);
+        }
+
+        internal void Drop(string address) { if (Clients.Values.FirstOrDefault(c => c.Address == address) is NetworkConnection c) Drop(c); }
+
+        /// <summary>A client leaves: its objects are despawned and the other clients told.</summary>
+        internal void Drop(NetworkConnection c)
+        {
+            foreach (NetworkObject no in c.Objects.ToList()) Despawn(no);
+            c.IsValid = false;
+            Clients.Remove(c.ClientId);
+            SendAll(new Packet { Kind = "disconnected", Id = c.ClientId });
+            ClientManager client = _nm.ClientManager;
+            if (client.Started && client.Clients.Remove(c.ClientId) && c != client.Connection)
+                client.RaiseRemote(RemoteConnectionState.Stopped, c.ClientId);
+        }
+
+        /// <summary>Every client receives the message through the registered writer and reader.</summary>
+        public void Broadcast<T>(T message, bool requireAuthenticated = true, Channel channel = Channel.Reliable)
+        {
+            if (!Started) return;
+            var w = new Writer();
+            w.Write(message);
+            if (_nm.ClientManager.Started) _nm.ClientManager.Receive(new Reader(w.GetBuffer()).Read<T>());
+            SendAll(new Packet { Kind = "broadcast", Name = typeof(T).FullName, Data = Convert.ToBase64String(w.GetBuffer()) });
+        }
+
+        /// <summary>
+        /// Spawns an instantiated object with the given owner for every client. A client's copy (where the game's
+        /// ServerRpc ran) asks the server instead; the object comes back to it spawned.
+        /// </summary>
+        public void Spawn(GameObject go, NetworkConnection ownerConnection = null)
+        {
+            NetworkObject no = go.GetComponent<NetworkObject>() ?? go.AddComponent<NetworkObject>();
+            if (no.IsSpawned) return;
+            if (!Started)
+            {
+                _nm.ClientManager.SendServer(new Packet { Kind = "spawn request", Name = go.name.Replace("(Clone)", ""), Owner = ownerConnection?.ClientId ?? -1,
+                    Position = go.transform.position, Rotation = go.transform.rotation });
+                UnityEngine.Object.Destroy(go);
+                return;
+            }
+            _nm.Track(no, _nextObject++, ownerConnection);
+            SendAll(Describe(no));
+            if (_nm.ClientManager.Started) no.StartClient();
+        }
+
+        internal void SpawnRequested(Packet p)
+        {
+            if (Started && Resources.Load<GameObject>(p.Name) is GameObject prefab)
+                Spawn(UnityEngine.Object.Instantiate(prefab, p.Position, p.Rotation), Clients.TryGetValue(p.Owner, out NetworkConnection owner) ? owner : null);
+        }
+
+        internal void Despawn(NetworkObject no)
+        {
+            SendAll(new Packet { Kind = "despawn", Id = no.ObjectId });
+            _nm.Untrack(no);
+        }
+
+        static Packet Describe(NetworkObject no) => new Packet
+        {
+            Kind = "spawn", Id = no.ObjectId, Owner = no.Owner?.ClientId ?? -1, Name = no.name.Replace("(Clone)", ""),
+            Position = no.transform.position, Rotation = no.transform.rotation, Items = no.SyncVarValues(),
+        };
     }
 }
 
@@ -287,6 +314,8 @@ namespace FishNet.Managing.Client
     {
         readonly NetworkManager _nm;
         readonly Dictionary<Type, List<Delegate>> _handlers = new Dictionary<Type, List<Delegate>>();
+        /// <summary>The address of the other copy whose server this client joins or joined.</summary>
+        string _server;
         internal ClientManager(NetworkManager nm) { _nm = nm; }
         public bool Started { get; private set; }
         public NetworkConnection Connection { get; private set; } = new NetworkConnection(-1) { IsValid = false };
@@ -294,43 +323,108 @@ namespace FishNet.Managing.Client
         public event Action<ClientConnectionStateArgs> OnClientConnectionState;
         public event Action<RemoteConnectionStateArgs> OnRemoteConnectionState;
 
-        /// <summary>Connects to the server of this process (this side's or the peer's); fails when none runs.</summary>
+        /// <summary>
+        /// Connects to this copy's server when it runs and the address is its own, else to the copy at the address (the
+        /// answer comes on a later frame); fails at once when no copy listens there.
+        /// </summary>
         public bool StartConnection()
         {
-            if (Started) return false;
-            OnClientConnectionState?.Invoke(new ClientConnectionStateArgs { ConnectionState = LocalConnectionState.Starting });
-            if (!_nm.ServerRunning)
+            if (Started || _server != null) return false;
+            Raise(LocalConnectionState.Starting);
+            string address = _nm.GetComponent<FishySteamworks.FishySteamworks>()?.ClientAddress;
+            if (_nm.ServerManager.Started && (address == null || address == Wire.Address))
             {
-                OnClientConnectionState?.Invoke(new ClientConnectionStateArgs { ConnectionState = LocalConnectionState.StoppedError });
+                Started = true;
+                Connection = _nm.ServerManager.NewConnection();
+                foreach (var kv in _nm.ServerManager.Clients) Clients[kv.Key] = kv.Value;
+                Raise(LocalConnectionState.Started);
+                foreach (int id in Clients.Keys.ToList()) RaiseRemote(RemoteConnectionState.Started, id);
+                foreach (NetworkObject no in _nm.Spawned.Values.ToList()) no.StartClient();
+                _nm.ServerManager.AddClient(Connection);
+                return true;
+            }
+            if (address == Wire.Address || !Wire.Reaches(address))
+            {
+                Raise(LocalConnectionState.StoppedError);
                 return false;
             }
-            Started = true;
-            Connection = _nm.NewConnection();
-            foreach (var kv in _nm.ServerManager.Clients) Clients[kv.Key] = kv.Value;
-            OnClientConnectionState?.Invoke(new ClientConnectionStateArgs { ConnectionState = LocalConnectionState.Started });
-            foreach (int id in Clients.Keys.ToList()) RaiseRemote(new RemoteConnectionStateArgs(RemoteConnectionState.Started, id));
-            foreach (NetworkObject no in _nm.Spawned.ToList()) no.StartClient();
-            _nm.AddClient(Connection);
+            _server = address;
+            SendServer(new Packet { Kind = "connect" });
             return true;
         }
 
         public bool StopConnection()
         {
-            if (!Started) return false;
-            NetworkConnection me = Connection;
-            foreach (NetworkObject no in me.Objects.ToList()) no.Despawn();
-            Started = false;
-            foreach (NetworkObject no in _nm.Spawned.ToList()) no.StopClient();
-            if (_nm.PeerHosts)
-                foreach (NetworkObject no in _nm.Spawned.ToList()) { no.Despawn(); }
-            me.IsValid = false;
-            _nm.ServerManager.Clients.Remove(me.ClientId);
-            Clients.Clear();
-            OnClientConnectionState?.Invoke(new ClientConnectionStateArgs { ConnectionState = LocalConnectionState.Stopped });
+            if (!Started && _server == null) return false;
+            if (_server != null) SendServer(new Packet { Kind = "disconnect" });
+            else _nm.ServerManager.Drop(Connection);
+            Close(LocalConnectionState.Stopped);
             return true;
         }
 
-        internal void RaiseRemote(RemoteConnectionStateArgs args) => OnRemoteConnectionState?.Invoke(args);
+        /// <summary>This client stops: the objects of another copy's server are gone from this one; this copy's own stop their client side.</summary>
+        void Close(LocalConnectionState state)
+        {
+            bool remote = _server != null;
+            Started = false;
+            _server = null;
+            foreach (NetworkObject no in _nm.Spawned.Values.ToList())
+                if (remote) _nm.Untrack(no);
+                else if (no) no.StopClient();
+            Connection.IsValid = false;
+            Clients.Clear();
+            Raise(state);
+        }
+
+        internal void SendServer(Packet p) => Wire.Send(_server, p);
+
+        void Raise(LocalConnectionState state) => OnClientConnectionState?.Invoke(new ClientConnectionStateArgs { ConnectionState = state });
+
+        internal void RaiseRemote(RemoteConnectionState state, int id) => OnRemoteConnectionState?.Invoke(new RemoteConnectionStateArgs(state, id));
+
+        NetworkConnection Conn(int id) => id < 0 ? null : Clients.TryGetValue(id, out NetworkConnection c) ? c : Clients[id] = new NetworkConnection(id);
+
+        /// <summary>A message from the server's copy.</summary>
+        internal void Receive(Packet p, NetworkObject no)
+        {
+            if (p.From != _server) return;
+            switch (p.Kind)
+            {
+                case "refused": _server = null; Raise(LocalConnectionState.StoppedError); break;
+                case "stop": Close(LocalConnectionState.Stopped); break;
+                case "welcome":
+                    Started = true;
+                    Connection = Conn(p.Id);
+                    foreach (Packet c in p.Items.Where(i => i.Kind == "client")) Conn(c.Id);
+                    Raise(LocalConnectionState.Started);
+                    foreach (int id in Clients.Keys.ToList()) if (id != p.Id) RaiseRemote(RemoteConnectionState.Started, id);
+                    foreach (Packet o in p.Items.Where(i => i.Kind == "spawn")) Spawn(o);
+                    break;
+                case "connected": Conn(p.Id); RaiseRemote(RemoteConnectionState.Started, p.Id); break;
+                case "disconnected":
+                    if (Clients.Remove(p.Id, out NetworkConnection gone)) gone.IsValid = false;
+                    RaiseRemote(RemoteConnectionState.Stopped, p.Id);
+                    break;
+                case "spawn": Spawn(p); break;
+                case "despawn": if (no) _nm.Untrack(no); break;
+                case "broadcast":
+                    Type t = _handlers.Keys.FirstOrDefault(k => k.FullName == p.Name);
+                    if (t != null) GetType().GetMethod(nameof(Read), BindingFlags.Instance | BindingFlags.NonPublic).MakeGenericMethod(t).Invoke(this, new object[] { Convert.FromBase64String(p.Data) });
+                    break;
+            }
+        }
+
+        /// <summary>This copy's instance of an object the server spawned, with the server's SyncVar values.</summary>
+        void Spawn(Packet p)
+        {
+            if (!Started || _nm.Spawned.ContainsKey(p.Id)) return;
+            NetworkObject no = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(p.Name), p.Position, p.Rotation).GetComponent<NetworkObject>();
+            _nm.Track(no, p.Id, Conn(p.Owner));
+            foreach (Packet v in p.Items) no.Apply(v.Name, v.Data);
+            no.StartClient();
+        }
+
+        void Read<T>(byte[] data) => Receive(new Reader(data).Read<T>());
 
         public void RegisterBroadcast<T>(Action<T, Channel> handler)
         {
@@ -355,19 +449,43 @@ namespace FishNet.Object
 {
     [AttributeUsage(AttributeTargets.Method)] public class ServerRpcAttribute : Attribute { }
 
-    /// <summary>Marks a GameObject as networked: its owner and spawned state.</summary>
+    /// <summary>Marks a GameObject as networked: its owner and spawned state, and the SyncVars of its networked scripts.</summary>
     public class NetworkObject : MonoBehaviour
     {
-        internal FishNet.Managing.NetworkManager Manager;
-        internal bool IsPeerView;
-        internal NetworkObject Original, PeerView;
-        internal bool ClientStarted;
-        public NetworkConnection Owner { get; internal set; }
-        public bool IsSpawned { get; internal set; }
-        /// <summary>Owned by this process's client (the peer's views never are).</summary>
-        public bool IsOwner => !IsPeerView && Owner != null && Manager != null && Manager.ClientManager.Started && Owner == Manager.ClientManager.Connection;
+        [NonSerialized] internal FishNet.Managing.NetworkManager Manager;
+        [NonSerialized] internal int ObjectId;
+        [NonSerialized] internal bool ClientStarted;
+        [NonSerialized] readonly Dictionary<string, ISyncVar> _syncVars = new Dictionary<string, ISyncVar>();
+        [field: NonSerialized] public NetworkConnection Owner { get; internal set; }
+        [field: NonSerialized] public bool IsSpawned { get; internal set; }
+        /// <summary>Owned by this copy's client.</summary>
+        public bool IsOwner => Owner != null && Manager != null && Manager.ClientManager.Started && Owner == Manager.ClientManager.Connection;
 
-        public void Despawn() { if (Manager != null) Manager.Despawn(this); }
+        /// <summary>The server despawns it; a client asks the server to.</summary>
+        public void Despawn()
+        {
+            if (!IsSpawned || Manager == null) return;
+            if (Manager.IsServerStarted) Manager.ServerManager.Despawn(this);
+            else Manager.Send(new Packet { Kind = "despawn request", Id = ObjectId });
+        }
+
+        /// <summary>Each SyncVar of the networked scripts gets a key: the script's index and the field's name.</summary>
+        internal void BindSyncVars()
+        {
+            NetworkBehaviour[] scripts = GetComponentsInChildren<NetworkBehaviour>(true);
+            for (int i = 0; i < scripts.Length; i++)
+                for (Type t = scripts[i].GetType(); t != typeof(NetworkBehaviour); t = t.BaseType)
+                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if (f.GetValue(scripts[i]) is ISyncVar v)
+                        {
+                            _syncVars[i + "." + f.Name] = v;
+                            v.Bind(this, i + "." + f.Name);
+                        }
+        }
+
+        internal List<Packet> SyncVarValues() => _syncVars.Select(kv => new Packet { Name = kv.Key, Data = kv.Value.Json }).ToList();
+
+        internal void Apply(string key, string json) { if (_syncVars.TryGetValue(key, out ISyncVar v)) v.Apply(json); }
 
         internal void StartClient()
         {
@@ -396,37 +514,44 @@ namespace FishNet.Object
         public virtual void OnStartClient() { }
         public virtual void OnStopClient() { }
         public void Despawn() { if (NetworkObject) NetworkObject.Despawn(); }
-        /// <summary>Server side: spawns an instantiated object owned by the given connection.</summary>
+        /// <summary>Spawns an instantiated object owned by the given connection (asked of the server from a client).</summary>
         public void Spawn(GameObject go, NetworkConnection ownerConnection = null) => NetworkManager?.ServerManager.Spawn(go, ownerConnection);
     }
 }
 
 namespace FishNet.Object.Synchronizing
 {
-    internal interface ISyncVar { void ShareWith(ISyncVar other); }
+    internal interface ISyncVar
+    {
+        string Json { get; }
+        void Bind(NetworkObject owner, string key);
+        void Apply(string json);
+    }
 
-    /// <summary>A value the server writes and every copy of the object reads; OnChange runs on each change.</summary>
+    /// <summary>A value of a networked object; a change in one copy (the game's ServerRpcs make them) is sent to the others.</summary>
     public class SyncVar<T> : ISyncVar
     {
-        class Cell { public T Value; public event Action<T, T, bool> Changed; public void Raise(T a, T b) => Changed?.Invoke(a, b, true); }
-        Cell _cell = new Cell();
-        public event Action<T, T, bool> OnChange { add => _cell.Changed += value; remove => _cell.Changed -= value; }
+        T _value;
+        NetworkObject _object;
+        string _key;
         public SyncVar() { }
-        public SyncVar(T initialValue) { _cell.Value = initialValue; }
+        public SyncVar(T initialValue) { _value = initialValue; }
 
         public T Value
         {
-            get => _cell.Value;
+            get => _value;
             set
             {
-                T prev = _cell.Value;
-                if (EqualityComparer<T>.Default.Equals(prev, value)) return;
-                _cell.Value = value;
-                _cell.Raise(prev, value);
+                if (EqualityComparer<T>.Default.Equals(_value, value)) return;
+                _value = value;
+                if (_object && _object.IsSpawned) _object.Manager.Send(new Packet { Kind = "syncvar", Id = _object.ObjectId, Name = _key, Data = Json });
             }
         }
 
-        void ISyncVar.ShareWith(ISyncVar other) { if (other is SyncVar<T> o) _cell = o._cell; }
+        string Json => JsonConvert.SerializeObject(_value, UnityFieldContractResolver.Settings);
+        string ISyncVar.Json => Json;
+        void ISyncVar.Bind(NetworkObject owner, string key) { _object = owner; _key = key; }
+        void ISyncVar.Apply(string json) => _value = JsonConvert.DeserializeObject<T>(json, UnityFieldContractResolver.Settings);
     }
 }
 
@@ -434,20 +559,28 @@ namespace FishNet.Component.Spawning { internal static class Placeholder { } }
 
 namespace FishNet.Component.Transforming
 {
-    /// <summary>Copies the owner's pose to the other copies of the object while synchronising.</summary>
+    /// <summary>The owner's copy sends the object's pose when it moves; the other copies take it while synchronising.</summary>
     public class NetworkTransform : MonoBehaviour
     {
         bool _position = true, _rotation = true;
+        Vector3 _sentPosition;
+        Quaternion _sentRotation;
         public void SetSynchronizePosition(bool value) => _position = value;
         public void SetSynchronizeRotation(bool value) => _rotation = value;
 
         private void LateUpdate()
         {
             NetworkObject no = GetComponentInParent<NetworkObject>();
-            if (no == null || !no.IsPeerView || no.Original == null) return;
-            Transform src = no.Original.transform;
-            if (_position) transform.position = src.position;
-            if (_rotation) transform.rotation = src.rotation;
+            if (no == null || !no.IsOwner || (transform.position == _sentPosition && transform.rotation == _sentRotation)) return;
+            _sentPosition = transform.position;
+            _sentRotation = transform.rotation;
+            no.Manager.Send(new Packet { Kind = "pose", Id = no.ObjectId, Position = _sentPosition, Rotation = _sentRotation });
+        }
+
+        internal void Apply(Vector3 position, Quaternion rotation)
+        {
+            if (_position) transform.position = position;
+            if (_rotation) transform.rotation = rotation;
         }
     }
 }

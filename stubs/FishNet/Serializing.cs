@@ -43,14 +43,6 @@ namespace FishNet.Serializing
             WriteInt32(value.Count);
             foreach (T item in value) Write(item);
         }
-
-        /// <summary>Writes the message with its registered writer and reads it back: what the wire carries.</summary>
-        internal static T Roundtrip<T>(T message)
-        {
-            var w = new Writer();
-            w.Write(message);
-            return new Reader(w.GetBuffer()).Read<T>();
-        }
     }
 
     public class Reader

@@ -1,10 +1,11 @@
-// Stand-in for Steamworks.NET and Heathen Steamworks: this process's lobbies, members, metadata and chat, with one local user.
+// Stand-in for Steamworks.NET and Heathen Steamworks: lobbies, members, metadata and chat shared by the copies of the game in this process, each signed in as its own user.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using UnityEngine;
 using UnityEngine.Events;
+using InProcess;
 
 namespace Steamworks
 {
@@ -34,20 +35,19 @@ namespace Heathen.SteamworksIntegration
 
     public static class SteamSettings
     {
-        /// <summary>The stand-in is always signed in with its one local user.</summary>
+        /// <summary>The stand-in is always signed in (as the host's user).</summary>
         public static bool Initialized => true;
     }
 
-    /// <summary>A Steam user: this process's own (Me) or another player added by the host.</summary>
+    /// <summary>A Steam user: this copy's own (Me) or another player's.</summary>
     public struct UserData : IEquatable<UserData>
     {
         public CSteamID id;
         public UserData(ulong steamId) { id = new CSteamID(steamId); }
         public static UserData Me => SteamBackend.Me;
         public ulong SteamId => id.m_SteamID;
-        public string Name => SteamBackend.Names.TryGetValue(id.m_SteamID, out string n) ? n : "";
+        public string Name => SteamBackend.Record("user:" + SteamId) ?? "";
         public string Nickname => Name;
-        public bool IsValid => SteamBackend.Names.ContainsKey(id.m_SteamID);
         public void LoadAvatar(Action<Texture2D> callback) => callback?.Invoke(new Texture2D(32, 32));
         public bool Equals(UserData o) => id == o.id;
         public override bool Equals(object o) => o is UserData u && Equals(u);
@@ -87,25 +87,25 @@ namespace Heathen.SteamworksIntegration
         public UserData user;
     }
 
-    /// <summary>A lobby by id; valid while it exists in this process's Steam.</summary>
+    /// <summary>A lobby by id; valid while it exists in Steam.</summary>
     public struct LobbyData : IEquatable<LobbyData>
     {
         public CSteamID id;
         public LobbyData(ulong lobbyId) { id = new CSteamID(lobbyId); }
-        internal SteamBackend.Lobby Record => SteamBackend.Lobbies.TryGetValue(id.m_SteamID, out var l) ? l : null;
+        internal SteamBackend.Lobby Record => SteamBackend.Find(id.m_SteamID);
         public bool IsValid => Record != null;
         public string Name => Record?.Name ?? "";
         public int MemberCount => Record?.Members.Count ?? 0;
         public int MaxMembers => Record?.Slots ?? 0;
-        public LobbyMemberData Owner => Record == null ? default : new LobbyMemberData { lobby = this, user = Record.Members[0] };
-        public bool IsOwner => Record != null && Record.Members[0] == UserData.Me;
+        public LobbyMemberData Owner => Record is SteamBackend.Lobby l ? new LobbyMemberData { lobby = this, user = new UserData(l.Members[0]) } : default;
+        public bool IsOwner => Record is SteamBackend.Lobby l && l.Members[0] == UserData.Me.SteamId;
         public LobbyMemberData[] Members
         {
-            get { LobbyData self = this; return Record?.Members.Select(u => new LobbyMemberData { lobby = self, user = u }).ToArray() ?? new LobbyMemberData[0]; }
+            get { LobbyData self = this; return Record?.Members.Select(u => new LobbyMemberData { lobby = self, user = new UserData(u) }).ToArray() ?? new LobbyMemberData[0]; }
         }
-        public Dictionary<string, string> GetMetadata() => Record == null ? new Dictionary<string, string>() : new Dictionary<string, string>(Record.Metadata);
+        public Dictionary<string, string> GetMetadata() => Record?.Metadata ?? new Dictionary<string, string>();
         /// <summary>The local user leaves this lobby.</summary>
-        public void Leave() => SteamBackend.Leave(UserData.Me, this);
+        public void Leave() => SteamBackend.Leave(this);
         public bool Equals(LobbyData o) => id == o.id;
         public override bool Equals(object o) => o is LobbyData l && Equals(l);
         public override int GetHashCode() => id.GetHashCode();
@@ -114,88 +114,108 @@ namespace Heathen.SteamworksIntegration
     }
 
     /// <summary>
-    /// This process's Steam: users, lobbies, members, metadata and chat. Host-facing: AddUser, Create, Join,
-    /// Leave and SendChat act for other players of the process; Chat keeps every lobby message sent.
+    /// Steam, shared by the copies of the game in this process: users and lobbies are records on the wire, and
+    /// the members hear of joins, leaves and chat through their copies' inboxes. Each copy is signed in as its own user.
     /// </summary>
     public static class SteamBackend
     {
+        [Serializable]
         internal class Lobby
         {
             public string Name;
             public int Slots;
             public ELobbyType Type;
-            public readonly List<UserData> Members = new List<UserData>();
-            public readonly Dictionary<string, string> Metadata = new Dictionary<string, string>();
+            public List<ulong> Members = new List<ulong>();
+            public Dictionary<string, string> Metadata = new Dictionary<string, string>();
         }
 
-        internal static readonly Dictionary<ulong, string> Names = new Dictionary<ulong, string>();
-        internal static readonly Dictionary<ulong, Lobby> Lobbies = new Dictionary<ulong, Lobby>();
-        public static readonly List<LobbyChatMsg> Chat = new List<LobbyChatMsg>();
-        static ulong _nextUser = 76561198000000001, _nextLobby = 109775240000000001;
         public static UserData Me { get; private set; }
 
-        /// <summary>Events to the lobby managers of this process.</summary>
+        /// <summary>Events to the lobby managers of this copy.</summary>
         internal static event Action<LobbyData, UserData> Joined, Left;
         internal static event Action<LobbyChatMsg> ChatReceived;
 
-        static SteamBackend() => Reset();
-
-        /// <summary>Host-facing: forgets every lobby and user; the local user is named as given.</summary>
-        public static void Reset(string myName = "Angler")
+        /// <summary>Host-facing: this copy signs in as a new user of the given name.</summary>
+        public static void SignIn(string name)
         {
-            Names.Clear(); Lobbies.Clear(); Chat.Clear();
-            Me = AddUser(myName);
+            Me = new UserData(NextId("next user", 76561198000000001));
+            Wire.Records["user:" + Me.SteamId] = name;
+            Wire.Open(Me.SteamId.ToString());
         }
 
-        public static UserData AddUser(string name)
+        internal static string Record(string key) => Wire.Records.TryGetValue(key, out string value) ? value : null;
+
+        static ulong NextId(string key, ulong first)
         {
-            var u = new UserData(_nextUser++);
-            Names[u.SteamId] = name;
-            return u;
+            ulong id = ulong.TryParse(Record(key), out ulong n) ? n : first;
+            Wire.Records[key] = (id + 1).ToString();
+            return id;
         }
 
-        public static LobbyData Create(UserData owner, string name, ELobbyType type, int slots, IEnumerable<MetadataTemplate> metadata)
+        internal static Lobby Find(ulong id) => Record("lobby:" + id) is string json ? JsonUtility.FromJson<Lobby>(json) : null;
+
+        static void Save(LobbyData lobby, Lobby l)
         {
-            var l = new Lobby { Name = name, Type = type, Slots = slots };
+            if (l.Members.Count > 0) Wire.Records["lobby:" + lobby.id.m_SteamID] = JsonUtility.ToJson(l);
+            else Wire.Records.TryRemove("lobby:" + lobby.id.m_SteamID, out _);
+        }
+
+        internal static LobbyData Create(string name, ELobbyType type, int slots, IEnumerable<MetadataTemplate> metadata)
+        {
+            var l = new Lobby { Name = name, Type = type, Slots = slots, Members = { Me.SteamId } };
             foreach (MetadataTemplate m in metadata) l.Metadata[m.key] = m.value;
             l.Metadata["name"] = name;
-            l.Members.Add(owner);
-            var data = new LobbyData(_nextLobby++);
-            Lobbies[data.id.m_SteamID] = l;
+            var data = new LobbyData(NextId("next lobby", 109775240000000001));
+            Save(data, l);
             return data;
         }
 
-        public static EChatRoomEnterResponse Join(UserData user, LobbyData lobby)
+        internal static EChatRoomEnterResponse Join(LobbyData lobby)
         {
             Lobby l = lobby.Record;
             if (l == null) return EChatRoomEnterResponse.k_EChatRoomEnterResponseDoesntExist;
-            if (l.Members.Contains(user)) return EChatRoomEnterResponse.k_EChatRoomEnterResponseSuccess;
+            if (l.Members.Contains(Me.SteamId)) return EChatRoomEnterResponse.k_EChatRoomEnterResponseSuccess;
             if (l.Members.Count >= l.Slots) return EChatRoomEnterResponse.k_EChatRoomEnterResponseFull;
-            l.Members.Add(user);
-            Joined?.Invoke(lobby, user);
+            Tell(l, new Packet { Kind = "steam joined", Lobby = lobby.id.m_SteamID, User = Me.SteamId });
+            l.Members.Add(Me.SteamId);
+            Save(lobby, l);
             return EChatRoomEnterResponse.k_EChatRoomEnterResponseSuccess;
         }
 
-        /// <summary>A member leaves; the next member becomes owner; an empty lobby is gone.</summary>
-        public static void Leave(UserData user, LobbyData lobby)
+        /// <summary>The local user leaves; the next member becomes owner; an empty lobby is gone.</summary>
+        internal static void Leave(LobbyData lobby)
         {
             Lobby l = lobby.Record;
-            if (l == null || !l.Members.Remove(user)) return;
-            if (l.Members.Count == 0) Lobbies.Remove(lobby.id.m_SteamID);
-            Left?.Invoke(lobby, user);
+            if (l == null || !l.Members.Remove(Me.SteamId)) return;
+            Save(lobby, l);
+            Left?.Invoke(lobby, Me);
+            Tell(l, new Packet { Kind = "steam left", Lobby = lobby.id.m_SteamID, User = Me.SteamId });
         }
 
-        public static void SendChat(UserData user, LobbyData lobby, string text)
+        /// <summary>Every member, the sender too, receives the message on its next frame.</summary>
+        internal static void SendChat(LobbyData lobby, string text)
         {
-            if (lobby.Record == null || !lobby.Record.Members.Contains(user)) return;
-            var msg = new LobbyChatMsg { lobby = lobby, sender = user, data = Encoding.UTF8.GetBytes(text) };
-            Chat.Add(msg);
-            ChatReceived?.Invoke(msg);
+            if (lobby.Record is Lobby l && l.Members.Contains(Me.SteamId))
+                Tell(l, new Packet { Kind = "steam chat", Lobby = lobby.id.m_SteamID, User = Me.SteamId, Data = text });
         }
 
-        /// <summary>Public lobbies, fewest first up to max, as a search returns them.</summary>
-        public static LobbyData[] Search(int max) =>
-            Lobbies.Where(kv => kv.Value.Type == ELobbyType.k_ELobbyTypePublic).Take(max).Select(kv => new LobbyData(kv.Key)).ToArray();
+        static void Tell(Lobby l, Packet p)
+        {
+            foreach (ulong member in l.Members) Wire.Send(member.ToString(), p);
+        }
+
+        internal static void Receive(Packet p)
+        {
+            var lobby = new LobbyData(p.Lobby);
+            var user = new UserData(p.User);
+            if (p.Kind == "steam joined") Joined?.Invoke(lobby, user);
+            else if (p.Kind == "steam left") Left?.Invoke(lobby, user);
+            else ChatReceived?.Invoke(new LobbyChatMsg { lobby = lobby, sender = user, data = Encoding.UTF8.GetBytes(p.Data) });
+        }
+
+        /// <summary>Public lobbies, oldest first up to max, as a search returns them.</summary>
+        internal static LobbyData[] Search(int max) => Wire.Records.Keys.Where(k => k.StartsWith("lobby:")).Select(k => ulong.Parse(k.Substring(6))).OrderBy(id => id)
+            .Where(id => Find(id).Type == ELobbyType.k_ELobbyTypePublic).Take(max).Select(id => new LobbyData(id)).ToArray();
     }
 
     /// <summary>Heathen's lobby manager: the local user's lobby and its events.</summary>
@@ -222,7 +242,7 @@ namespace Heathen.SteamworksIntegration
         public UnityEvent<LobbyChatMsg> evtChatMsgReceived = new UnityEvent<LobbyChatMsg>();
 
         [NonSerialized] public LobbyData Lobby;
-        public bool HasLobby => Lobby.IsValid && Lobby.Record.Members.Contains(UserData.Me);
+        public bool HasLobby => Lobby.Record is SteamBackend.Lobby l && l.Members.Contains(UserData.Me.SteamId);
         public LobbyMemberData[] Members => HasLobby ? Lobby.Members : new LobbyMemberData[0];
 
         private void Awake()
@@ -250,7 +270,6 @@ namespace Heathen.SteamworksIntegration
 
         void OnChat(LobbyChatMsg msg) { if (msg.lobby == Lobby && HasLobby) evtChatMsgReceived.Invoke(msg); }
 
-        /// <summary>Creates a lobby from createArguments with the local user as owner, and enters it.</summary>
         /// <summary>Steam answers on a later frame, as the real calls do.</summary>
         void Later(Action action) => StartCoroutine(Next(action));
 
@@ -260,10 +279,11 @@ namespace Heathen.SteamworksIntegration
             action();
         }
 
+        /// <summary>Creates a lobby from createArguments with the local user as owner, and enters it.</summary>
         public void Create(Action<EResult, LobbyData, bool> callback = null)
         {
             if (HasLobby) Leave();
-            LobbyData lobby = SteamBackend.Create(UserData.Me, createArguments.name, createArguments.type, createArguments.slots, createArguments.metadata);
+            LobbyData lobby = SteamBackend.Create(createArguments.name, createArguments.type, createArguments.slots, createArguments.metadata);
             Later(() =>
             {
                 Lobby = lobby;
@@ -280,7 +300,7 @@ namespace Heathen.SteamworksIntegration
             if (HasLobby && lobby != Lobby) Leave();
             Later(() =>
             {
-                EChatRoomEnterResponse r = SteamBackend.Join(UserData.Me, lobby);
+                EChatRoomEnterResponse r = SteamBackend.Join(lobby);
                 if (r != EChatRoomEnterResponse.k_EChatRoomEnterResponseSuccess) { evtEnterFailed.Invoke(r); return; }
                 Lobby = lobby;
                 evtEnterSuccess.Invoke(lobby);
@@ -289,6 +309,6 @@ namespace Heathen.SteamworksIntegration
 
         public void Leave() { if (Lobby.IsValid) Lobby.Leave(); else { Lobby = default; evtLeave.Invoke(); } }
 
-        public void SendChatMessage(string message) { if (HasLobby) SteamBackend.SendChat(UserData.Me, Lobby, message); }
+        public void SendChatMessage(string message) { if (HasLobby) SteamBackend.SendChat(Lobby, message); }
     }
 }

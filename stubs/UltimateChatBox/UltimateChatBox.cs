@@ -1,6 +1,5 @@
-// Stand-in for Ultimate Chat Box (TankAndHealerStudioAssets): keeps the chat log and runs the input field (Return opens it, submitting sends the text).
+// Stand-in for Ultimate Chat Box (TankAndHealerStudioAssets): shows each chat line as a text under the box and runs the input field (Return opens it, submitting sends the text).
 using System;
-using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 
@@ -17,23 +16,12 @@ namespace TankAndHealerStudioAssets
             public Color messageColor = Color.white;
         }
 
-        /// <summary>One registered message.</summary>
-        public class ChatInformation
-        {
-            public string username;
-            public string message;
-            public ChatStyle style;
-        }
-
         /// <summary>The field the player types into; its onSubmit sends the text while the field is enabled.</summary>
         public TMP_InputField InputField;
 
         public event Action<string> OnInputFieldSubmitted;
         public event Action OnInputFieldEnabled;
         public event Action OnInputFieldDisabled;
-
-        /// <summary>Every message registered, oldest first.</summary>
-        public List<ChatInformation> ChatInformations { get; } = new List<ChatInformation>();
 
         public bool InputFieldEnabled { get; private set; }
 
@@ -66,9 +54,12 @@ namespace TankAndHealerStudioAssets
                 Submit(InputField != null ? InputField.text : "");
         }
 
+        /// <summary>A line "username: message" under the box, after the earlier ones.</summary>
         public void RegisterChat(string username, string message, ChatStyle style)
         {
-            ChatInformations.Add(new ChatInformation { username = username, message = message, style = style });
+            var line = new GameObject("Line", typeof(RectTransform));
+            line.transform.SetParent(transform, false);
+            line.AddComponent<TextMeshProUGUI>().text = $"{username}: {message}";
         }
 
         public void EnableInputField()

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Application: data folder from an environment variable, version, frame rate.
+// Stand-in for UnityEngine.Application: data folder (set by the host or an environment variable), version, frame rate.
 using System;
 using System.IO;
 
@@ -9,15 +9,18 @@ namespace UnityEngine
         /// <summary>Environment variable naming the persistent data folder (read on every get).</summary>
         public const string PersistentDataPathVariable = "UNITY_PERSISTENT_DATA_PATH";
 
+        /// <summary>Host-facing: when set, the data folder (a second copy of the game in this process has its own).</summary>
+        public static string DataFolder;
+
         /// <summary>
-        /// UNITY_PERSISTENT_DATA_PATH when set, else "PersistentData" beside the program; the folder
+        /// DataFolder, or UNITY_PERSISTENT_DATA_PATH when set, else "PersistentData" beside the program; the folder
         /// is created when missing.
         /// </summary>
         public static string persistentDataPath
         {
             get
             {
-                string path = Environment.GetEnvironmentVariable(PersistentDataPathVariable);
+                string path = DataFolder ?? Environment.GetEnvironmentVariable(PersistentDataPathVariable);
                 if (string.IsNullOrEmpty(path))
                 {
                     path = Path.Combine(AppContext.BaseDirectory, "PersistentData");

@@ -1,235 +1,161 @@
 using System.Linq;
-using FishNet.Connection;
-using FishNet.Managing;
 using GameHost;
-using Heathen.SteamworksIntegration;
-using Steamworks;
+using SoapCustomVariable;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>N1–N5: lobbies, the session, mirrored players, fish sync and chat, with a second player ("Bob") of this process.</summary>
+    /// <summary>N1–N5: lobbies, the session, mirrored players, fish sync and chat, with Bob in his own copy of the game (the peer commands).</summary>
     public class MultiplayerTests : TestGame
     {
         const string Panel = "Canvas/Panels/Multiplayer";
-        static NetworkManager Net => NetworkManager.Instances[0];
-        static LobbyManager Lobbies => Object.FindFirstObjectByType<LobbyManager>();
+        static State PlayerState => ProjectAssets.Get<FSMVariable>("PlayerState").Value;
 
-        void OpenPanel()
+        /// <summary>Runs the commands in Bob's copy; returns what his copy prints.</summary>
+        string Bob(params string[] commands) => Do(commands.Select(c => "peer " + c).ToArray());
+
+        /// <summary>We ("Host") and Bob make our profiles and open the multiplayer panel.</summary>
+        void BothInPanel()
         {
             Start();
             CreateProfile("Host");
+            Bob("type Canvas/NewProfileWindow/NameInput Bob", "click Canvas/NewProfileWindow/Accept", "wait 1.5", "click Canvas/Panels/Home/Multiplayer");
             Do("click Canvas/Panels/Home/Multiplayer");
         }
 
-        void CreateLobby(string name, string password = null)
-        {
-            Do($"click {Panel}/Tabs/CreateTab", $"type {Panel}/Content/Create/Name {name}");
-            if (password != null) Do($"click {Panel}/Content/Create/Private", $"type {Panel}/Content/Create/PasswordRow/Password {password}");
-            Do($"click {Panel}/Content/Create/CreateLobby", "wait 0.1");
-        }
+        static string[] CreateLobby(string name, string code = null) => new[] { $"click {Panel}/Tabs/CreateTab", $"type {Panel}/Content/Create/Name {name}" }
+            .Concat(code == null ? new string[0] : new[] { $"click {Panel}/Content/Create/Private", $"type {Panel}/Content/Create/PasswordRow/Password {code}" })
+            .Concat(new[] { $"click {Panel}/Content/Create/CreateLobby", "wait 0.1" }).ToArray();
 
-        static LobbyData BobsLobby(UserData bob, string name, string password = null)
-        {
-            var meta = new System.Collections.Generic.List<MetadataTemplate> { new MetadataTemplate { key = "Map", value = MapScene.ChapterID } };
-            if (password != null) meta.Add(new MetadataTemplate { key = "Password", value = password });
-            return SteamBackend.Create(bob, name, ELobbyType.k_ELobbyTypePublic, 10, meta);
-        }
+        static readonly string[] JoinListed = { $"click {Panel}/Content/Browse/Refresh", "wait 0.1", $"click {Panel}/Content/Browse/Lobbies/Lobby(Clone)/Join", "wait 0.1" };
 
-        /// <summary>Hosts a session from a new lobby, with Bob in the lobby and connected.</summary>
-        NetworkConnection HostWithBob(out UserData bob)
+        /// <summary>We host a session from our lobby with a complete set 1; Bob joins it.</summary>
+        void HostWithBob()
         {
-            OpenPanel();
-            CreateLobby("Sunday Anglers");
-            bob = SteamBackend.AddUser("Bob");
-            SteamBackend.Join(bob, Lobbies.Lobby);
+            BothInPanel();
             FishingSetData set = Profile.FishingSets[0];
             set.Rod = Item<UFS3.RodData>();
             set.Reel = Item<UFS3.ReelData>();
             set.Line = Item<UFS3.LineData>();
             set.Lure = Item<UFS3.LureData>();
             set.SetType = FishingMethodType.Spinning;
+            Do(CreateLobby("Sunday Anglers"));
+            Bob(JoinListed);
             Do($"click {Panel}/RoomButtons/Ready", "wait 2");
-            NetworkConnection peer = Net.ConnectPeer();
-            var proxy = peer.FirstObject.GetComponent<FishNetSpawnerProxy>();
-            proxy.steamID.Value = bob.SteamId;
-            proxy.profileName.Value = "Bob";
-            return peer;
+            Bob($"click {Panel}/RoomButtons/Ready", "wait 2");
         }
 
-        static T SpawnFor<T>(NetworkConnection owner, string prefab, Vector3 at) where T : Component
-        {
-            GameObject go = Object.Instantiate(Resources.Load<GameObject>(prefab), at, Quaternion.identity);
-            Net.ServerManager.Spawn(go, owner);
-            return go.GetComponent<T>();
-        }
+        static string[] Overlay(string screen) => screen.Split('\n').Where(l => l.StartsWith("[gui]")).OrderBy(l => l).ToArray();
 
         [Fact]
-        public void N1_LobbiesCreateBrowseJoinLeave()
+        public void N1_LobbiesCreateBrowseJoinWithTheCodeQuickJoinLeave()
         {
-            OpenPanel();
-            CreateLobby("Bad!");
+            BothInPanel();
+            Do(CreateLobby("Bad!"));
             Assert.Contains("lobbyErrorIncorrectName: The name needs", Show());
-            CreateLobby("Sunday Anglers", "abc");
+            Do(CreateLobby("Sunday Anglers", "abc"));
             Assert.Contains("lobbyErrorIncorrectPassword", Show());
-            Assert.False(Lobbies.HasLobby);
+            Do($"click {Panel}/Content/Create/Private", $"click {Panel}/Tabs/BrowseTab", $"click {Panel}/Content/Browse/QuickJoin");
+            Assert.Contains("Canvas/Notices/LobbyJoinFailed [window open]", Show());
 
-            Do($"click {Panel}/Content/Create/Private");
-            CreateLobby("Sunday Anglers");
-            UserData bob = SteamBackend.AddUser("Bob");
-            Assert.Equal(EChatRoomEnterResponse.k_EChatRoomEnterResponseSuccess, SteamBackend.Join(bob, Lobbies.Lobby));
-            Do("wait 0.1");
-            string room = Show();
-            Assert.Contains("Room/LobbyName: Sunday Anglers", room);
-            Assert.Contains("Players/Player(Clone)/Name [item]: Angler", room);
-            Assert.Contains("Players/Player(Clone)/Name [item]: Bob", room);
+            // Bob's lobby with a code is listed only with its code; we join it, and both rooms list both players.
+            Bob(CreateLobby("Bobs Secret Lake", "secret42"));
+            Do("click Canvas/Notices/LobbyJoinFailed/Close", $"click {Panel}/Content/Browse/Refresh", "wait 0.1");
+            Assert.Contains($"{Panel}/Content/Browse/NoLobbies: No lobbies found.", Show());
+            Do($"type {Panel}/Content/Browse/Code secret42");
+            Do(JoinListed.Skip(1).ToArray());
+            foreach (string room in new[] { Show(), Bob("show") })
+            {
+                Assert.Contains($"{Panel}/Room/LobbyName: Bobs Secret Lake <size=70%>(lake)</size> <size=70%>(Code: secret42)</size>", room);
+                Assert.Contains("Players/Player(Clone)/Name [item]: Angler", room);
+                Assert.Contains("Players/Player(Clone)/Name [item]: Bob", room);
+            }
+
             Do($"click {Panel}/RoomButtons/Leave", "wait 0.1");
-            Assert.False(Lobbies.HasLobby);
-
-            // Bob's lobbies: the open one is listed and joined; the one with a password only with its code.
-            LobbyData open = BobsLobby(bob, "Bobs Open Lake");
-            BobsLobby(bob, "Bobs Secret Lake", "secret42");
-            Do($"click {Panel}/Tabs/BrowseTab", $"click {Panel}/Content/Browse/Refresh", "wait 0.1");
-            string list = Show();
-            Assert.Contains("Lobby(Clone)/Name [item]: Bobs Open Lake", list);
-            Assert.DoesNotContain("Bobs Secret Lake", list);
-            Assert.Contains("Lobby(Clone)/playerCount: 1/10", list);
-            Do($"click {Panel}/Content/Browse/Lobbies/Lobby(Clone)/Join", "wait 0.1");
-            Assert.True(Lobbies.HasLobby);
-            Assert.Equal(open, Lobbies.Lobby);
-            Assert.Contains("Players/Player(Clone)/Name [item]: Bob", Show());
+            Assert.Contains($"{Panel}/Content [panel]: Browse", Show());
+            Assert.DoesNotContain("Name [item]: Angler", Bob("show"));
         }
 
         [Fact]
-        public void N2_ReadyHostsInTheMapAndLeaveReturns()
+        public void N2_BobWaitingForTheHostIsWarned_WhenTheHostLeavesBobTakesOver()
         {
-            NetworkConnection peer = HostWithBob(out _);
-            Assert.Equal(MapScene.Name, SceneManager.GetActiveScene().name);
-            Assert.True(Net.IsServerStarted && Net.IsClientStarted);
-            Assert.True(Net.ClientManager.Connection.FirstObject.GetComponent<FishNetSpawnerProxy>().ClientStarted);
-            Assert.Equal("Host", Net.ClientManager.Connection.FirstObject.GetComponent<FishNetSpawnerProxy>().ProfileName);
-            Assert.Equal(2, Net.ServerManager.Clients.Count);
+            BothInPanel();
+            Do(CreateLobby("Sunday Anglers"));
+            Bob(JoinListed);
+            Bob($"click {Panel}/RoomButtons/Ready", "wait 10.5");
+            Assert.Contains("Map/Multiplayer/ConnectionWarning [window open]", Bob("show"));
 
-            Do("click Map/Multiplayer/LeaveServer", "wait 0.5");
-            Assert.False(Net.IsServerStarted || Net.IsClientStarted);
-            Assert.False(Lobbies.HasLobby);
-            Assert.Equal("Main Menu", SceneManager.GetActiveScene().name);
-        }
-
-        /// <summary>We join Bob's lobby; he hosts, we are his client.</summary>
-        void JoinBobAsClient(out UserData bob, out LobbyData lobby)
-        {
-            OpenPanel();
-            bob = SteamBackend.AddUser("Bob");
-            lobby = BobsLobby(bob, "Bobs Open Lake");
-            Do($"click {Panel}/Content/Browse/Refresh", "wait 0.1", $"click {Panel}/Content/Browse/Lobbies/Lobby(Clone)/Join", "wait 0.1");
-            Net.PeerStartServer();
             Do($"click {Panel}/RoomButtons/Ready", "wait 2");
+            Assert.Contains("Map/Chat/Line: System: Bob has connected to server.", Show());
+            Assert.Contains("Map/Chat/Line: System: Angler has connected to server.", Bob("show"));
+
+            Do("click Map/Multiplayer/LeaveServer", "wait 1");
+            Assert.Contains("Canvas/Panels [panel]: Home", Show());
+            string bob = Bob("show");
+            Assert.Contains("Map/Chat/Line: System: Lobby owner left, starting host migration.", bob);
+            Assert.Equal(2, bob.Split('\n').Count(l => l == "Map/Chat/Line: System: Bob has connected to server."));
         }
 
         [Fact]
-        public void N2_AClientOfBobBecomesHostWhenHeLeaves()
+        public void N3_N5_EachSeesTheOthersAvatarSetLightsBoatAndFish_ChatAndCatchLineReachBoth()
         {
-            JoinBobAsClient(out UserData bob, out LobbyData lobby);
-            Assert.Equal(MapScene.Name, SceneManager.GetActiveScene().name);
-            Assert.True(Net.IsClientStarted && !Net.IsServerStarted);
-            Assert.True(Net.ClientManager.Connection.FirstObject.GetComponent<FishNetSpawnerProxy>().IsOwner);
+            HostWithBob();
+            // Each sees the other's flashlight, and Bob our set.
+            Bob("key F");
+            Do("key Alpha1", "key F", "wait 0.5");
+            string bob = Bob("show");
+            Assert.Contains("MultiplayerAvatarControler(Clone)/FlashLight [light]", bob);
+            Assert.Contains("MultiplayerFishingSetControler(Clone) [line]", bob);
+            Assert.Contains("MultiplayerAvatarControler(Clone)/FlashLight [light]", Show());
 
-            SteamBackend.Leave(bob, lobby);
-            Net.DisconnectPeer();
-            Do("wait 1");
-            Assert.True(lobby.IsOwner);
-            Assert.True(Net.IsServerStarted && Net.IsClientStarted);
-            Assert.Equal(MapScene.Name, SceneManager.GetActiveScene().name);
-        }
-
-        [Fact]
-        public void N3_EachSeesTheOthersAvatarSetBoatAndFish()
-        {
-            NetworkConnection peer = HostWithBob(out _);
-            Do("key Alpha1", "wait 0.5");
-            // What Bob sees of us: copies that are not ours, rebuilt from the synced values.
-            var ours = Net.ClientManager.Connection.Objects;
-            var myAvatar = ours.Select(o => o.GetComponent<MultiplayerAvatarControler>()).Single(a => a != null);
-            Assert.True(myAvatar.IsOwner);
-            MapScene.Player.transform.position = new Vector3(2f, 0.2f, -3f);
-            Do("wait 0.2");
-            Assert.True(Vector3.Distance(MapScene.Player.transform.position, GameObject.Find("MultiplayerAvatarControler(Clone) (peer view)").transform.position) < 0.01f);
-            var mySetSeen = Object.FindObjectsByType<MultiplayerFishingSetControler>(FindObjectsSortMode.None).Single(s => !s.IsOwner);
-            Assert.Equal(Profile.FishingSets[0].Rod.ID, mySetSeen.rodID.Value);
-            Assert.NotNull(mySetSeen.SpawnedReel);
-
-            Object.FindFirstObjectByType<BoatController>(FindObjectsInactive.Include).gameObject.SetActive(true);
-            Do("wait 0.2");
-            Assert.Contains(Object.FindObjectsByType<MultiplayerBoatController>(FindObjectsSortMode.None), b => !b.IsOwner);
-            FishController hooked = Object.FindFirstObjectByType<FishController>();
-            ProjectAssets.Get<SoapCustomVariable.FSMVariable>("PlayerState").Value = SoapCustomVariable.State.fight;
-            ProjectAssets.Get<Obvious.Soap.GameObjectVariable>("currentFightFishObject").Value = hooked.gameObject;
-            Do("wait 0.3");
-            var fishSeen = Object.FindObjectsByType<MultiplayerFishController>(FindObjectsSortMode.None).Single(f => !f.IsOwner);
-            Assert.Equal(hooked.FishData.ID, fishSeen.fishID.Value);
-            Assert.True(fishSeen.transform.childCount > 0);
-
-            // What we see of Bob: his avatar in the boat with his set, a fish on his line.
-            var avatar = SpawnFor<MultiplayerAvatarControler>(peer, "MultiplayerAvatarControler", new Vector3(3f, 0f, 5f));
-            avatar.state.Value = SoapCustomVariable.State.fight;
-            var set = SpawnFor<MultiplayerFishingSetControler>(peer, "MultiplayerFishingSetControler", new Vector3(3f, 1f, 5f));
-            set.rodID.Value = Profile.FishingSets[0].Rod.ID;
-            set.reelID.Value = Profile.FishingSets[0].Reel.ID;
-            set.lineID.Value = Profile.FishingSets[0].Line.ID;
-            set.lureID.Value = Profile.FishingSets[0].Lure.ID;
-            set.fishingMethodType.Value = FishingMethodType.Spinning;
-            var boat = SpawnFor<MultiplayerBoatController>(peer, "MultiplayerBoatController", new Vector3(3f, 0f, 6f));
-            var fish = SpawnFor<MultiplayerFishController>(peer, "MultiplayerFishController", new Vector3(3f, -1f, 9f));
-            fish.fishID.Value = 0;
-            fish.fishWeight.Value = 2.5f;
-            Do("wait 0.5");
-            Assert.False(avatar.IsOwner || set.IsOwner || boat.IsOwner || fish.IsOwner);
-            Assert.NotNull(set.SpawnedReel);
-            Assert.True(fish.transform.childCount > 0);
-        }
-
-        [Fact]
-        public void N4_TheHostSendsItsFishToClients()
-        {
-            HostWithBob(out _);
-            Do("wait 1");
-            var zone = Net.PeerBroadcasts.OfType<MultiplayerFishManager.FishZoneSyncData>().Last();
-            var fish = Object.FindFirstObjectByType<FishSystemManager>().transform.GetChild(zone.childIndex).GetComponent<FishZoneObject>().FishControllers;
-            Assert.Equal(fish.Count, zone.fishSyncDatas.Count);
-            Assert.Equal(fish[0].FishData.ID, zone.fishSyncDatas[0].ID);
-            Assert.Equal(fish[0].Mass, zone.fishSyncDatas[0].weight);
-        }
-
-        [Fact]
-        public void N4_AClientTakesTheHostsFish()
-        {
-            JoinBobAsClient(out _, out _);
-            var fish = Object.FindFirstObjectByType<FishSystemManager>().transform.GetChild(0).GetComponent<FishZoneObject>().FishControllers;
-            var sent = new MultiplayerFishManager.FishSyncData { ID = fish[0].FishData.ID, weight = 3.25f, position = new Vector3(1f, -2f, 8f) };
-            Net.PeerBroadcast(new MultiplayerFishManager.FishZoneSyncData { childIndex = 0, fishSyncDatas = new System.Collections.Generic.List<MultiplayerFishManager.FishSyncData> { sent } });
-            Assert.Equal(3.25f, fish[0].Mass);
-            Assert.Equal(sent.position, fish[0].followPosition);
-        }
-
-        [Fact]
-        public void N5_ChatBothWaysCatchLineAndNameLabels()
-        {
-            NetworkConnection peer = HostWithBob(out UserData bob);
-            SpawnFor<MultiplayerAvatarControler>(peer, "MultiplayerAvatarControler", new Vector3(0f, 0f, 5f));
+            // Chat: our line reaches Bob's closed chat as a fading line, his reaches our open chat.
             Do("key Tab", "key Return", "type Map/Chat/Input Nice weather today", "wait 0.1");
-            Assert.Contains(SteamBackend.Chat, m => m.sender == UserData.Me && m.Message.Contains("Nice weather today"));
-            SteamBackend.SendChat(bob, Lobbies.Lobby, JsonUtility.ToJson(new UI_MultiplayerChatbox.ChatMessageData("Bob", "Hello there", TankAndHealerStudioAssets.UltimateChatBoxStyles.boldUsername)));
-            var chat = Object.FindFirstObjectByType<UI_MultiplayerChatbox>();
-            typeof(UI_MultiplayerChatbox).GetMethod("OnFishCatch_OnRaised", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                .Invoke(chat, new object[] { Profile.FishDatabase.GetNewInstanceByID(0) });
-            Do("wait 0.5");
-            var log = Object.FindFirstObjectByType<TankAndHealerStudioAssets.UltimateChatBox>().ChatInformations;
-            Assert.Contains(log, c => c.username == "Bob" && c.message == "Hello there");
-            Assert.Contains(SteamBackend.Chat, m => m.Message.Contains("Caught a"));
-            Assert.Contains("NameLabels/Label(Clone): Bob", Show());
+            Assert.Contains("Map/ChatFading/FadingMessage(Clone): Angler: Nice weather today", Bob("show"));
+            Bob("key Tab", "key Return", "type Map/Chat/Input Hello there", "wait 0.1");
+            Assert.Contains("Map/Chat/Line: Bob: Hello there", Show());
+            Assert.Contains("Map/Chat/Line: Angler: Nice weather today", Bob("show"));
+
+            // Our landed fish hangs on our scale on Bob's screen, and the catch line reaches his chat.
+            Do("hold Mouse0 1", "wait 3");
+            for (int i = 0; i < 3000 && PlayerState != State.fight; i++) Engine.Step();
+            FishController fish = ProjectAssets.Get<Obvious.Soap.GameObjectVariable>("currentFightFishObject").Value.GetComponent<FishController>();
+            Do("down Mouse0");
+            for (int i = 0; i < 3000 && PlayerState == State.fight; i++) Engine.Step();
+            Do("up Mouse0", "wait 2");
+            bob = Bob("show");
+            Assert.Contains($"MultiplayerAvatarControler(Clone)/Waga/Weight: {fish.Mass:F2} kg", bob);
+            Assert.Contains($"Map/Chat/Line: Angler: Caught a {fish.FishData.FishName}, weighing {fish.FishData.Weight:F2} kg", bob);
+
+            // Our boat, called and boarded with Bob in the session, stays ours; Bob sees it with its lights on, and our name over us.
+            Do("hold Mouse1 2.5", "key Alpha1", "wait 1");
+            MapScene.Player.transform.SetPositionAndRotation(MapWorld.BoatExit, Quaternion.identity);
+            Do("wait 0.2", "key E", "wait 0.1", "hold E 1.2", "key F", "wait 0.5");
+            string ours = Show();
+            Assert.Contains("Map/HUD/Position: (6.00, 0.30, 3.20)", ours);
+            Assert.DoesNotContain("Property of", ours);
+            bob = Bob("show");
+            Assert.Contains("MultiplayerBoatController(Clone)/boat lights root [light]", bob);
+            Assert.Contains("Map/NameLabels/Label(Clone): Host", bob);
+        }
+
+        [Fact]
+        public void N4_WhoeverHostsTheOthersFishTakeTheHostsFish()
+        {
+            BothInPanel();
+            Bob(CreateLobby("Bobs Lake"));
+            Do(JoinListed);
+            Bob($"click {Panel}/RoomButtons/Ready", "wait 2", "set ISeeFishDebug true");
+            Do($"click {Panel}/RoomButtons/Ready", "wait 2", "set ISeeFishDebug true", "wait 1");
+            string[] bobs = Overlay(Bob("show"));
+            Assert.NotEmpty(bobs);
+            Assert.Equal(bobs, Overlay(Show()));
+
+            // Bob leaves and comes back: we host now, and his new fish take ours.
+            Bob("click Map/Multiplayer/LeaveServer", "wait 1", "click Canvas/Panels/Home/Multiplayer");
+            Bob(JoinListed);
+            Bob($"click {Panel}/RoomButtons/Ready", "wait 3");
+            Assert.Equal(Overlay(Show()), Overlay(Bob("show")));
         }
     }
 }

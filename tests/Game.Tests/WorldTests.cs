@@ -79,7 +79,7 @@ namespace Game.Tests
             Assert.Equal(State.vehicle, PlayerState);
             Assert.Equal(boat.transform, Player.parent);
             Do("key F");
-            Assert.True(boat.transform.Find("Lights").gameObject.activeSelf);
+            Assert.True(boat.transform.Find("boat lights root").gameObject.activeSelf);
 
             Do("hold W 2");
             Assert.True(boat.transform.position.z > MapWorld.BoatParking.z + 1f);

@@ -213,7 +213,9 @@ namespace UnityEngine
             lock (_typeCache)
             {
                 if (_typeCache.TryGetValue(name, out Type t)) return t;
-                t = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(x => x != null); } })
+                // This copy's assemblies first (a second copy of the game in this process loads its own), then the shared ones.
+                var own = System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(StubAssembly);
+                t = own.Assemblies.Concat(System.Runtime.Loader.AssemblyLoadContext.Default.Assemblies).SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(x => x != null); } })
                     .Where(x => x.FullName == name || x.Name == name).OrderBy(x => x.FullName == name ? 0 : 1).FirstOrDefault();
                 return _typeCache[name] = t;
             }

@@ -16,6 +16,8 @@ namespace UnityEngine
         public static readonly List<Exception> Exceptions = new List<Exception>();
         /// <summary>Runs each frame after LateUpdate (the host hooks its per-frame work here).</summary>
         public static event Action FrameEnded;
+        /// <summary>Raised first by Reset (the host ends what it runs beside the engine).</summary>
+        public static event Action Resetting;
 
         static readonly List<GameObject> _all = new List<GameObject>();
         static readonly List<GameObject> _roots = new List<GameObject>();
@@ -73,6 +75,7 @@ namespace UnityEngine
         /// <summary>Destroys every object and scene and rewinds time: a fresh engine for the next run.</summary>
         public static void Reset()
         {
+            Resetting?.Invoke();
             foreach (GameObject go in _roots.ToList()) if (!go._destroyed) DestroyNow(go);
             _all.Clear(); _roots.Clear(); _behaviours.Clear(); _coroutines.Clear(); _destroys.Clear(); _invokes.Clear();
             Exceptions.Clear();
