@@ -128,7 +128,7 @@ namespace GameHost
             Set(boat, "model", model.transform);
             Set(boat, "collisionCollider", Child(go, "Collision").AddComponent<CapsuleCollider>());
             Set(boat, "overlapCollider", Child(go, "Overlap").AddComponent<BoxCollider>());
-            Set(boat, "boatLights", Child(go, "boat lights root", new Vector3(0f, 1f, 1.8f)).AddComponent<Light>().transform);
+            Set(boat, "boatLights", Child(model, "boat lights root", new Vector3(0f, 1f, 1.8f)).AddComponent<Light>().transform);
             Set(boat, "propeller", Child(go, "Propeller", new Vector3(0f, -0.3f, -2f)).transform);
             Set(boat, "audioSource", go.AddComponent<AudioSource>());
         }

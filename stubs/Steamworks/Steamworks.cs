@@ -79,7 +79,6 @@ namespace Heathen.SteamworksIntegration
         public LobbyData lobby;
         public UserData sender;
         public byte[] data;
-        public string Message => Encoding.UTF8.GetString(data);
     }
 
     public struct UserLobbyLeaveData
@@ -129,7 +128,7 @@ namespace Heathen.SteamworksIntegration
             public Dictionary<string, string> Metadata = new Dictionary<string, string>();
         }
 
-        public static UserData Me { get; private set; }
+        internal static UserData Me { get; private set; }
 
         /// <summary>Events to the lobby managers of this copy.</summary>
         internal static event Action<LobbyData, UserData> Joined, Left;

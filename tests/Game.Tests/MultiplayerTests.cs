@@ -135,7 +135,7 @@ namespace Game.Tests
             Assert.Contains("Map/HUD/Position: (6.00, 0.30, 3.20)", ours);
             Assert.DoesNotContain("Property of", ours);
             bob = Bob("show");
-            Assert.Contains("MultiplayerBoatController(Clone)/boat lights root [light]", bob);
+            Assert.Contains("MultiplayerBoatController(Clone)/Model/boat lights root [light]", bob);
             Assert.Contains("Map/NameLabels/Label(Clone): Host", bob);
         }
 
