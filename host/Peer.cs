@@ -19,8 +19,11 @@ namespace GameHost
         public static string SteamName { get; private set; } = "Angler";
 
         static AssemblyLoadContext _context;
+        /// <summary>Runs a command in Bob's copy; null while it is not running.</summary>
         static Func<string, string> _run;
+        /// <summary>Ends Bob's copy; steps the other copy one frame.</summary>
         static Action _end, _partner;
+        /// <summary>Shared by the two copies: true while one steps the other.</summary>
         static StrongBox<bool> _stepping;
 
         /// <summary>The "peer" command: runs a host command in Bob's copy and returns what it prints.</summary>
@@ -35,11 +38,11 @@ namespace GameHost
         {
             _context ??= new Copy();
             Type peer = _context.LoadFromAssemblyName(new AssemblyName("Host")).GetType(typeof(Peer).FullName);
-            var copy = ((Func<string, string>, Action, Action))peer.GetMethod(nameof(Start)).Invoke(null, new object[] {
+            (_run, _partner, _end) = ((Func<string, string>, Action, Action))peer.GetMethod(nameof(Start)).Invoke(null, new object[] {
                 Path.Combine(Application.persistentDataPath, "Bob"), (Action<int, string>)Log, (Action)Engine.Step, _stepping = new StrongBox<bool>() });
-            (_run, _partner, _end) = copy;
         }
 
+        /// <summary>Bob's log lines, marked; his exceptions count as this copy's.</summary>
         static void Log(int type, string message)
         {
             Debug.Sink?.Invoke((LogType)type, "[Bob] " + message);
