@@ -13,7 +13,7 @@ namespace GameHost
     /// <summary>The typed commands that stand in for the devices, one a line (see README.md).</summary>
     public static class Commands
     {
-        public const string Help = "wait S | key K | down K | up K | hold K S | mouse DX DY | scroll D | click PATH | rclick PATH | drag PATH to PATH | type PATH TEXT | select PATH N | hover PATH | slide PATH V | set NAME VALUE | console COMMAND | peer ... | show | quit";
+        public const string Help = "wait S | key K | down K | up K | hold K S | mouse DX DY | scroll D | click PATH | rclick PATH | drag PATH to PATH | type PATH TEXT | select PATH N | hover PATH | slide PATH V | set NAME VALUE | console COMMAND | peer COMMAND | show | quit";
 
         public static string Execute(string line)
         {
@@ -37,7 +37,7 @@ namespace GameHost
                     case "type": return Type(w[1], string.Join(" ", w.Skip(2)));
                     case "select": return Select(w[1], int.Parse(w[2]));
                     case "show": return Show();
-                    case "peer": return MainMenuMultiplayer.Peer(w.Skip(1).ToArray());
+                    case "peer": return Peer.Run(string.Join(" ", w.Skip(1)));
                     case "slide": return Slide(w[1], F(w[2]));
                     case "set": return ProjectAssets.SetValue(w[1], w[2]) ? Step() : $"no variable named '{w[1]}'";
                     case "console": return (UnityEngine.Object.FindFirstObjectByType<QFSW.QC.QuantumConsole>() is QFSW.QC.QuantumConsole qc ? qc.InvokeCommand(string.Join(" ", w.Skip(1))) : "no console in this scene") + Step();
@@ -214,6 +214,7 @@ namespace GameHost
                     case Coffee.UIEffects.UIEffect e when e.toneFilter == Coffee.UIEffects.ToneFilter.Grayscale: sb.AppendLine($"{path} [greyed]"); break;
                     case UnityEngine.UI.Image i when i.GetComponentInParent<UI_ActionCounter>(): sb.AppendLine($"{path} [fill]: {N(i.fillAmount)}"); break;
                     case Cinemachine.CinemachineBrain b when b.ActiveVirtualCamera != null: sb.AppendLine($"{path} [camera]: {b.ActiveVirtualCamera.VirtualCameraGameObject.name}"); break;
+                    case LineRenderer l when l.enabled && l.positionCount > 1: sb.AppendLine($"{path} [line]: {l.positionCount} points"); break;
                 }
             foreach (Transform child in t) ShowTree(child, sb);
         }
