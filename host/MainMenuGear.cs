@@ -123,16 +123,7 @@ namespace GameHost
             Set(details, "_PurchaseButtonBackground", Ui.Add<Image>(Ui.Button("Buy", details.transform, "Buy", details.AddItem).gameObject));
             Set(details, "_ItemButtonParameters", looks);
 
-            Notice(notices, "NotEnoughMoney", "Not enough money.", "OnNotRequiredMoneyHave");
-        }
-
-        /// <summary>A notice window that the named event opens, with its listener beside it.</summary>
-        static void Notice(Transform notices, string name, string text, string raisedBy)
-        {
-            var window = Ui.Add<ModalWindowManager>(name, notices, false);
-            Ui.Text("Text", window.transform, text);
-            Ui.Button("Close", window.transform, "OK", window.CloseWindow);
-            Ui.Add<EventListenerNoParam>(name + "Listener", notices).AddResponse(Get<ScriptableEventNoParam>(raisedBy), Ui.Call(window.OpenWindow));
+            Ui.Notice(notices, "NotEnoughMoney", "Not enough money.", "OnNotRequiredMoneyHave");
         }
 
         /// <summary>One shop entry: click selects it, Buy buys it.</summary>
@@ -185,7 +176,7 @@ namespace GameHost
             for (int i = 0; i < 2; i++)
                 UnityEventTools.AddIntPersistentListener(Ui.Button("Set" + (i + 1), selector.transform, "Set " + (i + 1)).onClick, selector.SelectSet, i);
 
-            Notice(c.Find("Notices"), "SetInHand", "The set in hand can't be changed: put it away first.", "onPlayerEquipedNotifyCanAssignItem");
+            Ui.Notice(c.Find("Notices"), "SetInHand", "The set in hand can't be changed: put it away first.", "onPlayerEquipedNotifyCanAssignItem");
             var sell = Ui.Add<EventListenerItemData>("InventoryListener", c);
             sell.AddResponse(Get<ScriptableEventItemData>("OnSellItemFromInventory"), Ui.Call<BaseItemData>(Profile.SellItemFromInventory));
 

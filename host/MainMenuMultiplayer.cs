@@ -47,7 +47,7 @@ namespace GameHost
 
             Ui.Button("Refresh", browse.transform, "Refresh", panel.LobbyListRefreshClick);
             Ui.Button("QuickJoin", browse.transform, "Quick Join", panel.LobbyListQuickJoinClick);
-            MapMultiplayer.Notice(c.Find("Notices"), "LobbyJoinFailed", "No lobby could be joined.", "OnLobbyJoinFail");
+            Ui.Notice(c.Find("Notices"), "LobbyJoinFailed", "No lobby could be joined.", "OnLobbyJoinFail");
             var code = Ui.Add<TMP_InputField>("Code", browse.transform);
             Ui.On(code.onSubmit, panel.LobbyListCodeOnSubmit);
             var sort = Ui.Add<Dropdown>("Sort", browse.transform);

@@ -36,15 +36,8 @@ namespace GameHost
 
             // Notices raised by the profile checks.
             Transform notices = Ui.Node("Notices", c).transform;
-            var invalid = Ui.Add<ModalWindowManager>("InvalidName", notices, false);
-            Ui.Text("Text", invalid.transform, "The name may hold letters and digits only.");
-            Ui.Button("Close", invalid.transform, "OK", invalid.CloseWindow);
-            var exists = Ui.Add<ModalWindowManager>("ProfileNotice", notices, false);
-            Ui.Text("Text", exists.transform, "A profile with this name already exists, or the profile was not found.");
-            Ui.Button("Close", exists.transform, "OK", exists.CloseWindow);
-            var noticeListener = Ui.Add<EventListenerNoParam>("NoticeListener", notices);
-            noticeListener.AddResponse(ProjectAssets.Get<ScriptableEventNoParam>("invalidCharacters"), Ui.Call(invalid.OpenWindow));
-            noticeListener.AddResponse(ProjectAssets.Get<ScriptableEventNoParam>("OnPlayerProfileNameExist"), Ui.Call(exists.OpenWindow));
+            Ui.Notice(notices, "InvalidName", "The name may hold letters and digits only.", "invalidCharacters");
+            Ui.Notice(notices, "ProfileNotice", "A profile with this name already exists, or the profile was not found.", "OnPlayerProfileNameExist");
 
             // Panels: home and the load-game list.
             var panels = Ui.Add<PanelManager>("Panels", c);

@@ -45,22 +45,13 @@ namespace GameHost
             toMenu.AddListener(() => UnityEngine.SceneManagement.SceneManager.LoadScene("Main Menu"));
             leave.AddResponse(Get<ScriptableEventNoParam>("OnLeavingServer"), toMenu);
             leave.AddResponse(Get<ScriptableEventNoParam>("OnConnectionLost"), toMenu);
-            Notice(net.transform, "ConnectionWarning", "The server does not answer.", "OnConnectionTimeout");
+            Ui.Notice(net.transform, "ConnectionWarning", "The server does not answer.", "OnConnectionTimeout");
 
             GameObject labels = Ui.Node("NameLabels", map);
             var nicks = Ui.Add<UI_MultiplayerNickDisplay>(labels);
             TextMeshProUGUI label = Ui.Text("Label", labels.transform);
             Ui.Add<UnityEngine.UI.Image>("Crown", label.transform);
             Set(nicks, "textTemplate", label);
-        }
-
-        /// <summary>A notice window that the Soap event opens, with its OK button.</summary>
-        public static void Notice(Transform parent, string name, string text, string evt)
-        {
-            var window = Ui.Add<Michsky.UI.Heat.ModalWindowManager>(name, parent, false);
-            Ui.Text("Text", window.transform, text);
-            Ui.Button("Close", window.transform, "OK", window.CloseWindow);
-            Ui.Add<EventListenerNoParam>(parent.gameObject).AddResponse(Get<ScriptableEventNoParam>(evt), Ui.Call(window.OpenWindow));
         }
 
         /// <summary>The network prefabs, registered by name.</summary>

@@ -94,6 +94,16 @@ namespace GameHost
             return b;
         }
 
+        /// <summary>A notice window (its text and an OK that closes it) that the named event opens, with its listener beside it.</summary>
+        public static ModalWindowManager Notice(Transform parent, string name, string text, string raisedBy)
+        {
+            var window = Add<ModalWindowManager>(name, parent, false);
+            Text("Text", window.transform, text);
+            Button("Close", window.transform, "OK", window.CloseWindow);
+            Add<EventListenerNoParam>(name + "Listener", parent).AddResponse(ProjectAssets.Get<ScriptableEventNoParam>(raisedBy), Call(window.OpenWindow));
+            return window;
+        }
+
         /// <summary>A BindBoolVariableToUnityEvent on the object: the variable turning true or false calls the one event or the other.</summary>
         public static void Bind(GameObject go, BoolVariable variable, UnityEvent onTrue, UnityEvent onFalse)
         {
