@@ -306,11 +306,12 @@ public class FishingSetController : MonoBehaviour
     private void Lure_OnFishSpit()
     {
         HookedFish = null;
+        _caughtFish = null;
     }
 
     /// <summary>
     /// Wound in to the end: a hooked fish is landed, once, and stays on the line until it is kept or
-    /// released; with no fish the line is simply pulled in.
+    /// released (it lets go of the lure then); with no fish the line is simply pulled in.
     /// </summary>
     private void FishingLine_OnLinePulled()
     {

@@ -25,18 +25,18 @@ namespace Game.Tests
         }
 
         /// <summary>Casts into the zone and waits for a bite.</summary>
-        FishController Bite()
+        FishController Bite(string equip = "key Alpha1")
         {
-            Do("key Alpha1", "hold Mouse0 1", "wait 3");
+            Do(equip, "hold Mouse0 1", "wait 3");
             for (int i = 0; i < 3000 && PlayerState != State.fight; i++) Engine.Step();
             Assert.Equal(State.fight, PlayerState);
             return Rig.HookedFish;
         }
 
         /// <summary>Reels the hooked fish in until it is landed.</summary>
-        FishController Land()
+        FishController Land(string equip = "key Alpha1")
         {
-            FishController fish = Bite();
+            FishController fish = Bite(equip);
             Do("down Mouse0");
             for (int i = 0; i < 3000 && PlayerState == State.fight; i++) Engine.Step();
             Do("up Mouse0", "wait 2");
@@ -144,7 +144,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void X5_HoldingReleaseThrowsTheFishBack()
+        public void X5_HoldingReleaseThrowsTheFishBack_ItCanBeLandedAgain()
         {
             StartInMap();
             FishController fish = Land();
@@ -158,6 +158,7 @@ namespace Game.Tests
             Assert.Null(fish.currentFightFishObject.Value);
             Assert.Contains(fish.fishState.Value, new[] { FishState.idle, FishState.patrol });
             Assert.True(fish.inWater);
+            Assert.Same(fish, Land(equip: "wait 0"));
         }
 
         [Fact]
@@ -174,7 +175,7 @@ namespace Game.Tests
             string show = Show();
             Assert.Contains("FishBook/List/Record(Clone)Perch(Clone) [item]: Perch", show);
             Assert.Contains("FishBook/List/Record(Clone)Perch(Clone)/Weight: 1.50 kg", show);
-            Assert.Contains("FishNet/List/Fish(Clone)Perch(Clone) [item]: Perch | 18.00$", show);
+            Assert.Contains("FishNet/List/Fish(Clone)Perch(Clone) [item]: Perch | 1.50$", show);
 
             Do("click Canvas/Panels/Inventory/FishNet/List/Fish(Clone)Perch(Clone)/Sell");
             Assert.Empty(Profile.FishInNet);

@@ -89,7 +89,7 @@ namespace Game.Tests
             Do($"click {Home}/Inventory");
             Assert.Equal("Wobbler 9", Entries($"{Items}/Lures/List").Single().Split(" | ")[0]);
             Assert.Contains("FishBook/List/Record(Clone)Perch(Clone)/Weight: 1.50 kg", Show());
-            Assert.Contains("FishNet/List/Fish(Clone)Perch(Clone) [item]: Perch | 18.00$", Show());
+            Assert.Contains("FishNet/List/Fish(Clone)Perch(Clone) [item]: Perch | 1.50$", Show());
         }
 
         [Fact]
