@@ -215,6 +215,8 @@ namespace GameHost
                     case UnityEngine.UI.Image i when i.GetComponentInParent<UI_ActionCounter>(): sb.AppendLine($"{path} [fill]: {N(i.fillAmount)}"); break;
                     case Cinemachine.CinemachineBrain b when b.ActiveVirtualCamera != null: sb.AppendLine($"{path} [camera]: {b.ActiveVirtualCamera.VirtualCameraGameObject.name}"); break;
                     case LineRenderer l when l.enabled && l.positionCount > 1: sb.AppendLine($"{path} [line]: {l.positionCount} points"); break;
+                    case UI_AttachmentDistance: sb.AppendLine($"{path} [at]: {N(t.position.x)}, {N(t.position.y)}"); break;
+                    case AudioSource a when a.enabled && a.LastOneShot != null: sb.AppendLine($"{path} [sound]: {a.LastOneShot.name}"); break;
                 }
             foreach (Transform child in t) ShowTree(child, sb);
         }

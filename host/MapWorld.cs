@@ -7,7 +7,6 @@ using NWH.DWP2.WaterObjects;
 using Obvious.Soap;
 using TMPro;
 using UFS3;
-using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Rendering.HighDefinition;
@@ -246,6 +245,7 @@ namespace GameHost
                 ProjectAssets.Set(Ui.Add<GameObjectBinder>(head.gameObject), "gameObjectVar", ProjectAssets.Get<GameObjectVariable>(eye));
             var fpp = Vcam("FPPCamera", cams.transform, head, look);
             var tpp = Vcam("TPPCamera", tppRig, t, head);
+            Ui.Place("Body", tpp.transform).AddComponent<CinemachineTransposer>().m_FollowOffset = new Vector3(0f, 2.5f, -4f);
             var inventory = Vcam("InventoryCamera", cams.transform, t, t);
             Ui.Place("Body", inventory.transform).AddComponent<CinemachineOrbitalTransposer>();
             var underwater = Vcam("UnderwaterCamera", cams.transform, null, null);
@@ -302,6 +302,9 @@ namespace GameHost
                 ["zoom"] = "Z - Zoom", ["resetLine"] = "Hold LMB - Reel in", ["boatLights"] = "F - Lights",
             };
             foreach (var kv in labels) Ui.Text("Label", hints.transform.Find(kv.Key), kv.Value);
+            // The boarding hint shows while a boat is in reach.
+            hints.EnterBoat.SetActive(false);
+            Ui.BindActive(hints.gameObject, hints.IsBoatInRange, hints.EnterBoat);
 
             var hudView = Ui.Add<UI_HUDInventoryDisabler>(hud.gameObject);
             if (!hud.GetComponent<CanvasGroup>()) hud.gameObject.AddComponent<CanvasGroup>();
@@ -313,7 +316,9 @@ namespace GameHost
             }
             ProjectAssets.Set(hudView, "fishingSetUnassembledNotifyPanel", Notice("SetNotComplete", "This fishing set is not complete."));
             ProjectAssets.Set(hudView, "menuNotAllowedPromtPanel", Notice("MenuNotAllowed", "The inventory cannot be opened now."));
-            ProjectAssets.Set(hudView, "yourGearIsDamaged", Notice("GearDamaged", "Your gear is damaged."));
+            GameObject gearBroken = hud.Find("GearBroken").gameObject;
+            Ui.Text("Text", gearBroken.transform, "Your gear is damaged.");
+            ProjectAssets.Set(hudView, "yourGearIsDamaged", gearBroken);
             var ground = Ui.Add<SliderManager>("GroundSetting", hud);
             ground.mainSlider = Ui.Add<Slider>("Slider", ground.transform);
             // The float's depth in metres, down to the lake bed; dragging it sets the depth.
@@ -323,7 +328,12 @@ namespace GameHost
             ProjectAssets.Set(hudView, "groundSettingSlider", ground);
 
             Ui.Filled<UI_PlayerStaminaIndicator>("Stamina", hud).gameObject.AddComponent<CanvasGroup>();
-            Ui.Add<UI_AttachmentDistance>("LureMarker", hud).gameObject.AddComponent<CanvasGroup>();
+            var lureMarker = Ui.Add<UI_AttachmentDistance>("LureMarker", hud);
+            lureMarker.gameObject.AddComponent<CanvasGroup>();
+            var distance = Ui.Add<BindTextMeshPro>(Ui.Text("Distance", lureMarker.transform).gameObject);
+            distance.floatVariable = ProjectAssets.Get<FloatVariable>("AttachmentDistance");
+            distance.suffix = " m";
+            distance.format = "0.0";
             Ui.Add<UI_PlayerPositionText>(Ui.Text("Position", hud).gameObject);
             Ui.Add<UI_ControlsHelpHUD>(Ui.Text("Help", hud,
                 "W/S/A/D - Walk, Shift - Run, Space - Jump / climb out, C - Camera, F - Flashlight / boat lights, U - Underwater camera, Z - Zoom, E - Call boat / hold to board or leave, Q - Hold to change seat, 1/2 - Fishing sets").gameObject);
@@ -349,11 +359,7 @@ namespace GameHost
             cursor.yClamp = new Vector2(0f, Screen.height);
             cursor.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
             cursor.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
-            var shown = new UnityEvent();
-            var hidden = new UnityEvent();
-            UnityEventTools.AddBoolPersistentListener(shown, pause.SetActive, true);
-            UnityEventTools.AddBoolPersistentListener(hidden, pause.SetActive, false);
-            Ui.Bind(hud.gameObject, ProjectAssets.Get<BoolVariable>("IsInGameMainMenuEnabled"), shown, hidden);
+            Ui.BindActive(hud.gameObject, ProjectAssets.Get<BoolVariable>("IsInGameMainMenuEnabled"), pause);
 
             // The notice that fades out when the parking spot is taken.
             GameObject occupied = Notice("ParkingOccupied", "The parking spot is occupied.");

@@ -113,6 +113,16 @@ namespace GameHost
             ProjectAssets.Set(bind, "onCheckFalse", onFalse);
         }
 
+        /// <summary>A Bind whose events show the target while the variable is true and hide it while it is false.</summary>
+        public static void BindActive(GameObject go, BoolVariable variable, GameObject target)
+        {
+            var shown = new UnityEvent();
+            var hidden = new UnityEvent();
+            UnityEventTools.AddBoolPersistentListener(shown, target.SetActive, true);
+            UnityEventTools.AddBoolPersistentListener(hidden, target.SetActive, false);
+            Bind(go, variable, shown, hidden);
+        }
+
         /// <summary>Joins calls to an event as the scene would: a component's method as a persistent call, other code as a listener.</summary>
         public static void On(UnityEvent e, params UnityAction[] calls)
         {
