@@ -172,6 +172,7 @@ namespace Game.Tests
             Do("scroll 200", "hold Mouse0 6");
             Assert.False(Rig);
             Assert.Equal(1, warnings);
+            Assert.Contains("HUD/GearBroken/Text: Your gear is damaged.", Show());
             Assert.Equal(State.idle, PlayerState);
             Assert.Equal(4, Profile.Inventory.Count);
             Assert.True(Profile.Inventory.OfType<RodData>().Single().Durabilty < 1f);
@@ -179,6 +180,8 @@ namespace Game.Tests
             Assert.Equal(4, ES3.Load<System.Collections.Generic.List<object>>("Inventory", "Rig.sav").Count);
             Do("hold W 0.5");
             Assert.True(MapScene.Player.transform.position.z > -1.5f);
+            Do("wait 6");
+            Assert.DoesNotContain("gear is damaged", Show());
         }
 
         /// <summary>Waits for a fish of the zone to take the lure.</summary>

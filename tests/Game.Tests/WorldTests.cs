@@ -186,6 +186,8 @@ namespace Game.Tests
             Assert.Equal(CameraViewType.TPP, ProjectAssets.Get<CameraViewTypeVariable>("CameraViewType").Value);
             Assert.True(Player.Find("Model/Head").gameObject.activeSelf);
             Assert.Equal(~0, Camera.main.cullingMask);
+            Vector3 eye = Camera.main.transform.position - Player.position;
+            Assert.True(eye.z < -1f && eye.y > 2f, $"camera at {eye} from the player");
             Do("key C");
             Assert.Equal(~LayerMask.GetMask("Water Reflections"), Camera.main.cullingMask);
         }
@@ -215,12 +217,11 @@ namespace Game.Tests
             Do("key F");
             Assert.False(light.enabled);
 
-            var steps = MapScene.Player.GetComponent<AudioSource>();
             Do("down Space", "wait 0.2", "up Space", "wait 1.5");
-            Assert.Equal("Footstep Sand", steps.LastOneShot.name);
+            Assert.Contains("Map/Player [sound]: Footstep Sand", Show());
             PlaceAt(new Vector3(0f, 0.2f, -20f), 0f);
             Do("down Space", "wait 0.2", "up Space", "wait 1.5");
-            Assert.Equal("Footstep Grass", steps.LastOneShot.name);
+            Assert.Contains("Map/Player [sound]: Footstep Grass", Show());
         }
 
         [Fact]
@@ -230,12 +231,15 @@ namespace Game.Tests
             string hud = Show();
             Assert.Contains("1 - Fishing set 1", hud);
             Assert.DoesNotContain("Hold E - Leave boat", hud);
+            Assert.DoesNotContain("Hold E - Board", hud);
             Assert.Contains("F1 - Controls", hud);
             Do("key F1");
             Assert.Contains("W/S/A/D - Walk", Show());
 
             PlaceAt(MapWorld.BoatExit, 0f);
-            Do("key E", "wait 0.1", "hold E 1.2");
+            Do("key E", "wait 0.1");
+            Assert.Contains("Hold E - Board", Show());
+            Do("hold E 1.2");
             hud = Show();
             Assert.True(hud.Contains("Hold E - Leave boat"), PlayerState + hud);
             Assert.Contains("F - Lights", hud);
@@ -252,6 +256,7 @@ namespace Game.Tests
             Assert.Equal(2f, set.attachedBobber.transform.position.y - lure.y, 1);
             Vector3 marker = Commands.Find("Map/HUD/LureMarker").transform.position - Camera.main.WorldToScreenPoint(lure);
             Assert.True(Vector3.Distance(Vector3.up * 35f, marker) < 1f, $"marker off by {marker}");
+            Assert.Contains($"LureMarker/Distance: {Vector3.Distance(set.AttachedRod.RodTipBone.position, lure):0.0} m", Show());
         }
 
         [Fact]
