@@ -24,11 +24,11 @@ namespace Cinemachine
 
         void OnEnable() => enableOrder = ++_enables;
 
-        /// <summary>The camera's pose: at Follow (plus a transposer's world offset), else here; facing LookAt, else as this object.</summary>
+        /// <summary>The camera's pose: at Follow (plus a transposer's offset, turned with Follow's heading), else here; facing LookAt, else as this object.</summary>
         internal void State(out Vector3 position, out Quaternion rotation)
         {
             CinemachineTransposer body = GetComponentInChildren<CinemachineTransposer>(true);
-            position = Follow == null ? transform.position : Follow.position + (body == null ? Vector3.zero : body.m_FollowOffset);
+            position = Follow == null ? transform.position : Follow.position + (body == null ? Vector3.zero : Quaternion.Euler(0f, Follow.eulerAngles.y, 0f) * body.m_FollowOffset);
             rotation = LookAt == null || LookAt.position == position ? transform.rotation : Quaternion.LookRotation(LookAt.position - position);
         }
     }
