@@ -2,16 +2,20 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace Obvious.Soap
 {
     /// <summary>
     /// A value held in an asset. Setting a different value records the one being left in
     /// PreviousValue, stores the new one and raises OnValueChanged; an equal value does nothing.
+    /// With reset-on-scene-load set, a scene loaded in Single mode sets the value back to the authored one.
     /// </summary>
     public abstract class ScriptableVariable<T> : ScriptableObject
     {
         [SerializeField] protected T _value;
+        [SerializeField] bool _resetOnSceneLoad;
+        T _initialValue;
 
         [field: NonSerialized] public event Action<T> OnValueChanged;
 
@@ -33,6 +37,17 @@ namespace Obvious.Soap
                 _value = value;
                 OnValueChanged?.Invoke(value);
             }
+        }
+
+        void OnEnable()
+        {
+            _initialValue = _value;
+            if (_resetOnSceneLoad) SceneManager.sceneLoaded += OnSceneLoaded;
+        }
+
+        void OnSceneLoaded(Scene scene, LoadSceneMode mode)
+        {
+            if (mode == LoadSceneMode.Single) Value = _initialValue;
         }
 
         public static implicit operator T(ScriptableVariable<T> variable) => variable.Value;

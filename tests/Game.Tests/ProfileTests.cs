@@ -60,21 +60,24 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void M4_LoadsAProfileAfterConfirming()
+        public void M4_LoadsAProfileAfterConfirming_FromTheMapTheMenuStartsClean()
         {
             Start();
             CreateProfile("Anna");
             Profile.AddItem(Object.Instantiate(Profile.ItemDatabase.GetItemById(0)));
-            CreateProfile("Bob");
+            StartWithSetInMap(profile: "Bob");
             Assert.Empty(Profile.Inventory);
 
-            Do("click Canvas/Panels/Home/LoadGame");
+            Do("key Alpha1", "key Escape", "wait 0.5", "click Canvas/Panels/Home/LoadGame");
             Do($"click {Slot("Anna")}/Load");
             Assert.Contains("Canvas/LoadConfirm [window open]", Show());
             Do("click Canvas/LoadConfirm/Confirm", "wait 1.5");
             Assert.Equal("Anna", Profile.Name);
             Assert.IsType<RodData>(Profile.Inventory.Single());
             Assert.Contains("Canvas/Header/ProfileName: Anna", Show());
+            Assert.Contains("Canvas/Panels/Home/Continue [button, disabled]", Show());
+            Do("click Canvas/Panels/Home/Inventory", "click Canvas/Panels/Inventory/Items/Rods/List/Item(Clone)/Equip");
+            Assert.Empty(Profile.Inventory);
         }
 
         [Fact]

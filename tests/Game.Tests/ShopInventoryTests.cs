@@ -204,16 +204,20 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void M7_InTheMapIOpensTheInventoryMenu_ContinueClosesIt()
+        public void M7_InTheMapIOpensTheInventoryMenu_SetsSwitch_ContinueClosesIt()
         {
             NewGame();
             Buy("Rods", "Spin 210");
+            Buy("Reels", "Reel 2000");
             var log = new System.Collections.Generic.List<string>();
             Debug.Sink = (type, message) => log.Add(message);
+            Do($"click {Home}/Inventory", "click Canvas/Panels/Inventory/Back");
             Do($"click {Home}/Play", "click Canvas/Panels/Play/Chapters/Lake/Play", "wait 1", "key I", "wait 0.5");
             Assert.Contains("Canvas/Panels [panel]: Inventory", Show());
-            Do($"click {Items}/Rods/List/Item(Clone)/Equip", "click Canvas/Panels/Inventory/Back", $"click {Home}/Continue", "wait 0.5");
-            Assert.Equal("Spin 210(Clone)", Profile.FishingSets[UI_FishingSlotsController.CurrentInventorySlotNumber].Rod.name);
+            Do("click Canvas/Panels/Inventory/Sets/SetSelector/Set1", $"click {Items}/Rods/List/Item(Clone)/Equip", "click Canvas/Panels/Inventory/Sets/SetSelector/Set2");
+            Assert.Contains($"{Items}/Reels/List/Item(Clone)/Equip [button, disabled]", Show());
+            Do("click Canvas/Panels/Inventory/Back", $"click {Home}/Continue", "wait 0.5");
+            Assert.Equal("Spin 210(Clone)", Profile.FishingSets[0].Rod.name);
             Assert.False(ProjectAssets.Get<BoolVariable>("IsInGameMainMenuEnabled").Value);
             Assert.Null(Commands.Find("Canvas/Panels"));
             Assert.Contains("Scene 'Main Menu' unloaded successfully.", log);

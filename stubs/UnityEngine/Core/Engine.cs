@@ -202,17 +202,16 @@ namespace UnityEngine
             if (b is MonoBehaviour mb) StopAllCoroutines(mb);
         }
 
-        internal static void PropagateActive(GameObject go, bool active, bool toggled = true)
+        /// <summary>Walks the subtree as it stands before any handler runs, so one that moves or deactivates children cannot hide them.</summary>
+        internal static void PropagateActive(GameObject go, bool active)
         {
-            if (!toggled && !go._activeSelf) return;
-            foreach (Component c in go._components.ToList())
-                if (c is Behaviour b && !b._destroyed)
-                {
-                    if (active) { if (go.activeInHierarchy) Activate(b); }
-                    else Deactivate(b);
-                }
-            foreach (Transform child in go.transform._children.ToList())
-                PropagateActive(child.gameObject, active, false);
+            foreach (GameObject g in Subtree(go, true).ToList())
+                foreach (Component c in g._components.ToList())
+                    if (c is Behaviour b && !b._destroyed)
+                    {
+                        if (active) { if (g.activeInHierarchy) Activate(b); }
+                        else Deactivate(b);
+                    }
         }
 
         internal static void ScheduleDestroy(Object obj, float delay)
@@ -263,8 +262,8 @@ namespace UnityEngine
             {
                 if (c is MonoBehaviour mb)
                 {
+                    Deactivate(mb);
                     if (mb._awoken) Messages.Call(mb, "OnDestroy");
-                    StopAllCoroutines(mb);
                     CancelInvoke(mb, null);
                     _behaviours.Remove(mb);
                 }
