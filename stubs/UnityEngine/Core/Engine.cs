@@ -1,4 +1,4 @@
-// Stand-in for Unity's player loop: the host-facing frame step (fixed steps, Start, Update, coroutines, invokes,
+// Stand-in for Unity's player loop: the host-facing frame step (fixed steps, Start, Update, coroutines,
 // tweens, LateUpdate, destroys) with a fixed frame time, plus the registry of live objects.
 using System;
 using System.Collections;
@@ -25,9 +25,6 @@ namespace UnityEngine
         static bool _orderDirty;
         static readonly List<Coroutine> _coroutines = new List<Coroutine>();
         static readonly List<(Object obj, float at)> _destroys = new List<(Object, float)>();
-        static readonly List<InvokeEntry> _invokes = new List<InvokeEntry>();
-
-        class InvokeEntry { public MonoBehaviour owner; public string method; public float at; public float repeat; }
 
         // ---------------- frame ----------------
         public static void Step()
@@ -40,7 +37,7 @@ namespace UnityEngine
                 {
                     mb._started = true;
                     object r = Messages.Call(mb, "Start");
-                    if (r is IEnumerator e) StartCoroutine(mb, e, "Start");
+                    if (r is IEnumerator e) StartCoroutine(mb, e);
                 }
 
             Time.inFixedStep = true;
@@ -50,7 +47,6 @@ namespace UnityEngine
             Time.inFixedStep = false;
 
             foreach (MonoBehaviour mb in Snapshot()) if (Live(mb)) Messages.Call(mb, "Update");
-            RunInvokes();
             Animator.FireClipEvents();
             ResumeCoroutines(y => !(y is WaitForFixedUpdate) && !(y is WaitForEndOfFrame));
             DG.Tweening.DOTween.ManualUpdate(Time.deltaTime, Time.unscaledDeltaTime);
@@ -77,7 +73,7 @@ namespace UnityEngine
         {
             Resetting?.Invoke();
             foreach (GameObject go in _roots.ToList()) if (!go._destroyed) DestroyNow(go);
-            _all.Clear(); _roots.Clear(); _behaviours.Clear(); _coroutines.Clear(); _destroys.Clear(); _invokes.Clear();
+            _all.Clear(); _roots.Clear(); _behaviours.Clear(); _coroutines.Clear(); _destroys.Clear();
             Exceptions.Clear();
             DG.Tweening.DOTween.KillAll();
             SceneManager.ResetAll();
@@ -265,7 +261,6 @@ namespace UnityEngine
                 {
                     if (mb._awoken) Messages.Call(mb, "OnDestroy");
                     StopAllCoroutines(mb);
-                    CancelInvoke(mb, null);
                     _behaviours.Remove(mb);
                 }
                 c._destroyed = true;
@@ -275,9 +270,9 @@ namespace UnityEngine
         }
 
         // ---------------- coroutines ----------------
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string method)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            var co = new Coroutine { owner = owner, root = routine, method = method };
+            var co = new Coroutine { owner = owner, root = routine };
             co.stack.Push(routine);
             _coroutines.Add(co);
             Advance(co);
@@ -303,7 +298,7 @@ namespace UnityEngine
                 object y = top.Current;
                 if (y is IEnumerator nested) { co.stack.Push(nested); continue; }
                 co.waiting = y;
-                co.resumeAt = y is WaitForSeconds w ? Time.time + w.m_Seconds : y is WaitForSecondsRealtime r ? Time.unscaledTime + r.waitTime : 0f;
+                co.resumeAt = y is WaitForSeconds w ? Time.time + w.m_Seconds : 0f;
                 co.yieldedFrame = Time.frameCount;
                 return;
             }
@@ -317,9 +312,6 @@ namespace UnityEngine
             {
                 case null: return co.yieldedFrame < Time.frameCount;
                 case WaitForSeconds _: return Time.time >= co.resumeAt - 1e-5f;
-                case WaitForSecondsRealtime _: return Time.unscaledTime >= co.resumeAt - 1e-5f;
-                case WaitUntil u: return u.predicate();
-                case WaitWhile w: return !w.predicate();
                 case CustomYieldInstruction c: return !c.keepWaiting;
                 case AsyncOperation op: return op.isDone;
                 case Coroutine other: return other.done;
@@ -339,34 +331,14 @@ namespace UnityEngine
             }
         }
 
-        internal static void StopCoroutine(MonoBehaviour owner, Coroutine co, IEnumerator routine, string method)
+        internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            foreach (Coroutine c in _coroutines.Where(c => c.owner == owner).ToList())
-                if ((co != null && c == co) || (routine != null && c.root == routine) || (method != null && c.method == method))
-                    Finish(c);
+            foreach (Coroutine c in _coroutines.Where(c => c.owner == owner && c.root == routine).ToList()) Finish(c);
         }
 
         internal static void StopAllCoroutines(MonoBehaviour owner)
         {
             foreach (Coroutine c in _coroutines.Where(c => c.owner == owner).ToList()) Finish(c);
-        }
-
-        // ---------------- Invoke ----------------
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
-            => _invokes.Add(new InvokeEntry { owner = owner, method = method, at = Time.time + time, repeat = repeat });
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
-            => _invokes.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
-        internal static bool IsInvoking(MonoBehaviour owner, string method) => _invokes.Any(i => i.owner == owner && i.method == method);
-
-        static void RunInvokes()
-        {
-            foreach (InvokeEntry e in _invokes.ToList())
-            {
-                if (e.owner._destroyed) { _invokes.Remove(e); continue; }
-                if (Time.time + 1e-6f < e.at) continue;
-                if (e.repeat > 0f) e.at += e.repeat; else _invokes.Remove(e);
-                Messages.Call(e.owner, e.method);
-            }
         }
     }
 }

@@ -25,7 +25,6 @@ namespace UnityEngine
         public static void Register(string path, Object obj) => _registered[path] = obj;
 
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
-        public static Object Load(string path) => Load(path, typeof(Object));
         public static Object Load(string path, Type type)
         {
             if (string.IsNullOrEmpty(path)) return null;
@@ -36,22 +35,6 @@ namespace UnityEngine
             Object asset = ReadAsset(JObject.Parse(File.ReadAllText(file)), type, path);
             return Cast(asset, type);
         }
-
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            var list = _registered.Where(r => r.Key.StartsWith(path)).Select(r => r.Value).OfType<T>().ToList();
-            string dir = Path.Combine(Folder, path);
-            if (Directory.Exists(dir))
-                foreach (string f in Directory.GetFiles(dir, "*.json", SearchOption.AllDirectories).OrderBy(f => f))
-                {
-                    string rel = Path.GetRelativePath(Folder, f).Replace('\\', '/');
-                    if (Load(rel.Substring(0, rel.Length - 5), typeof(T)) is T t && !list.Contains(t)) list.Add(t);
-                }
-            return list.ToArray();
-        }
-
-        public static void UnloadAsset(Object asset) { }
-        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
 
         internal static void ResetCache() { _loaded.Clear(); _registered.Clear(); }
 

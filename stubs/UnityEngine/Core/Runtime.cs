@@ -45,7 +45,7 @@ namespace UnityEngine
             try
             {
                 object r = m.Invoke(target, args);
-                if (r is IEnumerator e && target is MonoBehaviour mb && mb.gameObject.activeInHierarchy) Engine.StartCoroutine(mb, e, name);
+                if (r is IEnumerator e && target is MonoBehaviour mb && mb.gameObject.activeInHierarchy) Engine.StartCoroutine(mb, e);
             }
             catch (Exception e) { Engine.LogException(e); }
             return true;
@@ -58,7 +58,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour owner;
         internal IEnumerator root;
-        internal string method;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waiting;
         internal float resumeAt;
@@ -83,24 +82,6 @@ namespace UnityEngine
         public void Reset() { }
     }
 
-    public class WaitForSecondsRealtime : YieldInstruction
-    {
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
-    }
-
-    public sealed class WaitUntil : YieldInstruction
-    {
-        internal readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-    }
-
-    public sealed class WaitWhile : YieldInstruction
-    {
-        internal readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-    }
-
     public static class Time
     {
         internal static bool inFixedStep;
@@ -110,17 +91,9 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
         public static float deltaTime => inFixedStep ? fixedDeltaTime : _delta * timeScale;
         public static float unscaledDeltaTime => _delta;
-        public static float smoothDeltaTime => deltaTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
-        public static float fixedTime => time;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static int frameCount { get; private set; }
         public static float realtimeSinceStartup => unscaledTime;
-        public static double realtimeSinceStartupAsDouble => unscaledTime;
-        public static double timeAsDouble => time;
-        public static float timeSinceLevelLoad => time - levelLoadTime;
-        internal static float levelLoadTime;
 
         internal static void Advance(float dt)
         {
@@ -133,7 +106,7 @@ namespace UnityEngine
 
         internal static void ResetAll()
         {
-            time = unscaledTime = levelLoadTime = 0f;
+            time = unscaledTime = 0f;
             _delta = 0f;
             frameCount = 0;
             timeScale = 1f;
@@ -147,24 +120,14 @@ namespace UnityEngine
     {
         /// <summary>Where log lines go; the host may point it elsewhere. Null silences the log.</summary>
         public static Action<LogType, string> Sink = (type, msg) => Console.Error.WriteLine(type == LogType.Log ? msg : $"[{type}] {msg}");
-        public static bool isDebugBuild => true;
 
         static void Write(LogType type, object message) => Sink?.Invoke(type, message?.ToString() ?? "Null");
         public static void Log(object message) => Write(LogType.Log, message);
-        public static void Log(object message, Object context) => Write(LogType.Log, message);
         public static void LogWarning(object message) => Write(LogType.Warning, message);
-        public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
         public static void LogError(object message) => Write(LogType.Error, message);
         public static void LogError(object message, Object context) => Write(LogType.Error, message);
         public static void LogException(Exception exception) => Write(LogType.Exception, exception);
-        public static void LogException(Exception exception, Object context) => Write(LogType.Exception, exception);
-        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
-        public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
-        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
-        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
         public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f, bool depthTest = true) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0f, bool depthTest = true) { }
-        public static void Break() { }
     }
 }

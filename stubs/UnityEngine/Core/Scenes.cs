@@ -9,9 +9,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress => isDone ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed;
         internal void Complete() { isDone = true; completed?.Invoke(this); }
     }
@@ -27,18 +24,10 @@ namespace UnityEngine.SceneManagement
         internal Scene(int handle) { _handle = handle; }
         public int handle => _handle;
         public string name => SceneManager.Info(_handle)?.name;
-        public string path => name;
         public bool isLoaded => SceneManager.Info(_handle)?.loaded ?? false;
-        public int buildIndex => -1;
-        public int rootCount => Engine.Roots(_handle).Count();
-        public bool IsValid() => SceneManager.Info(_handle) != null;
-        public GameObject[] GetRootGameObjects() => Engine.Roots(_handle).ToArray();
-        public void GetRootGameObjects(List<GameObject> roots) { roots.Clear(); roots.AddRange(Engine.Roots(_handle)); }
         public bool Equals(Scene other) => _handle == other._handle;
         public override bool Equals(object obj) => obj is Scene s && Equals(s);
         public override int GetHashCode() => _handle;
-        public static bool operator ==(Scene a, Scene b) => a._handle == b._handle;
-        public static bool operator !=(Scene a, Scene b) => a._handle != b._handle;
     }
 
     public static class SceneManager
@@ -64,26 +53,15 @@ namespace UnityEngine.SceneManagement
         }
         internal static Scene DontDestroyOnLoadScene => new Scene(DdolHandle);
 
-        public static int sceneCount => _scenes.Count(s => s.loaded);
         public static Scene GetActiveScene()
         {
             if (_active == 0) _active = NewScene("Untitled").handle;
             return new Scene(_active);
         }
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.isLoaded) return false;
-            var old = GetActiveScene();
-            _active = scene.handle;
-            activeSceneChanged?.Invoke(old, scene);
-            return true;
-        }
         public static Scene GetSceneByName(string name) => new Scene(_scenes.LastOrDefault(s => s.loaded && s.name == name)?.handle ?? 0);
-        public static Scene GetSceneAt(int index) => new Scene(_scenes.Where(s => s.loaded).ElementAt(index).handle);
 
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
         public static void LoadScene(string sceneName, LoadSceneMode mode) => LoadSceneAsync(sceneName, mode);
-        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             var op = new AsyncOperation();
@@ -92,9 +70,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public static bool UnloadScene(string sceneName) { UnloadNow(GetSceneByName(sceneName)); return true; }
-        public static bool UnloadScene(Scene scene) { UnloadNow(scene); return true; }
-        public static AsyncOperation UnloadSceneAsync(string sceneName) { var op = new AsyncOperation(); UnloadNow(GetSceneByName(sceneName)); op.Complete(); return op; }
-        public static AsyncOperation UnloadSceneAsync(Scene scene) { var op = new AsyncOperation(); UnloadNow(scene); op.Complete(); return op; }
 
         public static void MoveGameObjectToScene(GameObject go, Scene scene)
         {
@@ -134,7 +109,6 @@ namespace UnityEngine.SceneManagement
                 {
                     Scene old = new Scene(_active);
                     _active = info.handle;
-                    Time.levelLoadTime = Time.time;
                     activeSceneChanged?.Invoke(old, new Scene(info.handle));
                 }
                 // What the host builds in sceneLoaded belongs to the new scene.
