@@ -1,10 +1,10 @@
 // Stand-in for UnityEngine.Gradient: colour and alpha keys blended by time in [0, 1].
 using System;
+using System.Linq;
 using Newtonsoft.Json;
 
 namespace UnityEngine
 {
-    /// <summary>A colour key of a Gradient.</summary>
     [Serializable]
     [JsonObject(MemberSerialization.Fields)]
     public struct GradientColorKey
@@ -19,7 +19,6 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>An alpha key of a Gradient.</summary>
     [Serializable]
     [JsonObject(MemberSerialization.Fields)]
     public struct GradientAlphaKey
@@ -53,51 +52,29 @@ namespace UnityEngine
 
         public Color Evaluate(float time)
         {
-            Color c = Color.white;
-            GradientColorKey[] ck = colorKeys;
-            if (ck != null && ck.Length > 0)
+            Color c = Blend(colorKeys, k => k.time, k => k.color, Color.Lerp, time, Color.white);
+            return new Color(c.r, c.g, c.b, Blend(alphaKeys, k => k.time, k => k.alpha, Mathf.Lerp, time, 1f));
+        }
+
+        static T Blend<K, T>(K[] keys, Func<K, float> timeOf, Func<K, T> valueOf, Func<T, T, float, T> lerp, float time, T none)
+        {
+            if (keys == null || keys.Length == 0) return none;
+            keys = keys.OrderBy(timeOf).ToArray();
+            T v = valueOf(keys[0]);
+            for (int i = 0; i < keys.Length; i++)
             {
-                ck = (GradientColorKey[])ck.Clone();
-                Array.Sort(ck, (p, q) => p.time.CompareTo(q.time));
-                c = ck[0].color;
-                for (int i = 0; i < ck.Length; i++)
+                if (time >= timeOf(keys[i]))
                 {
-                    if (time >= ck[i].time)
-                    {
-                        c = ck[i].color;
-                        continue;
-                    }
-                    if (i > 0)
-                    {
-                        float t = (time - ck[i - 1].time) / (ck[i].time - ck[i - 1].time);
-                        c = Color.Lerp(ck[i - 1].color, ck[i].color, t);
-                    }
-                    break;
+                    v = valueOf(keys[i]);
+                    continue;
                 }
-            }
-            float a = 1f;
-            GradientAlphaKey[] ak = alphaKeys;
-            if (ak != null && ak.Length > 0)
-            {
-                ak = (GradientAlphaKey[])ak.Clone();
-                Array.Sort(ak, (p, q) => p.time.CompareTo(q.time));
-                a = ak[0].alpha;
-                for (int i = 0; i < ak.Length; i++)
+                if (i > 0)
                 {
-                    if (time >= ak[i].time)
-                    {
-                        a = ak[i].alpha;
-                        continue;
-                    }
-                    if (i > 0)
-                    {
-                        float t = (time - ak[i - 1].time) / (ak[i].time - ak[i - 1].time);
-                        a = Mathf.Lerp(ak[i - 1].alpha, ak[i].alpha, t);
-                    }
-                    break;
+                    v = lerp(valueOf(keys[i - 1]), valueOf(keys[i]), (time - timeOf(keys[i - 1])) / (timeOf(keys[i]) - timeOf(keys[i - 1])));
                 }
+                break;
             }
-            return new Color(c.r, c.g, c.b, a);
+            return v;
         }
     }
 }

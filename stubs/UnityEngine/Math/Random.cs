@@ -17,7 +17,6 @@ namespace UnityEngine
             lock (Gate) rng = new System.Random(seed);
         }
 
-        /// <summary>A float in [0, 1], both ends included.</summary>
         public static float value
         {
             get
@@ -48,31 +47,6 @@ namespace UnityEngine
                 float phi = Range(0f, 2f * Mathf.PI);
                 float r = Mathf.Sqrt(Math.Max(0f, 1f - z * z));
                 return new Vector3(r * Mathf.Cos(phi), r * Mathf.Sin(phi), z);
-            }
-        }
-
-        /// <summary>A point evenly spread inside the ball of radius 1.</summary>
-        public static Vector3 insideUnitSphere => onUnitSphere * (float)Math.Cbrt(value);
-
-        /// <summary>A point evenly spread inside the disc of radius 1.</summary>
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                float phi = Range(0f, 2f * Mathf.PI);
-                float r = Mathf.Sqrt(value);
-                return new Vector2(r * Mathf.Cos(phi), r * Mathf.Sin(phi));
-            }
-        }
-
-        /// <summary>An evenly spread random rotation.</summary>
-        public static Quaternion rotation
-        {
-            get
-            {
-                float u1 = value, u2 = Range(0f, 2f * Mathf.PI), u3 = Range(0f, 2f * Mathf.PI);
-                float a = Mathf.Sqrt(1f - u1), b = Mathf.Sqrt(u1);
-                return new Quaternion(a * Mathf.Sin(u2), a * Mathf.Cos(u2), b * Mathf.Sin(u3), b * Mathf.Cos(u3));
             }
         }
     }
