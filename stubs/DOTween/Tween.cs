@@ -29,7 +29,6 @@ namespace DG.Tweening
         internal TweenCallback onUpdate;
         internal TweenCallback onStepComplete;
         internal TweenCallback onComplete;
-        internal TweenCallback onKill;
 
         /// <summary>Reads the start values; runs once, when the tween first plays after its delay.</summary>
         internal abstract void Startup();
@@ -151,7 +150,6 @@ namespace DG.Tweening
             active = false;
             isPlaying = false;
             OnKilled();
-            Call(onKill);
         }
 
         internal virtual void OnKilled()

@@ -42,12 +42,6 @@ namespace DG.Tweening
         /// <summary>Kills the tween when the GameObject is destroyed.</summary>
         public static T SetLink<T>(this T t, GameObject gameObject) where T : Tween => Set(t, x => x.link = gameObject);
 
-        /// <summary>true: runs on unscaled time (ignores Time.timeScale).</summary>
-        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween => Set(t, x => x.isIndependentUpdate = isIndependentUpdate);
-
-        /// <summary>false keeps the tween alive (inactive, not playing) once complete.</summary>
-        public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion) where T : Tween => Set(t, x => x.autoKill = autoKillOnCompletion);
-
         /// <summary>Runs once, when the tween first plays after its delay.</summary>
         public static T OnStart<T>(this T t, TweenCallback action) where T : Tween => Set(t, x => x.onStart = action);
 
@@ -55,8 +49,6 @@ namespace DG.Tweening
         public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween => Set(t, x => x.onUpdate = action);
 
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween => Set(t, x => x.onComplete = action);
-
-        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween => Set(t, x => x.onKill = action);
 
         /// <summary>Adds a tween at the end of the sequence (after its own delay).</summary>
         public static Sequence Append(this Sequence s, Tween t)
@@ -119,22 +111,9 @@ namespace DG.Tweening
             }
         }
 
-        public static void Complete(this Tween t)
-        {
-            if (t != null && !t.isSequenced)
-            {
-                t.DoComplete();
-            }
-        }
-
         public static bool IsActive(this Tween t)
         {
             return t != null && t.active;
-        }
-
-        public static bool IsPlaying(this Tween t)
-        {
-            return t != null && t.active && t.isPlaying;
         }
     }
 }

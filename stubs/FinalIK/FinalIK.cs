@@ -26,11 +26,6 @@ namespace RootMotion.FinalIK
     }
 
     [Serializable]
-    public class IKSolverLookAt : IKSolver
-    {
-    }
-
-    [Serializable]
     public class IKSolverAim : IKSolver
     {
     }
@@ -89,7 +84,6 @@ namespace RootMotion.FinalIK
 
     public class LookAtIK : SolverManager
     {
-        public IKSolverLookAt solver = new IKSolverLookAt();
     }
 
     public class AimIK : SolverManager

@@ -36,7 +36,6 @@ namespace FishNet.Transporting
         public int ConnectionId;
         public RemoteConnectionStateArgs(RemoteConnectionState state, int id) { ConnectionState = state; ConnectionId = id; }
     }
-    /// <summary>A transport component.</summary>
     public abstract class Transport : MonoBehaviour { }
 }
 

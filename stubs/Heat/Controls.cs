@@ -132,7 +132,6 @@ namespace Michsky.UI.Heat
         public string saveKey = "Dropdown";
         public UnityEvent<int> onValueChanged = new UnityEvent<int>();
 
-        /// <summary>The selected item's index.</summary>
         public int index
         {
             get => selectedItemIndex;

@@ -70,7 +70,6 @@ namespace Michsky.UI.Heat
         }
     }
 
-    /// <summary>The game's languages.</summary>
     public class LocalizationSettings : ScriptableObject
     {
         [Serializable]
@@ -83,7 +82,6 @@ namespace Michsky.UI.Heat
         public List<Language> languages = new List<Language>();
     }
 
-    /// <summary>One language's data.</summary>
     public class LocalizationLanguage : ScriptableObject
     {
         public string languageID = "en-US";

@@ -5,17 +5,13 @@ namespace Sirenix.OdinInspector
 {
     public sealed class PropertySpaceAttribute : Attribute
     {
-        public PropertySpaceAttribute() { }
         public PropertySpaceAttribute(float spaceBefore) { }
-        public PropertySpaceAttribute(float spaceBefore, float spaceAfter) { }
     }
     public sealed class EnumToggleButtonsAttribute : Attribute { }
     public sealed class ShowInInspectorAttribute : Attribute { }
     public sealed class HideInEditorModeAttribute : Attribute { }
-    public sealed class ReadOnlyAttribute : Attribute { }
     public sealed class ButtonAttribute : Attribute
     {
         public ButtonAttribute() { }
-        public ButtonAttribute(string name) { }
     }
 }

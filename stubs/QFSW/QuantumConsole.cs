@@ -10,9 +10,7 @@ namespace QFSW.QC
     [AttributeUsage(AttributeTargets.Method | AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = true)]
     public sealed class CommandAttribute : Attribute
     {
-        public readonly string Alias;
         public CommandAttribute() { }
-        public CommandAttribute(string alias) { Alias = alias; }
     }
 
     [AttributeUsage(AttributeTargets.Method | AttributeTargets.Property | AttributeTargets.Field)]
@@ -22,14 +20,12 @@ namespace QFSW.QC
     }
 
     /// <summary>
-    /// The console: InvokeCommand("name arg...") calls the [Command] method of that name (its alias, else
-    /// its method name) on the first live object that has it, arguments converted to the parameter types.
+    /// The console: InvokeCommand("name arg...") calls the [Command] method of that name on the first live
+    /// object that has it, arguments converted to the parameter types.
     /// </summary>
     public class QuantumConsole : MonoBehaviour
     {
         public bool IsActive { get; private set; }
-
-        public void Activate() => IsActive = true;
 
         public void Deactivate() => IsActive = false;
 
@@ -41,7 +37,7 @@ namespace QFSW.QC
                 foreach (MethodInfo m in mb.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
                 {
                     ParameterInfo[] ps = m.GetParameters();
-                    if (ps.Length != w.Length - 1 || !m.GetCustomAttributes<CommandAttribute>().Any(a => (a.Alias ?? m.Name) == w[0])) continue;
+                    if (ps.Length != w.Length - 1 || m.Name != w[0] || !m.IsDefined(typeof(CommandAttribute))) continue;
                     object[] args = ps.Select((p, i) => p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, w[i + 1], true)
                         : Convert.ChangeType(w[i + 1], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
                     return m.Invoke(mb, args)?.ToString() ?? "";

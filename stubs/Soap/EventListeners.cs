@@ -7,57 +7,18 @@ using UnityEngine.Events;
 namespace Obvious.Soap
 {
     /// <summary>
-    /// Registers its responses with their events: from Awake to OnDestroy (UNTIL_DESTROY, Soap's
-    /// default, so a disabled listener still answers) or from OnEnable to OnDisable.
+    /// Registers its responses with their events from Awake to OnDestroy (Soap's default UNTIL_DESTROY,
+    /// so a disabled listener still answers).
     /// </summary>
     public abstract class EventListenerBase : MonoBehaviour
     {
-        public enum Binding
-        {
-            UNTIL_DESTROY,
-            UNTIL_DISABLE,
-        }
-
-        [SerializeField] protected Binding _binding = Binding.UNTIL_DESTROY;
-
         [NonSerialized] private bool _isRegistered;
 
-        /// <summary>
-        /// When the listener is registered; set it before the component wakes up.
-        /// </summary>
-        public Binding BindingMode
-        {
-            get => _binding;
-            set => _binding = value;
-        }
-
-        /// <summary>
-        /// True while the responses are registered with their events.
-        /// </summary>
         protected bool IsRegistered => _isRegistered;
 
         protected virtual void Awake()
         {
-            if (_binding == Binding.UNTIL_DESTROY)
-            {
-                SetRegistered(true);
-            }
-        }
-
-        protected virtual void OnEnable()
-        {
-            if (_binding == Binding.UNTIL_DISABLE)
-            {
-                SetRegistered(true);
-            }
-        }
-
-        protected virtual void OnDisable()
-        {
-            if (_binding == Binding.UNTIL_DISABLE)
-            {
-                SetRegistered(false);
-            }
+            SetRegistered(true);
         }
 
         protected virtual void OnDestroy()
@@ -85,9 +46,6 @@ namespace Obvious.Soap
     {
         [SerializeField] private List<AddedResponse> _addedResponses = new List<AddedResponse>();
 
-        /// <summary>
-        /// The serialized responses a subclass declares (none by default).
-        /// </summary>
         protected virtual EventResponse<T>[] EventResponses => null;
 
         /// <summary>
@@ -242,30 +200,18 @@ namespace Obvious.Soap
         }
     }
 
-    /// <summary>
-    /// Calls a UnityEvent&lt;bool&gt; when a ScriptableEventBool is raised (responses via AddResponse).
-    /// </summary>
     public class EventListenerBool : EventListenerGeneric<bool>
     {
     }
 
-    /// <summary>
-    /// Calls a UnityEvent&lt;int&gt; when a ScriptableEventInt is raised (responses via AddResponse).
-    /// </summary>
     public class EventListenerInt : EventListenerGeneric<int>
     {
     }
 
-    /// <summary>
-    /// Calls a UnityEvent&lt;string&gt; when a ScriptableEventString is raised (responses via AddResponse).
-    /// </summary>
     public class EventListenerString : EventListenerGeneric<string>
     {
     }
 
-    /// <summary>
-    /// Calls a UnityEvent&lt;GameObject&gt; when a ScriptableEventGameObject is raised (responses via AddResponse).
-    /// </summary>
     public class EventListenerGameObject : EventListenerGeneric<GameObject>
     {
     }

@@ -60,8 +60,6 @@ namespace Obvious.Soap
             OnCleared?.Invoke();
         }
 
-        public bool Contains(T item) => _list.Contains(item);
-
         public int IndexOf(T item) => _list.IndexOf(item);
 
         /// <summary>

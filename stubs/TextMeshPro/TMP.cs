@@ -6,7 +6,6 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-    /// <summary>Base of the TextMeshPro text components.</summary>
     public abstract class TMP_Text : Graphic
     {
         [SerializeField] protected string m_text = "";

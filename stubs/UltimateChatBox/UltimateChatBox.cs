@@ -96,7 +96,6 @@ namespace TankAndHealerStudioAssets
         }
     }
 
-    /// <summary>The ready-made chat styles.</summary>
     public static class UltimateChatBoxStyles
     {
         public static readonly UltimateChatBox.ChatStyle boldUsername = new UltimateChatBox.ChatStyle

@@ -51,16 +51,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Every change is already on disk; this writes the file once more.</summary>
-        public static void Save()
-        {
-            lock (Gate)
-            {
-                Load();
-                Write();
-            }
-        }
-
         static void Set(string key, object value)
         {
             lock (Gate)

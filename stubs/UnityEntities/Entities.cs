@@ -26,8 +26,6 @@ namespace Unity.Entities
         public bool Equals(Entity other) => Index == other.Index && Version == other.Version;
         public override bool Equals(object obj) => obj is Entity e && Equals(e);
         public override int GetHashCode() => HashCode.Combine(Index, Version);
-        public static bool operator ==(Entity a, Entity b) => a.Equals(b);
-        public static bool operator !=(Entity a, Entity b) => !a.Equals(b);
         public override string ToString() => $"Entity({Index}:{Version})";
     }
 

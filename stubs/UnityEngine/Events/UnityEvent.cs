@@ -18,9 +18,7 @@ namespace UnityEngine.Events
     {
         EventDefined,
         Void,
-        Object,
         Int,
-        Float,
         String,
         Bool,
     }
@@ -35,9 +33,7 @@ namespace UnityEngine.Events
         [SerializeField] internal Object m_Target;
         [SerializeField] internal string m_MethodName;
         [SerializeField] internal PersistentListenerMode m_Mode;
-        [SerializeField] internal Object m_ObjectArgument;
         [SerializeField] internal int m_IntArgument;
-        [SerializeField] internal float m_FloatArgument;
         [SerializeField] internal string m_StringArgument;
         [SerializeField] internal bool m_BoolArgument;
 
@@ -65,9 +61,7 @@ namespace UnityEngine.Events
             {
                 PersistentListenerMode.EventDefined => eventArgs,
                 PersistentListenerMode.Void => Array.Empty<object>(),
-                PersistentListenerMode.Object => new object[] { m_ObjectArgument == null ? null : m_ObjectArgument },
                 PersistentListenerMode.Int => new object[] { m_IntArgument },
-                PersistentListenerMode.Float => new object[] { m_FloatArgument },
                 PersistentListenerMode.String => new object[] { m_StringArgument },
                 _ => new object[] { m_BoolArgument },
             };
@@ -109,13 +103,8 @@ namespace UnityEngine.Events
                     return true;
                 case PersistentListenerMode.Void:
                     return ps.Length == 0;
-                case PersistentListenerMode.Object:
-                    return ps.Length == 1 && typeof(Object).IsAssignableFrom(ps[0].ParameterType)
-                        && (m_ObjectArgument is null || ps[0].ParameterType.IsInstanceOfType(m_ObjectArgument));
                 case PersistentListenerMode.Int:
                     return ps.Length == 1 && ps[0].ParameterType == typeof(int);
-                case PersistentListenerMode.Float:
-                    return ps.Length == 1 && ps[0].ParameterType == typeof(float);
                 case PersistentListenerMode.String:
                     return ps.Length == 1 && ps[0].ParameterType == typeof(string);
                 default:
@@ -134,14 +123,6 @@ namespace UnityEngine.Events
         [SerializeField] private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
 
         [NonSerialized] private Delegate[] _runtimeCalls;
-
-        /// <summary>
-        /// Removes the listeners added from code; persistent calls stay, as in Unity.
-        /// </summary>
-        public void RemoveAllListeners()
-        {
-            _runtimeCalls = null;
-        }
 
         internal void AddPersistentCall(PersistentCall call)
         {

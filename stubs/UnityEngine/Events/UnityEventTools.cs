@@ -1,6 +1,5 @@
 // Stand-in for UnityEditor.Events.UnityEventTools: lets the host store a UnityEvent call the way a scene holds it.
 using System;
-using UnityEngine;
 using UnityEngine.Events;
 
 namespace UnityEditor.Events
@@ -22,11 +21,6 @@ namespace UnityEditor.Events
             Add(unityEvent, call, PersistentListenerMode.EventDefined, null);
         }
 
-        public static void AddPersistentListener<T0, T1>(UnityEvent<T0, T1> unityEvent, UnityAction<T0, T1> call)
-        {
-            Add(unityEvent, call, PersistentListenerMode.EventDefined, null);
-        }
-
         public static void AddVoidPersistentListener(UnityEventBase unityEvent, UnityAction call)
         {
             Add(unityEvent, call, PersistentListenerMode.Void, null);
@@ -42,20 +36,9 @@ namespace UnityEditor.Events
             Add(unityEvent, call, PersistentListenerMode.Int, c => c.m_IntArgument = argument);
         }
 
-        public static void AddFloatPersistentListener(UnityEventBase unityEvent, UnityAction<float> call, float argument)
-        {
-            Add(unityEvent, call, PersistentListenerMode.Float, c => c.m_FloatArgument = argument);
-        }
-
         public static void AddStringPersistentListener(UnityEventBase unityEvent, UnityAction<string> call, string argument)
         {
             Add(unityEvent, call, PersistentListenerMode.String, c => c.m_StringArgument = argument);
-        }
-
-        public static void AddObjectPersistentListener<T>(UnityEventBase unityEvent, UnityAction<T> call, T argument)
-            where T : UnityEngine.Object
-        {
-            Add(unityEvent, call, PersistentListenerMode.Object, c => c.m_ObjectArgument = argument);
         }
 
         private static void Add(UnityEventBase unityEvent, Delegate call, PersistentListenerMode mode, Action<PersistentCall> setArgument)

@@ -9,24 +9,21 @@ namespace UnityEngine
     /// <list type="bullet">
     /// <item><c>SetKey(key, down)</c> presses or releases a key; GetKeyDown / GetKeyUp are true during
     /// the next frame. Mouse0..Mouse6 are also mouse buttons 0..6.</item>
-    /// <item><c>SetAxis(name, value)</c> holds an axis value until set again. "Horizontal" and
-    /// "Vertical" add D/RightArrow minus A/LeftArrow and W/UpArrow minus S/DownArrow (clamped to
-    /// -1..1); "Mouse X"/"Mouse Y" add the frame's mouse delta, "Mouse ScrollWheel" the frame's
-    /// scroll.</item>
+    /// <item>Axis "Horizontal" is D/RightArrow minus A/LeftArrow, "Vertical" W/UpArrow minus S/DownArrow;
+    /// "Mouse X"/"Mouse Y" are the frame's mouse delta, "Mouse ScrollWheel" the frame's scroll.</item>
     /// <item><c>AddMouseDelta(dx, dy)</c> and <c>AddScroll(d)</c> accumulate for the next frame
     /// (read back unscaled); <c>mousePosition</c> is settable.</item>
     /// <item><c>EndFrame()</c>, called by the frame step at the end of each frame, clears the
     /// per-frame down/up flags, mouse delta and scroll. <c>ResetAll()</c> clears everything (tests).</item>
     /// </list>
     /// GetAxis is not smoothed: it equals GetAxisRaw, so runs are repeatable. Button "Jump" is Space.
-    /// An axis or button name that is neither built in nor set throws ArgumentException, as in Unity.
+    /// An axis or button name that is not built in throws ArgumentException, as in Unity.
     /// </summary>
     public static class Input
     {
         static readonly HashSet<KeyCode> _held = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> _down = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> _up = new HashSet<KeyCode>();
-        static readonly Dictionary<string, float> _axes = new Dictionary<string, float>();
         static Vector2 _mouseDelta;
         static float _scroll;
 
@@ -43,8 +40,6 @@ namespace UnityEngine
             else if (_held.Remove(key)) _up.Add(key);
         }
 
-        public static void SetAxis(string name, float value) => _axes[name] = value;
-
         public static void AddMouseDelta(float dx, float dy) => _mouseDelta += new Vector2(dx, dy);
 
         public static void AddScroll(float d) => _scroll += d;
@@ -60,7 +55,6 @@ namespace UnityEngine
         public static void ResetAll()
         {
             _held.Clear();
-            _axes.Clear();
             EndFrame();
             mousePosition = Vector3.zero;
         }
@@ -76,7 +70,6 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) => _down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => _up.Contains(key);
 
-        public static bool GetMouseButton(int button) => GetKey(MouseKey(button));
         public static bool GetMouseButtonDown(int button) => GetKeyDown(MouseKey(button));
         public static bool GetMouseButtonUp(int button) => GetKeyUp(MouseKey(button));
 
@@ -87,17 +80,15 @@ namespace UnityEngine
 
         public static float GetAxisRaw(string axisName)
         {
-            bool set = _axes.TryGetValue(axisName ?? "", out float v);
             switch (axisName)
             {
-                case "Horizontal": return Mathf.Clamp(v + Keys(KeyCode.D, KeyCode.RightArrow) - Keys(KeyCode.A, KeyCode.LeftArrow), -1f, 1f);
-                case "Vertical": return Mathf.Clamp(v + Keys(KeyCode.W, KeyCode.UpArrow) - Keys(KeyCode.S, KeyCode.DownArrow), -1f, 1f);
-                case "Mouse X": return v + _mouseDelta.x;
-                case "Mouse Y": return v + _mouseDelta.y;
-                case "Mouse ScrollWheel": return v + _scroll;
+                case "Horizontal": return Keys(KeyCode.D, KeyCode.RightArrow) - Keys(KeyCode.A, KeyCode.LeftArrow);
+                case "Vertical": return Keys(KeyCode.W, KeyCode.UpArrow) - Keys(KeyCode.S, KeyCode.DownArrow);
+                case "Mouse X": return _mouseDelta.x;
+                case "Mouse Y": return _mouseDelta.y;
+                case "Mouse ScrollWheel": return _scroll;
             }
-            if (!set) throw new ArgumentException($"Input Axis {axisName} is not setup.");
-            return v;
+            throw new ArgumentException($"Input Axis {axisName} is not setup.");
         }
 
         static float Keys(KeyCode a, KeyCode b) => _held.Contains(a) || _held.Contains(b) ? 1f : 0f;

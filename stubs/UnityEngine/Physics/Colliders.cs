@@ -113,7 +113,6 @@ namespace UnityEngine
         internal Rigidbody m_Body;
         internal ContactPoint[] m_Contacts;
 
-        public Collider collider => m_Collider;
         public GameObject gameObject => m_Body != null ? m_Body.gameObject : m_Collider != null ? m_Collider.gameObject : null;
         public ContactPoint[] contacts => m_Contacts;
     }

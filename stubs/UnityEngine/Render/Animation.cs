@@ -39,8 +39,7 @@ namespace UnityEngine
     /// Parameters are created by the first Set call (name or hash) with that setter's type and
     /// listed in <see cref="parameters"/> in that order. Triggers stay set (GetBool reads them).
     /// Layers are named by the host in <see cref="LayerNames"/>; the base layer's weight is 1.
-    /// Play/CrossFade store the state name in <see cref="CurrentState"/>; a cross-fade counts as a
-    /// running transition for its duration in seconds of game time.
+    /// A cross-fade counts as a running transition for its duration in seconds of game time.
     /// </summary>
     public class Animator : Behaviour
     {
@@ -59,9 +58,6 @@ namespace UnityEngine
 
         /// <summary>Host-facing: the controller's layer names, index = layer index.</summary>
         public string[] LayerNames = { "Base Layer" };
-
-        /// <summary>Host-facing: the last state started by Play or CrossFade, or null.</summary>
-        public string CurrentState { get; private set; }
 
         [field: SerializeField] public bool keepAnimatorStateOnDisable { get; set; }
 
@@ -124,15 +120,11 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value) => SetOn(Get(StringToHash(name), name, AnimatorControllerParameterType.Bool), value);
         public void SetBool(int id, bool value) => SetOn(Get(id, null, AnimatorControllerParameterType.Bool), value);
-        public bool GetBool(string name) => GetBool(StringToHash(name));
         public bool GetBool(int id) => Params.TryGetValue(id, out Param p) && p.b;
 
-        public void SetInteger(string name, int value) => Get(StringToHash(name), name, AnimatorControllerParameterType.Int).i = value;
         public void SetInteger(int id, int value) => Get(id, null, AnimatorControllerParameterType.Int).i = value;
-        public int GetInteger(string name) => GetInteger(StringToHash(name));
         public int GetInteger(int id) => Params.TryGetValue(id, out Param p) ? p.i : 0;
 
-        public void SetTrigger(string name) => SetOn(Get(StringToHash(name), name, AnimatorControllerParameterType.Trigger), true);
         public void SetTrigger(int id) => SetOn(Get(id, null, AnimatorControllerParameterType.Trigger), true);
 
         // Clip events: the clip that a bool or trigger parameter starts sends its events (messages to this
@@ -173,9 +165,6 @@ namespace UnityEngine
             }
         }
 
-        internal static void ResetClipEvents() => _pendingEvents.Clear();
-
-        /// <summary>The index of the named layer, or -1.</summary>
         public int GetLayerIndex(string layerName) => LayerNames == null ? -1 : System.Array.IndexOf(LayerNames, layerName);
 
         float[] Weights
@@ -208,16 +197,10 @@ namespace UnityEngine
 
         public void Play(string stateName) => Play(stateName, -1);
         public void Play(string stateName, int layer)
-        {
-            CurrentState = stateName;
-            Transitions.Remove(layer < 0 ? 0 : layer);
-        }
+            => Transitions.Remove(layer < 0 ? 0 : layer);
 
         public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1)
-        {
-            CurrentState = stateName;
-            Transitions[layer < 0 ? 0 : layer] = (Time.time, normalizedTransitionDuration);
-        }
+            => Transitions[layer < 0 ? 0 : layer] = (Time.time, normalizedTransitionDuration);
 
         public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex)
         {

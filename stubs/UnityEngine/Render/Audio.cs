@@ -18,7 +18,6 @@ namespace UnityEngine
         [field: SerializeField] public float spatialBlend { get; set; }
         [field: SerializeField] public float pitch { get; set; } = 1f;
 
-        /// <summary>Clamped to 0..1 as in Unity.</summary>
         public float volume { get => m_Volume; set => m_Volume = Mathf.Clamp01(value); }
         [SerializeField] float m_Volume = 1f;
 

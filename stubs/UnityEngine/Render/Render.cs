@@ -56,12 +56,9 @@ namespace UnityEngine
         [field: SerializeField] public Shader shader { get; set; }
 
         public void SetFloat(string name, float value) => Floats[name] = value;
-        public float GetFloat(string name) => Floats.TryGetValue(name, out float v) ? v : 0f;
         public void SetColor(string name, Color value) => Colors[name] = value;
-        public Color GetColor(string name) => Colors.TryGetValue(name, out Color v) ? v : default;
         public void EnableKeyword(string keyword) => Keywords.Add(keyword);
         public void DisableKeyword(string keyword) => Keywords.Remove(keyword);
-        public bool IsKeywordEnabled(string keyword) => Keywords.Contains(keyword);
     }
 
     public class Texture : Object
@@ -82,7 +79,6 @@ namespace UnityEngine
             this.height = height;
         }
 
-        /// <summary>A 4x4 white texture, the same instance each time.</summary>
         public static Texture2D whiteTexture => _white ??= new Texture2D(4, 4) { name = "UnityWhite" };
     }
 
@@ -196,12 +192,6 @@ namespace UnityEngine
         {
             if (index < 0 || index >= Points.Length) { Debug.LogError("LineRenderer.SetPosition index out of bounds!"); return; }
             m_Positions[index] = position;
-        }
-
-        public Vector3 GetPosition(int index)
-        {
-            if (index < 0 || index >= Points.Length) { Debug.LogError("LineRenderer.GetPosition index out of bounds!"); return Vector3.zero; }
-            return m_Positions[index];
         }
     }
 

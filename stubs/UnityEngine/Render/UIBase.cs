@@ -7,7 +7,6 @@ namespace UnityEngine
     {
         [SerializeField] float m_Alpha = 1f;
 
-        /// <summary>Clamped to 0..1 as in Unity.</summary>
         public float alpha { get => m_Alpha; set => m_Alpha = Mathf.Clamp01(value); }
         [field: SerializeField] public bool interactable { get; set; } = true;
         [field: SerializeField] public bool blocksRaycasts { get; set; } = true;

@@ -53,7 +53,6 @@ namespace UnityEngine.UI
             set => m_Sprite = value;
         }
 
-        /// <summary>Clamped to 0..1, as in Unity.</summary>
         public float fillAmount
         {
             get => m_FillAmount;

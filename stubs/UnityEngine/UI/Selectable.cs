@@ -21,7 +21,6 @@ namespace UnityEngine.UI
         };
     }
 
-    /// <summary>Base of the interactive controls.</summary>
     public class Selectable : MonoBehaviour
     {
         [SerializeField] private bool m_Interactable = true;
