@@ -44,7 +44,7 @@ namespace GameHost
             var exitModal = Ui.Add<UI_Modal_Exit>(exit.gameObject);
             Ui.Text("Text", exit.transform, "Exit the game? (the quit command leaves)");
             Ui.Button("Cancel", exit.transform, "Cancel", exit.CloseWindow);
-            foreach (string panel in new[] { "Play", "Shop", "Inventory", "Sets", "Settings" }) Open(panel, home, panels, panel);
+            foreach (string panel in new[] { "Play", "Shop", "Inventory", "Sets", "Settings" }) Ui.Open(panel, home, panels, panel);
             Ui.Button("Exit", home, "Exit", exitModal.On_Hotkey_Press_Exit);
 
             // Background: the water spawned behind the menu joins the culled objects; the camera binds itself.
@@ -63,14 +63,8 @@ namespace GameHost
         {
             GameObject panel = Ui.Node(name, panels.transform, false);
             panels.panels.Add(new PanelManager.PanelItem { panelName = name, panelObject = panel });
-            Open("Back", panel.transform, panels, "Home");
+            Ui.Open("Back", panel.transform, panels, "Home");
             return panel.transform;
-        }
-
-        static void Open(string name, Transform parent, PanelManager panels, string panel)
-        {
-            var b = Ui.Button(name, parent, name);
-            UnityEventTools.AddStringPersistentListener(b.onClick, panels.OpenPanel, panel);
         }
 
         static ItemButtonParameters Looks()
@@ -112,7 +106,7 @@ namespace GameHost
                 Set(panel, "_ButtonTemplate", template);
                 Set(panel, "_ButtonParent", Ui.Node("List", panel.transform).transform);
                 kinds.panels.Add(new PanelManager.PanelItem { panelName = Kinds[i], panelObject = panel.gameObject });
-                Open(Kinds[i], tabs, kinds, Kinds[i]);
+                Ui.Open(Kinds[i], tabs, kinds, Kinds[i]);
             }
 
             var details = Ui.Add<UI_ShopDetailsPanel>("Details", shop);

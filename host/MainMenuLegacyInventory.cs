@@ -4,10 +4,8 @@ using Michsky.UI.Heat;
 using TMPro;
 using UFS3;
 using UFS3.Old;
-using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.Events;
 using UnityEngine.UI;
 using static GameHost.ProjectAssets;
 
@@ -28,8 +26,8 @@ namespace GameHost
 
             GameObject bag = Ui.Node("Bag", panels.transform, false);
             panels.panels.Add(new PanelManager.PanelItem { panelName = "Bag", panelObject = bag });
-            UnityEventTools.AddStringPersistentListener(Ui.Button("Back", bag.transform, "Back").onClick, panels.OpenPanel, "Home");
-            UnityEventTools.AddStringPersistentListener(Ui.Button("Bag", home, "Bag").onClick, panels.OpenPanel, "Bag");
+            Ui.Open("Back", bag.transform, panels, "Home");
+            Ui.Open("Bag", home, panels, "Bag");
 
             var tooltip = Ui.Filled<UI_ItemTooltip>("Tooltip", bag.transform);
             Ui.Add<CanvasGroup>(tooltip.gameObject).blocksRaycasts = false;
@@ -57,13 +55,9 @@ namespace GameHost
             Set(box, "emptyColor", Color.gray);
             Set(box, "occupiedColor", Color.white);
 
-            var refused = Ui.Add<ModalWindowManager>("GearRefused", c.Find("Notices"), false);
-            Ui.Text("Text", refused.transform, "The rod already holds gear of this kind.");
-            Ui.Button("Close", refused.transform, "OK", refused.CloseWindow);
-            var listener = Ui.Add<EventListenerItemData>("BagListener", bag.transform);
-            var open = new UnityEvent<BaseItemData>();
-            open.AddListener(_ => refused.OpenWindow());
-            listener.AddResponse(Get<ScriptableEventItemData>("onItemCantPlaced"), open);
+            var refused = Ui.Notice(c.Find("Notices"), "GearRefused", "The rod already holds gear of this kind.");
+            Ui.Add<EventListenerItemData>("BagListener", bag.transform)
+                .AddResponse(Get<ScriptableEventItemData>("onItemCantPlaced"), Ui.Call<BaseItemData>(_ => refused.OpenWindow()));
         }
 
         /// <summary>One grid item: its icon, the "Equipped" mark, the reel/line/lure sockets and a name label.</summary>

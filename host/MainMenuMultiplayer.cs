@@ -4,8 +4,6 @@ using Michsky.UI.Heat;
 using Obvious.Soap;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Events;
-using UnityEditor.Events;
 using static GameHost.ProjectAssets;
 
 namespace GameHost
@@ -24,8 +22,8 @@ namespace GameHost
             Transform templates = c.Find("Templates");
             GameObject p = Ui.Node("Multiplayer", panels.transform, false);
             panels.panels.Add(new PanelManager.PanelItem { panelName = "Multiplayer", panelObject = p });
-            Open("Multiplayer", home, panels, "Multiplayer");
-            Open("Back", p.transform, panels, "Home");
+            Ui.Open("Multiplayer", home, panels, "Multiplayer");
+            Ui.Open("Back", p.transform, panels, "Home");
             var panel = Ui.Add<UI_MultiplayerPanel>(p);
             var localization = ScriptableObject.CreateInstance<LocalizationSettings>();
             Set(panel, "localizationSettings", localization);
@@ -41,8 +39,8 @@ namespace GameHost
             Ui.On(content.onPanelChanged, panel.PanelContentPanelChanged);
             Set(panel, "panelContent", content);
             GameObject keys = Ui.Node("Tabs", p.transform);
-            Open("BrowseTab", keys.transform, content, "Browse");
-            Open("CreateTab", keys.transform, content, "Create");
+            Ui.Open("BrowseTab", keys.transform, content, "Browse");
+            Ui.Open("CreateTab", keys.transform, content, "Create");
             Set(panel, "hotkeysForPanelContent", keys);
 
             Ui.Button("Refresh", browse.transform, "Refresh", panel.LobbyListRefreshClick);
@@ -78,9 +76,7 @@ namespace GameHost
             {
                 TextMeshProUGUI t = Ui.Text(field, errors.transform, text);
                 Set(panel, field, t);
-                var show = new UnityEvent();
-                show.AddListener(() => t.gameObject.SetActive(true));
-                errors.AddResponse(Get<ScriptableEventNoParam>(evt), show);
+                errors.AddResponse(Get<ScriptableEventNoParam>(evt), Ui.Call(() => t.gameObject.SetActive(true)));
             }
 
             // The room: its name, members, and Leave/Ready or Leave server.
@@ -134,12 +130,6 @@ namespace GameHost
             Set(item, "stateInLobby", Ui.Node("InLobby", go.transform));
             Set(item, "stateInGame", Ui.Node("InGame", go.transform, false));
             return item;
-        }
-
-        static void Open(string name, Transform parent, PanelManager panels, string panel)
-        {
-            var b = Ui.Button(name, parent, name);
-            UnityEventTools.AddStringPersistentListener(b.onClick, panels.OpenPanel, panel);
         }
     }
 }

@@ -45,7 +45,7 @@ namespace GameHost
             GameObject loadPanel = Ui.Node("LoadGame", panels.transform, false);
             panels.panels.Add(new PanelManager.PanelItem { panelName = "Home", panelObject = home });
             panels.panels.Add(new PanelManager.PanelItem { panelName = "Load Game", panelObject = loadPanel });
-            Ui.Button("Back", loadPanel.transform, "Back", () => panels.OpenPanel("Home"));
+            Ui.Open("Back", loadPanel.transform, panels, "Home");
             Transform slots = Ui.Node("Slots", loadPanel.transform).transform;
 
             // The new-profile window: UI_NewGame opens it when the last profile does not load.

@@ -53,24 +53,9 @@ namespace GameHost
             PerformanceWalk(map, env, hud);
         }
 
-        /// <summary>A smooth curve through (time, value) pairs that never overshoots them: each key takes the gentler of its two side slopes, flat at a turn or an end.</summary>
-        static AnimationCurve Curve(params float[] tv)
-        {
-            int n = tv.Length / 2;
-            var keys = new Keyframe[n];
-            for (int i = 0; i < n; i++)
-            {
-                float left = i > 0 ? (tv[2 * i + 1] - tv[2 * i - 1]) / (tv[2 * i] - tv[2 * i - 2]) : 0f;
-                float right = i < n - 1 ? (tv[2 * i + 3] - tv[2 * i + 1]) / (tv[2 * i + 2] - tv[2 * i]) : 0f;
-                float slope = left * right <= 0f ? 0f : Mathf.Sign(left) * Mathf.Min(Mathf.Abs(left), Mathf.Abs(right));
-                keys[i] = new Keyframe(tv[2 * i], tv[2 * i + 1], slope, slope);
-            }
-            return new AnimationCurve(keys);
-        }
-
         /// <summary>
         /// Sun (with its HDRP shadow data and the clock that counts the days) and moon; the weather controller
-        /// lighting them by the hour from curves baked from its day settings, as its editor step does; the clock
+        /// lighting them by the hour from curves keyed from its day settings; the clock
         /// and day texts; the T window with its slider, Apply and Cancel.
         /// </summary>
         static void Clock(Transform env, Transform hud)
@@ -96,11 +81,13 @@ namespace GameHost
             weather.dayTimeSettingList = day.Select(d => new WeatherController.DayTimeSetting
             { Time = d[0], SunX = d[1], MoonIntesity = d[2], SunIntensity = d[3], ColorTemp = d[4], IsSunArise = d[0] == 6f }).ToList();
             weather.dayTimeSetting = weather.dayTimeSettingList[2];
+            // Keyed from the settings as its CreateAnimationCurves keys them, each key flat: the slopes AddKey(time, value)
+            // gives a key overshoot at each turn (the sun would brighten after noon and fall below zero at dusk).
             string[] curves = { "sunXCurve", "moonLightCurve", "sunLightCurve", "sunColorTempCurve" };
             for (int c = 0; c < curves.Length; c++)
             {
-                AnimationCurve curve = Curve(day.SelectMany(d => new[] { d[0], d[c + 1] }).ToArray());
-                curve.postWrapMode = WrapMode.PingPong;
+                var curve = new AnimationCurve { postWrapMode = WrapMode.PingPong };
+                foreach (float[] d in day) curve.AddKey(new Keyframe(d[0], d[c + 1]));
                 ProjectAssets.Set(weather, curves[c], curve);
             }
 
@@ -150,8 +137,8 @@ namespace GameHost
             volume.sharedProfile.components.Add(ScriptableObject.CreateInstance<CloudLayer>());
             var fog = Ui.Add<GlobalVolumeController>(volumeGo);
             ProjectAssets.Set(fog, "globalVolume", volume);
-            fog.dayFog = Curve(0f, 150f, 6f, 120f, 12f, 400f, 18f, 200f, 24f, 150f);
-            fog.rainingFog = Curve(0f, 0f, 1f, -50f, 2f, -100f, 3f, -130f, 4f, -80f);
+            fog.dayFog = new AnimationCurve(new Keyframe(0f, 150f), new Keyframe(6f, 120f), new Keyframe(12f, 400f), new Keyframe(18f, 200f), new Keyframe(24f, 150f));
+            fog.rainingFog = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, -50f), new Keyframe(2f, -100f), new Keyframe(3f, -130f), new Keyframe(4f, -80f));
         }
 
         /// <summary>

@@ -20,8 +20,6 @@ namespace GameHost
         {
             var sources = Get<ScriptableListGameObject>("distanceSourceObjects");
             Ui.Add<BindGameObjectToScriptableList>(MapScene.Player).listGameObject = sources;
-            // The scale's body: its reading drops while it swings.
-            MapScene.Player.GetComponentInChildren<Waga>(true).gameObject.AddComponent<Rigidbody>().isKinematic = true;
 
             // The zone: a sphere of spawn points 8 m out and 2.5 m down, above the lake bed (top at y = -5).
             var system = Ui.Add<FishSystemManager>(Ui.Place("FishSystem", map, Vector3.zero));
@@ -117,14 +115,7 @@ namespace GameHost
             net.NoFishInNetTextObj = Ui.Text("Empty", net.transform, "The keep net is empty.").gameObject;
             net.FishButtonTemplate = FishEntry<UI_FishButton>("Fish", true);
             Ui.Add<EventListenerInt>("FishNetListener", inventory)
-                .AddResponse(Get<ScriptableEventInt>("OnSellFishFromFishNetClick"), Sell());
-        }
-
-        static UnityEngine.Events.UnityEvent<int> Sell()
-        {
-            var e = new UnityEngine.Events.UnityEvent<int>();
-            Ui.On<int>(e, Profile.SellFish);
-            return e;
+                .AddResponse(Get<ScriptableEventInt>("OnSellFishFromFishNetClick"), Ui.Call<int>(Profile.SellFish));
         }
 
         static T FishEntry<T>(string name, bool sell) where T : Component

@@ -1,7 +1,6 @@
 using FishNet.Component.Transforming;
 using FishNet.Object;
 using Obvious.Soap;
-using RootMotion.FinalIK;
 using SOLRIVEX.MagicBlend.Runtime;
 using TankAndHealerStudioAssets;
 using TMPro;
@@ -41,8 +40,7 @@ namespace GameHost
             // The in-game menu's Leave server; leaving, or losing the server, returns to the main menu.
             Ui.Button("LeaveServer", net.transform, "Leave server", Get<ScriptableEventNoParam>("onServerDisconnectClick").Raise);
             var leave = Ui.Add<EventListenerNoParam>(net);
-            var toMenu = new UnityEngine.Events.UnityEvent();
-            toMenu.AddListener(() => UnityEngine.SceneManagement.SceneManager.LoadScene("Main Menu"));
+            var toMenu = Ui.Call(() => UFS3.Management.SceneManager.LoadAsync("Main Menu", UnityEngine.SceneManagement.LoadSceneMode.Single));
             leave.AddResponse(Get<ScriptableEventNoParam>("OnLeavingServer"), toMenu);
             leave.AddResponse(Get<ScriptableEventNoParam>("OnConnectionLost"), toMenu);
             Ui.Notice(net.transform, "ConnectionWarning", "The server does not answer.", "OnConnectionTimeout");
@@ -74,36 +72,22 @@ namespace GameHost
 
         static GameObject Child(GameObject parent, string name, Vector3 at = default) => Ui.Place(name, parent.transform, at);
 
-        /// <summary>A body with the first-person rig's animator layers, IK, a flashlight and the scale.</summary>
+        /// <summary>A body with our player's model and scale, a flashlight and the eye.</summary>
         static void Avatar(GameObject go)
         {
             go.AddComponent<NetworkTransform>();
-            GameObject model = Child(go, "Model");
+            var (model, ik, rodRoot, waga) = MapScene.Body(go.transform);
             model.AddComponent<MeshRenderer>();
-            model.AddComponent<Animator>().LayerNames = new[] { "Base Layer", "Torso", "R Arm" };
-            var blend = model.AddComponent<MagicBlending>();
+            var blend = model.GetComponent<MagicBlending>();
             blend.BlendAsset = ScriptableObject.CreateInstance<MagicBlendAsset>();
-            model.AddComponent<LookAtIK>();
-            model.AddComponent<AimIK>();
-            model.AddComponent<FullBodyBipedIK>();
-            model.AddComponent<ArmIK>();
-            var ik = Ui.Add<PlayerIK>(model);
-            Set(ik, "_LeftHandTransform", Child(model, "LeftHand", new Vector3(-0.3f, 1.2f, 0.3f)).transform);
             var avatar = Ui.Add<MultiplayerAvatarControler>(go);
             Set(avatar, "model", model.transform);
             Set(avatar, "eye", Child(go, "Eye", new Vector3(0f, 1.6f, 0f)).transform);
-            Set(avatar, "rodParent", Child(model, "RodParent", new Vector3(0.3f, 1.2f, 0.3f)).transform);
+            Set(avatar, "rodParent", rodRoot);
             Set(avatar, "handCatchTarget", Child(go, "HandCatchTarget", new Vector3(0f, 1.2f, 0.5f)).transform);
             Set(avatar, "flashLight", Child(go, "FlashLight", new Vector3(0f, 1.6f, 0.2f)).AddComponent<Light>());
             Set(avatar, "playerIK", ik);
-            GameObject waga = Child(go, "Waga", new Vector3(0f, 1.2f, 0.6f));
-            waga.AddComponent<Rigidbody>().isKinematic = true;
-            waga.SetActive(false);
-            var scale = Ui.Add<Waga>(waga);
-            scale.hookRbody = Child(waga, "Hook").AddComponent<Rigidbody>();
-            scale.hookRbody.isKinematic = true;
-            Set(scale, "textMesh", Child(waga, "Weight").AddComponent<TextMeshPro>());
-            Set(avatar, "waga", scale);
+            Set(avatar, "waga", waga);
             Set(avatar, "PrecisePickBone", Child(go, "PrecisePickBone", new Vector3(0.3f, 1.4f, 0.4f)).AddComponent<Rigidbody>());
             Set(avatar, "magicBlending", blend);
             Set(avatar, "distanceSource", Child(go, "DistanceSource"));

@@ -32,8 +32,8 @@ namespace GameHost
             // Water and ground.
             var water = Ui.Add<GameWater>(Ui.Place("GameWater", m));
             water.WaterSurface = Ui.Place("WaterSurface", water.transform).AddComponent<WaterSurface>();
-            Ground("Shore", m, new Vector3(0f, -1f, -25f), new Vector3(60f, 2.4f, 50f));
-            Ground("LakeBed", m, new Vector3(0f, -6f, 50f), new Vector3(60f, 2f, 100f));
+            Ground("Shore", m, new Vector3(-30f, -1f, -50f), new Vector3(60f, 2.4f, 50f));
+            Ground("LakeBed", m, new Vector3(-30f, -6f, 0f), new Vector3(60f, 2f, 100f));
 
             // Lines and their solvers.
             GameObject lines = Ui.Place("FishingLineManager", m);
@@ -56,11 +56,14 @@ namespace GameHost
             map.SetActive(true);
         }
 
-        static void Ground(string name, Transform parent, Vector3 center, Vector3 size)
+        /// <summary>A ground box laid out from its corner, as a terrain is.</summary>
+        static void Ground(string name, Transform parent, Vector3 corner, Vector3 size)
         {
-            GameObject go = Ui.Place(name, parent, center);
+            GameObject go = Ui.Place(name, parent, corner);
             go.layer = LayerMask.NameToLayer("Terrain");
-            go.AddComponent<BoxCollider>().size = size;
+            var box = go.AddComponent<BoxCollider>();
+            box.size = size;
+            box.center = new Vector3(size.x / 2f, 0f, size.z / 2f);
         }
 
         /// <summary>
@@ -74,17 +77,7 @@ namespace GameHost
             Ui.Add<ECM2.Examples.FirstPerson.FirstPersonCharacter>(player);
             Ui.Add<CharacterLook>(player);
 
-            GameObject model = Ui.Place("Model", player.transform);
-            var animator = model.AddComponent<Animator>();
-            animator.LayerNames = new[] { "Base Layer", "Torso", "R Arm" };
-            model.AddComponent<MagicBlending>();
-            model.AddComponent<LookAtIK>();
-            model.AddComponent<AimIK>();
-            model.AddComponent<FullBodyBipedIK>();
-            model.AddComponent<ArmIK>();
-            var ik = Ui.Add<PlayerIK>(model);
-            ProjectAssets.Set(ik, "_LeftHandTransform", Ui.Place("LeftHand", model.transform, new Vector3(-0.3f, 1.2f, 0.3f)).transform);
-            Transform rodRoot = Ui.Place("RodRoot", model.transform, new Vector3(0.3f, 1.2f, 0.3f)).transform;
+            var (model, ik, rodRoot, waga) = Body(player.transform);
 
             var holdCast = Ui.Add<HoldAction>(Ui.Place("CastHold", player.transform));
             holdCast.holdButton = ProjectAssets.Get<Obvious.Soap.BoolVariable>("IsLeftMouseButtonPressed");
@@ -92,12 +85,6 @@ namespace GameHost
             var gear = Ui.Add<PlayerFishingGearController>(player);
             ProjectAssets.Set(gear, "rodRoot", rodRoot);
             ProjectAssets.Set(gear, "cutLineAction", holdCut);
-
-            var waga = Ui.Add<Waga>(Ui.Place("Waga", player.transform, new Vector3(0f, 1.2f, 0.6f)));
-            waga.hookRbody = Ui.Place("Hook", waga.transform).AddComponent<Rigidbody>();
-            waga.hookRbody.isKinematic = true;
-            ProjectAssets.Set(waga, "textMesh", Ui.Place("Weight", waga.transform).AddComponent<TextMeshPro>());
-            waga.gameObject.SetActive(false);
 
             var trajectory = Ui.Add<TrajectoryThrow>(Ui.Place("Trajectory", player.transform, new Vector3(0f, 1.5f, 0f)));
             trajectory.launchPoint = trajectory.transform;
@@ -128,6 +115,30 @@ namespace GameHost
             var playerAnimator = Ui.Add<PlayerAnimator>(model);
             ProjectAssets.Set(playerAnimator, "_PlayerEquipment", gear);
             return player;
+        }
+
+        /// <summary>
+        /// What our player and the other player's avatar share: the model with its animator layers, blend, IK rig, left hand
+        /// target and the rod root in the right hand; and the scale (hidden), whose reading drops while its body swings.
+        /// </summary>
+        public static (GameObject model, PlayerIK ik, Transform rodRoot, Waga waga) Body(Transform body)
+        {
+            GameObject model = Ui.Place("Model", body);
+            model.AddComponent<Animator>().LayerNames = new[] { "Base Layer", "Torso", "R Arm" };
+            model.AddComponent<MagicBlending>();
+            model.AddComponent<LookAtIK>();
+            model.AddComponent<AimIK>();
+            model.AddComponent<FullBodyBipedIK>();
+            model.AddComponent<ArmIK>();
+            var ik = Ui.Add<PlayerIK>(model);
+            ProjectAssets.Set(ik, "_LeftHandTransform", Ui.Place("LeftHand", model.transform, new Vector3(-0.3f, 1.2f, 0.3f)).transform);
+            GameObject scale = Ui.Place("Waga", body, new Vector3(0f, 1.2f, 0.6f), false);
+            scale.AddComponent<Rigidbody>().isKinematic = true;
+            var waga = Ui.Add<Waga>(scale);
+            waga.hookRbody = Ui.Place("Hook", scale.transform).AddComponent<Rigidbody>();
+            waga.hookRbody.isKinematic = true;
+            ProjectAssets.Set(waga, "textMesh", Ui.Place("Weight", scale.transform).AddComponent<TextMeshPro>());
+            return (model, ik, Ui.Place("RodRoot", model.transform, new Vector3(0.3f, 1.2f, 0.3f)).transform, waga);
         }
 
         /// <summary>The HUD readouts of the rig: cast power, reel, drag, gear wear, lure state.</summary>

@@ -40,12 +40,7 @@ namespace GameHost
             Ui.Add<WaterBlockersController>(blockers);
         }
 
-        static AudioClip Sound(string name)
-        {
-            AudioClip clip = AudioClip.Create(name, 22050, 1, 44100, false);
-            Resources.Register("Sounds/" + name, clip);
-            return clip;
-        }
+        static AudioClip Sound(string name) => Resources.Load<AudioClip>("Sounds/" + name);
 
         /// <summary>The body (capsule and kinematic rigidbody, as ECM2 needs), water checks, movement, boat use, leaving the area, flashlight and footsteps.</summary>
         static void Player(GameObject player, Transform map, Transform tppRig)
@@ -89,18 +84,13 @@ namespace GameHost
             steps.rightFoot = Ui.Place("RightFoot", t, new Vector3(0.1f, 0.05f, 0f)).transform;
             steps.terrainLayerClips = new[] { Sound("Footstep Grass"), Sound("Footstep Sand") };
             steps.meshSurfaces = new List<FootstepSound.MeshSurface> { new FootstepSound.MeshSurface { tag = "Water", clip = Sound("Footstep Water") } };
-            // A terrain is laid out from its corner: the shore's object moves there, its collider stays in place.
-            var shore = map.Find("Shore");
-            Vector3 half = new Vector3(30f, 0f, 25f);
-            shore.position -= half;
-            shore.GetComponent<BoxCollider>().center = half;
             var data = new TerrainData { size = new Vector3(60f, 2.4f, 50f), alphamapResolution = 4 };
             var splat = new float[4, 4, 2];
             for (int z = 0; z < 4; z++)
                 for (int x = 0; x < 4; x++)
                     splat[z, x, z == 3 ? 1 : 0] = 1f;
             data.SetAlphamaps(0, 0, splat);
-            shore.gameObject.AddComponent<Terrain>().terrainData = data;
+            map.Find("Shore").gameObject.AddComponent<Terrain>().terrainData = data;
 
             // The head, hidden in first person.
             Transform model = t.Find("Model");
@@ -180,11 +170,8 @@ namespace GameHost
             interaction.paramGameObject = parking;
             var horn = Ui.Add<MasterAudioPlayer>(post);
             horn.soundName = "Boat Horn";
-            Sound("Boat Horn");
-            var call = new UnityEvent<GameObject>();
-            call.AddListener(spotObject => GameBoatManager.Instance.SpawnBoat(spotObject));
-            call.AddListener(spotObject => horn.PlaySound(post.transform));
-            Ui.Add<EventListenerGameObject>(post).AddResponse(interaction.OnEventGameObject, call);
+            Ui.Add<EventListenerGameObject>(post).AddResponse(interaction.OnEventGameObject,
+                Ui.Call<GameObject>(spotObject => GameBoatManager.Instance.SpawnBoat(spotObject), spotObject => horn.PlaySound(post.transform)));
             root.SetActive(true);
         }
 
@@ -194,12 +181,12 @@ namespace GameHost
         /// </summary>
         static void LeaveArea(Transform map)
         {
-            Trigger("LeaveAreaRegister", map, -16f, 2f, ProjectAssets.Get<ScriptableEventNoParam>("OnLeavingPositionRegister").Raise, null);
+            Trigger("LeaveAreaRegister", map, -16f, 2f, ProjectAssets.Get<ScriptableEventNoParam>("OnLeavingPositionRegister").Raise);
             Trigger("LeaveArea", map, -35f, 30f, ProjectAssets.Get<ScriptableEventNoParam>("OnLeavingAreaEnter").Raise,
                 ProjectAssets.Get<ScriptableEventNoParam>("OnLeavingAreaExit").Raise);
         }
 
-        static void Trigger(string name, Transform map, float z, float depth, UnityAction enter, UnityAction exit)
+        static void Trigger(string name, Transform map, float z, float depth, UnityAction enter, params UnityAction[] exit)
         {
             GameObject go = Ui.Place(name, map, new Vector3(0f, 1f, z));
             var box = go.AddComponent<BoxCollider>();
@@ -207,12 +194,8 @@ namespace GameHost
             box.isTrigger = true;
             var trigger = Ui.Add<TriggerEvent>(go);
             trigger.CheckTag = "Player";
-            var onEnter = new UnityEvent();
-            var onExit = new UnityEvent();
-            Ui.On(onEnter, enter);
-            if (exit != null) Ui.On(onExit, exit);
-            ProjectAssets.Set(trigger, "_onEnter", onEnter);
-            ProjectAssets.Set(trigger, "_onExit", onExit);
+            ProjectAssets.Set(trigger, "_onEnter", Ui.Call(enter));
+            ProjectAssets.Set(trigger, "_onExit", Ui.Call(exit));
         }
 
         /// <summary>The main camera with its brain and culling switcher, and the virtual cameras the camera manager ranks.</summary>
@@ -365,10 +348,7 @@ namespace GameHost
             GameObject occupied = Notice("ParkingOccupied", "The parking spot is occupied.");
             occupied.SetActive(true);
             occupied.AddComponent<CanvasGroup>().alpha = 0f;
-            var fade = Ui.Add<UI_Enabler>(occupied);
-            var play = new UnityEvent();
-            Ui.On(play, fade.Play);
-            Ui.Add<EventListenerNoParam>("ParkingListener", hud).AddResponse(ProjectAssets.Get<ScriptableEventNoParam>("onParkingOccupied"), play);
+            Ui.Add<EventListenerNoParam>("ParkingListener", hud).AddResponse(ProjectAssets.Get<ScriptableEventNoParam>("onParkingOccupied"), Ui.Call(Ui.Add<UI_Enabler>(occupied).Play));
         }
     }
 }

@@ -30,7 +30,7 @@ namespace GameHost
             MapEnvironment.RegisterPrefabs();
             Resources.Register("Prefabs/Tent", MapWorld.Tent());
             MapMultiplayer.Prefabs();
-            foreach (string sound in new[] { "Reeling 2", "hand throw", "Cast Fishing Rod", "splash lure", "gather splash" })
+            foreach (string sound in new[] { "Reeling 2", "hand throw", "Cast Fishing Rod", "splash lure", "gather splash", "Footstep Grass", "Footstep Sand", "Footstep Water", "Boat Horn" })
                 Resources.Register("Sounds/" + sound, AudioClip.Create(sound, 44100, 1, 44100, false));
             Solver = Build("ObiSolver", go => go.AddComponent<ObiSolver>()).GetComponent<ObiSolver>();
             SpinningLine = Line("SpinningLine", false);

@@ -94,13 +94,17 @@ namespace GameHost
             return b;
         }
 
-        /// <summary>A notice window (its text and an OK that closes it) that the named event opens, with its listener beside it.</summary>
-        public static ModalWindowManager Notice(Transform parent, string name, string text, string raisedBy)
+        /// <summary>A button, named and labelled alike, that opens the named panel of the panel manager.</summary>
+        public static void Open(string name, Transform parent, PanelManager panels, string panel) =>
+            UnityEventTools.AddStringPersistentListener(Button(name, parent, name).onClick, panels.OpenPanel, panel);
+
+        /// <summary>A notice window (its text and an OK that closes it) that the named event, if any, opens, with its listener beside it.</summary>
+        public static ModalWindowManager Notice(Transform parent, string name, string text, string raisedBy = null)
         {
             var window = Add<ModalWindowManager>(name, parent, false);
             Text("Text", window.transform, text);
             Button("Close", window.transform, "OK", window.CloseWindow);
-            Add<EventListenerNoParam>(name + "Listener", parent).AddResponse(ProjectAssets.Get<ScriptableEventNoParam>(raisedBy), Call(window.OpenWindow));
+            if (raisedBy != null) Add<EventListenerNoParam>(name + "Listener", parent).AddResponse(ProjectAssets.Get<ScriptableEventNoParam>(raisedBy), Call(window.OpenWindow));
             return window;
         }
 
@@ -114,14 +118,8 @@ namespace GameHost
         }
 
         /// <summary>A Bind whose events show the target while the variable is true and hide it while it is false.</summary>
-        public static void BindActive(GameObject go, BoolVariable variable, GameObject target)
-        {
-            var shown = new UnityEvent();
-            var hidden = new UnityEvent();
-            UnityEventTools.AddBoolPersistentListener(shown, target.SetActive, true);
-            UnityEventTools.AddBoolPersistentListener(hidden, target.SetActive, false);
-            Bind(go, variable, shown, hidden);
-        }
+        public static void BindActive(GameObject go, BoolVariable variable, GameObject target) =>
+            Bind(go, variable, Call(() => target.SetActive(true)), Call(() => target.SetActive(false)));
 
         /// <summary>Joins calls to an event as the scene would: a component's method as a persistent call, other code as a listener.</summary>
         public static void On(UnityEvent e, params UnityAction[] calls)
