@@ -20,7 +20,6 @@ namespace UnityEngine.Events
         Void,
         Int,
         String,
-        Bool,
     }
 
     /// <summary>
@@ -35,7 +34,6 @@ namespace UnityEngine.Events
         [SerializeField] internal PersistentListenerMode m_Mode;
         [SerializeField] internal int m_IntArgument;
         [SerializeField] internal string m_StringArgument;
-        [SerializeField] internal bool m_BoolArgument;
 
         [NonSerialized] private Type _cachedType;
         [NonSerialized] private MethodInfo _cachedMethod;
@@ -62,8 +60,7 @@ namespace UnityEngine.Events
                 PersistentListenerMode.EventDefined => eventArgs,
                 PersistentListenerMode.Void => Array.Empty<object>(),
                 PersistentListenerMode.Int => new object[] { m_IntArgument },
-                PersistentListenerMode.String => new object[] { m_StringArgument },
-                _ => new object[] { m_BoolArgument },
+                _ => new object[] { m_StringArgument },
             };
             _cachedMethod.Invoke(m_Target, BindingFlags.DoNotWrapExceptions, null, args, null);
         }
@@ -105,10 +102,8 @@ namespace UnityEngine.Events
                     return ps.Length == 0;
                 case PersistentListenerMode.Int:
                     return ps.Length == 1 && ps[0].ParameterType == typeof(int);
-                case PersistentListenerMode.String:
-                    return ps.Length == 1 && ps[0].ParameterType == typeof(string);
                 default:
-                    return ps.Length == 1 && ps[0].ParameterType == typeof(bool);
+                    return ps.Length == 1 && ps[0].ParameterType == typeof(string);
             }
         }
     }

@@ -26,11 +26,6 @@ namespace UnityEditor.Events
             Add(unityEvent, call, PersistentListenerMode.Void, null);
         }
 
-        public static void AddBoolPersistentListener(UnityEventBase unityEvent, UnityAction<bool> call, bool argument)
-        {
-            Add(unityEvent, call, PersistentListenerMode.Bool, c => c.m_BoolArgument = argument);
-        }
-
         public static void AddIntPersistentListener(UnityEventBase unityEvent, UnityAction<int> call, int argument)
         {
             Add(unityEvent, call, PersistentListenerMode.Int, c => c.m_IntArgument = argument);
