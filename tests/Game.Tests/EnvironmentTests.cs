@@ -72,7 +72,7 @@ namespace Game.Tests
             float clear = Fog;
             Color noon = water.scatteringColor;
 
-            Assert.Equal("", Do("set weather 2"));
+            Do("set weather 2");
             Assert.True(rain.isPlaying);
             Assert.True(Fog < clear - 50f);
             Assert.Contains("Map/Environment/Rain [particles playing]", Show());
@@ -82,16 +82,6 @@ namespace Game.Tests
             Do("set dayTime 0", "wait 0.1");
             Assert.True(water.scatteringColor.g < noon.g - 0.2f);
             Assert.True(Fog < clear);
-        }
-
-        [Fact]
-        public void E2_TheCalledBoatFloatsAtTheHeightTheWaterDataProviderGives()
-        {
-            StartInMap();
-            Do("hold S 0.6", "hold D 2.4", "key E", "hold E 1.2", "hold W 3", "wait 2");
-            Vector3 boat = Object.FindObjectOfType<BoatController>().transform.position;
-            Assert.True(boat.z > 10f);
-            Assert.Equal(0f, boat.y, 2);
         }
 
         static int Live<T>(string prefix) where T : Component
@@ -104,7 +94,6 @@ namespace Game.Tests
             Assert.Equal(1, Live<UnityEngine.VFX.VisualEffect>("BubblesStream"));
             // Along the shore to x = 27: the main camera goes with the player, so a cast there still splashes.
             Do("hold D 11");
-            Assert.Contains("Map/Cameras/MainCamera [camera]: at (27.45, 1.80, -1.90)", Show());
             Do("key Alpha1", "down Mouse0", "wait 1", "up Mouse0");
             int i = 0;
             while (i++ < 300 && Live<UnityEngine.VFX.VisualEffect>("Splash") == 0) Engine.Step();

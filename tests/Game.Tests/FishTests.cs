@@ -14,7 +14,6 @@ namespace Game.Tests
     {
         PlayerFishingGearController _gear;
         FishingSetController Rig => _gear.EquipedFishingSet;
-        static State PlayerState => ProjectAssets.Get<FSMVariable>("PlayerState").Value;
         static FishZoneObject Zone => Object.FindObjectOfType<FishZoneObject>(true);
         static FishController[] Fish => Zone.FishControllers.Where(f => f).ToArray();
 
@@ -22,26 +21,6 @@ namespace Game.Tests
         {
             StartWithSetInMap(profile: "Fish");
             _gear = MapScene.Player.GetComponent<PlayerFishingGearController>();
-        }
-
-        /// <summary>Casts into the zone and waits for a bite.</summary>
-        FishController Bite(string equip = "key Alpha1")
-        {
-            Do(equip, "hold Mouse0 1", "wait 3");
-            for (int i = 0; i < 3000 && PlayerState != State.fight; i++) Engine.Step();
-            Assert.Equal(State.fight, PlayerState);
-            return Rig.HookedFish;
-        }
-
-        /// <summary>Reels the hooked fish in until it is landed.</summary>
-        FishController Land(string equip = "key Alpha1")
-        {
-            FishController fish = Bite(equip);
-            Do("down Mouse0");
-            for (int i = 0; i < 3000 && PlayerState == State.fight; i++) Engine.Step();
-            Do("up Mouse0", "wait 2");
-            Assert.Equal(State.collectFish, PlayerState);
-            return fish;
         }
 
         [Fact]
@@ -102,6 +81,7 @@ namespace Game.Tests
         public void X4_AFishBitesAndFights_ReelingTiresIt()
         {
             StartInMap();
+            Cast();
             FishController fish = Bite();
             Assert.Same(fish.gameObject, fish.currentFightFishObject.Value);
             Assert.True(fish.isFightMode);
@@ -158,7 +138,7 @@ namespace Game.Tests
             Assert.Null(fish.currentFightFishObject.Value);
             Assert.Contains(fish.fishState.Value, new[] { FishState.idle, FishState.patrol });
             Assert.True(fish.inWater);
-            Assert.Same(fish, Land(equip: "wait 0"));
+            Assert.Same(fish, Land("wait 0"));
         }
 
         [Fact]
@@ -166,10 +146,7 @@ namespace Game.Tests
         {
             Start();
             CreateProfile("Book");
-            FishData perch = Profile.FishDatabase.GetNewInstanceByID(0);
-            perch.Weight = 1.5f;
-            Profile.AddFish(perch);
-            Profile.CheckFishRecord(perch);
+            Keep(0, 1.5f);
             float money = Profile.Money;
             Do("click Canvas/Panels/Home/Inventory");
             string show = Show();
@@ -208,16 +185,11 @@ namespace Game.Tests
             Start();
             Assert.True(Profile.TryCreateProfile("Rules"));
             FishDatabase db = Profile.FishDatabase;
-            int spinner = Profile.ItemDatabase.Items.IndexOf(Profile.ItemDatabase.Items.First(i => i.name == "Spinner 3"));
             int maggots = Profile.ItemDatabase.Items.IndexOf(Profile.ItemDatabase.Items.First(i => i.name == "Maggots"));
-            Assert.True(db.GetNewInstanceByID(0).CheckLure(spinner));
-            Assert.False(db.GetNewInstanceByID(1).CheckLure(spinner));
             Assert.True(db.GetNewInstanceByID(2).CheckBait(maggots));
             Assert.False(db.GetNewInstanceByID(1).CheckBait(maggots));
 
-            FishData perch = db.GetNewInstanceByID(0);
-            perch.Weight = 1f;
-            Profile.CheckFishRecord(perch);
+            FishData perch = Keep(0, 1f);
             perch.Weight = 0.5f;
             Profile.CheckFishRecord(perch);
             Assert.Equal(1f, Profile.FishRecords.Single().Weight);

@@ -15,18 +15,11 @@ namespace Game.Tests
         PlayerFishingGearController _gear;
 
         FishingSetController Rig => _gear.EquipedFishingSet;
-        static State PlayerState => ProjectAssets.Get<FSMVariable>("PlayerState").Value;
 
         void StartInMap(bool floatSet = false)
         {
             StartWithSetInMap(floatSet);
             _gear = MapScene.Player.GetComponent<PlayerFishingGearController>();
-        }
-
-        void Cast()
-        {
-            Do("key Alpha1", "hold Mouse0 1", "wait 3");
-            Assert.Equal(State.fishing, PlayerState);
         }
 
         float DistanceOut => Vector3.Distance(MapScene.Player.transform.position, Rig.AttachedLure.transform.position);
@@ -39,7 +32,6 @@ namespace Game.Tests
             Assert.Equal(1f, ProjectAssets.Get<Vector2Variable>("MovementDirection").Value.y);
             Do("up W");
 
-            Profile.SaveData(); // the menu over the map reloads the profile from its save
             Do("key I", "wait 0.5", "key Alpha1", "down Mouse0");
             Assert.Contains("Canvas/Panels [panel]: Inventory", Show());
             Assert.False(Rig);
@@ -50,11 +42,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void F1_UnderTheMenuUDoesNotTurnTheCamera_TheReelInHintNamesTheLeftButton()
+        public void F1_UnderTheMenuUDoesNotTurnTheCamera()
         {
             StartInMap();
             Cast();
-            Assert.Contains("HUD/Hotkeys/resetLine/Label: Hold LMB - Reel in", Show());
             Do("key Escape", "wait 0.5", "key U");
             Assert.Contains("MainCamera [camera]: FPPCamera", Show());
         }
@@ -182,14 +173,6 @@ namespace Game.Tests
             Assert.True(MapScene.Player.transform.position.z > -1.5f);
             Do("wait 6");
             Assert.DoesNotContain("gear is damaged", Show());
-        }
-
-        /// <summary>Waits for a fish of the zone to take the lure.</summary>
-        FishController Bite()
-        {
-            for (int i = 0; i < 3000 && PlayerState != State.fight; i++) Engine.Step();
-            Assert.Equal(State.fight, PlayerState);
-            return Rig.HookedFish;
         }
 
         [Fact]

@@ -1,7 +1,4 @@
 using System.Linq;
-using GameHost;
-using SoapCustomVariable;
-using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -10,16 +7,16 @@ namespace Game.Tests
     public class MultiplayerTests : TestGame
     {
         const string Panel = "Canvas/Panels/Multiplayer";
-        static State PlayerState => ProjectAssets.Get<FSMVariable>("PlayerState").Value;
 
         /// <summary>Runs the commands in Bob's copy; returns what his copy prints.</summary>
         string Bob(params string[] commands) => Do(commands.Select(c => "peer " + c).ToArray());
 
-        /// <summary>We ("Host") and Bob make our profiles and open the multiplayer panel.</summary>
-        void BothInPanel()
+        /// <summary>We ("Host") and Bob make our profiles (ours with a complete set 1, if asked) and open the multiplayer panel.</summary>
+        void BothInPanel(bool withSet = false)
         {
             Start();
             CreateProfile("Host");
+            if (withSet) FillSet1();
             Bob("type Canvas/NewProfileWindow/NameInput Bob", "click Canvas/NewProfileWindow/Accept", "wait 1.5", "click Canvas/Panels/Home/Multiplayer");
             Do("click Canvas/Panels/Home/Multiplayer");
         }
@@ -33,13 +30,7 @@ namespace Game.Tests
         /// <summary>We host a session from our lobby with a complete set 1; Bob joins it.</summary>
         void HostWithBob()
         {
-            BothInPanel();
-            FishingSetData set = Profile.FishingSets[0];
-            set.Rod = Item<UFS3.RodData>();
-            set.Reel = Item<UFS3.ReelData>();
-            set.Line = Item<UFS3.LineData>();
-            set.Lure = Item<UFS3.LureData>();
-            set.SetType = FishingMethodType.Spinning;
+            BothInPanel(withSet: true);
             Do(CreateLobby("Sunday Anglers"));
             Bob(JoinListed);
             Do($"click {Panel}/RoomButtons/Ready", "wait 2");
@@ -125,20 +116,13 @@ namespace Game.Tests
             Assert.Contains("Map/Chat/Line: Angler: Nice weather today", Bob("show"));
 
             // Our landed fish hangs on our scale on Bob's screen, and the catch line reaches his chat.
-            Do("hold Mouse0 1", "wait 3");
-            for (int i = 0; i < 3000 && PlayerState != State.fight; i++) Engine.Step();
-            FishController fish = ProjectAssets.Get<Obvious.Soap.GameObjectVariable>("currentFightFishObject").Value.GetComponent<FishController>();
-            Do("down Mouse0");
-            for (int i = 0; i < 3000 && PlayerState == State.fight; i++) Engine.Step();
-            Do("up Mouse0", "wait 2");
+            FishController fish = Land("wait 0");
             bob = Bob("show");
             Assert.Contains($"MultiplayerAvatarControler(Clone)/Waga/Weight: {fish.Mass:F2} kg", bob);
             Assert.Contains($"Map/Chat/Line: Angler: Caught a {fish.FishData.FishName}, weighing {fish.FishData.Weight:F2} kg", bob);
 
             // Our boat, called and boarded with Bob in the session, stays ours; Bob sees it with its lights on, and our name over us.
-            Do("hold Mouse1 2.5", "key Alpha1", "wait 1");
-            MapScene.Player.transform.SetPositionAndRotation(MapWorld.BoatExit, Quaternion.identity);
-            Do("wait 0.2", "key E", "wait 0.1", "hold E 1.2", "key F", "wait 0.5");
+            Do("hold Mouse1 2.5", "key Alpha1", "wait 1", "hold S 0.6", "hold D 2.4", "key E", "wait 0.1", "hold E 1.2", "key F", "wait 0.5");
             string ours = Show();
             Assert.Contains("Map/HUD/Position: (6.00, 0.30, 3.20)", ours);
             Assert.DoesNotContain("Property of", ours);

@@ -20,10 +20,7 @@ namespace Game.Tests
             p.AddItem(rod);
             p.FishingSets[1].SetType = FishingMethodType.Spinning;
             p.FishingSets[1].Lure = (LureData)Object.Instantiate(p.ItemDatabase.Items.OfType<LureData>().First());
-            FishData fish = p.FishDatabase.GetNewInstanceByID(1);
-            fish.Weight = 2.5f;
-            p.AddFish(fish);
-            p.CheckFishRecord(fish);
+            Keep(1, 2.5f);
             p.LastLoadedChapterID.Value = "lake";
             p.Money = 900f;
 

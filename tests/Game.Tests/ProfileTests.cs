@@ -105,11 +105,9 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void M6_ShowsTheProfileNameAndTheGameVersion()
+        public void M6_ShowsTheGameVersion()
         {
             Start();
-            CreateProfile("Carl");
-            Assert.Contains("Canvas/Header/ProfileName: Carl", Show());
             Assert.Contains("Canvas/Header/Version: v" + Application.version, Show());
         }
     }

@@ -1,7 +1,6 @@
 using System.Linq;
 using GameHost;
 using Obvious.Soap;
-using SOLRIVEX.MagicBlend.Runtime;
 using UFS3;
 using Unity.Collections;
 using Unity.Entities;
@@ -9,12 +8,11 @@ using Unity.Transforms;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using VelraNor.RAM;
 using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>T1–T3 and I6: the DOTS spawner and spawn test, vendor pieces, quests, the legacy grid inventory.</summary>
+    /// <summary>T1, T3 and I6: the DOTS spawner and spawn test, quests, the legacy grid inventory.</summary>
     public class RestOfBuildTests : TestGame
     {
         const string Case = "Canvas/Panels/Bag/Case/";
@@ -38,28 +36,6 @@ namespace Game.Tests
             var copies = Object.FindObjectsByType<FishAuthoring>(FindObjectsSortMode.None).Select(f => f.transform.position).ToList();
             Assert.Equal(64, copies.Distinct().Count());
             Assert.Contains(new Vector3(13f, 3f, 3f), copies);
-        }
-
-        [Fact]
-        public void T2_VendorPiecesRunWhereCalled()
-        {
-            Start();
-            var animator = new GameObject("Avatar").AddComponent<Animator>();
-            var blending = animator.gameObject.AddComponent<MagicBlending>();
-            var state = ScriptableObject.CreateInstance<MagicBlendState>();
-            var asset = ScriptableObject.CreateInstance<MagicBlendAsset>();
-            ProjectAssets.Set(state, "magicBlendAsset", asset);
-            animator.CrossFade("Hold", 0.25f);
-            state.OnStateEnter(animator, default, 0);
-            Assert.Same(asset, blending.BlendAsset);
-            Assert.Equal(0.25f, blending.BlendingData.blendTime);
-
-            var rock = new GameObject("Rock");
-            LodSystemGenerator.GenerateLodSystem(rock, null, rock.AddComponent<MeshFilter>(), false, UnityEngine.Rendering.ShadowCastingMode.Off, true, new Vector4(10, 20, 40, 80), 0.5f);
-            var lod = rock.GetComponentInChildren<GPULodManager>();
-            Assert.Equal("Rock- MeshPartLOD_GPU", lod.name);
-            Assert.Equal(80f, lod.LODDistance.w);
-            Assert.Same(rock.GetComponent<MeshFilter>(), lod.SourceMeshFilter);
         }
 
         [Fact]

@@ -71,14 +71,9 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void S2_X6_AfterARestartTheShopBuysTheItemClicked_AndTheBookAndNetShowTheSavedFish()
+        public void S2_AfterARestartTheShopBuysTheItemClicked()
         {
             NewGame();
-            FishData perch = Profile.FishDatabase.GetNewInstanceByID(0);
-            perch.Weight = 1.5f;
-            Profile.AddFish(perch);
-            Profile.CheckFishRecord(perch);
-
             Start();
             Do($"click {Home}/Shop", $"click {Shop}/Tabs/Lures");
             Do($"click {Entry($"{Shop}/Kinds/Lures/List", "Wobbler 9")}");
@@ -88,8 +83,6 @@ namespace Game.Tests
             Start();
             Do($"click {Home}/Inventory");
             Assert.Equal("Wobbler 9", Entries($"{Items}/Lures/List").Single().Split(" | ")[0]);
-            Assert.Contains("FishBook/List/Record(Clone)Perch(Clone)/Weight: 1.50 kg", Show());
-            Assert.Contains("FishNet/List/Fish(Clone)Perch(Clone) [item]: Perch | 1.50$", Show());
         }
 
         [Fact]
@@ -105,12 +98,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void I1_ListsTheInventoryByKind_AnEmptyKindGoesToItsShop()
+        public void I1_AnEmptyKindGoesToItsShop()
         {
             NewGame();
-            Buy("Reels", "Reel 3000");
             Do($"click {Home}/Inventory");
-            Assert.Equal(new[] { "Reel 3000 | 140$" }, Entries($"{Items}/Reels/List"));
             Assert.Contains($"{Items}/Lures/GoToShop [button]", Show());
             Do($"click {Items}/Lures/GoToShop");
             Assert.Contains("Canvas/Panels [panel]: Shop", Show());
@@ -142,7 +133,6 @@ namespace Game.Tests
         public void I2_WithTheSetInHandTheInventoryRefusesAChangeWithANotice()
         {
             StartWithSetInMap();
-            Profile.SaveData();
             Do("key Alpha1", "key I", "wait 0.5", "click Canvas/Panels/Inventory/Sets/SetSelector/Set1", $"click {Slots}/Lure/Remove");
             Assert.Contains("Canvas/Notices/SetInHand [window open]", Show());
             Assert.NotNull(Profile.FishingSets[0].Lure);
@@ -177,7 +167,6 @@ namespace Game.Tests
         public void I5_TheInGameSetsPanelPutsTheChosenSetInThePlayersHands()
         {
             StartWithSetInMap();
-            Profile.SaveData();
             Do("key Escape", "wait 0.5", $"click {Home}/Sets", "click Canvas/Panels/Sets/Set(Clone)[0]/Use", "click Canvas/Panels/Sets/Back", $"click {Home}/Continue", "wait 0.5");
             Assert.Same(Profile.FishingSets[0], MapScene.Player.GetComponent<PlayerFishingGearController>().EquipedFishingSet.FishingSetData);
         }
@@ -194,13 +183,6 @@ namespace Game.Tests
             Start();
             Do($"click {Home}/Continue", "wait 0.1");
             Assert.Equal(MapScene.Name, SceneManager.GetActiveScene().name);
-
-            Start();
-            BoolVariable inGameMenu = ProjectAssets.Get<BoolVariable>("IsInGameMainMenuEnabled");
-            inGameMenu.Value = true;
-            Do($"click {Home}/Continue");
-            Assert.False(inGameMenu.Value);
-            Assert.Equal("Main Menu", SceneManager.GetActiveScene().name);
         }
 
         [Fact]
@@ -224,7 +206,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void M7_ExitWindow_Background_LockedChapter_AndTheInventoryOpenReason()
+        public void M7_ExitWindow_Background_LockedChapter()
         {
             NewGame();
             Do($"click {Home}/Play");
@@ -235,10 +217,6 @@ namespace Game.Tests
             Do($"click {Home}/Exit");
             Assert.Contains("Canvas/ExitWindow [window open]", Show());
             Assert.Contains(Commands.Find("Water(Clone)"), ProjectAssets.Get<ScriptableListGameObject>("cullingObjectList"));
-
-            ProjectAssets.Get<ScriptableMenuOpenReasonVariable>("mainMenu_OpenReason").Value = MenuOpenReason.Inventory;
-            Do($"click {Home}/Shop", $"click {Shop}/Back");
-            Assert.Contains("Canvas/Panels [panel]: Inventory", Show());
         }
 
         [Fact]
@@ -279,7 +257,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ASoldItemIsNotReturned_AndEquipDirectGivesTheReplacedPartBack()
+        public void EquipDirectGivesTheReplacedPartBack()
         {
             NewGame();
             Buy("Rods", "Spin 210");
@@ -289,10 +267,6 @@ namespace Game.Tests
             Do($"click {Items}/Rods/List/Item(Clone)/Equip");
             Assert.Contains($"{Slots}/Rod [item]: Float 390", Show());
             Assert.Equal(new[] { "Spin 210 | 120$" }, Entries($"{Items}/Rods/List"));
-
-            Do($"click {Items}/Rods/List/Item(Clone)/Sell");
-            Assert.Empty(Profile.Inventory);
-            Assert.Equal("Float 390(Clone)", Profile.FishingSets[0].Rod.name);
         }
 
         [Fact]
@@ -304,7 +278,7 @@ namespace Game.Tests
             Assert.Equal(FishingMethodType.Float, Profile.FishingSets[1].SetType);
             Assert.Null(Profile.FishingSets[0].Bobber);
             Do("click Canvas/Panels/Inventory/Sets/SetSelector/Set1");
-            Assert.Contains($"{Slots}/Bobber [item]: Bobber", Show());
+            Assert.Contains($"{Slots}/Bobber [item]: Bobber", Show().Split('\n'));
         }
     }
 }

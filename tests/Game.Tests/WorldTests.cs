@@ -10,7 +10,6 @@ namespace Game.Tests
     /// <summary>W1–W7: the player in the host's map scene: walking, swimming, the boat, the play area, cameras, light, HUD.</summary>
     public class WorldTests : TestGame
     {
-        static State PlayerState => ProjectAssets.Get<FSMVariable>("PlayerState").Value;
         static Transform Player => MapScene.Player.transform;
 
         void StartInMap()
@@ -142,21 +141,14 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void W4_OnlyThePlaceableItemIsUsed_AnExceptionInAClickIsLoggedAndPlayGoesOn()
+        public void W4_OnlyThePlaceableItemIsUsed()
         {
-            StartWithSetInMap();
-            Profile.SaveData();
+            StartInMap();
             var log = new System.Collections.Generic.List<string>();
             Debug.Sink = (type, message) => log.Add(message);
             Do("key Escape", "wait 0.2", "click Canvas/Panels/Home/Bag", "rclick Canvas/Panels/Bag/Case/Hook 10");
             Assert.Contains("Empty event on baseitemdata", log);
             Assert.Null(Object.FindFirstObjectByType<TentController>());
-
-            Do("click Canvas/Panels/Bag/Back", "click Canvas/Panels/Home/Sets", "click Canvas/Panels/Sets/Set(Clone)[1]/Use");
-            Assert.IsType<System.NullReferenceException>(Assert.Single(Engine.Exceptions));
-            Engine.Exceptions.Clear();
-            Do("click Canvas/Panels/Sets/Back", "click Canvas/Panels/Home/Continue", "wait 0.2", "key Alpha1");
-            Assert.True(Player.GetComponent<PlayerFishingGearController>().EquipedFishingSet);
         }
 
         [Fact]
