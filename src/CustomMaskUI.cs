@@ -6,14 +6,23 @@ using UnityEngine.UI;
 /// </summary>
 public class CustomMaskUI : Image
 {
+    private Material decoratedMaterial;
+    private Material decoratedFrom;
+
     public override Material materialForRendering
     {
         get
         {
-            // A new material is built on every read of this property, so the base material is left
-            // unchanged.
-            Material decoratedMaterial = new Material(base.materialForRendering);
-            decoratedMaterial.SetFloat("_StencilComp", (float)UnityEngine.Rendering.CompareFunction.NotEqual);
+            // The copy is made again only when the base material changes, and the old copy is
+            // destroyed, so the base material is left unchanged and copies do not pile up.
+            Material baseMaterial = base.materialForRendering;
+            if (decoratedMaterial == null || decoratedFrom != baseMaterial)
+            {
+                Destroy(decoratedMaterial);
+                decoratedFrom = baseMaterial;
+                decoratedMaterial = new Material(baseMaterial);
+                decoratedMaterial.SetFloat("_StencilComp", (float)UnityEngine.Rendering.CompareFunction.NotEqual);
+            }
             return decoratedMaterial;
         }
     }

@@ -119,7 +119,6 @@ public class GameSettingBinder : MonoBehaviour
             string playerPrefKey = prefix + prefToLoad.prefsKey;
             if (PlayerPrefs.HasKey(playerPrefKey))
             {
-                // Dropdown entries have no branch here and load as 0.
                 float loadedValue = 0;
                 if (prefToLoad.type == SettingsPrefs.SettingsType.Switch)
                 {
@@ -127,7 +126,8 @@ public class GameSettingBinder : MonoBehaviour
                     loadedValue =
                         ((PlayerPrefs.GetString(playerPrefKey)) == "true" ? 1 : 0);
                 }
-                else if (prefToLoad.type == SettingsPrefs.SettingsType.HorizontalSelector)
+                else if (prefToLoad.type == SettingsPrefs.SettingsType.HorizontalSelector ||
+                         prefToLoad.type == SettingsPrefs.SettingsType.Dropdown)
                 {
                     loadedValue = PlayerPrefs.GetInt(playerPrefKey);
                 }
@@ -170,8 +170,7 @@ public class GameSettingBinder : MonoBehaviour
         if (PlayerPrefs.HasKey(resProxKey))
         {
             int loadedValue = PlayerPrefs.GetInt(resProxKey);
-            // The upper bound is Screen.resolutions.Length, one past the last valid index.
-            loadedValue = Mathf.Clamp(loadedValue, 0, Screen.resolutions.Length);
+            loadedValue = Mathf.Clamp(loadedValue, 0, Screen.resolutions.Length - 1);
             graphicsManager?.InitializeResolutions();
             graphicsManager?.SetResolution(loadedValue);
         }

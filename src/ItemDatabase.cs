@@ -40,8 +40,9 @@ public class ItemDatabase : ScriptableObject
     public int GetID(BaseItemData item)
     {
         // Duplicate assets would make IndexOf return only the first slot, so the lookup is refused
-        // with -1 instead.
-        if (Items.Count != Items.Distinct().Count())
+        // with -1 instead. Empty slots are not duplicates.
+        var filled = Items.Where(i => i != null);
+        if (filled.Count() != filled.Distinct().Count())
         {
             Debug.LogError("Have duplicate IDs");
             return -1;

@@ -525,13 +525,16 @@ public class PlayerProfile : ScriptableObject
 
     /// <summary>
     /// Each loaded item is a new copy of the database asset, so durability changes never touch the
-    /// shared catalogue asset.
+    /// shared catalogue asset. An item whose database slot is empty loads as an empty slot.
     /// </summary>
     BaseItemData LoadItem(InventorySerialized invItem)
     {
         if (invItem.ID < 0) return null;
 
-        var item = Instantiate(ItemDatabase.GetItemById(invItem.ID));
+        var itemFromDatabase = ItemDatabase.GetItemById(invItem.ID);
+        if (itemFromDatabase == null) return null;
+
+        var item = Instantiate(itemFromDatabase);
 
         item.ID = invItem.ID;
         item.Durabilty = invItem.Durability;

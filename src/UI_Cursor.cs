@@ -17,7 +17,8 @@ public class UI_Cursor : MonoBehaviour
         CursorClickUpdate();
     }
 
-    private void FixedUpdate()
+    // Once a frame, as the mouse delta is read per frame.
+    private void LateUpdate()
     {
         CursorMovementUpdate();
     }

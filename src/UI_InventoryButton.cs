@@ -139,11 +139,11 @@ public class UI_InventoryButton : MonoBehaviour
 
     /// <summary>
     /// Only items of the type being assigned swap between hidden and shown price; other items keep
-    /// their state. ItemData must be set, or the cast throws.
+    /// their state. Does nothing until ItemData is assigned; Initialize runs it again.
     /// </summary>
     private void RefreshState(bool value)
     {
-        if (((IItemType) ItemData).ItemType != SelectedItemTypeToAssign.Value) return;
+        if (ItemData == null || ((IItemType) ItemData).ItemType != SelectedItemTypeToAssign.Value) return;
 
         if (_ShopButtonManager == null)
         {

@@ -29,6 +29,7 @@ public class UI_InventoryList : MonoBehaviour
         // order.
         Refresh();
         InventoryList.OnItemCountChanged += InventoryList_OnItemCountChanged;
+        OnRemoveAssignItem.OnRaised += OnRemoveAssignItemOnOnRaised;
     }
 
     private void InventoryList_OnItemCountChanged()
@@ -90,6 +91,7 @@ public class UI_InventoryList : MonoBehaviour
     {
         Clear();
         InventoryList.OnItemCountChanged -= InventoryList_OnItemCountChanged;
+        OnRemoveAssignItem.OnRaised -= OnRemoveAssignItemOnOnRaised;
     }
 
     private void Refresh()

@@ -53,9 +53,8 @@ public class UI_ReelMapping : MonoBehaviour
         _CirclesParent.localScale = _CircleScale;
         _RotatorParent.localScale = _RotatorScale;
 
-        // Overwrites the target set by OnEnable, which runs before Start, so the dial starts at
-        // its placed rotation until the line length next changes.
-        _RotatorLocalRotation = _RotatorParent.localRotation;
+        // The dial snaps too, to the target set by OnEnable from the current line length.
+        _RotatorParent.localRotation = _RotatorLocalRotation;
     }
 
     private void OnEnable()

@@ -77,7 +77,7 @@ public class UI_ShopDetailsPanel : MonoBehaviour
         _Image.sprite = item.Icon;
 
         _Parameters.text = GetParametersString(item);
-        _Description.text = string.Empty;
+        _Description.text = GetDescriptionString(item);
 
         // Tints the purchase button only as a hint; AddItem checks the money again itself.
         _PurchaseButtonBackground.color = PlayerProfile.Money < item.Price? _ItemButtonParameters.itemBlockedColor: _ItemButtonParameters.itemAvailableColor;

@@ -131,6 +131,15 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void F5_TheReelDialStartsAtTheLineAlreadyOut()
+        {
+            Start();
+            CreateProfile("Rig");
+            Do("set lineLength 3", "click Canvas/Panels/Home/Play", "click Canvas/Panels/Play/Chapters/Lake/Play", "wait 1");
+            Assert.Equal(180f, Commands.Find("Map/HUD/Reel/_RotatorParent").transform.localEulerAngles.z, 0);
+        }
+
+        [Fact]
         public void F6_WoundInGoesBackToIdle_EvenWithTheButtonHeld_HoldingQCutsTheLine()
         {
             StartInMap();

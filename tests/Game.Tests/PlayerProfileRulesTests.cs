@@ -43,6 +43,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASetPartWhoseItemIsGoneFromTheDatabaseLoadsAsAnEmptySlot()
+        {
+            Start();
+            PlayerProfile p = Profile;
+            Assert.True(p.TryCreateProfile("Dora"));
+            p.FishingSets[0].Rod = (RodData)Object.Instantiate(p.ItemDatabase.GetItemById(0));
+            p.FishingSets[0].Reel = (ReelData)Object.Instantiate(p.ItemDatabase.GetItemById(2));
+            p.SaveData();
+
+            p.ItemDatabase.Items[0] = null;
+            Assert.True(p.LoadData("Dora"));
+            Assert.Null(p.FishingSets[0].Rod);
+            Assert.Equal(2, p.FishingSets[0].Reel.ID);
+        }
+
+        [Fact]
         public void LoadingAMissingProfileFailsAndRaisesTheNotice()
         {
             Start();

@@ -54,6 +54,9 @@ namespace Game.Tests
             Do($"click {Entry($"{Shop}/Kinds/Rods/List", "Spin 210")}");
             Assert.Contains($"{Shop}/Details/Name: Spin 210", Show());
             Assert.Contains("<b>Length:</b> 2.1m", Show());
+            Assert.Contains($"{Shop}/Details/Description: Light spinning rod for perch and small pike.", Show());
+            Do($"click {Shop}/Tabs/Lures", $"click {Entry($"{Shop}/Kinds/Lures/List", "Spinner 3")}");
+            Assert.Contains($"{Shop}/Details/Description: Spinner for perch. | <size=32><b>Best for:</b></size> | Perch", Show());
         }
 
         [Fact]
@@ -254,6 +257,17 @@ namespace Game.Tests
             Do("wait 1.1");
             Assert.Equal(3, QualitySettings.GetQualityLevel());
             Assert.False(ProjectAssets.Get<BoolVariable>("ReverseLook").Value);
+        }
+
+        [Fact]
+        public void M8_ASavedResolutionPastTheListTakesTheLastOne()
+        {
+            PlayerPrefs.SetInt("Dropdown_Resolution", Screen.resolutions.Length);
+            Start();
+            Do("wait 0.1");
+            int width = Screen.width;
+            Screen.SetResolution(1920, 1080, true);
+            Assert.Equal(Screen.resolutions[^1].width, width);
         }
 
         [Fact]
