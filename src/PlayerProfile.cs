@@ -344,8 +344,13 @@ public class PlayerProfile : ScriptableObject
 
     public bool LoadData(string name)
     {
+        // A failed load keeps the current profile's name, so its next save does not go to the
+        // missing file.
+        string currentName = Name;
         Name = name;
-        return LoadData();
+        if (LoadData()) return true;
+        Name = currentName;
+        return false;
     }
 
     [Serializable]

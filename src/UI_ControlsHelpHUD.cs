@@ -15,9 +15,9 @@ public class UI_ControlsHelpHUD : MonoBehaviourExtended
     {
         if (textMesh != null)
         {
-            // Stores the text before overwriting it; enabling again without resetting would store
-            // the hint itself.
-            helpText = textMesh.text;
+            // Stores the help text only on the first enable, before it is overwritten; a later
+            // enable finds the hint in the label.
+            helpText ??= textMesh.text;
             textMesh.text = "F1 - Controls";
         }
     }

@@ -56,7 +56,8 @@ public class UI_GearDamage : MonoBehaviour
         if (_GearImage.color == Color.white)
             return;
 
-        // Adds 25 per second to each channel, which is back to white in about 0.04 s.
-        _GearImage.color += Color.white * Time.deltaTime * 25;
+        // Adds 25 per second to each channel, capped at 1, which is back to white in about 0.04 s.
+        Color color = _GearImage.color + Color.white * Time.deltaTime * 25;
+        _GearImage.color = new Color(Mathf.Min(color.r, 1f), Mathf.Min(color.g, 1f), Mathf.Min(color.b, 1f), Mathf.Min(color.a, 1f));
     }
 }

@@ -48,7 +48,7 @@ public class UI_HUDHotkeys : MonoBehaviour
         // vehicleFishing when a set is equipped.
         OnFishingSetUnequipOnOnRaised();
         PlayerFSMOnOnValueChanged(PlayerFSM.Value);
-        IsLeaveWaterPosibleOnOnValueChanged(false);
+        IsLeaveWaterPosibleOnOnValueChanged(IsLeaveWaterPosible.Value);
         PlayerFSM.OnValueChanged += PlayerFSMOnOnValueChanged;
         IsFishingSetEquiped.OnValueChanged += OnFishingSetEquipOnOnRaised;
         IsLeaveWaterPosible.OnValueChanged += IsLeaveWaterPosibleOnOnValueChanged;

@@ -138,8 +138,10 @@ public class UI_InventoryCase : MonoBehaviourSingleton<UI_InventoryCase>
         for (int i = 0; i < itemsInBag.Count; i++)
         {
             BaseItemData currentItem = itemsInBag[i];
-            // Places a copy so the assets in itemsInBag are not written to by the grid.
-            AddItem(Instantiate(currentItem));
+            // Places a copy so the assets are not written to by the grid; the copy replaces the
+            // asset in itemsInBag, so RemoveItem finds the item the grid reports.
+            itemsInBag[i] = Instantiate(currentItem);
+            AddItem(itemsInBag[i]);
         }
     }
 

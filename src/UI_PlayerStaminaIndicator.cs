@@ -24,9 +24,10 @@ private Color startColor;
     private void OnEnable()
     {
         canvasGroup = GetComponent<CanvasGroup>();
-        // Captured on every enable so the flash can be undone; a disable mid-flash would capture
-        // the tinted color instead.
+        // Captured on every enable so the flash can be undone; OnDisable stops a running flash and
+        // puts the color back first, and a flash still due starts again here.
         startColor = fillImage.color;
+        IsStaminaReachedZero_OnValueChanged(isStaminaReachedZero.Value);
         // Syncs the fill before subscribing, since Soap raises OnValueChanged only on later
         // changes.
         PlayerStamina_OnValueChanged(playerStamina.Value);
@@ -40,6 +41,7 @@ private Color startColor;
         playerState.OnValueChanged -= PlayerState_OnValueChanged;
         playerStamina.OnValueChanged -= PlayerStamina_OnValueChanged;
         isStaminaReachedZero.OnValueChanged -= IsStaminaReachedZero_OnValueChanged;
+        IsStaminaReachedZero_OnValueChanged(false);
     }
 
     private void PlayerState_OnValueChanged(SoapCustomVariable.State state)

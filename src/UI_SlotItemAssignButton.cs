@@ -142,8 +142,9 @@ public class UI_SlotItemAssignButton : MonoBehaviour
             return;
         }
 
-        // A second press on the slot that started assigning cancels it.
-        if (_IsAssign)
+        // While assigning, a press on an empty slot (its Cancel button) cancels it; a filled slot
+        // still removes its item below.
+        if (_IsAssign && ItemData == null)
         {
             IsAssigmentModeEnabled.Value = false;
             _IsAssign = false;

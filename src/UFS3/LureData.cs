@@ -21,7 +21,7 @@ namespace UFS3
             get
             {
                 // Size is stored in metres and shown in centimetres, so 0.05 is shown as 5cm.
-                var lureInfo = $"<b>Size:</b> {size * 100}cm</b>\n";
+                var lureInfo = $"<b>Size:</b> {size * 100}cm\n";
                 lureInfo += $"<b>Weight:</b> {weight}g\n";
 
                 lureInfo += "\n<size=32><b>Best for:</b></size>\n";
