@@ -84,9 +84,9 @@ public class GameBoatManager : Singleton<GameBoatManager> {
     }
 
     private bool IsColliderOverlapping(BoxCollider overlapCollider) {
-        Vector3 overlapCenter = overlapCollider.transform.position + overlapCollider.center;
-        // Half extents, e.g. a size of (4, 2, 10) gives (2, 1, 5).
-        Vector3 overlapHalfExtents = overlapCollider.size * 0.5f;
+        Vector3 overlapCenter = overlapCollider.transform.TransformPoint(overlapCollider.center);
+        // Half extents in world units, e.g. a size of (4, 2, 10) at scale 1 gives (2, 1, 5).
+        Vector3 overlapHalfExtents = Vector3.Scale(overlapCollider.size, overlapCollider.transform.lossyScale) * 0.5f;
         Quaternion overlapOrientation = overlapCollider.transform.rotation;
         // Trigger colliders never count as occupying the spot.
         return Physics.OverlapBox(overlapCenter, overlapHalfExtents, overlapOrientation, collisionDetectLayer, QueryTriggerInteraction.Ignore).Length>0;

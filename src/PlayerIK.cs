@@ -166,10 +166,10 @@ public class PlayerIK : MonoBehaviour
         _FullBodyIK.solver.rightArmMapping.weight = Mathf.MoveTowards(_FullBodyIK.solver.rightArmMapping.weight,
             _isRightHandEnabled ? 1 : 0,
             Time.deltaTime * transitionWeightTimeScale);
-        // The full-body position weight follows only the left hand flag, so enabling only the
-        // right hand leaves the full-body solve at zero.
+        // The full-body position weight follows either hand flag, so one hand alone still reaches
+        // its target.
         _FullBodyIK.solver.IKPositionWeight = Mathf.MoveTowards(_FullBodyIK.solver.IKPositionWeight,
-            _isLeftHandEnabled ? 1f : 0f,
+            _isLeftHandEnabled || _isRightHandEnabled ? 1f : 0f,
             Time.deltaTime * transitionWeightTimeScale);
 
         _ArmIK.solver.IKPositionWeight = Mathf.MoveTowards(_ArmIK.solver.IKPositionWeight,

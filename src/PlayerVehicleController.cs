@@ -144,6 +144,10 @@ public class PlayerVehicleController : MonoBehaviour
         {
             CheckForInteractionObject();
         }
+        else
+        {
+            IsBoatSpawnInRange.Value = false;
+        }
 
         if (_boatController && Input.GetKey(KeyCode.E))
         {
@@ -229,6 +233,9 @@ public class PlayerVehicleController : MonoBehaviour
                     hit.transform.GetComponent<InteractionObject>().Interact();
                 }
             }
+                break;
+            default:
+                IsBoatSpawnInRange.Value = false;
                 break;
         }
     }

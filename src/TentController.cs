@@ -115,9 +115,9 @@ public class TentController : MonoBehaviourExtended
 
             EulerYUpdate(eulerY);
 
-            // The box sits at the eye, not the tent, and uses half the extents; any terrain inside
-            // it counts as blocked.
-            Collider[] result = Physics.OverlapBox(eyePos, collider.bounds.extents / 2, transform.rotation, LayerMask.GetMask("Terrain"));
+            // The box sits at the tent and uses half the extents, so the ground it stands on does
+            // not count; any other terrain inside it counts as blocked.
+            Collider[] result = Physics.OverlapBox(collider.bounds.center, collider.bounds.extents / 2, transform.rotation, LayerMask.GetMask("Terrain"));
 
             if (result.Length != 0)
             {

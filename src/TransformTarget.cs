@@ -33,6 +33,6 @@ public class TransformTarget : MonoBehaviour
 
         // The factor goes above 1 when a frame lasts longer than 1/60 s, so the object then lands
         // on the target; rotation is read but never applied.
-        transform.position = Vector3.Slerp(transform.position, pos, Time.deltaTime * 60f);
+        transform.position = Vector3.Lerp(transform.position, pos, Time.deltaTime * 60f);
     }
 }

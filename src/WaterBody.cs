@@ -30,6 +30,9 @@ public class WaterBody : MonoBehaviourExtended
     private void FixedUpdate()
     {
         waterSearchParameters.startPositionWS = transform.position;
+        waterSearchParameters.targetPositionWS = transform.position;
+        waterSearchParameters.error = 0.01f;
+        waterSearchParameters.maxIterations = 8;
         water.ProjectPointOnWaterSurface(waterSearchParameters, out waterSearchResult);
         
         // Being below the projected surface height counts as in water; exactly level counts as

@@ -22,6 +22,9 @@ public class WaterCheckComponent : MonoBehaviour
     public bool IsInWater()
     {
         waterSearchParameters.startPositionWS = transform.position;
+        waterSearchParameters.targetPositionWS = transform.position;
+        waterSearchParameters.error = 0.01f;
+        waterSearchParameters.maxIterations = 8;
         water.ProjectPointOnWaterSurface(waterSearchParameters, out waterSearchResult);
 
         return transform.position.y < waterSearchResult.projectedPositionWS.y;
@@ -29,6 +32,9 @@ public class WaterCheckComponent : MonoBehaviour
     public bool IsInWater(Vector3 position)
     {
         waterSearchParameters.startPositionWS = position;
+        waterSearchParameters.targetPositionWS = position;
+        waterSearchParameters.error = 0.01f;
+        waterSearchParameters.maxIterations = 8;
         water.ProjectPointOnWaterSurface(waterSearchParameters, out waterSearchResult);
 
         return position.y < waterSearchResult.projectedPositionWS.y;

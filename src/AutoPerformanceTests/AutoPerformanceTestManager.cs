@@ -123,7 +123,7 @@ namespace AutoPerformanceTests
         private IEnumerator IterateOverPoints(AutoPerformanceTestSetup setup, string baseFileName)
         {
             // Wait until landed before capture
-            while (!_character.IsGrounded())
+            while (_testInProgress && !_character.IsGrounded())
                 yield return new WaitForEndOfFrame();
 
             for (int i = 1; i < setup.PointsCount; i++)
@@ -134,12 +134,14 @@ namespace AutoPerformanceTests
 
                 float waitTime = 5.0f;
 
-                while (waitTime > 0.0f)
+                while (_testInProgress && waitTime > 0.0f)
                 {
                     _character.SetMovementDirection(Vector3.zero);
                     waitTime -= Time.deltaTime;
                     yield return new WaitForEndOfFrame();
                 }
+
+                if (!_testInProgress) break;
 
                 string fileName = $"{baseFileName}_{i.ToString()}";
                 ScreenCapture.CaptureScreenshot(fileName + ".png");
@@ -154,7 +156,7 @@ namespace AutoPerformanceTests
                     Profiler.enabled     = true;
                 }
 
-                while (!WalkTowardsPoint(setup.GetPointPosition(i)))
+                while (_testInProgress && !WalkTowardsPoint(setup.GetPointPosition(i)))
                     yield return new WaitForEndOfFrame();
 
                 // Profiling is stopped after every leg, so each .raw file holds one segment.
@@ -162,6 +164,7 @@ namespace AutoPerformanceTests
                 Profiler.logFile     = "";
             }
 
+            _character.SetMovementDirection(Vector3.zero);
             _cameraManager.CameraResetLookAt();
             _playerInput.enabled    = true;
             _look.enabled           = true;

@@ -119,6 +119,13 @@ namespace UFS3
             MouseInput.Value = Vector2.zero;
             MovementDirection.Value = Vector2.zero;
             IsRunPressed.Value = false;
+            isZoomButtonPressed.Value = false;
+            isQButtonPressed.Value = false;
+            OnDragSettingButtonScroll.Value = 0f;
+            isChangeDayTimeButtonPressed.Value = false;
+            isPhonePressed.Value = false;
+            IsFlashLightPress.Value = false;
+            isChatButtonPressed.Value = false;
         }
 
         private void Update()

@@ -192,6 +192,10 @@ namespace UFS3
                     {
                         PlayerState.Value = State.move;
                     }
+                    else
+                    {
+                        _Character.SetMovementDirection(Vector3.zero);
+                    }
 
                     break;
 

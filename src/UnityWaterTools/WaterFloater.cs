@@ -58,6 +58,9 @@ namespace UnityWaterTools
             if(water is null) return;
             
             waterSearchParameters.startPositionWS = transform.position;
+            waterSearchParameters.targetPositionWS = transform.position;
+            waterSearchParameters.error = 0.01f;
+            waterSearchParameters.maxIterations = 8;
             // The result of the projection is ignored. On failure the previous result is kept and
             // used.
             water.ProjectPointOnWaterSurface(waterSearchParameters, out waterSearchResult);

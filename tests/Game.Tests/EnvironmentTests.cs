@@ -134,6 +134,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void E4_StoppingTheWalkGivesTheInputBackAndStandsThePlayer()
+        {
+            StartInMap();
+            Do("console StartPerformanceTest Lake", "wait 5.5");
+            Object.FindFirstObjectByType<AutoPerformanceTests.AutoPerformanceTestManager>().StopPerformanceTest();
+            Do("wait 0.2");
+            Assert.True(MapScene.Player.GetComponent<PlayerInput>().enabled);
+            Vector3 stopped = MapScene.Player.transform.position;
+            Do("wait 1");
+            Assert.Equal(stopped, MapScene.Player.transform.position);
+        }
+
+        [Fact]
         public void E4_TheConsoleSwitchesTheFPSOverlayOn()
         {
             StartInMap();

@@ -126,6 +126,22 @@ namespace Game.Tests
             Assert.Contains("The parking spot is occupied.", Show());
             Do("wait 5");
             Assert.DoesNotContain("The parking spot is occupied.", Show());
+
+            // A spot scaled to twice its size counts its whole box: the boat 3 m aside is still on it.
+            ProjectAssets.Get<GameObjectVariable>("BoatParking").Value.transform.localScale = Vector3.one * 2f;
+            boat.position = MapWorld.BoatParking + Vector3.right * 3f;
+            Do("wait 0.1", "key E", "wait 0.1");
+            Assert.Equal(MapWorld.BoatParking + Vector3.right * 3f, boat.position);
+            Assert.Contains("The parking spot is occupied.", Show());
+        }
+
+        [Fact]
+        public void W2_TheRightHandAloneBringsInTheFullBodyIK()
+        {
+            StartInMap();
+            Player.GetComponentInChildren<PlayerIK>().SetBipedRightHandIK(true);
+            Engine.Run(1.2f);
+            Assert.Equal(1f, Player.GetComponentInChildren<RootMotion.FinalIK.FullBodyBipedIK>().solver.IKPositionWeight);
         }
 
         [Fact]
@@ -159,7 +175,15 @@ namespace Game.Tests
             Do("click Canvas/Panels/Bag/Back", "click Canvas/Panels/Home/Continue", "wait 0.2");
             TentController tent = Object.FindFirstObjectByType<TentController>();
             Assert.Same(Player, tent.transform.parent);
-            Do("mouse 0 -70", "wait 0.2", "key F");
+            // A rock under the tent's side, off the aim: F is refused until it is gone.
+            Do("mouse 0 -70", "wait 0.2");
+            var rock = new GameObject("Rock") { layer = LayerMask.NameToLayer("Terrain") };
+            rock.transform.position = tent.transform.position + new Vector3(0.4f, 0.5f, 0f);
+            rock.AddComponent<BoxCollider>().size = new Vector3(0.2f, 1f, 0.2f);
+            Do("wait 0.1", "key F");
+            Assert.Same(Player, tent.transform.parent);
+            Object.Destroy(rock);
+            Do("wait 0.1", "key F");
             Assert.Null(tent.transform.parent);
             Assert.Equal(0.2f, tent.transform.position.y, 2);
 

@@ -77,7 +77,7 @@ namespace UFS3.Old {
         /// which would lose the real one.
         /// </summary>
         private void OnFishCatched_OnRaised(FishData obj) {
-            if (previousLeftHandTarget != fishCatchTarget.transform) {
+            if (bipedIK.solvers.leftHand.target != fishCatchTarget.transform) {
                 previousLeftHandTarget = bipedIK.solvers.leftHand.target;
                 bipedIK.solvers.leftHand.target = fishCatchTarget.transform;
             }

@@ -13,6 +13,7 @@ namespace UnityEngine
         [JsonProperty("center")] private Vector3 m_Center;
         [JsonProperty("extents")] private Vector3 m_Extents;
 
+        public Vector3 center => m_Center;
         public Vector3 extents { get => m_Extents; set => m_Extents = value; }
 
         public void SetMinMax(Vector3 min, Vector3 max)

@@ -15,8 +15,7 @@ namespace Assets.Code.Scripts
         public PrefabMap[] PrefabMap;
 
         /// <summary>
-        /// Equality compares only Name, while the hash also mixes in Prefab, so two entries can be
-        /// equal yet hash differently.
+        /// Equality and the hash both use only Name, so entries with the same name are one key.
         /// </summary>
         [Serializable]
         public struct VFXPrefabMapping
@@ -37,7 +36,7 @@ namespace Assets.Code.Scripts
 
             public override int GetHashCode()
             {
-                return HashCode.Combine(Name, Prefab);
+                return HashCode.Combine(Name);
             }
         }
     }
