@@ -178,10 +178,10 @@ public class MultiplayerBoatController : NetworkBehaviour
 
     bool IsColliderOverlapping()
     {
-        // Adding the local center to the world position ignores rotation and scale, so the box
-        // matches the collider only when it is unrotated and unscaled.
-        Vector3 center = overlapCollider.transform.position + overlapCollider.center;
-        Vector3 halfExtents = overlapCollider.size * 0.5f;
+        // The local center and size are carried through the collider's rotation and scale, so the
+        // box matches the collider however the boat lies on the water.
+        Vector3 center = overlapCollider.transform.TransformPoint(overlapCollider.center);
+        Vector3 halfExtents = Vector3.Scale(overlapCollider.size, overlapCollider.transform.lossyScale) * 0.5f;
         Quaternion orientation = overlapCollider.transform.rotation;
         // Triggers are ignored; only solid colliders on collisionDetectLayer count as blocking.
         Collider[] hitColliders = Physics.OverlapBox(center, halfExtents, orientation, collisionDetectLayer, QueryTriggerInteraction.Ignore);

@@ -277,10 +277,10 @@ public class MultiplayerFishingSetControler : NetworkBehaviour
 
     private void UpdateRemoteRodPosition()
     {
-        if (multiplayerAvatarControler is null)
+        if (multiplayerAvatarControler == null)
         {
-            // This searches once for the owner's object carrying the avatar component, and
-            // searches again on later frames while none is found.
+            // This searches for the owner's object carrying the avatar component, and searches
+            // again on later frames while none is found or the found one was destroyed.
             multiplayerAvatarControler = Owner.Objects.FirstOrDefault(element =>
                     element.GetComponent<MultiplayerAvatarControler>() != null
                 )
@@ -303,7 +303,7 @@ public class MultiplayerFishingSetControler : NetworkBehaviour
     {
         if (fishingMethodType.Value == FishingMethodType.Spinning)
         {
-            spawnedLure?.transform.SetLocalPositionAndRotation(
+            spawnedLure?.transform.SetPositionAndRotation(
                 Vector3.Lerp(spawnedLure.transform.position, baitPosition.Value, Time.deltaTime * posRotLerpSpeed),
                 Quaternion.Lerp(spawnedLure.transform.rotation, baitRotation.Value, Time.deltaTime * posRotLerpSpeed)
             );
@@ -346,8 +346,16 @@ public class MultiplayerFishingSetControler : NetworkBehaviour
             }
         }
 
-        // Equipment is built only once, when no rod exists yet. Until every required ID has
-        // arrived from the server, this runs again each frame and spawns nothing.
+        // Equipment built for another fishing method (a lure for a float set, a hook for a
+        // spinning set) is torn down, so it is built again below for the new method.
+        if (spawnedRod != null && (fishingMethodType.Value == FishingMethodType.Spinning ? spawnedLure == null
+                : fishingMethodType.Value == FishingMethodType.Float && spawnedHook == null))
+        {
+            CleanupRemoteEquipment();
+        }
+
+        // Equipment is built when no rod exists yet. Until every required ID has arrived from the
+        // server, this runs again each frame and spawns nothing.
         if (spawnedRod == null)
         {
             bool hasRequiredEquipmentIds = false;

@@ -74,6 +74,12 @@ public class MultiplayerFishingSetSpawner : MonoBehaviour
         MultiplayerManager.OnInSession += MultiplayerManager_OnInSession;
         MultiplayerManager.OnLeaveingSession += MultiplayerManager_OnLeaveingSession;
         MultiplayerFishingSetControler.OnStartLocal += MultiplayerFishingSetControler_OnStartLocal;
+        // Handlers taken off the gear controller in OnDisable during a session are put back.
+        if (playerFishingGearController)
+        {
+            playerFishingGearController.OnFishingSetEquiped += PlayerFishingGearController_OnFishingSetEquiped;
+            playerFishingGearController.OnFishingSetUnequip += PlayerFishingGearController_OnFishingSetUnequip;
+        }
     }
 
     private void OnDisable()
@@ -81,6 +87,11 @@ public class MultiplayerFishingSetSpawner : MonoBehaviour
         MultiplayerManager.OnInSession -= MultiplayerManager_OnInSession;
         MultiplayerManager.OnLeaveingSession -= MultiplayerManager_OnLeaveingSession;
         MultiplayerFishingSetControler.OnStartLocal -= MultiplayerFishingSetControler_OnStartLocal;
+        if (playerFishingGearController)
+        {
+            playerFishingGearController.OnFishingSetEquiped -= PlayerFishingGearController_OnFishingSetEquiped;
+            playerFishingGearController.OnFishingSetUnequip -= PlayerFishingGearController_OnFishingSetUnequip;
+        }
     }
 
     private void DespawnSetInPlayerHands()

@@ -285,9 +285,13 @@ public class MultiplayerManager : MonoBehaviour
                 scriptable_variable_LobbyData.Value.Leave();
             }
 
-            // Reset so the next attempt gets a full timeout and can show the warning again.
+            // Reset so the next attempt gets a full timeout and can show the warning again, and
+            // so a debug session that ended here neither blocks StartHost/StartClient nor exempts a
+            // later lobby session from IsLobbyInvalid.
             connectAttemptTimer = 0;
             connectAttemptWarningDisplayed = false;
+            isDebugHostRunning = false;
+            isDebugClientRunning = false;
 
             ChangeState(State.Offline);
         }
@@ -315,6 +319,9 @@ public class MultiplayerManager : MonoBehaviour
                 {
                     //Connecting to host (Retry attempt every frame until we time out/succeed)
                     FishySteamworks.FishySteamworks steamworksTransport = NetworkManager.GetComponent<FishySteamworks.FishySteamworks>();
+                    // A debug session may have left Tugboat active; lobby sessions connect over Steam.
+                    steamworksTransport.enabled = true;
+                    NetworkManager.TransportManager.Transport = steamworksTransport;
                     // The Steam client address is the lobby owner's user ID. It is set even when
                     // this machine is the owner.
                     steamworksTransport.SetClientAddress(scriptable_variable_LobbyData.Value.Owner.user.id.ToString());

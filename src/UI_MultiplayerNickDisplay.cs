@@ -213,10 +213,11 @@ public class UI_MultiplayerNickDisplay : MonoBehaviour
             // removes them and destroys their label.
             if (remoteBoat.owner != null && remoteBoat.owner.IsValid && remoteBoat != null && !(remoteBoat.boat == null) && remoteBoat.boat.IsSpawned)
             {
-                // Proxy and avatar may not be spawned yet when the boat starts, so the lookup is
-                // retried each frame until both are found and then cached.
-                remoteBoat.proxy = remoteBoat.proxy ?? remoteBoat.owner.Objects.FirstOrDefault((NetworkObject element) => element.GetComponent<FishNetSpawnerProxy>() != null)?.GetComponent<FishNetSpawnerProxy>();
-                remoteBoat.avatar = remoteBoat.avatar ?? remoteBoat.owner.Objects.FirstOrDefault((NetworkObject element) => element.GetComponent<MultiplayerAvatarControler>() != null)?.GetComponent<MultiplayerAvatarControler>();
+                // Proxy and avatar may not be spawned yet when the boat starts, or may be destroyed
+                // and spawned again, so the lookup is retried each frame until both are found and
+                // then cached.
+                remoteBoat.proxy = remoteBoat.proxy != null ? remoteBoat.proxy : remoteBoat.owner.Objects.FirstOrDefault((NetworkObject element) => element.GetComponent<FishNetSpawnerProxy>() != null)?.GetComponent<FishNetSpawnerProxy>();
+                remoteBoat.avatar = remoteBoat.avatar != null ? remoteBoat.avatar : remoteBoat.owner.Objects.FirstOrDefault((NetworkObject element) => element.GetComponent<MultiplayerAvatarControler>() != null)?.GetComponent<MultiplayerAvatarControler>();
                 if (!(remoteBoat.proxy == null) && !(remoteBoat.avatar == null))
                 {
                     if (remoteBoat.text == null)
