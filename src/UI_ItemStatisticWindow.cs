@@ -87,7 +87,7 @@ public class UI_ItemStatisticWindow : MonoBehaviour
         _Name.text = itemData.name.Replace("(Clone)", "").TrimEnd();
         _Image.sprite = itemData.Icon;
         _Parameters.text = GetParametersString(itemData);
-        _Description.text = itemData.Description;
+        _Description.text = GetDescriptionString(itemData);
         // The X offset depends on which button type is focused, and Y is always 0.
         GetComponent<RectTransform>().anchoredPosition = GetAnchoredPosition(currentlyFocusedObject);
     }
