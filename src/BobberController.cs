@@ -53,15 +53,17 @@ public class BobberController : MonoBehaviourExtended
         _rbody.linearVelocity = velocity;
     }
 
+    private IEnumerator _enableCollisions;
+
     void WaterFloater_OnWaterEnter(bool obj)
     {
         if (obj == true)
         {
-            StartCoroutine(EnableCollisionsNextFrame());
+            StartCoroutine(_enableCollisions = EnableCollisionsNextFrame());
         }
         else
         {
-            StopCoroutine(EnableCollisionsNextFrame());
+            StopCoroutine(_enableCollisions);
         }
     }
 

@@ -267,7 +267,9 @@ public class FishController : MonoBehaviourExtended, IBatchFixedUpdate
                 if (_AI.lure)
                 {
                     _AI.SeekUpdateHandler(3);
-                    if (_AI.isTargetReached)
+                    // While another fish holds the fight slot the bite waits, as AttachLure would
+                    // refuse it.
+                    if (_AI.isTargetReached && currentFightFishObject.Value == null)
                     {
                         // Snaps the lure to the jaw first so the joint locks with no gap between
                         // them.
@@ -347,8 +349,9 @@ public class FishController : MonoBehaviourExtended, IBatchFixedUpdate
                 }
                 else
                 {
-                    // Out of the water the fish aims below the origin so it heads back down.
-                    _AI.SetMoveToTargetPosition(Vector3.down * 10);
+                    // Out of the water the fish aims ten units straight below itself so it heads
+                    // back down.
+                    _AI.SetMoveToTargetPosition(transform.position + Vector3.down * 10);
                 }
 
                 if (_AI.isTargetReached)
@@ -455,10 +458,10 @@ public class FishController : MonoBehaviourExtended, IBatchFixedUpdate
                     
                     lastTimeTensionDirChange = Time.time + UnityEngine.Random.Range(1f, 2f);
                     
-                    var targetPos = toFish;
+                    var targetPos = transform.position + toFish;
                     
-                    // The target is the unit direction away from the rod with its height set to
-                    // -2, used as a world position.
+                    // The target is one unit past the fish, away from the rod, with its height set
+                    // to -2, under the water.
                     targetPos.y = -2;
                     _AI.SetMoveToTargetPosition(targetPos);
                 }

@@ -45,6 +45,11 @@ public class FishFX : WaterFXInstance
     {
         base.OnDestroy();
         base.Deactivate();
+        // Decals still fading go back to the pool, which outlives the fish.
+        foreach (var active in _activeDecals)
+        {
+            if (active.Decal) _pool.Reclaim(active.Decal);
+        }
 
         _waterBody.OnWaterChangeState -= OnWaterEnterExit;
     }

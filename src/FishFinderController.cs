@@ -35,7 +35,7 @@ public class FishFinderController : MonoBehaviour {
     }
 
     /// <summary>
-    /// Re setup a sonar object and send it in the pool
+    /// Re setup a ground sonar object and send it in the ground pool
     /// </summary>
     /// <param name="viewObject"></param>
     private void BackToPoolObject(SonarViewObject viewObject) {
@@ -65,6 +65,7 @@ public class FishFinderController : MonoBehaviour {
             sonar.gameObject.SetActive(true);
             // At most one fish marker per refresh, placed for the first collider returned.
             SetViewObject(sonar, Vector3.Distance(transform.position, hitsFish[0].transform.position));
+            sonar.OnReachOutScreen += fish => { _PoolFish.Reclaim(fish); fish.ResetObject(); };
         }
     }
 

@@ -99,6 +99,11 @@ public class FishingLineFX : WaterFXInstance, IBatchUpdate
 
     protected override void OnDestroy()
     {
+        if (_gearController != null)
+        {
+            _gearController.OnFishingSetEquiped -= Activate;
+            _gearController.OnFishingSetUnequip -= Deactivate;
+        }
         Deactivate();
         base.OnDestroy();
     }

@@ -165,6 +165,8 @@ public class Lure : MonoBehaviour, IInitializable<LureData>
 		{
 			OnFishSpit?.Invoke();
 			_hookedToFish = null;
+			// Back to the damping of a free lure in water.
+			if (isHeadingAttach && waterFloater.InWater) rBody.linearDamping = 3;
 			SetRenderersVisbile(true);
 			return;
 		};  
@@ -341,7 +343,7 @@ public class Lure : MonoBehaviour, IInitializable<LureData>
         if (collision.gameObject.layer == LayerMask.NameToLayer("BoatStatic"))
         {
 	        onBoatTouched?.Invoke();
-	        // Touching the boat counts as grounded, but only leaving terrain clears the flag.
+	        // Touching the boat counts as grounded until the lure leaves the boat.
 	        _isGrounded = true;
         }
     }
@@ -353,6 +355,11 @@ public class Lure : MonoBehaviour, IInitializable<LureData>
         {
 	        OnGroundCollisionChangeState?.Invoke(false);
 	        onGroundExit.Raise();
+	        _isGrounded = false;
+        }
+
+        if (collision.gameObject.layer == LayerMask.NameToLayer("BoatStatic"))
+        {
 	        _isGrounded = false;
         }
     }

@@ -6,15 +6,15 @@ public static class ObiBlueprintGenerator
 {
     /// <summary>
     /// Creates an in-memory rope blueprint with points + 1 control points running straight down and
-    /// evenly spaced over spaceBeetweenPoints.
+    /// evenly spaced over spaceBeetweenPoints, and returns it (null below two points).
     /// </summary>
-    public static void GenerateObiRope(int points, float thickness, float spaceBeetweenPoints)
+    public static ObiRopeBlueprint GenerateObiRope(int points, float thickness, float spaceBeetweenPoints)
     {
         // Below two points the path can have no length, so the call stops here.
         if (points < 2)
         {
             Debug.LogError("Rope line Must have more than two points");
-            return;
+            return null;
         }
         ObiRopeBlueprint instance = ScriptableObject.CreateInstance<ObiRopeBlueprint>();
         string fileName = $"Assets/Blueprints/ObiRopeBlueprint_{DateTime.Now:yyyyMMdd_HHmmss}.asset";
@@ -52,5 +52,6 @@ public static class ObiBlueprintGenerator
         instance.pooledParticles = 200;
         instance.GenerateImmediate();
         instance.path.FlushEvents();
+        return instance;
     }
 }

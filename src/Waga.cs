@@ -27,8 +27,8 @@ public class Waga : MonoBehaviour
     {
         var speed = _rbody.linearVelocity.magnitude;
         // The reading equals the true mass only at rest; e.g. mass 5 at speed 0.4 gives 5 × 0.6 =
-        // 3.
-        var fishKg = _mass * Mathf.Abs(1 - speed);
+        // 3, and from speed 1 on it reads 0.
+        var fishKg = _mass * Mathf.Clamp01(1 - speed);
 
         // Fewer decimals as the number grows: 2 below 10, 1 below 100, and whole kilograms from
         // 100.

@@ -96,6 +96,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void X4_ASecondFishReachingTheTakenLureLetsItGo()
+        {
+            StartInMap();
+            Cast();
+            FishController first = Bite();
+            Lure lure = Rig.AttachedLure;
+            var second = Object.Instantiate(Resources.Load<FishController>("Fish"), lure.transform.position, Quaternion.identity);
+            second.Initialize(Profile.FishDatabase.GetNewInstanceByID(0), null, 1f);
+            second.transform.position += lure.transform.position - second.JawAnchor.position;
+            second.fishState.Value = FishState.patrol;
+            FishAI ai = second.GetComponent<FishAI>();
+            ai.SetLure(lure);
+            ai.SetMovePosition(lure.transform.position);
+            Do("wait 0.1");
+            Assert.Equal(FishState.patrol, second.fishState.Value);
+            Assert.Null(ai.lure);
+            Assert.Same(first, Rig.HookedFish);
+        }
+
+        [Fact]
         public void X5_ALandedFishIsWeighed_HoldingKeepPutsItInTheNetPaysAndRecordsIt()
         {
             StartInMap();
@@ -177,6 +197,9 @@ namespace Game.Tests
             string show = Show();
             Assert.Contains("BoatManager/Boat/Sonar(Clone)/Screen/Depth: Depth: 5.0 m", show);
             Assert.Matches(@"Boat/Sonar\(Clone\)/Screen/SonarViewObject pool/FishMark\(Clone\) \[sonar mark\]: x -?[\d.]+, depth [\d.]+", show);
+            // A mark that scrolled off the screen goes back to its pool.
+            Do("wait 6");
+            Assert.All(Object.FindObjectsByType<SonarViewObject>(FindObjectsSortMode.None), m => Assert.True(((RectTransform)m.transform).anchoredPosition.x >= m.DestroyXPos));
         }
 
         [Fact]

@@ -111,6 +111,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void F5_ALureWoundInUnderTheBoatIsFreeAgainPastIt()
+        {
+            StartInMap();
+            MapScene.Player.transform.SetPositionAndRotation(MapWorld.BoatExit, Quaternion.identity);
+            Do("wait 0.2", "key E", "wait 0.1");
+            Cast();
+            Lure lure = Rig.AttachedLure;
+            Do("down Mouse0");
+            for (int i = 0; i < 100 && lure.transform.position.z > 0.8f; i++) Do("wait 0.05");
+            Do("up Mouse0", "wait 0.5");
+            Assert.True(lure.isInWater);
+            Assert.False(lure.isGrounded);
+        }
+
+        [Fact]
         public void F5_WindingWithTheRodLiftedInAFight_TheWheelSetsTheDragShare_TheHudShowsThem()
         {
             StartInMap();
