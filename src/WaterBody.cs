@@ -12,7 +12,7 @@ public class WaterBody : MonoBehaviourExtended
 
     public bool InWater => inWater;
 
-    UnityEngine.Rendering.HighDefinition.WaterSearchParameters waterSearchParameters;
+    UnityEngine.Rendering.HighDefinition.WaterSearchParameters waterSearchParameters = new() { error = 0.01f, maxIterations = 8 };
     UnityEngine.Rendering.HighDefinition.WaterSearchResult waterSearchResult;
 
     public UnityEngine.Rendering.HighDefinition.WaterSurface water;
@@ -31,8 +31,6 @@ public class WaterBody : MonoBehaviourExtended
     {
         waterSearchParameters.startPositionWS = transform.position;
         waterSearchParameters.targetPositionWS = transform.position;
-        waterSearchParameters.error = 0.01f;
-        waterSearchParameters.maxIterations = 8;
         water.ProjectPointOnWaterSurface(waterSearchParameters, out waterSearchResult);
         
         // Being below the projected surface height counts as in water; exactly level counts as

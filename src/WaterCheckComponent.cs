@@ -6,7 +6,7 @@ using UnityEngine.Rendering.HighDefinition;
 /// </summary>
 public class WaterCheckComponent : MonoBehaviour
 {
-    private WaterSearchParameters waterSearchParameters;
+    private WaterSearchParameters waterSearchParameters = new() { error = 0.01f, maxIterations = 8 };
     private WaterSearchResult waterSearchResult;
     public WaterSurface water;
 
@@ -23,8 +23,6 @@ public class WaterCheckComponent : MonoBehaviour
     {
         waterSearchParameters.startPositionWS = transform.position;
         waterSearchParameters.targetPositionWS = transform.position;
-        waterSearchParameters.error = 0.01f;
-        waterSearchParameters.maxIterations = 8;
         water.ProjectPointOnWaterSurface(waterSearchParameters, out waterSearchResult);
 
         return transform.position.y < waterSearchResult.projectedPositionWS.y;
@@ -33,8 +31,6 @@ public class WaterCheckComponent : MonoBehaviour
     {
         waterSearchParameters.startPositionWS = position;
         waterSearchParameters.targetPositionWS = position;
-        waterSearchParameters.error = 0.01f;
-        waterSearchParameters.maxIterations = 8;
         water.ProjectPointOnWaterSurface(waterSearchParameters, out waterSearchResult);
 
         return position.y < waterSearchResult.projectedPositionWS.y;

@@ -19,7 +19,7 @@ namespace UnityWaterTools
         public float waterDrag;
         public float waterAngularDrag;
 
-        private WaterSearchParameters waterSearchParameters;
+        private WaterSearchParameters waterSearchParameters = new() { error = 0.01f, maxIterations = 8 };
         private WaterSearchResult     waterSearchResult;
 
         public WaterSurface water;
@@ -59,8 +59,6 @@ namespace UnityWaterTools
             
             waterSearchParameters.startPositionWS = transform.position;
             waterSearchParameters.targetPositionWS = transform.position;
-            waterSearchParameters.error = 0.01f;
-            waterSearchParameters.maxIterations = 8;
             // The result of the projection is ignored. On failure the previous result is kept and
             // used.
             water.ProjectPointOnWaterSurface(waterSearchParameters, out waterSearchResult);
