@@ -561,11 +561,11 @@ namespace FishNet.Component.Transforming
     /// <summary>The owner's copy sends the object's pose when it moves; the other copies take it while synchronising.</summary>
     public class NetworkTransform : MonoBehaviour
     {
-        bool _position = true, _rotation = true;
+        bool _synchronizePosition = true, _synchronizeRotation = true;
         Vector3 _sentPosition;
         Quaternion _sentRotation;
-        public void SetSynchronizePosition(bool value) => _position = value;
-        public void SetSynchronizeRotation(bool value) => _rotation = value;
+        public void SetSynchronizePosition(bool value) => _synchronizePosition = value;
+        public void SetSynchronizeRotation(bool value) => _synchronizeRotation = value;
 
         private void LateUpdate()
         {
@@ -578,8 +578,8 @@ namespace FishNet.Component.Transforming
 
         internal void Apply(Vector3 position, Quaternion rotation)
         {
-            if (_position) transform.position = position;
-            if (_rotation) transform.rotation = rotation;
+            if (_synchronizePosition) transform.position = position;
+            if (_synchronizeRotation) transform.rotation = rotation;
         }
     }
 }

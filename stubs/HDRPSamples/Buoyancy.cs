@@ -7,14 +7,14 @@ public class Buoyancy : MonoBehaviour
 {
     public WaterSurface targetSurface;
     public float depthBeforeSubmerged = 0.1f;
-    bool _physics = true;
+    bool _physicsEnabled = true;
     Rigidbody _body;
 
-    public void EnablePhysics(bool enable) => _physics = enable;
+    public void EnablePhysics(bool enable) => _physicsEnabled = enable;
 
     void FixedUpdate()
     {
-        if (!_physics || targetSurface == null) return;
+        if (!_physicsEnabled || targetSurface == null) return;
         _body ??= GetComponent<Rigidbody>();
         if (_body == null || _body.isKinematic) return;
         float depth = targetSurface.transform.position.y - transform.position.y;

@@ -31,18 +31,18 @@ namespace QFSW.QC
 
         public string InvokeCommand(string command)
         {
-            string[] w = command.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            if (w.Length == 0) return "";
+            string[] words = command.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0) return "";
             foreach (MonoBehaviour mb in FindObjectsByType<MonoBehaviour>(FindObjectsSortMode.None))
                 foreach (MethodInfo m in mb.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
                 {
                     ParameterInfo[] ps = m.GetParameters();
-                    if (ps.Length != w.Length - 1 || m.Name != w[0] || !m.IsDefined(typeof(CommandAttribute))) continue;
-                    object[] args = ps.Select((p, i) => p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, w[i + 1], true)
-                        : Convert.ChangeType(w[i + 1], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
+                    if (ps.Length != words.Length - 1 || m.Name != words[0] || !m.IsDefined(typeof(CommandAttribute))) continue;
+                    object[] args = ps.Select((p, i) => p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, words[i + 1], true)
+                        : Convert.ChangeType(words[i + 1], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
                     return m.Invoke(mb, args)?.ToString() ?? "";
                 }
-            return $"No command '{w[0]}' with {w.Length - 1} arguments.";
+            return $"No command '{words[0]}' with {words.Length - 1} arguments.";
         }
     }
 }
