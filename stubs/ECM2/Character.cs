@@ -18,7 +18,7 @@ namespace ECM2
 
         const float StepOffset = 0.45f, GroundSnap = 0.1f, Contact = 0.01f;
         /// <summary>Every layer but Ignore Raycast, as Unity's default raycast mask.</summary>
-        const int GroundLayers = ~(1 << 2);
+        const int GroundLayers = Physics.DefaultRaycastLayers;
 
         public float maxWalkSpeed { get; set; } = 5f;
         public float maxSwimSpeed { get; set; } = 3f;
