@@ -58,7 +58,7 @@ namespace DG.Tweening
             return count;
         }
 
-        /// <summary>Kills every tween (OnKill runs); the host and tests use it to reset between runs.</summary>
+        /// <summary>Kills every tween; the host and tests use it to reset between runs.</summary>
         public static int KillAll(bool complete = false)
         {
             int count = 0;
@@ -78,7 +78,7 @@ namespace DG.Tweening
         }
 
         /// <summary>
-        /// Advances every active tween by the frame time (unscaledDeltaTime for SetUpdate(true) ones).
+        /// Advances every active tween by the frame time (unscaledDeltaTime for ones that ignore the time scale).
         /// Tweens created during this call start with the next one. A tween whose target or link is a
         /// destroyed UnityEngine.Object is killed instead of updated.
         /// </summary>
