@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Vector4: Unity's 4D vector, convertible to and from Vector2/Vector3.
+// Stand-in for UnityEngine.Vector4: Unity's 4D vector.
 using System;
 using System.Globalization;
 using Newtonsoft.Json;

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine Canvas, CanvasGroup, Gizmos and GUI: canvas holders; gizmo and immediate-mode GUI drawing does nothing.
+// Stand-in for UnityEngine Canvas, CanvasGroup, Gizmos and GUI: canvas holders; gizmos draw nothing; GUI keeps the labels drawn for the host to show.
 namespace UnityEngine
 {
     public class Canvas : Behaviour { }
