@@ -14,7 +14,7 @@ using UnityEngine.VFX;
 namespace GameHost
 {
     /// <summary>
-    /// The map scene's part for the environment (issue 7): the day clock with sun and moon, the clock and day
+    /// The map scene's part for the environment: the day clock with sun and moon, the clock and day
     /// texts, the T window, the water look, rain and fog, the water effects of fish and line, the ambient effects,
     /// frame pacing, the performance overlay and the automated performance walk "Lake".
     /// </summary>

@@ -9,7 +9,7 @@ using static GameHost.ProjectAssets;
 namespace GameHost
 {
     /// <summary>
-    /// The map scene's part for the fish (issue 5): the fish system with one zone in the water in front
+    /// The map scene's part for the fish: the fish system with one zone in the water in front
     /// of the shore, the boat's sonar, the catch panel with its keep and release hold bars; and
     /// the main menu inventory's fish book and keep net.
     /// </summary>

@@ -14,7 +14,7 @@ using UnityEngine.UI;
 
 namespace GameHost
 {
-    /// <summary>The map scene's part for the player in the world: movement, boat and its parking spot, leave-area trigger, cameras, tent, flashlight, sounds, HUD (issue 6).</summary>
+    /// <summary>The map scene's part for the player in the world: movement, boat and its parking spot, leave-area trigger, cameras, tent, flashlight, sounds, HUD.</summary>
     public static class MapWorld
     {
         /// <summary>Where the boat is called from, where it parks, and where the player steps ashore.</summary>
