@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>E1–E4: the day clock, weather and water look, water effects and the performance walk in the host's map scene.</summary>
+    /// <summary>The day clock, weather and water look, water effects and the performance walk in the host's map scene.</summary>
     public class EnvironmentTests : TestGame
     {
         const string Window = "Map/HUD/ChangeDayTime/ChangeDayTimeWindow";

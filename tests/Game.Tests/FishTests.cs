@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>X1–X7: the fish in the host's map scene, with a spinning set in the profile's slot 1.</summary>
+    /// <summary>The fish in the host's map scene, with a spinning set in the profile's slot 1.</summary>
     public class FishTests : TestGame
     {
         PlayerFishingGearController _gear;

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>F1–F7: the fishing rig in the host's map scene, with a set put into the profile's slot 1.</summary>
+    /// <summary>The fishing rig in the host's map scene, with a set put into the profile's slot 1.</summary>
     public class FishingRigTests : TestGame
     {
         PlayerFishingGearController _gear;

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>N1–N5: lobbies, the session, mirrored players, fish sync and chat, with Bob in his own copy of the game (the peer commands).</summary>
+    /// <summary>Lobbies, the session, mirrored players, fish sync and chat, with Bob in his own copy of the game (the peer commands).</summary>
     public class MultiplayerTests : TestGame
     {
         const string Panel = "Canvas/Panels/Multiplayer";

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The save rules the profile jobs rest on.</summary>
+    /// <summary>The save rules the profile menu rests on.</summary>
     public class PlayerProfileRulesTests : TestGame
     {
         [Fact]

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>M1–M6: the main menu's profile jobs, through the host's "Main Menu" scene.</summary>
+    /// <summary>The main menu's profiles, through the host's "Main Menu" scene.</summary>
     public class ProfileTests : TestGame
     {
         [Fact]

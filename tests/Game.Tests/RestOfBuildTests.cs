@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>T1, T3 and I6: the DOTS spawner and spawn test, quests, the legacy grid inventory.</summary>
+    /// <summary>The DOTS spawner and spawn test, quests, the legacy grid inventory.</summary>
     public class RestOfBuildTests : TestGame
     {
         const string Case = "Canvas/Panels/Bag/Case/";

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>S1–S3, I1–I5, M7, M8: shop, inventory, fishing sets, play and settings, through the host's "Main Menu" scene.</summary>
+    /// <summary>Shop, inventory, fishing sets, play and settings, through the host's "Main Menu" scene.</summary>
     public class ShopInventoryTests : TestGame
     {
         const string Home = "Canvas/Panels/Home", Shop = "Canvas/Panels/Shop", Items = "Canvas/Panels/Inventory/Items",

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>W1–W7: the player in the host's map scene: walking, swimming, the boat, the play area, cameras, light, HUD.</summary>
+    /// <summary>The player in the host's map scene: walking, swimming, the boat, the play area, cameras, light, HUD.</summary>
     public class WorldTests : TestGame
     {
         static Transform Player => MapScene.Player.transform;
