@@ -21,7 +21,7 @@ namespace Game.Tests
         void StartInMap() => StartWithSetInMap(profile: "Env");
 
         [Fact]
-        public void E1_TheClockMovesTheTextAndSun_CountsDays_TheTWindowSetsTheTime()
+        public void TheClockMovesTheTextAndSun_CountsDays_TheTWindowSetsTheTime()
         {
             StartInMap();
             Assert.Equal("12:00", Text("Map/HUD/Clock"));
@@ -47,7 +47,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void E1_AFullDayOnTheSliderIsMidnight_CancelKeepsTheTime()
+        public void AFullDayOnTheSliderIsMidnight_CancelKeepsTheTime()
         {
             StartInMap();
             Do("key T", $"slide {Window}/TimeSlider 1");
@@ -63,7 +63,7 @@ namespace Game.Tests
             .TryGet(out UnityEngine.Rendering.HighDefinition.Fog fog) ? fog.meanFreePath.value : 0f;
 
         [Fact]
-        public void E2_RainWeatherStartsTheRainAndThickensTheFog_TheWaterFollowsTheHour()
+        public void RainWeatherStartsTheRainAndThickensTheFog_TheWaterFollowsTheHour()
         {
             StartInMap();
             var rain = Commands.Find("Map/Environment/Rain").GetComponent<ParticleSystem>();
@@ -88,7 +88,7 @@ namespace Game.Tests
             => Object.FindObjectsByType<T>(FindObjectsSortMode.None).Count(c => c.gameObject.activeInHierarchy && c.name.StartsWith(prefix));
 
         [Fact]
-        public void E3_ALandingLureSplashesAndTheLineRipplesNearThePlayer_AmbientEffectsSleepFarFromHim()
+        public void ALandingLureSplashesAndTheLineRipplesNearThePlayer_AmbientEffectsSleepFarFromHim()
         {
             StartInMap();
             Assert.Equal(1, Live<UnityEngine.VFX.VisualEffect>("BubblesStream"));
@@ -113,7 +113,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void E4_TheFrameRateIsCapped_TheWalkVisitsItsPointsAndWritesItsFiles()
+        public void TheFrameRateIsCapped_TheWalkVisitsItsPointsAndWritesItsFiles()
         {
             StartInMap();
             Assert.Equal(60, Application.targetFrameRate);
@@ -134,7 +134,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void E4_StoppingTheWalkGivesTheInputBackAndStandsThePlayer()
+        public void StoppingTheWalkGivesTheInputBackAndStandsThePlayer()
         {
             StartInMap();
             Do("console StartPerformanceTest Lake", "wait 5.5");
@@ -147,7 +147,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void E4_TheConsoleSwitchesTheFPSOverlayOn()
+        public void TheConsoleSwitchesTheFPSOverlayOn()
         {
             StartInMap();
             Assert.DoesNotContain("Map/HUD/Performance", Show());
@@ -156,7 +156,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void M8_WaterQualityAndAntiAliasingAreSavedRestoredAndAppliedInTheMap()
+        public void WaterQualityAndAntiAliasingAreSavedRestoredAndAppliedInTheMap()
         {
             Start();
             Do("click Canvas/Panels/Home/Settings", "select Canvas/Panels/Settings/WaterQuality 0", "select Canvas/Panels/Settings/Antialiasing 3");

@@ -24,7 +24,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void X1_TheZoneFillsWithPresetFishNearThePlayer_RefillsAndIsCulledFarAway()
+        public void TheZoneFillsWithPresetFishNearThePlayer_RefillsAndIsCulledFarAway()
         {
             StartInMap();
             Assert.Equal(6, Fish.Length);
@@ -40,7 +40,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void X2_FishIdleAndPatrolUnderWater()
+        public void FishIdleAndPatrolUnderWater()
         {
             StartInMap();
             var start = Fish.Select(f => f.transform.position).ToArray();
@@ -56,7 +56,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void X3_APerchChasesTheSpinner_APikeRefusesIt()
+        public void APerchChasesTheSpinner_APikeRefusesIt()
         {
             StartInMap();
             int refused = 0;
@@ -78,7 +78,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void X4_AFishBitesAndFights_ReelingTiresIt()
+        public void AFishBitesAndFights_ReelingTiresIt()
         {
             StartInMap();
             Cast();
@@ -96,7 +96,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void X4_ASecondFishReachingTheTakenLureLetsItGo()
+        public void ASecondFishReachingTheTakenLureLetsItGo()
         {
             StartInMap();
             Cast();
@@ -116,7 +116,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void X5_ALandedFishIsWeighed_HoldingKeepPutsItInTheNetPaysAndRecordsIt()
+        public void ALandedFishIsWeighed_HoldingKeepPutsItInTheNetPaysAndRecordsIt()
         {
             StartInMap();
             FishController fish = Land();
@@ -144,7 +144,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void X5_HoldingReleaseThrowsTheFishBack_ItCanBeLandedAgain()
+        public void HoldingReleaseThrowsTheFishBack_ItCanBeLandedAgain()
         {
             StartInMap();
             FishController fish = Land();
@@ -162,7 +162,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void X6_TheMenuShowsTheRecord_TheKeepNetSellsTheFish()
+        public void TheMenuShowsTheRecord_TheKeepNetSellsTheFish()
         {
             Start();
             CreateProfile("Book");
@@ -182,7 +182,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void X7_TheBoatsSonarReadsTheDepthAndMarksFish_TheDebugOverlayNamesThem()
+        public void TheBoatsSonarReadsTheDepthAndMarksFish_TheDebugOverlayNamesThem()
         {
             StartInMap();
             Assert.DoesNotContain("[gui]", Show());

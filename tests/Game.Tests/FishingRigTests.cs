@@ -25,7 +25,7 @@ namespace Game.Tests
         float DistanceOut => Vector3.Distance(MapScene.Player.transform.position, Rig.AttachedLure.transform.position);
 
         [Fact]
-        public void F1_KeysAndMouseDriveThePlayer_NotWhileTheInventoryIsOpen()
+        public void KeysAndMouseDriveThePlayer_NotWhileTheInventoryIsOpen()
         {
             StartInMap();
             Do("down W");
@@ -42,7 +42,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void F1_UnderTheMenuUDoesNotTurnTheCamera()
+        public void UnderTheMenuUDoesNotTurnTheCamera()
         {
             StartInMap();
             Cast();
@@ -51,7 +51,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void F2_EquipsAndPutsAwayTheSet_RefusesAnIncompleteOne()
+        public void EquipsAndPutsAwayTheSet_RefusesAnIncompleteOne()
         {
             StartInMap();
             Do("key Alpha1");
@@ -70,7 +70,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void F3_FarCastThrowsTheLureIntoTheWater()
+        public void FarCastThrowsTheLureIntoTheWater()
         {
             StartInMap();
             Do("key Alpha1", "down Mouse0", "wait 0.5");
@@ -88,7 +88,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void F3_AFloatSetCastsItsBobber_WhichFloatsWithTheHookBelow()
+        public void AFloatSetCastsItsBobber_WhichFloatsWithTheHookBelow()
         {
             StartInMap(floatSet: true);
             Cast();
@@ -100,7 +100,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void F4_PreciseCastAimsWhereTheViewLooks_ThenThrowsToTheTarget()
+        public void PreciseCastAimsWhereTheViewLooks_ThenThrowsToTheTarget()
         {
             StartInMap();
             Do("key Alpha1", "key Mouse1", "mouse 0 30");
@@ -111,7 +111,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void F5_ALureWoundInUnderTheBoatIsFreeAgainPastIt()
+        public void ALureWoundInUnderTheBoatIsFreeAgainPastIt()
         {
             StartInMap();
             MapScene.Player.transform.SetPositionAndRotation(MapWorld.BoatExit, Quaternion.identity);
@@ -126,7 +126,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void F5_WindingWithTheRodLiftedInAFight_TheWheelSetsTheDragShare_TheHudShowsThem()
+        public void WindingWithTheRodLiftedInAFight_TheWheelSetsTheDragShare_TheHudShowsThem()
         {
             StartInMap();
             Cast();
@@ -146,7 +146,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void F5_TheReelDialStartsAtTheLineAlreadyOut()
+        public void TheReelDialStartsAtTheLineAlreadyOut()
         {
             Start();
             CreateProfile("Rig");
@@ -155,7 +155,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void F6_WoundInGoesBackToIdle_EvenWithTheButtonHeld_HoldingQCutsTheLine()
+        public void WoundInGoesBackToIdle_EvenWithTheButtonHeld_HoldingQCutsTheLine()
         {
             StartInMap();
             Cast();
@@ -171,7 +171,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void F7_GearWornOutByAHeavyFishWhileWindingBreaks_PartsGoBackToTheInventory()
+        public void GearWornOutByAHeavyFishWhileWindingBreaks_PartsGoBackToTheInventory()
         {
             StartInMap();
             // The float rod wears past 2 kg; the wobbler is the lure the zone's pike takes.

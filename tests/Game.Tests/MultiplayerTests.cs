@@ -47,7 +47,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void N1_LobbiesCreateBrowseJoinWithTheCodeQuickJoinLeave()
+        public void LobbiesCreateBrowseJoinWithTheCodeQuickJoinLeave()
         {
             BothInPanel();
             Do(CreateLobby("Bad!"));
@@ -76,7 +76,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void N2_BobWaitingForTheHostIsWarned_WhenTheHostLeavesBobTakesOver()
+        public void BobWaitingForTheHostIsWarned_WhenTheHostLeavesBobTakesOver()
         {
             BothInPanel();
             Do(CreateLobby("Sunday Anglers"));
@@ -97,7 +97,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void N3_N5_EachSeesTheOthersAvatarSetLightsBoatAndFish_ChatAndCatchLineReachBoth()
+        public void EachSeesTheOthersAvatarSetLightsBoatAndFish_ChatAndCatchLineReachBoth()
         {
             HostWithBob();
             // Each sees the other's flashlight, and Bob our set.
@@ -132,7 +132,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void N4_WhoeverHostsTheOthersFishTakeTheHostsFish()
+        public void WhoeverHostsTheOthersFishTakeTheHostsFish()
         {
             BothInPanel();
             Bob(CreateLobby("Bobs Lake"));

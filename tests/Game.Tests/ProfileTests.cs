@@ -10,7 +10,7 @@ namespace Game.Tests
     public class ProfileTests : TestGame
     {
         [Fact]
-        public void M1_FirstStartOpensTheNewProfileWindow_LaterStartLoadsTheLastProfile()
+        public void FirstStartOpensTheNewProfileWindow_LaterStartLoadsTheLastProfile()
         {
             Start();
             Assert.Contains("Canvas/NewProfileWindow [window open]", Show());
@@ -23,7 +23,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void M2_CreatesTheProfileFile_RefusesBadAndExistingNames()
+        public void CreatesTheProfileFile_RefusesBadAndExistingNames()
         {
             Start();
             Do("type Canvas/NewProfileWindow/NameInput Bob 1", "click Canvas/NewProfileWindow/Accept");
@@ -43,7 +43,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void M3_AfterABootListsEachProfileWithItsMoney_TheLoadedOneMarked()
+        public void AfterABootListsEachProfileWithItsMoney_TheLoadedOneMarked()
         {
             Start();
             CreateProfile("Anna");
@@ -60,7 +60,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void M4_LoadsAProfileAfterConfirming_FromTheMapTheMenuStartsClean()
+        public void LoadsAProfileAfterConfirming_FromTheMapTheMenuStartsClean()
         {
             Start();
             CreateProfile("Anna");
@@ -81,7 +81,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void M5_DeletesAProfileAfterConfirming()
+        public void DeletesAProfileAfterConfirming()
         {
             Start();
             CreateProfile("Anna");
@@ -105,7 +105,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void M6_ShowsTheGameVersion()
+        public void ShowsTheGameVersion()
         {
             Start();
             Assert.Contains("Canvas/Header/Version: v" + Application.version, Show());

@@ -22,7 +22,7 @@ namespace Game.Tests
         static BaseItemData Rod => ProjectAssets.Get<ItemDataVariable>("currentRod").Value;
 
         [Fact]
-        public void T1_SpawnTestSceneFillsTheEntityGridOnce_AndBuildsItsObjectGrid()
+        public void SpawnTestSceneFillsTheEntityGridOnce_AndBuildsItsObjectGrid()
         {
             Start(SpawnTestScene.Name);
             Do("wait 1");
@@ -39,7 +39,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void T3_AQuestCountsItsActionAndCompletes()
+        public void AQuestCountsItsActionAndCompletes()
         {
             Start();
             Assert.True(Profile.TryCreateProfile("Quest"));
@@ -72,7 +72,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void I6_DragEquipAndAttachInTheLegacyGrid()
+        public void DragEquipAndAttachInTheLegacyGrid()
         {
             OpenBag();
             Assert.Equal(Profile.ItemDatabase.Items.Count, Object.FindObjectsByType<UFS3.Old.UI_Item>(FindObjectsSortMode.None).Length);
@@ -96,7 +96,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void I6_Rules_BusyCellsRefuseADrop_ASecondReelIsRefused_RightClickUnequips()
+        public void Rules_BusyCellsRefuseADrop_ASecondReelIsRefused_RightClickUnequips()
         {
             OpenBag();
             Do($"drag {Case}Reel 2000 to {Cell(0, 0)}");

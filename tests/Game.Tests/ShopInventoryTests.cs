@@ -34,7 +34,7 @@ namespace Game.Tests
         string Entry(string list, string name) => $"{list}/Item(Clone)[{System.Array.FindIndex(Entries(list), e => e.Split(" | ")[0] == name)}]";
 
         [Fact]
-        public void S1_BrowsesAKind_SearchesAndSortsByPrice()
+        public void BrowsesAKind_SearchesAndSortsByPrice()
         {
             NewGame();
             Do($"click {Home}/Shop", $"click {Shop}/Tabs/Reels");
@@ -46,7 +46,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void S2_SelectingAnItemShowsItsNameAndStats()
+        public void SelectingAnItemShowsItsNameAndStats()
         {
             NewGame();
             Do($"click {Home}/Shop");
@@ -60,7 +60,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void S3_BuyingTakesThePriceCountsTheMoneyBarAndKeepsTheRod()
+        public void BuyingTakesThePriceCountsTheMoneyBarAndKeepsTheRod()
         {
             NewGame();
             Buy("Rods", "Spin 210");
@@ -74,7 +74,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void S2_AfterARestartTheShopBuysTheItemClicked()
+        public void AfterARestartTheShopBuysTheItemClicked()
         {
             NewGame();
             Start();
@@ -89,7 +89,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void S3_TooLittleMoneyBuysNothing()
+        public void TooLittleMoneyBuysNothing()
         {
             NewGame();
             Profile.Money = 100f;
@@ -101,7 +101,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void I1_AnEmptyKindGoesToItsShop()
+        public void AnEmptyKindGoesToItsShop()
         {
             NewGame();
             Do($"click {Home}/Inventory");
@@ -112,7 +112,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void I2_FillingSet1MakesASpinningSet_EmptyingASlotGivesTheItemBack()
+        public void FillingSet1MakesASpinningSet_EmptyingASlotGivesTheItemBack()
         {
             NewGame();
             Buy("Rods", "Spin 210");
@@ -133,7 +133,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void I2_WithTheSetInHandTheInventoryRefusesAChangeWithANotice()
+        public void WithTheSetInHandTheInventoryRefusesAChangeWithANotice()
         {
             StartWithSetInMap();
             Do("key Alpha1", "key I", "wait 0.5", "click Canvas/Panels/Inventory/Sets/SetSelector/Set1", $"click {Slots}/Lure/Remove");
@@ -142,7 +142,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void I3_SellingAnItemPaysItsPriceAndSavesIt()
+        public void SellingAnItemPaysItsPriceAndSavesIt()
         {
             NewGame();
             Buy("Lures", "Wobbler 9");
@@ -153,7 +153,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void I4_HoveringAnItemOrAFilledSlotShowsItsStats()
+        public void HoveringAnItemOrAFilledSlotShowsItsStats()
         {
             NewGame();
             Buy("Bobbers", "Bobber 3g");
@@ -167,7 +167,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void I5_TheInGameSetsPanelPutsTheChosenSetInThePlayersHands()
+        public void TheInGameSetsPanelPutsTheChosenSetInThePlayersHands()
         {
             StartWithSetInMap();
             Do("key Escape", "wait 0.5", $"click {Home}/Sets", "click Canvas/Panels/Sets/Set(Clone)[0]/Use", "click Canvas/Panels/Sets/Back", $"click {Home}/Continue", "wait 0.5");
@@ -175,7 +175,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void M7_PlaySavesTheChapterAndLoadsTheMap_ContinueLoadsItAgain()
+        public void PlaySavesTheChapterAndLoadsTheMap_ContinueLoadsItAgain()
         {
             NewGame();
             Assert.Contains($"{Home}/Continue [button, disabled]", Show());
@@ -189,7 +189,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void M7_InTheMapIOpensTheInventoryMenu_SetsSwitch_ContinueClosesIt()
+        public void InTheMapIOpensTheInventoryMenu_SetsSwitch_ContinueClosesIt()
         {
             NewGame();
             Buy("Rods", "Spin 210");
@@ -209,7 +209,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void M7_ExitWindow_Background_LockedChapter()
+        public void ExitWindow_Background_LockedChapter()
         {
             NewGame();
             Do($"click {Home}/Play");
@@ -223,7 +223,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void M8_SettingsAreRestoredAppliedAndKeptInStep()
+        public void SettingsAreRestoredAppliedAndKeptInStep()
         {
             PlayerPrefs.SetInt("HorizontalSelector_Quality", 1);
             PlayerPrefs.SetFloat("Slider_UnderwaterAudio", 0.5f);
@@ -260,7 +260,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void M8_ASavedResolutionPastTheListTakesTheLastOne()
+        public void ASavedResolutionPastTheListTakesTheLastOne()
         {
             PlayerPrefs.SetInt("Dropdown_Resolution", Screen.resolutions.Length);
             Start();

@@ -27,7 +27,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void W1_WalksRunsJumpsSwimsAndClimbsOut()
+        public void WalksRunsJumpsSwimsAndClimbsOut()
         {
             StartInMap();
             float z = Player.position.z;
@@ -64,7 +64,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void W2_CallsTheBoat_BoardsDrivesChangesSeatAndLeaves()
+        public void CallsTheBoat_BoardsDrivesChangesSeatAndLeaves()
         {
             StartInMap();
             PlaceAt(MapWorld.BoatExit, 0f);
@@ -98,7 +98,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void W2_TheEmptyBoatStaysWhileThePlayerWalks()
+        public void TheEmptyBoatStaysWhileThePlayerWalks()
         {
             StartInMap();
             PlaceAt(MapWorld.BoatExit, 0f);
@@ -111,7 +111,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void W2_AnOccupiedParkingSpotRefusesTheBoat()
+        public void AnOccupiedParkingSpotRefusesTheBoat()
         {
             StartInMap();
             PlaceAt(MapWorld.BoatExit, 0f);
@@ -136,7 +136,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void W2_TheRightHandAloneBringsInTheFullBodyIK()
+        public void TheRightHandAloneBringsInTheFullBodyIK()
         {
             StartInMap();
             Player.GetComponentInChildren<PlayerIK>().SetBipedRightHandIK(true);
@@ -145,7 +145,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void W3_LeavingTheAreaBringsThePlayerBackAfter5s()
+        public void LeavingTheAreaBringsThePlayerBackAfter5s()
         {
             StartInMap();
             PlaceAt(new Vector3(0f, 0.2f, -14f), 180f);
@@ -157,7 +157,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void W4_OnlyThePlaceableItemIsUsed()
+        public void OnlyThePlaceableItemIsUsed()
         {
             StartInMap();
             var log = new System.Collections.Generic.List<string>();
@@ -168,7 +168,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void W4_ATentUsedFromTheBagIsPlacedWithF_TeleportLeadsBackToIt()
+        public void ATentUsedFromTheBagIsPlacedWithF_TeleportLeadsBackToIt()
         {
             StartInMap();
             Do("key Escape", "wait 0.2", "click Canvas/Panels/Home/Bag", "rclick Canvas/Panels/Bag/Case/Tent");
@@ -193,7 +193,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void W5_CameraSwitchesBetweenFirstAndThirdPerson()
+        public void CameraSwitchesBetweenFirstAndThirdPerson()
         {
             StartInMap();
             Assert.Equal(CameraViewType.FPP, ProjectAssets.Get<CameraViewTypeVariable>("CameraViewType").Value);
@@ -209,7 +209,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void W5_UWatchesTheLureUnderwater_ZZoomsOnTheBobber()
+        public void UWatchesTheLureUnderwater_ZZoomsOnTheBobber()
         {
             StartWithSetInMap(floatSet: true);
             Do("key Alpha1", "hold Mouse0 1", "wait 4");
@@ -224,7 +224,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void W6_FlashlightTogglesAndALandingStepSounds()
+        public void FlashlightTogglesAndALandingStepSounds()
         {
             StartInMap();
             var light = Player.Find("Flashlight").GetComponent<Light>();
@@ -241,7 +241,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void W7_HotkeyHintsFollowTheStateAndF1ShowsTheHelp()
+        public void HotkeyHintsFollowTheStateAndF1ShowsTheHelp()
         {
             StartInMap();
             string hud = Show();
@@ -263,7 +263,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void W7_TheLureMarkerFollowsTheLure_TheGroundSliderSetsTheFloatsDepth()
+        public void TheLureMarkerFollowsTheLure_TheGroundSliderSetsTheFloatsDepth()
         {
             StartWithSetInMap(floatSet: true);
             Do("key Alpha1", "slide Map/HUD/GroundSetting 2", "hold Mouse0 1", "wait 4");
@@ -276,7 +276,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void W7_MPutsThePlayerOnTheMap()
+        public void MPutsThePlayerOnTheMap()
         {
             StartInMap();
             Player.position = new Vector3(3f, 0.2f, -4f);
@@ -287,7 +287,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void W7_ThePauseCursorClicksOnlyTheButtonItIsOver()
+        public void ThePauseCursorClicksOnlyTheButtonItIsOver()
         {
             StartInMap();
             BoolVariable menu = ProjectAssets.Get<BoolVariable>("IsInGameMainMenuEnabled");
