@@ -13,7 +13,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>The DOTS spawner and spawn test, quests, the legacy grid inventory.</summary>
-    public class RestOfBuildTests : TestGame
+    public class SpawnTestQuestAndGridInventoryTests : TestGame
     {
         const string Case = "Canvas/Panels/Bag/Case/";
         static string Cell(int x, int y) => $"{Case}Cells/Cell(Clone) {x} {y}";
