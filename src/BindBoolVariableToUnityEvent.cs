@@ -37,9 +37,9 @@ public class BindBoolVariableToUnityEvent : MonoBehaviour
         boolToCheck.OnValueChanged -= BoolToCheck_OnValueChanged;
     }
 
-    void BoolToCheck_OnValueChanged(bool obj)
+    void BoolToCheck_OnValueChanged(bool value)
     {
-        if(obj)
+        if(value)
         {
             // Unlike the Awake path there is no null check here, so both events must be assigned.
             onCheckTrue.Invoke();

@@ -70,9 +70,9 @@ public class GameSettingBinder : MonoBehaviour
         settings_drawDistance.OnValueChanged -= Settings_drawDistance_OnValueChanged;
     }
 
-    private void SettingLevelOnOnValueChanged(int obj)
+    private void SettingLevelOnOnValueChanged(int level)
     {
-        OnSettingChanged.Invoke(obj);
+        OnSettingChanged.Invoke(level);
     }
 
     private void Settings_audio_underwater_OnValueChanged(float volume)

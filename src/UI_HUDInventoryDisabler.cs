@@ -61,9 +61,9 @@ public class UI_HUDInventoryDisabler : MonoBehaviour
     /// Only Float sets use the ground-setting slider. The slider is set from the stored value
     /// first, then visibility is worked out again for the current state.
     /// </summary>
-    private void OnFishingSetEquipOnOnRaised(FishingSetData obj)
+    private void OnFishingSetEquipOnOnRaised(FishingSetData fishingSet)
     {
-        _isSetGroundControlled = obj.SetType == FishingMethodType.Float;
+        _isSetGroundControlled = fishingSet.SetType == FishingMethodType.Float;
         groundSettingSlider.mainSlider.value = groundSetting.Value;
         PlayerStateOnOnValueChanged(playerState.Value);
     }
@@ -96,9 +96,9 @@ public class UI_HUDInventoryDisabler : MonoBehaviour
     /// Changes alpha only; raycasts and interactability stay as they are. The CanvasGroup is found
     /// lazily because this runs first in OnEnable.
     /// </summary>
-    private void Enabler_OnValueChanged(bool obj)
+    private void Enabler_OnValueChanged(bool isEnabled)
     {
         _canvasGroup = _canvasGroup ? _canvasGroup : GetComponent<CanvasGroup>();
-        _canvasGroup.alpha = obj ? 1f : 0f;
+        _canvasGroup.alpha = isEnabled ? 1f : 0f;
     }
 }

@@ -45,9 +45,9 @@ public class UI_InventoryCase : MonoBehaviourSingleton<UI_InventoryCase>
     /// <summary>
     /// A placed item frees its cells and leaves the bag list.
     /// </summary>
-    private void OnItemPlaced_OnRaised(BaseItemData obj)
+    private void OnItemPlaced_OnRaised(BaseItemData item)
     {
-        RemoveItem(obj);
+        RemoveItem(item);
     }
 
     public void ClearItemCells(Vector2Int fromPos, Vector2Int size)

@@ -26,9 +26,9 @@ public class UI_PercentSettingText : MonoBehaviour
         setting.OnValueChanged -= DragSetting_OnValueChanged;
     }
     
-    private void DragSetting_OnValueChanged(float obj)
+    private void DragSetting_OnValueChanged(float value)
     {
-        textMesh.text = (obj * 100).ToString("N0") + "%";
+        textMesh.text = (value * 100).ToString("N0") + "%";
     }
     
     private void Start()

@@ -36,12 +36,12 @@ public class UI_SettingSelector : MonoBehaviour
         settingSelected.OnValueChanged -= SettingSelected_X_Pos_OnValueChanged;
     }
 
-    private void SettingSelected_Y_Pos_OnValueChanged(int obj)
+    private void SettingSelected_Y_Pos_OnValueChanged(int index)
     {
         var rectTransform = GetComponent<RectTransform>();
         Vector2 temp = rectTransform.anchoredPosition;
 
-        switch (obj)
+        switch (index)
         {
             case 0:
                 temp.y = (dragYPos);
@@ -57,13 +57,13 @@ public class UI_SettingSelector : MonoBehaviour
         rectTransform.anchoredPosition = temp;
     }
 
-    private void SettingSelected_X_Pos_OnValueChanged(int obj)
+    private void SettingSelected_X_Pos_OnValueChanged(int index)
     {
         var rectTransform = GetComponent<RectTransform>();
         Vector2 temp = rectTransform.anchoredPosition;
 
         // Indices outside 0..2 leave the marker where it is.
-        switch (obj)
+        switch (index)
         {
             case 0:
                 temp.x = dragXPos;

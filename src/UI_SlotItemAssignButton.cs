@@ -105,29 +105,29 @@ public class UI_SlotItemAssignButton : MonoBehaviour
         IsAssigmentModeEnabled.OnValueChanged -= IsAssigmentModeEnabledOnOnValueChanged;
     }
     
-    private void OnItemAssignApplyOnOnRaised(BaseItemData obj)
+    private void OnItemAssignApplyOnOnRaised(BaseItemData item)
     {
-        var type = obj.ItemType;
+        var type = item.ItemType;
 
         // Only the slot of the requested type takes the item, even if several slots hear the
         // event.
         if (SelectedItemTypeToAssign.Value == Type && type == Type)
         {
-            SetData(obj);
+            SetData(item);
         }
 
         ButtonCheck();
     }
 
-    public void SetData(BaseItemData obj)
+    public void SetData(BaseItemData itemData)
     {
-        ItemData = obj;
+        ItemData = itemData;
 
         // The icon list is indexed by the ItemType value, so it must follow the enum's order.
         var temp = _Icons[(int)Type];
 
-        _ShopButtonManager.SetIcon(obj is null ? temp : obj.Icon);
-        _ShopButtonManager.SetText(obj is null ? Type.ToString() : ItemData.name.Replace("(Clone)", "").Trim());
+        _ShopButtonManager.SetIcon(itemData is null ? temp : itemData.Icon);
+        _ShopButtonManager.SetText(itemData is null ? Type.ToString() : ItemData.name.Replace("(Clone)", "").Trim());
 
         DurabilityBarUpdate();
         ButtonCheck();

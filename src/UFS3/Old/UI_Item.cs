@@ -75,8 +75,8 @@ namespace UFS3.Old {
         /// <summary>
         /// The item's UI is destroyed once it is reported placed elsewhere.
         /// </summary>
-        private void OnItemPlaced_OnRaised(BaseItemData obj) {
-            if (itemData == obj) {
+        private void OnItemPlaced_OnRaised(BaseItemData placedItem) {
+            if (itemData == placedItem) {
                 Destroy(gameObject);
             }
         }
