@@ -38,12 +38,12 @@ public class UI_Cursor : MonoBehaviour
         float y = Input.GetAxis("Mouse Y") * speed;
 
         // The unclamped move is written first and then overwritten by the clamped value.
-        Vector3 offset = transform.position += new Vector3(x, y, 0);
+        Vector3 position = transform.position += new Vector3(x, y, 0);
 
-        offset.x = Mathf.Clamp(offset.x, xClamp.x, xClamp.y);
-        offset.y = Mathf.Clamp(offset.y, yClamp.x, yClamp.y);
+        position.x = Mathf.Clamp(position.x, xClamp.x, xClamp.y);
+        position.y = Mathf.Clamp(position.y, yClamp.x, yClamp.y);
 
-        transform.position = offset;
+        transform.position = position;
     }
 
     private void OnTriggerEnter2D(Collider2D collision)

@@ -42,8 +42,8 @@ public class UI_GearShopPanel : MonoBehaviour
 
     public void CleanUp()
     {
-        foreach (var gObject in _ButtonParent.GetComponentsInChildren<UI_ItemDataButton>())
-            Destroy(gObject.gameObject);
+        foreach (var itemButton in _ButtonParent.GetComponentsInChildren<UI_ItemDataButton>())
+            Destroy(itemButton.gameObject);
     }
 
     private void _Shop_Search_OnValueChanged(string obj)

@@ -175,12 +175,12 @@ public class UI_InventoryCase : MonoBehaviourSingleton<UI_InventoryCase>
 
                 if (cell.IsEmpty && TryPutItem(new Vector2Int(column, row), new Vector2Int(item.Width, item.Height)))
                 {
-                    UI_Item uIItem = Instantiate(itemTemplate, transform);
-                    uIItem.Initialize(item, cell.GridPosition);
-                    uIItem.gameObject.SetActive(true);
+                    UI_Item uiItem = Instantiate(itemTemplate, transform);
+                    uiItem.Initialize(item, cell.GridPosition);
+                    uiItem.gameObject.SetActive(true);
 
                     // Grid y grows downward, so the UI offset uses -100 per row.
-                    uIItem.transform.GetComponent<RectTransform>().anchoredPosition += new Vector2(cell.GridPosition.x * 100, cell.GridPosition.y * -100);
+                    uiItem.transform.GetComponent<RectTransform>().anchoredPosition += new Vector2(cell.GridPosition.x * 100, cell.GridPosition.y * -100);
 
                     Debug.Log($"CREATED ITEM {item.name} for slot {cell.name}");
 

@@ -154,17 +154,17 @@ public class UI_ItemStatisticWindow : MonoBehaviour
         {
             case ItemType.Lure:
                 description += "\n<size=32><b>Best for:</b></size>\n";
-                LureData lureType = item as LureData;
+                LureData lure = item as LureData;
                 List<string> lureFishNames = new List<string>();
-                lureType.attractedFish.ForEach(fish => lureFishNames.Add(fish.FishName));
+                lure.attractedFish.ForEach(fish => lureFishNames.Add(fish.FishName));
                 description += string.Join(", ", lureFishNames);
                 break;
             case ItemType.Bait:
                 description += "\n<size=32><b>Best for:</b></size>\n";
-                BaitData baitType = item as BaitData;
+                BaitData bait = item as BaitData;
 
                 List<string> baitFishNames = new List<string>();
-                baitType.attractedFish.ForEach(fish => baitFishNames.Add(fish.FishName));
+                bait.attractedFish.ForEach(fish => baitFishNames.Add(fish.FishName));
                 description += string.Join(", ", baitFishNames);
                 break;
             default:

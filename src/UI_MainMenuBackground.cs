@@ -35,12 +35,12 @@ public class UI_MainMenuBackground : MonoBehaviour
                 ChapterManager chapterManager = FindFirstObjectByType<ChapterManager>(FindObjectsInactive.Include);
                 if (chapterManager)
                 {
-                    ChapterManager.ChapterItem chapters =
+                    ChapterManager.ChapterItem chapter =
                         chapterManager.chapters.FirstOrDefault(c => c.chapterID == PlayerProfile.LastLoadedChapterID);
                     // An unknown chapter id leaves the default background and shadows unchanged.
-                    if (chapters != null)
+                    if (chapter != null)
                     {
-                        image.sprite = chapters.background;
+                        image.sprite = chapter.background;
                         image.gameObject.SetActive(true);
                         shadows.SetActive(false);
                     }

@@ -17,16 +17,16 @@ public class UI_PercentSettingText : MonoBehaviour
 
     private void OnEnable()
     {
-        DragSetting_OnValueChanged(setting.Value);
-        setting.OnValueChanged += DragSetting_OnValueChanged;
+        Setting_OnValueChanged(setting.Value);
+        setting.OnValueChanged += Setting_OnValueChanged;
     }
 
     private void OnDisable()
     {
-        setting.OnValueChanged -= DragSetting_OnValueChanged;
+        setting.OnValueChanged -= Setting_OnValueChanged;
     }
     
-    private void DragSetting_OnValueChanged(float value)
+    private void Setting_OnValueChanged(float value)
     {
         textMesh.text = (value * 100).ToString("N0") + "%";
     }

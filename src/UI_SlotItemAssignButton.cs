@@ -124,9 +124,9 @@ public class UI_SlotItemAssignButton : MonoBehaviour
         ItemData = itemData;
 
         // The icon list is indexed by the ItemType value, so it must follow the enum's order.
-        var temp = _Icons[(int)Type];
+        var typeIcon = _Icons[(int)Type];
 
-        _ShopButtonManager.SetIcon(itemData is null ? temp : itemData.Icon);
+        _ShopButtonManager.SetIcon(itemData is null ? typeIcon : itemData.Icon);
         _ShopButtonManager.SetText(itemData is null ? Type.ToString() : ItemData.name.Replace("(Clone)", "").Trim());
 
         DurabilityBarUpdate();

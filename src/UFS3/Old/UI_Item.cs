@@ -114,10 +114,10 @@ namespace UFS3.Old {
             rectTransform.GetWorldCorners(corners);
             // corners[1] is the top-left corner, not the centre, so the cell under the top-left
             // decides the drop.
-            var grabbedItemCentralPoint = corners[1];
+            var grabbedItemTopLeft = corners[1];
 
             PointerEventData pointerEventData = new PointerEventData(EventSystem.current)
-                { position = grabbedItemCentralPoint };
+                { position = grabbedItemTopLeft };
             List<RaycastResult> results = new List<RaycastResult>();
             EventSystem.current.RaycastAll(pointerEventData, results);
             touchedCell = null;
