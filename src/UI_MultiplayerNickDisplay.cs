@@ -143,19 +143,19 @@ public class UI_MultiplayerNickDisplay : MonoBehaviour
 
     private void UpdateRemotePlayersList()
     {
-        List<RemotePlayerInfo> list = new List<RemotePlayerInfo>();
+        List<RemotePlayerInfo> playersToRemove = new List<RemotePlayerInfo>();
         foreach (RemotePlayerInfo remotePlayer in remotePlayers)
         {
             // A player is dropped when their connection is gone or invalid, or when their proxy or
             // avatar has been destroyed (Unity's null check covers destroyed objects).
             if (!NetworkManager.ClientManager.Clients.ContainsKey(remotePlayer.clientID) || !NetworkManager.ClientManager.Clients[remotePlayer.clientID].IsValid || remotePlayer.proxy == null || remotePlayer.avatar == null)
             {
-                list.Add(remotePlayer);
+                playersToRemove.Add(remotePlayer);
             }
         }
         // Removal runs in a second pass because remotePlayers cannot be modified while it is being
         // enumerated.
-        foreach (RemotePlayerInfo item in list)
+        foreach (RemotePlayerInfo item in playersToRemove)
         {
             if (item.text != null)
             {
@@ -173,21 +173,21 @@ public class UI_MultiplayerNickDisplay : MonoBehaviour
                 int clientId = element.Key;
                 if (!remotePlayers.Any((RemotePlayerInfo p) => p.clientID == clientId))
                 {
-                    FishNetSpawnerProxy component = element.Value.Objects.FirstOrDefault((NetworkObject element) => element.GetComponent<FishNetSpawnerProxy>() != null)?.GetComponent<FishNetSpawnerProxy>();
-                    MultiplayerAvatarControler component2 = element.Value.Objects.FirstOrDefault((NetworkObject element) => element.GetComponent<MultiplayerAvatarControler>() != null)?.GetComponent<MultiplayerAvatarControler>();
+                    FishNetSpawnerProxy proxy = element.Value.Objects.FirstOrDefault((NetworkObject element) => element.GetComponent<FishNetSpawnerProxy>() != null)?.GetComponent<FishNetSpawnerProxy>();
+                    MultiplayerAvatarControler avatar = element.Value.Objects.FirstOrDefault((NetworkObject element) => element.GetComponent<MultiplayerAvatarControler>() != null)?.GetComponent<MultiplayerAvatarControler>();
                     // Players whose proxy or avatar has not spawned yet get no label this frame
                     // and are tried again on the next one.
-                    if (!(component == null) && !(component2 == null))
+                    if (!(proxy == null) && !(avatar == null))
                     {
-                        TMP_Text tMP_Text = Object.Instantiate(textTemplate, textTemplate.transform.parent);
-                        tMP_Text.gameObject.SetActive(value: true);
+                        TMP_Text label = Object.Instantiate(textTemplate, textTemplate.transform.parent);
+                        label.gameObject.SetActive(value: true);
                         remotePlayers.Add(new RemotePlayerInfo
                         {
                             clientID = clientId,
-                            proxy = component,
-                            avatar = component2,
-                            text = tMP_Text,
-                            crown = tMP_Text.GetComponentInChildren<Image>()
+                            proxy = proxy,
+                            avatar = avatar,
+                            text = label,
+                            crown = label.GetComponentInChildren<Image>()
                         });
                     }
                 }
@@ -278,8 +278,8 @@ public class UI_MultiplayerNickDisplay : MonoBehaviour
             text.gameObject.SetActive(value: false);
             return;
         }
-        float num = Vector3.Distance(Camera.main.transform.position, gameObject.transform.position);
-        if (num > viewRange)
+        float distance = Vector3.Distance(Camera.main.transform.position, gameObject.transform.position);
+        if (distance > viewRange)
         {
             text.gameObject.SetActive(value: false);
             return;
@@ -287,11 +287,11 @@ public class UI_MultiplayerNickDisplay : MonoBehaviour
         // Shown before the facing check so that every return path leaves the label in an explicit
         // state each frame.
         text.gameObject.SetActive(value: true);
-        Vector3 vector = (gameObject.transform.position - Camera.main.transform.position).normalized;
+        Vector3 direction = (gameObject.transform.position - Camera.main.transform.position).normalized;
         // A negative dot product means the object is behind the camera, where WorldToScreenPoint
         // would still return a mirrored point on screen.
-        float num2 = Vector3.Dot(Camera.main.transform.forward, vector);
-        if (num2 < 0f)
+        float facing = Vector3.Dot(Camera.main.transform.forward, direction);
+        if (facing < 0f)
         {
             text.gameObject.SetActive(value: false);
             return;
@@ -301,6 +301,6 @@ public class UI_MultiplayerNickDisplay : MonoBehaviour
         text.transform.position = Camera.main.WorldToScreenPoint(gameObject.transform.position + Vector3.up * verticalOffset);
         // Scale falls linearly from 1 at the camera to 0.5 at viewRange; at 25 units with the
         // default 50 range the label is 0.75 size.
-        text.transform.localScale = Vector3.Lerp(Vector3.one, new Vector3(0.5f, 0.5f, 0.5f), num / viewRange);
+        text.transform.localScale = Vector3.Lerp(Vector3.one, new Vector3(0.5f, 0.5f, 0.5f), distance / viewRange);
     }
 }
