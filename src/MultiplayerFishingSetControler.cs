@@ -342,7 +342,7 @@ public class MultiplayerFishingSetControler : NetworkBehaviour
 
                 // Colliders are stripped from remote copies so they do not take part in local
                 // physics or interactions.
-                obj.GetComponentsInChildren<Collider>(includeInactive: true).ForEach(element => { Destroy(element); });
+                obj.GetComponentsInChildren<Collider>(true).ForEach(element => { Destroy(element); });
             }
         }
 

@@ -73,7 +73,7 @@ public class UI_MultiplayerNickDisplay : MonoBehaviour
 
     private void MultiplayerBoatController_OnStopRemote(MultiplayerBoatController multiplayerBoatController)
     {
-        RemoteBoatInfo remoteBoatInfo = remoteBoats.FirstOrDefault((RemoteBoatInfo element) => element.boat == multiplayerBoatController);
+        RemoteBoatInfo remoteBoatInfo = remoteBoats.FirstOrDefault(element => element.boat == multiplayerBoatController);
         if (remoteBoatInfo != null)
         {
             if (remoteBoatInfo.text != null)
@@ -87,7 +87,7 @@ public class UI_MultiplayerNickDisplay : MonoBehaviour
     private void Start()
     {
         // The template only serves as a hidden prototype; clones are activated one by one.
-        textTemplate.gameObject.SetActive(value: false);
+        textTemplate.gameObject.SetActive(false);
     }
 
     private void OnEnable()
@@ -164,23 +164,23 @@ public class UI_MultiplayerNickDisplay : MonoBehaviour
             remotePlayers.Remove(item);
         }
 
-        (NetworkManager.IsServerStarted ? NetworkManager.ServerManager.Clients : NetworkManager.ClientManager.Clients).ToList().ForEach(delegate (KeyValuePair<int, NetworkConnection> element)
+        (NetworkManager.IsServerStarted ? NetworkManager.ServerManager.Clients : NetworkManager.ClientManager.Clients).ToList().ForEach(element =>
         {
             // The host reads from the server's client table and a pure client reads from its own;
             // in both cases the local player is skipped by comparing client IDs.
             if (element.Value.IsValid && element.Value.ClientId != NetworkManager.ClientManager.Connection.ClientId)
             {
                 int clientId = element.Key;
-                if (!remotePlayers.Any((RemotePlayerInfo p) => p.clientID == clientId))
+                if (!remotePlayers.Any(p => p.clientID == clientId))
                 {
-                    FishNetSpawnerProxy proxy = element.Value.Objects.FirstOrDefault((NetworkObject element) => element.GetComponent<FishNetSpawnerProxy>() != null)?.GetComponent<FishNetSpawnerProxy>();
-                    MultiplayerAvatarControler avatar = element.Value.Objects.FirstOrDefault((NetworkObject element) => element.GetComponent<MultiplayerAvatarControler>() != null)?.GetComponent<MultiplayerAvatarControler>();
+                    FishNetSpawnerProxy proxy = element.Value.Objects.FirstOrDefault(element => element.GetComponent<FishNetSpawnerProxy>() != null)?.GetComponent<FishNetSpawnerProxy>();
+                    MultiplayerAvatarControler avatar = element.Value.Objects.FirstOrDefault(element => element.GetComponent<MultiplayerAvatarControler>() != null)?.GetComponent<MultiplayerAvatarControler>();
                     // Players whose proxy or avatar has not spawned yet get no label this frame
                     // and are tried again on the next one.
-                    if (!(proxy == null) && !(avatar == null))
+                    if (proxy != null && avatar != null)
                     {
                         TMP_Text label = Object.Instantiate(textTemplate, textTemplate.transform.parent);
-                        label.gameObject.SetActive(value: true);
+                        label.gameObject.SetActive(true);
                         remotePlayers.Add(new RemotePlayerInfo
                         {
                             clientID = clientId,
@@ -211,31 +211,31 @@ public class UI_MultiplayerNickDisplay : MonoBehaviour
         {
             // Invalid or despawned entries are skipped but kept in the list; only OnStopRemote
             // removes them and destroys their label.
-            if (remoteBoat.owner != null && remoteBoat.owner.IsValid && remoteBoat != null && !(remoteBoat.boat == null) && remoteBoat.boat.IsSpawned)
+            if (remoteBoat.owner != null && remoteBoat.owner.IsValid && remoteBoat != null && remoteBoat.boat != null && remoteBoat.boat.IsSpawned)
             {
                 // Proxy and avatar may not be spawned yet when the boat starts, or may be destroyed
                 // and spawned again, so the lookup is retried each frame until both are found and
                 // then cached.
-                remoteBoat.proxy = remoteBoat.proxy != null ? remoteBoat.proxy : remoteBoat.owner.Objects.FirstOrDefault((NetworkObject element) => element.GetComponent<FishNetSpawnerProxy>() != null)?.GetComponent<FishNetSpawnerProxy>();
-                remoteBoat.avatar = remoteBoat.avatar != null ? remoteBoat.avatar : remoteBoat.owner.Objects.FirstOrDefault((NetworkObject element) => element.GetComponent<MultiplayerAvatarControler>() != null)?.GetComponent<MultiplayerAvatarControler>();
-                if (!(remoteBoat.proxy == null) && !(remoteBoat.avatar == null))
+                remoteBoat.proxy = remoteBoat.proxy != null ? remoteBoat.proxy : remoteBoat.owner.Objects.FirstOrDefault(element => element.GetComponent<FishNetSpawnerProxy>() != null)?.GetComponent<FishNetSpawnerProxy>();
+                remoteBoat.avatar = remoteBoat.avatar != null ? remoteBoat.avatar : remoteBoat.owner.Objects.FirstOrDefault(element => element.GetComponent<MultiplayerAvatarControler>() != null)?.GetComponent<MultiplayerAvatarControler>();
+                if (remoteBoat.proxy != null && remoteBoat.avatar != null)
                 {
                     if (remoteBoat.text == null)
                     {
                         remoteBoat.text = Object.Instantiate(textTemplate, textTemplate.transform.parent);
                         // Shown before the crown lookup, which skips an inactive copy of the hidden template.
-                        remoteBoat.text.gameObject.SetActive(value: true);
+                        remoteBoat.text.gameObject.SetActive(true);
                         remoteBoat.crown = remoteBoat.text.GetComponentInChildren<Image>();
                     }
                     remoteBoat.text.text = "Property of " + remoteBoat.proxy.ProfileName;
                     // Boat labels reuse the player template but never show the crown.
-                    remoteBoat.crown.gameObject.SetActive(value: false);
+                    remoteBoat.crown.gameObject.SetActive(false);
                     PlaceTextAboveObject(remoteBoat.text, remoteBoat.boat.gameObject);
                     // Runs after PlaceTextAboveObject, which reactivates the label, so a boarded
                     // boat is hidden again in the same frame.
                     if (remoteBoat.avatar.State == SoapCustomVariable.State.vehicle || remoteBoat.avatar.State == SoapCustomVariable.State.vehicleFishing)
                     {
-                        remoteBoat.text.gameObject.SetActive(value: false);
+                        remoteBoat.text.gameObject.SetActive(false);
                     }
                 }
             }
@@ -275,25 +275,25 @@ public class UI_MultiplayerNickDisplay : MonoBehaviour
     {
         if (Camera.main == null)
         {
-            text.gameObject.SetActive(value: false);
+            text.gameObject.SetActive(false);
             return;
         }
         float distance = Vector3.Distance(Camera.main.transform.position, gameObject.transform.position);
         if (distance > viewRange)
         {
-            text.gameObject.SetActive(value: false);
+            text.gameObject.SetActive(false);
             return;
         }
         // Shown before the facing check so that every return path leaves the label in an explicit
         // state each frame.
-        text.gameObject.SetActive(value: true);
+        text.gameObject.SetActive(true);
         Vector3 direction = (gameObject.transform.position - Camera.main.transform.position).normalized;
         // A negative dot product means the object is behind the camera, where WorldToScreenPoint
         // would still return a mirrored point on screen.
         float facing = Vector3.Dot(Camera.main.transform.forward, direction);
         if (facing < 0f)
         {
-            text.gameObject.SetActive(value: false);
+            text.gameObject.SetActive(false);
             return;
         }
         // The label is placed in screen space, so textTemplate's parent is expected to be a
