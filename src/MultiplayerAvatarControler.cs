@@ -290,11 +290,11 @@ public class MultiplayerAvatarControler : NetworkBehaviour
     /// clients.
     /// </summary>
     [ServerRpc]
-    private void UpdateSyncVars(Quaternion eyeRotation, float torsoLayerWeight, Vector3 keftHandTargetPosition, SoapCustomVariable.State state, bool isFlashLightOn)
+    private void UpdateSyncVars(Quaternion eyeRotation, float torsoLayerWeight, Vector3 leftHandTargetPosition, SoapCustomVariable.State state, bool isFlashLightOn)
     {
         this.eyeRotation.Value = eyeRotation;
         this.torsoLayerWeight.Value = torsoLayerWeight;
-        this.leftHandTargetPosition.Value = keftHandTargetPosition;
+        this.leftHandTargetPosition.Value = leftHandTargetPosition;
         this.state.Value = state;
         this.isFlashLightOn.Value = isFlashLightOn;
     }

@@ -47,7 +47,7 @@ public class MultiplayerBoatController : NetworkBehaviour
         {
             // A remote boat re-disables its collision whenever any boat is taken, so a nearby
             // player boarding does not collide with it.
-            OnTakeBoatEvent.OnRaised += OnTakeBoatEventNoParam_OnRaised;
+            OnTakeBoatEvent.OnRaised += OnTakeBoatEvent_OnRaised;
             StartCoroutine(DisableCollisionCoroutine());
 
             OnStartRemote?.Invoke(this);
@@ -66,13 +66,13 @@ public class MultiplayerBoatController : NetworkBehaviour
         {
             // Must mirror the subscription in OnStartClient, since OnTakeBoatEvent is a shared
             // asset that outlives this object.
-            OnTakeBoatEvent.OnRaised -= OnTakeBoatEventNoParam_OnRaised;
+            OnTakeBoatEvent.OnRaised -= OnTakeBoatEvent_OnRaised;
 
             OnStopRemote?.Invoke(this);
         }
     }
 
-    void OnTakeBoatEventNoParam_OnRaised(GameObject boat)
+    void OnTakeBoatEvent_OnRaised(GameObject boat)
     {
         if (base.IsOwner) return;
 

@@ -29,7 +29,7 @@ public class MultiplayerFishControllerSpawner : MonoBehaviour
     {
         if (fish)
         {
-            SpawnNetworkedFishInFigh();
+            SpawnNetworkedFishInFight();
         }
         else
         {
@@ -48,7 +48,7 @@ public class MultiplayerFishControllerSpawner : MonoBehaviour
 
     private void MultiplayerManager_OnInSession()
     {
-        SpawnNetworkedFishInFigh();
+        SpawnNetworkedFishInFight();
     }
 
     /// <summary>
@@ -116,7 +116,7 @@ public class MultiplayerFishControllerSpawner : MonoBehaviour
         }
     }
 
-    private void SpawnNetworkedFishInFigh()
+    private void SpawnNetworkedFishInFight()
     {
         // Releases the old copy first so a repeated request, such as a new session during a fight,
         // does not leave two copies alive.

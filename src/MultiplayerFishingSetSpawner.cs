@@ -43,12 +43,12 @@ public class MultiplayerFishingSetSpawner : MonoBehaviour
         }
     }
 
-    private void MultiplayerFishingSetControler_OnStartLocal(MultiplayerFishingSetControler mfsc)
+    private void MultiplayerFishingSetControler_OnStartLocal(MultiplayerFishingSetControler multiplayerFishingSetControler)
     {
         // A newly started local set replaces any previous one. If nothing is equipped by now, the
         // new set is released instead of initialized.
         DespawnSetInPlayerHands();
-        setInHands = mfsc;
+        setInHands = multiplayerFishingSetControler;
         if (playerFishingGearController && playerFishingGearController.EquipedFishingSet)
         {
             setInHands.Init(playerFishingGearController.EquipedFishingSet);

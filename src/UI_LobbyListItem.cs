@@ -42,8 +42,8 @@ public class UI_LobbyListItem : MonoBehaviour
 
         string lobbyNameText = EscapeRichText(lobbyData.Name);
         // Any non-empty Password value marks the lobby as private.
-        if (lobbyData.GetMetadata().TryGetValue("Password", out var isLobbyPrivate))
-            if (!string.IsNullOrEmpty(isLobbyPrivate))
+        if (lobbyData.GetMetadata().TryGetValue("Password", out var password))
+            if (!string.IsNullOrEmpty(password))
                 lobbyNameText += " <size=70%>(password)</size>";
 
         shopButtonManager.SetText(lobbyNameText);

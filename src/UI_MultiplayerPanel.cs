@@ -638,10 +638,10 @@ public class UI_MultiplayerPanel : MonoBehaviour
             item.Initialize(member);
         }
 
-        bool isServerStarted = NetworkManager.IsClientStarted;
-        leaveLobbyButton.gameObject.SetActive(!isServerStarted);
-        readyButton.gameObject.SetActive(!isServerStarted);
-        leaveServerButton.gameObject.SetActive(isServerStarted);
+        bool isClientStarted = NetworkManager.IsClientStarted;
+        leaveLobbyButton.gameObject.SetActive(!isClientStarted);
+        readyButton.gameObject.SetActive(!isClientStarted);
+        leaveServerButton.gameObject.SetActive(isClientStarted);
     }
 
     private void RefreshJoinPanel()
