@@ -175,13 +175,13 @@ public class MultiplayerFishingSetControler : NetworkBehaviour
         // Missing items are sent as -1, which remotes read as "not equipped".
         UpdateEquipmentSyncVars(
             activeFishingSetData.SetType,
-            activeFishingSetData.Rod != (RodData) null ? activeFishingSetData.Rod.ID : -1,
-            activeFishingSetData.Reel != (ReelData) null ? activeFishingSetData.Reel.ID : -1,
-            activeFishingSetData.Line != (LineData) null ? activeFishingSetData.Line.ID : -1,
-            activeFishingSetData.Bobber != (BobberData) null ? activeFishingSetData.Bobber.ID : -1,
-            activeFishingSetData.Hook != (HookData) null ? activeFishingSetData.Hook.ID : -1,
-            activeFishingSetData.Lure != (LureData) null ? activeFishingSetData.Lure.ID : -1,
-            activeFishingSetData.Bait != (BaitData) null ? activeFishingSetData.Bait.ID : -1
+            activeFishingSetData.Rod != null ? activeFishingSetData.Rod.ID : -1,
+            activeFishingSetData.Reel != null ? activeFishingSetData.Reel.ID : -1,
+            activeFishingSetData.Line != null ? activeFishingSetData.Line.ID : -1,
+            activeFishingSetData.Bobber != null ? activeFishingSetData.Bobber.ID : -1,
+            activeFishingSetData.Hook != null ? activeFishingSetData.Hook.ID : -1,
+            activeFishingSetData.Lure != null ? activeFishingSetData.Lure.ID : -1,
+            activeFishingSetData.Bait != null ? activeFishingSetData.Bait.ID : -1
         );
 
         // Spinning has no bobber, so its bobber slot is sent as zero and the lure pose goes in the

@@ -28,8 +28,8 @@ namespace FishNet.Serializing.Generated
 		{
 			return new global::MultiplayerFishManager.FishZoneSyncData()
 			{
-				childIndex = (int)reader.ReadInt32(),
-				fishSyncDatas = (System.Collections.Generic.List<global::MultiplayerFishManager.FishSyncData>)su(reader)
+				childIndex = reader.ReadInt32(),
+				fishSyncDatas = su(reader)
 			};
 		}
 		/// <summary>
@@ -39,9 +39,9 @@ namespace FishNet.Serializing.Generated
 		{
 			return new global::MultiplayerFishManager.FishSyncData()
 			{
-				ID = (int)reader.ReadInt32(),
-				weight = (float)reader.ReadSingle(),
-				position = (UnityEngine.Vector3)reader.ReadVector3()
+				ID = reader.ReadInt32(),
+				weight = reader.ReadSingle(),
+				position = reader.ReadVector3()
 			};
 		}
 		public static global::System.Collections.Generic.List<global::MultiplayerFishManager.FishSyncData> su(FishNet.Serializing.Reader reader)

@@ -25,7 +25,7 @@ namespace FishNet.Serializing.Generated
 		/// </summary>
 		public static void sn(this FishNet.Serializing.Writer writer, global::MultiplayerFishManager.FishZoneSyncData value)
 		{
-			writer.WriteInt32((int)value.childIndex);
+			writer.WriteInt32(value.childIndex);
 			writer.sp(value.fishSyncDatas);
 		}
 		/// <summary>
@@ -33,7 +33,7 @@ namespace FishNet.Serializing.Generated
 		/// </summary>
 		public static void so(this FishNet.Serializing.Writer writer, global::MultiplayerFishManager.FishSyncData value)
 		{
-			writer.WriteInt32((int)value.ID);
+			writer.WriteInt32(value.ID);
 			writer.WriteSingle(value.weight);
 			writer.WriteVector3(value.position);
 		}
