@@ -77,11 +77,11 @@ public class AttachmentBody : MonoBehaviour
         springJoint.maxDistance = length;
     }
 
-    private void WaterFloater_OnWaterEnter(bool obj)
+    private void WaterFloater_OnWaterEnter(bool inWater)
     {
         if (!isHeadingAttach)
             return;
-        if (obj)
+        if (inWater)
         {
             // Heavier damping in water slows the body sharply; out of water it falls back to 0.1.
             rbody.linearDamping = 4f;

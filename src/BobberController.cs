@@ -55,9 +55,9 @@ public class BobberController : MonoBehaviourExtended
 
     private IEnumerator _enableCollisions;
 
-    void WaterFloater_OnWaterEnter(bool obj)
+    void WaterFloater_OnWaterEnter(bool inWater)
     {
-        if (obj == true)
+        if (inWater == true)
         {
             StartCoroutine(_enableCollisions = EnableCollisionsNextFrame());
         }

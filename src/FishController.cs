@@ -529,9 +529,9 @@ public class FishController : MonoBehaviourExtended, IBatchFixedUpdate
         connectedFishingSet.OnLineReeled += ConnectedFishingSetOnOnLineReeled;
     }
 
-    private void ConnectedFishingSetOnOnLineReeled(float obj)
+    private void ConnectedFishingSetOnOnLineReeled(float amount)
     {
-        lineReeledAmount = obj;
+        lineReeledAmount = amount;
     }
 
     /// <summary>
@@ -633,9 +633,9 @@ public class FishController : MonoBehaviourExtended, IBatchFixedUpdate
     /// <summary>
     /// Checks for its own data asset first, since collect events may carry another fish's data.
     /// </summary>
-    private void OnFishCollect_OnRaised(FishData obj)
+    private void OnFishCollect_OnRaised(FishData collectedFishData)
     {
-        if (obj != fishData)
+        if (collectedFishData != fishData)
         {
             return;
         }
@@ -649,7 +649,7 @@ public class FishController : MonoBehaviourExtended, IBatchFixedUpdate
         Destroy(gameObject);
     }
 
-    void CurrentFightFishObject_OnValueChanged(GameObject obj)
+    void CurrentFightFishObject_OnValueChanged(GameObject fightFishObject)
     {
     }
 

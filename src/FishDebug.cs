@@ -28,9 +28,9 @@ public class FishDebug : MonoBehaviour
         ISeeFishDebug.OnValueChanged -= SeeFishDebugOnOnValueChanged;
     }
 
-    private void SeeFishDebugOnOnValueChanged(bool obj)
+    private void SeeFishDebugOnOnValueChanged(bool isEnabled)
     {
-        _isDebugEnabled = obj;
+        _isDebugEnabled = isEnabled;
     }
 
     private void OnGUI()

@@ -69,8 +69,8 @@ public class FishFinderController : MonoBehaviour {
         }
     }
 
-    private void SetViewObject(SonarViewObject obj, float distance) {
-        obj.Enabled = true;
-        obj.Depth = distance;
+    private void SetViewObject(SonarViewObject viewObject, float distance) {
+        viewObject.Enabled = true;
+        viewObject.Depth = distance;
     }
 }

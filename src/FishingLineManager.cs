@@ -65,9 +65,9 @@ public class FishingLineManager : MonoBehaviourSingleton<FishingLineManager>
         Destroy(solver.gameObject);
     }
 
-    private void OnRodGearChanged(UFS3.BaseItemData obj)
+    private void OnRodGearChanged(UFS3.BaseItemData item)
     {
-        var rod = (UFS3.RodData)obj;
+        var rod = (UFS3.RodData)item;
         if (rod && rod.AttachedLine)
         {
             Hide();

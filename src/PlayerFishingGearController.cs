@@ -104,10 +104,10 @@ public class PlayerFishingGearController : MonoBehaviour
         PlayerState.OnValueChanged -= PlayerStateOnOnValueChanged;
     }
 
-    private void PlayerStateOnOnValueChanged(State obj)
+    private void PlayerStateOnOnValueChanged(State state)
     {
         // Entering the boat always puts the rod away.
-        if (obj == State.vehicle)
+        if (state == State.vehicle)
         {
             Unequip();
         }
@@ -315,11 +315,11 @@ public class PlayerFishingGearController : MonoBehaviour
         }
     }
 
-    private void OnPlaceItem(BaseItemData obj)
+    private void OnPlaceItem(BaseItemData item)
     {
-        var dataPrefab = Instantiate(obj.GetPrefab, transform);
+        var dataPrefab = Instantiate(item.GetPrefab, transform);
         var tController = dataPrefab.GetComponent<TentController>();
-        tController.ItemData = obj;
+        tController.ItemData = item;
         // The placed item appears 5 units in front of the player, as a child of the player.
         dataPrefab.transform.localPosition = Vector3.forward * 5;
         dataPrefab.transform.localRotation = Quaternion.identity;

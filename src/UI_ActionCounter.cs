@@ -40,11 +40,11 @@ public class UI_ActionCounter : MonoBehaviour
         throwDistance.OnValueChanged -= ThrowDistanceOnOnValueChanged;
     }
     
-    private void ThrowDistanceOnOnValueChanged(float obj)
+    private void ThrowDistanceOnOnValueChanged(float distance)
     {
         // Fill is the share of the maximum, e.g. 15 of 30 gives 0.5; a distance above the maximum
         // still clamps to a full bar.
-        barImage.fillAmount = obj / maxCastPower.Value;
+        barImage.fillAmount = distance / maxCastPower.Value;
     }
 
     private void ShowMetersText(bool show, bool instant = false)

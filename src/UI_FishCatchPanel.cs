@@ -38,13 +38,13 @@ public class UI_FishCatchPanel : MonoBehaviour
         OnFishReleased.OnRaised -= OnFishReleased_OnRaised;
     }
 
-    private void OnFishReleased_OnRaised(FishData obj)
+    private void OnFishReleased_OnRaised(FishData fishData)
     {
         // Releasing hides the same pieces as collecting.
-        OnFishCollected_OnRaised(obj);
+        OnFishCollected_OnRaised(fishData);
     }
 
-    private void OnFishCollected_OnRaised(FishData obj)
+    private void OnFishCollected_OnRaised(FishData fishData)
     {
         _FishNameTitle.PlayOutAndDisable();
         _FishWeightTitle.PlayOutAndDisable();
@@ -58,9 +58,9 @@ public class UI_FishCatchPanel : MonoBehaviour
             .OnComplete(() => _BuyPanelGroup.gameObject.SetActive(false));
     }
 
-    private void OnFishCatched_OnRaised(FishData obj)
+    private void OnFishCatched_OnRaised(FishData fishData)
     {
-        _CatchedFish = obj;
+        _CatchedFish = fishData;
         StartCoroutine(Tween());
     }
 

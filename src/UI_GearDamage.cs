@@ -37,12 +37,12 @@ public class UI_GearDamage : MonoBehaviour
         _GearImage.color = Color.red;
     }
 
-    private void GearDamageOnOnValueChanged(float obj)
+    private void GearDamageOnOnValueChanged(float damage)
     {
         // Damage is expected in 0..1; 0.37 shows as 37%.
-        maskImage.fillAmount = obj;
+        maskImage.fillAmount = damage;
 
-        DamageText.text = $"{(obj*100):0}%";
+        DamageText.text = $"{(damage*100):0}%";
         _GearImage.color = Color.red;
     }
 

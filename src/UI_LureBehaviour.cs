@@ -41,9 +41,9 @@ public class UI_LureBehaviour : MonoBehaviour
     /// The lure is visible only while fishing or fighting with a lure state of 0 or more. Any other
     /// player state hides it and resets the lure state to -1.
     /// </summary>
-    private void PlayerStateOnOnValueChanged(SoapCustomVariable.State obj)
+    private void PlayerStateOnOnValueChanged(SoapCustomVariable.State state)
     {
-        if (obj == SoapCustomVariable.State.fishing || obj == SoapCustomVariable.State.fight)
+        if (state == SoapCustomVariable.State.fishing || state == SoapCustomVariable.State.fight)
         {
             _canvasGroup.alpha = lureStateId.Value > -1 ? 1 : 0;
         }

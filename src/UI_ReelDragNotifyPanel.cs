@@ -41,20 +41,20 @@ public class UI_ReelDragNotifyPanel : MonoBehaviour
         dragSetting.OnValueChanged -= DragSettingOnOnValueChanged;
     }
 
-    private void DragSettingOnOnValueChanged(float obj)
+    private void DragSettingOnOnValueChanged(float drag)
     {
         nameText.text = "Drag";
 
         // Values are fractions, so 0.456 shows as "46%".
-        percentText.text = Mathf.RoundToInt(obj * 100)+"%";
+        percentText.text = Mathf.RoundToInt(drag * 100)+"%";
         
         EnablePanel();
     }
 
-    private void ReelSpeedOnOnValueChanged(float obj)
+    private void ReelSpeedOnOnValueChanged(float speed)
     {
         nameText.text = "Reel";
-        percentText.text = Mathf.RoundToInt(obj * 100) + "%";
+        percentText.text = Mathf.RoundToInt(speed * 100) + "%";
         EnablePanel();
     }
 

@@ -72,14 +72,14 @@ public class UI_ReelMapping : MonoBehaviour
         DragSetting.OnValueChanged -= SetScale;
     }
 
-    private void LineLengthOnOnValueChanged(float obj)
+    private void LineLengthOnOnValueChanged(float length)
     {
         // One decimal below 10 m, whole metres from 10 m up; spool length is read at this moment
         // and is not tracked separately.
-        _LineLengthText.text = obj.ToString(obj >= 10 ? "F0" : "F1") + "m /\n" + LineOnSpool.Value.ToString("F0") + "m";
+        _LineLengthText.text = length.ToString(length >= 10 ? "F0" : "F1") + "m /\n" + LineOnSpool.Value.ToString("F0") + "m";
 
         // Each metre of line turns the dial 60 degrees clockwise, so 3 m gives -180 degrees.
-        _RotatorLocalRotation = Quaternion.AngleAxis(obj * -60, Vector3.forward);
+        _RotatorLocalRotation = Quaternion.AngleAxis(length * -60, Vector3.forward);
     }
 
     private void SetScale(float value)

@@ -24,10 +24,10 @@ public class UI_ReelingSpeed : MonoBehaviour
         ReelingSpeed.OnValueChanged -= ReelingSpeedOnOnValueChanged;
     }
 
-    private void ReelingSpeedOnOnValueChanged(float obj)
+    private void ReelingSpeedOnOnValueChanged(float speed)
     {
         // Maps a 0..1 speed onto 0..MaxFillAmount; with 0.38, speed 0.5 gives fill 0.19.
-        _ReelingSpeed = Mathf.Lerp(0,MaxFillAmount, obj);
+        _ReelingSpeed = Mathf.Lerp(0,MaxFillAmount, speed);
     }
 
     private void Update()
