@@ -231,8 +231,8 @@ public class FishAI : MonoBehaviour
                 bool isAccepted = false;
                 // A lure is taken only if its size is strictly between 1% and 40% of the fish
                 // length, e.g. a 50-unit fish takes sizes from 0.5 to 20, exclusive.
-                float isTooLarge = length * 0.40f;
-                float isTooSmall = length * 0.01f;
+                float maxLureSize = length * 0.40f;
+                float minLureSize = length * 0.01f;
                 if (lure.IsLure)
                 {
                     isAccepted = fishData.CheckLure(lure.LureData.ID);
@@ -244,7 +244,7 @@ public class FishAI : MonoBehaviour
                     isAccepted = fishData.CheckBait(lure.BaitData.ID);
                 }
 
-                if ((lure.lureSize < isTooLarge && lure.lureSize > isTooSmall) && isAccepted)
+                if ((lure.lureSize < maxLureSize && lure.lureSize > minLureSize) && isAccepted)
                 {
                     this.lure = lure;
                     isTargetReached = false;
@@ -259,7 +259,7 @@ public class FishAI : MonoBehaviour
                     // unaccepted item, not just an oversized one.
                     onLureIsTooLargeForFish.Raise();
 
-                    string lureStatus = lure.lureSize >= isTooLarge ? "large" : "small";
+                    string lureStatus = lure.lureSize >= maxLureSize ? "large" : "small";
 
                     Debug.Log($"Lure {lure.name} is too {lureStatus} size: {lure.lureSize} for fish: {gameObject.name} l: {length}");
                 }

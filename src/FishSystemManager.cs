@@ -88,11 +88,11 @@ public class FishSystemManager : SceneSingleton<FishSystemManager>
     {
         foreach (var distanceSourceObject in distanceSourceObjects)
         {
-            var distanceToCamera = Vector3.Distance(distanceSourceObject.transform.position, zoneObject.transform.position);
+            var distanceToZone = Vector3.Distance(distanceSourceObject.transform.position, zoneObject.transform.position);
             
-            bool isTooFet = distanceToCamera - zoneObject.radius > cullDistance;
-            zoneObject.Cull(isTooFet);
-            if (!isTooFet)
+            bool isTooFar = distanceToZone - zoneObject.radius > cullDistance;
+            zoneObject.Cull(isTooFar);
+            if (!isTooFar)
                 return;
         }
     }
