@@ -306,7 +306,7 @@ public class PlayerHandsController : MonoBehaviour
                 
                 // While the lure sits in the hand, the line is kept just long enough to reach the
                 // pick bone.
-                _Equipment.EquipedFishingSet.SetLineLength(SetLineLengthBasedOnGround());
+                _Equipment.EquipedFishingSet.SetLineLength(GetLineLengthBasedOnGround());
                 _Equipment.EquipedFishingSet.AttachedLure.EnableCollision(false);
                 _Equipment.EquipedFishingSet.attachedBobber?.SetDetectCollisionEnabled(false);
                 
@@ -353,14 +353,14 @@ public class PlayerHandsController : MonoBehaviour
     /// range 0.51 to 50. For example, a gap of 2 with a setting of 0.3 gives 1.7. The clamp keeps
     /// the line above the 0.5 used when resting.
     /// </summary>
-    private float SetLineLengthBasedOnGround()
+    private float GetLineLengthBasedOnGround()
     {
-        var correctLength = _Equipment.EquipedFishingSet.groundSetting.Value;
+        var groundSetting = _Equipment.EquipedFishingSet.groundSetting.Value;
         
         var bonePosition = _Equipment.EquipedFishingSet.AttachedRod.RodTipBone.position;
         var handBonePosition = PrecisePickBone.position;
         
-        var lineLength = Mathf.Clamp(Vector3.Distance(bonePosition, handBonePosition) - correctLength, 0.51f, 50f);
+        var lineLength = Mathf.Clamp(Vector3.Distance(bonePosition, handBonePosition) - groundSetting, 0.51f, 50f);
         
         return lineLength;
     }
@@ -455,8 +455,7 @@ public class PlayerHandsController : MonoBehaviour
                  //check if player still not cast
                  if (!isPreciseCastingInProgress)
                  {
-                     var correctLength = SetLineLengthBasedOnGround();
-                     _Equipment.EquipedFishingSet.SetLineLength(correctLength);
+                     _Equipment.EquipedFishingSet.SetLineLength(GetLineLengthBasedOnGround());
                  }
                  else
                  {
