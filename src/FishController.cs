@@ -441,16 +441,16 @@ public class FishController : MonoBehaviourExtended, IBatchFixedUpdate
                     // Stamina drops faster the harder the line pulls; the clamp below keeps it
                     // between 0 and 1.
                     stamina -= Time.deltaTime * normalizedTension * 0.01f;
-                    var f = 6f;
+                    var fightForce = 6f;
                     
                     // The fight force ends only once the fish is spent and the last reeled amount
                     // was negative.
                     if(lineReeledAmount < 0 && stamina <= 0)
                     {
-                        f = 0;
+                        fightForce = 0;
                     }
                     
-                    _AI.FightUpdateHandler(f);
+                    _AI.FightUpdateHandler(fightForce);
                 }
                 else if (lastTimeInWaterExit < Time.time)
                 {

@@ -657,11 +657,11 @@ public class PlayerHandsController : MonoBehaviour
 
             // The y of the cross product is the sideways pull. Its sign shows which side of the
             // player's forward the fish is on.
-            Vector3 f = Vector3.Cross(transform.forward, fishDir);
+            Vector3 cross = Vector3.Cross(transform.forward, fishDir);
 
-            turnForce = f.y;
+            turnForce = cross.y;
 
-            var verticalDot = f.y;
+            var verticalDot = cross.y;
         }
 
         var pullingForceTension = Mathf.Lerp(1.75f, minPullingStrength, LineTension.Value / pullingStrength);
