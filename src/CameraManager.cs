@@ -250,9 +250,9 @@ public class CameraManager : MonoBehaviour
 
     private void OnCameraChangeButtonPressed_OnRaised()
     {
-        var flag = playerState.Value;
+        var state = playerState.Value;
         // Only in these states may the player switch between first and third person.
-        if (flag == State.idle || flag == State.move || flag == State.vehicleFishing || flag == State.vehicle)
+        if (state == State.idle || state == State.move || state == State.vehicleFishing || state == State.vehicle)
         {
             isFPPCam = !isFPPCam;
 

@@ -48,10 +48,10 @@ public class TentController : MonoBehaviourExtended
         OnTeleport.OnRaised -= OnTeleport_OnRaised;
     }
 
-    private void EulerYUpdate(float val)
+    private void EulerYUpdate(float yAngle)
     {
         Vector3 eulerAngles = transform.localEulerAngles;
-        eulerAngles.y = val;
+        eulerAngles.y = yAngle;
         transform.localEulerAngles = eulerAngles;
     }
 

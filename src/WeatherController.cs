@@ -85,12 +85,12 @@ public class WeatherController : MonoBehaviourSingleton<WeatherController>
             float sunLightIntensity = Mathf.Lerp(dayTimeSetting.SunIntensity, nextSetting.SunIntensity, lerpedTime);
             float moonLightIntensity = Mathf.Lerp(dayTimeSetting.MoonIntesity, nextSetting.MoonIntesity, lerpedTime);
 
-            float sunColorTemp1 = Mathf.Lerp(dayTimeSetting.ColorTemp, nextSetting.ColorTemp, lerpedTime);
+            float sunColorTemp = Mathf.Lerp(dayTimeSetting.ColorTemp, nextSetting.ColorTemp, lerpedTime);
             float sunDirectionX = Mathf.Lerp(dayTimeSetting.SunX, nextSetting.SunX, lerpedTime);
 
 
             sunLight.intensity = sunLightIntensity;
-            sunLight.colorTemperature = sunColorTemp1;
+            sunLight.colorTemperature = sunColorTemp;
             moonLight.intensity = moonLightIntensity;
 
             Vector3 dir = new Vector3(0, 0, 0);

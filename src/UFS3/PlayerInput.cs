@@ -61,7 +61,7 @@ namespace UFS3
             isFeedbackFormEnabled.OnValueChanged += IsFeedbackFormEnabledOnOnValueChanged;
         }
 
-        private void IsFeedbackFormEnabledOnOnValueChanged(bool arg0)
+        private void IsFeedbackFormEnabledOnOnValueChanged(bool isEnabled)
         {
             ResetInput();
         }
@@ -74,12 +74,12 @@ namespace UFS3
             isFeedbackFormEnabled.OnValueChanged -= IsFeedbackFormEnabledOnOnValueChanged;
         }
 
-        private void IsInventoryEnabledOnOnValueChanged(bool arg0)
+        private void IsInventoryEnabledOnOnValueChanged(bool isEnabled)
         {
             ResetInput();
         }
 
-        private void IsDebugModeEnabledOnOnValueChanged(bool arg0)
+        private void IsDebugModeEnabledOnOnValueChanged(bool isEnabled)
         {
             ResetInput();
         }
