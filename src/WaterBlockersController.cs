@@ -9,18 +9,18 @@ public class WaterBlockersController : MonoBehaviour
     {
         // Applies the current value before subscribing, so the first child starts in the right
         // state.
-        PlayerStateOnOnValueChanged(isPlayerEquiped.Value);
-        isPlayerEquiped.OnValueChanged += PlayerStateOnOnValueChanged;
+        IsPlayerEquipedOnOnValueChanged(isPlayerEquiped.Value);
+        isPlayerEquiped.OnValueChanged += IsPlayerEquipedOnOnValueChanged;
     }
 
     private void OnDisable()
     {
-        isPlayerEquiped.OnValueChanged -= PlayerStateOnOnValueChanged;
+        isPlayerEquiped.OnValueChanged -= IsPlayerEquipedOnOnValueChanged;
     }
 
-    private void PlayerStateOnOnValueChanged(bool setter)
+    private void IsPlayerEquipedOnOnValueChanged(bool isEquiped)
     {
         // Requires at least one child; that child is shown only while the flag is true.
-        transform.GetChild(0).gameObject.SetActive(setter);
+        transform.GetChild(0).gameObject.SetActive(isEquiped);
     }
 }
