@@ -171,19 +171,19 @@ public sealed partial class WaterFXManager : MonoBehaviour, IBatchUpdate
         // Walks backwards so RemoveAt does not skip the next entry.
         for (int i = _activeSplashes.Count - 1; i >= 0; i--)
         {
-            if (_activeSplashes[i].Item2 < VFX_DISABLE_DELAY)
+            if (_activeSplashes[i].timer < VFX_DISABLE_DELAY)
             {
                 // The timer only counts up to VFX_DISABLE_DELAY; after that the entry is just
                 // polled each update.
-                _activeSplashes[i] = (_activeSplashes[i].Item1, (_activeSplashes[i].Item2 + Time.deltaTime));
+                _activeSplashes[i] = (_activeSplashes[i].splash, (_activeSplashes[i].timer + Time.deltaTime));
                 continue;
             }
             
             // Reclaimed only once no particle system is awake, so a long effect stays active until
             // it finishes.
-            if (_activeSplashes[i].Item1.HasAnySystemAwake() == false)
+            if (_activeSplashes[i].splash.HasAnySystemAwake() == false)
             {
-                _splashPool.Reclaim(_activeSplashes[i].Item1);
+                _splashPool.Reclaim(_activeSplashes[i].splash);
                 _activeSplashes.RemoveAt(i);
             }
         }
