@@ -26,12 +26,12 @@ namespace UFS3.Old {
         [SerializeField] private ScriptableEventFishData onFishCollected;
         [SerializeField] private ScriptableEventFishData onFishRelease;
 
-        [OwnComponent(0)] private Animator animator;
+        [OwnComponent(ComponentSearchType.ThisGameObject)] private Animator animator;
 
-        [OwnComponent(0)] private FullBodyBipedIK fullBodyIK;
-        [OwnComponent(0)] private BipedIK bipedIK;
-        [OwnComponent(0)] private LookAtIK lookAtIK;
-        [OwnComponent(0)] private AimIK aimIK;
+        [OwnComponent(ComponentSearchType.ThisGameObject)] private FullBodyBipedIK fullBodyIK;
+        [OwnComponent(ComponentSearchType.ThisGameObject)] private BipedIK bipedIK;
+        [OwnComponent(ComponentSearchType.ThisGameObject)] private LookAtIK lookAtIK;
+        [OwnComponent(ComponentSearchType.ThisGameObject)] private AimIK aimIK;
 
         [SerializeField] private Transform fishCatchTarget;
 
