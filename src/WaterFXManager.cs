@@ -228,7 +228,7 @@ public sealed partial class WaterFXManager : MonoBehaviour, IBatchUpdate
     }
     #endregion
     
-    //A burst-compiled job that runs in parallel for each FX instance and re-calculates its culling state
+    //A burst-compiled job that runs once for each FX instance and re-calculates its culling state
     #region Visibility Check Job (Burst-Compiled)
     [BurstCompile(CompileSynchronously = true)]
     internal struct CalculateFXVisibilityJob : IJobFor
