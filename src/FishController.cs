@@ -441,16 +441,16 @@ public class FishController : MonoBehaviourExtended, IBatchFixedUpdate
                     // Stamina drops faster the harder the line pulls; the clamp below keeps it
                     // between 0 and 1.
                     stamina -= Time.deltaTime * normalizedTension * 0.01f;
-                    var f = 6f;
+                    var fightForce = 6f;
                     
                     // The fight force ends only once the fish is spent and the last reeled amount
                     // was negative.
                     if(lineReeledAmount < 0 && stamina <= 0)
                     {
-                        f = 0;
+                        fightForce = 0;
                     }
                     
-                    _AI.FightUpdateHandler(f);
+                    _AI.FightUpdateHandler(fightForce);
                 }
                 else if (lastTimeInWaterExit < Time.time)
                 {
@@ -529,9 +529,9 @@ public class FishController : MonoBehaviourExtended, IBatchFixedUpdate
         connectedFishingSet.OnLineReeled += ConnectedFishingSetOnOnLineReeled;
     }
 
-    private void ConnectedFishingSetOnOnLineReeled(float obj)
+    private void ConnectedFishingSetOnOnLineReeled(float amount)
     {
-        lineReeledAmount = obj;
+        lineReeledAmount = amount;
     }
 
     /// <summary>
@@ -633,9 +633,9 @@ public class FishController : MonoBehaviourExtended, IBatchFixedUpdate
     /// <summary>
     /// Checks for its own data asset first, since collect events may carry another fish's data.
     /// </summary>
-    private void OnFishCollect_OnRaised(FishData obj)
+    private void OnFishCollect_OnRaised(FishData collectedFishData)
     {
-        if (obj != fishData)
+        if (collectedFishData != fishData)
         {
             return;
         }
@@ -649,7 +649,7 @@ public class FishController : MonoBehaviourExtended, IBatchFixedUpdate
         Destroy(gameObject);
     }
 
-    void CurrentFightFishObject_OnValueChanged(GameObject obj)
+    void CurrentFightFishObject_OnValueChanged(GameObject fightFishObject)
     {
     }
 

@@ -73,7 +73,7 @@ public class UI_MultiplayerNickDisplay : MonoBehaviour
 
     private void MultiplayerBoatController_OnStopRemote(MultiplayerBoatController multiplayerBoatController)
     {
-        RemoteBoatInfo remoteBoatInfo = remoteBoats.FirstOrDefault((RemoteBoatInfo element) => element.boat == multiplayerBoatController);
+        RemoteBoatInfo remoteBoatInfo = remoteBoats.FirstOrDefault(element => element.boat == multiplayerBoatController);
         if (remoteBoatInfo != null)
         {
             if (remoteBoatInfo.text != null)
@@ -87,7 +87,7 @@ public class UI_MultiplayerNickDisplay : MonoBehaviour
     private void Start()
     {
         // The template only serves as a hidden prototype; clones are activated one by one.
-        textTemplate.gameObject.SetActive(value: false);
+        textTemplate.gameObject.SetActive(false);
     }
 
     private void OnEnable()
@@ -143,19 +143,19 @@ public class UI_MultiplayerNickDisplay : MonoBehaviour
 
     private void UpdateRemotePlayersList()
     {
-        List<RemotePlayerInfo> list = new List<RemotePlayerInfo>();
+        List<RemotePlayerInfo> playersToRemove = new List<RemotePlayerInfo>();
         foreach (RemotePlayerInfo remotePlayer in remotePlayers)
         {
             // A player is dropped when their connection is gone or invalid, or when their proxy or
             // avatar has been destroyed (Unity's null check covers destroyed objects).
             if (!NetworkManager.ClientManager.Clients.ContainsKey(remotePlayer.clientID) || !NetworkManager.ClientManager.Clients[remotePlayer.clientID].IsValid || remotePlayer.proxy == null || remotePlayer.avatar == null)
             {
-                list.Add(remotePlayer);
+                playersToRemove.Add(remotePlayer);
             }
         }
         // Removal runs in a second pass because remotePlayers cannot be modified while it is being
         // enumerated.
-        foreach (RemotePlayerInfo item in list)
+        foreach (RemotePlayerInfo item in playersToRemove)
         {
             if (item.text != null)
             {
@@ -164,30 +164,30 @@ public class UI_MultiplayerNickDisplay : MonoBehaviour
             remotePlayers.Remove(item);
         }
 
-        (NetworkManager.IsServerStarted ? NetworkManager.ServerManager.Clients : NetworkManager.ClientManager.Clients).ToList().ForEach(delegate (KeyValuePair<int, NetworkConnection> element)
+        (NetworkManager.IsServerStarted ? NetworkManager.ServerManager.Clients : NetworkManager.ClientManager.Clients).ToList().ForEach(element =>
         {
             // The host reads from the server's client table and a pure client reads from its own;
             // in both cases the local player is skipped by comparing client IDs.
             if (element.Value.IsValid && element.Value.ClientId != NetworkManager.ClientManager.Connection.ClientId)
             {
                 int clientId = element.Key;
-                if (!remotePlayers.Any((RemotePlayerInfo p) => p.clientID == clientId))
+                if (!remotePlayers.Any(p => p.clientID == clientId))
                 {
-                    FishNetSpawnerProxy component = element.Value.Objects.FirstOrDefault((NetworkObject element) => element.GetComponent<FishNetSpawnerProxy>() != null)?.GetComponent<FishNetSpawnerProxy>();
-                    MultiplayerAvatarControler component2 = element.Value.Objects.FirstOrDefault((NetworkObject element) => element.GetComponent<MultiplayerAvatarControler>() != null)?.GetComponent<MultiplayerAvatarControler>();
+                    FishNetSpawnerProxy proxy = element.Value.Objects.FirstOrDefault(element => element.GetComponent<FishNetSpawnerProxy>() != null)?.GetComponent<FishNetSpawnerProxy>();
+                    MultiplayerAvatarControler avatar = element.Value.Objects.FirstOrDefault(element => element.GetComponent<MultiplayerAvatarControler>() != null)?.GetComponent<MultiplayerAvatarControler>();
                     // Players whose proxy or avatar has not spawned yet get no label this frame
                     // and are tried again on the next one.
-                    if (!(component == null) && !(component2 == null))
+                    if (proxy != null && avatar != null)
                     {
-                        TMP_Text tMP_Text = Object.Instantiate(textTemplate, textTemplate.transform.parent);
-                        tMP_Text.gameObject.SetActive(value: true);
+                        TMP_Text label = Object.Instantiate(textTemplate, textTemplate.transform.parent);
+                        label.gameObject.SetActive(true);
                         remotePlayers.Add(new RemotePlayerInfo
                         {
                             clientID = clientId,
-                            proxy = component,
-                            avatar = component2,
-                            text = tMP_Text,
-                            crown = tMP_Text.GetComponentInChildren<Image>()
+                            proxy = proxy,
+                            avatar = avatar,
+                            text = label,
+                            crown = label.GetComponentInChildren<Image>()
                         });
                     }
                 }
@@ -211,31 +211,31 @@ public class UI_MultiplayerNickDisplay : MonoBehaviour
         {
             // Invalid or despawned entries are skipped but kept in the list; only OnStopRemote
             // removes them and destroys their label.
-            if (remoteBoat.owner != null && remoteBoat.owner.IsValid && remoteBoat != null && !(remoteBoat.boat == null) && remoteBoat.boat.IsSpawned)
+            if (remoteBoat.owner != null && remoteBoat.owner.IsValid && remoteBoat != null && remoteBoat.boat != null && remoteBoat.boat.IsSpawned)
             {
                 // Proxy and avatar may not be spawned yet when the boat starts, or may be destroyed
                 // and spawned again, so the lookup is retried each frame until both are found and
                 // then cached.
-                remoteBoat.proxy = remoteBoat.proxy != null ? remoteBoat.proxy : remoteBoat.owner.Objects.FirstOrDefault((NetworkObject element) => element.GetComponent<FishNetSpawnerProxy>() != null)?.GetComponent<FishNetSpawnerProxy>();
-                remoteBoat.avatar = remoteBoat.avatar != null ? remoteBoat.avatar : remoteBoat.owner.Objects.FirstOrDefault((NetworkObject element) => element.GetComponent<MultiplayerAvatarControler>() != null)?.GetComponent<MultiplayerAvatarControler>();
-                if (!(remoteBoat.proxy == null) && !(remoteBoat.avatar == null))
+                remoteBoat.proxy = remoteBoat.proxy != null ? remoteBoat.proxy : remoteBoat.owner.Objects.FirstOrDefault(element => element.GetComponent<FishNetSpawnerProxy>() != null)?.GetComponent<FishNetSpawnerProxy>();
+                remoteBoat.avatar = remoteBoat.avatar != null ? remoteBoat.avatar : remoteBoat.owner.Objects.FirstOrDefault(element => element.GetComponent<MultiplayerAvatarControler>() != null)?.GetComponent<MultiplayerAvatarControler>();
+                if (remoteBoat.proxy != null && remoteBoat.avatar != null)
                 {
                     if (remoteBoat.text == null)
                     {
                         remoteBoat.text = Object.Instantiate(textTemplate, textTemplate.transform.parent);
                         // Shown before the crown lookup, which skips an inactive copy of the hidden template.
-                        remoteBoat.text.gameObject.SetActive(value: true);
+                        remoteBoat.text.gameObject.SetActive(true);
                         remoteBoat.crown = remoteBoat.text.GetComponentInChildren<Image>();
                     }
                     remoteBoat.text.text = "Property of " + remoteBoat.proxy.ProfileName;
                     // Boat labels reuse the player template but never show the crown.
-                    remoteBoat.crown.gameObject.SetActive(value: false);
+                    remoteBoat.crown.gameObject.SetActive(false);
                     PlaceTextAboveObject(remoteBoat.text, remoteBoat.boat.gameObject);
                     // Runs after PlaceTextAboveObject, which reactivates the label, so a boarded
                     // boat is hidden again in the same frame.
                     if (remoteBoat.avatar.State == SoapCustomVariable.State.vehicle || remoteBoat.avatar.State == SoapCustomVariable.State.vehicleFishing)
                     {
-                        remoteBoat.text.gameObject.SetActive(value: false);
+                        remoteBoat.text.gameObject.SetActive(false);
                     }
                 }
             }
@@ -275,25 +275,25 @@ public class UI_MultiplayerNickDisplay : MonoBehaviour
     {
         if (Camera.main == null)
         {
-            text.gameObject.SetActive(value: false);
+            text.gameObject.SetActive(false);
             return;
         }
-        float num = Vector3.Distance(Camera.main.transform.position, gameObject.transform.position);
-        if (num > viewRange)
+        float distance = Vector3.Distance(Camera.main.transform.position, gameObject.transform.position);
+        if (distance > viewRange)
         {
-            text.gameObject.SetActive(value: false);
+            text.gameObject.SetActive(false);
             return;
         }
         // Shown before the facing check so that every return path leaves the label in an explicit
         // state each frame.
-        text.gameObject.SetActive(value: true);
-        Vector3 vector = (gameObject.transform.position - Camera.main.transform.position).normalized;
+        text.gameObject.SetActive(true);
+        Vector3 direction = (gameObject.transform.position - Camera.main.transform.position).normalized;
         // A negative dot product means the object is behind the camera, where WorldToScreenPoint
         // would still return a mirrored point on screen.
-        float num2 = Vector3.Dot(Camera.main.transform.forward, vector);
-        if (num2 < 0f)
+        float facing = Vector3.Dot(Camera.main.transform.forward, direction);
+        if (facing < 0f)
         {
-            text.gameObject.SetActive(value: false);
+            text.gameObject.SetActive(false);
             return;
         }
         // The label is placed in screen space, so textTemplate's parent is expected to be a
@@ -301,6 +301,6 @@ public class UI_MultiplayerNickDisplay : MonoBehaviour
         text.transform.position = Camera.main.WorldToScreenPoint(gameObject.transform.position + Vector3.up * verticalOffset);
         // Scale falls linearly from 1 at the camera to 0.5 at viewRange; at 25 units with the
         // default 50 range the label is 0.75 size.
-        text.transform.localScale = Vector3.Lerp(Vector3.one, new Vector3(0.5f, 0.5f, 0.5f), num / viewRange);
+        text.transform.localScale = Vector3.Lerp(Vector3.one, new Vector3(0.5f, 0.5f, 0.5f), distance / viewRange);
     }
 }
