@@ -173,8 +173,8 @@ public class UI_MultiplayerNickDisplay : MonoBehaviour
                 int clientId = element.Key;
                 if (!remotePlayers.Any(p => p.clientID == clientId))
                 {
-                    FishNetSpawnerProxy proxy = element.Value.Objects.FirstOrDefault(element => element.GetComponent<FishNetSpawnerProxy>() != null)?.GetComponent<FishNetSpawnerProxy>();
-                    MultiplayerAvatarControler avatar = element.Value.Objects.FirstOrDefault(element => element.GetComponent<MultiplayerAvatarControler>() != null)?.GetComponent<MultiplayerAvatarControler>();
+                    FishNetSpawnerProxy proxy = element.Value.Objects.FirstOrDefault(networkObject => networkObject.GetComponent<FishNetSpawnerProxy>() != null)?.GetComponent<FishNetSpawnerProxy>();
+                    MultiplayerAvatarControler avatar = element.Value.Objects.FirstOrDefault(networkObject => networkObject.GetComponent<MultiplayerAvatarControler>() != null)?.GetComponent<MultiplayerAvatarControler>();
                     // Players whose proxy or avatar has not spawned yet get no label this frame
                     // and are tried again on the next one.
                     if (proxy != null && avatar != null)
@@ -216,8 +216,8 @@ public class UI_MultiplayerNickDisplay : MonoBehaviour
                 // Proxy and avatar may not be spawned yet when the boat starts, or may be destroyed
                 // and spawned again, so the lookup is retried each frame until both are found and
                 // then cached.
-                remoteBoat.proxy = remoteBoat.proxy != null ? remoteBoat.proxy : remoteBoat.owner.Objects.FirstOrDefault(element => element.GetComponent<FishNetSpawnerProxy>() != null)?.GetComponent<FishNetSpawnerProxy>();
-                remoteBoat.avatar = remoteBoat.avatar != null ? remoteBoat.avatar : remoteBoat.owner.Objects.FirstOrDefault(element => element.GetComponent<MultiplayerAvatarControler>() != null)?.GetComponent<MultiplayerAvatarControler>();
+                remoteBoat.proxy = remoteBoat.proxy != null ? remoteBoat.proxy : remoteBoat.owner.Objects.FirstOrDefault(networkObject => networkObject.GetComponent<FishNetSpawnerProxy>() != null)?.GetComponent<FishNetSpawnerProxy>();
+                remoteBoat.avatar = remoteBoat.avatar != null ? remoteBoat.avatar : remoteBoat.owner.Objects.FirstOrDefault(networkObject => networkObject.GetComponent<MultiplayerAvatarControler>() != null)?.GetComponent<MultiplayerAvatarControler>();
                 if (remoteBoat.proxy != null && remoteBoat.avatar != null)
                 {
                     if (remoteBoat.text == null)
