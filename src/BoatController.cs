@@ -51,9 +51,9 @@ public class BoatController : MonoBehaviour
             Destroy(_sonar);
     }
 
-    private void IsFlashLightPressOnOnValueChanged(bool obj)
+    private void IsFlashLightPressOnOnValueChanged(bool isPressed)
     {
-        if (obj && playerState.Value == State.vehicle)
+        if (isPressed && playerState.Value == State.vehicle)
         {
             lightsRoot.SetActive(!lightsRoot.activeSelf);
             if (lightsRoot.activeSelf)
@@ -69,9 +69,9 @@ public class BoatController : MonoBehaviour
         }
     }
 
-    private void IsInGameMenuEnabledOnOnValueChanged(bool obj)
+    private void IsInGameMenuEnabledOnOnValueChanged(bool isEnabled)
     {
-        if (obj)
+        if (isEnabled)
         {
             // On opening the menu, the input mode is stored and all input is zeroed so the boat
             // stops being driven; closing restores the stored mode.

@@ -144,29 +144,29 @@ public class CameraManager : MonoBehaviour
         lineLength.OnValueChanged -= LineLengthOnOnValueChanged;
     }
 
-    private void BobberObjectOnOnValueChanged(GameObject obj)
+    private void BobberObjectOnOnValueChanged(GameObject bobber)
     {
         // Clearing LookAt also stops the zoom camera from taking priority in Update.
-        bobberVCam.LookAt = obj == null ? null : obj.transform;
+        bobberVCam.LookAt = bobber == null ? null : bobber.transform;
     }
 
 
-    private void IsFSREnabled_OnValueChanged(bool obj)
+    private void IsFSREnabled_OnValueChanged(bool isEnabled)
     {
-        mainCamera.allowDynamicResolution = obj;
+        mainCamera.allowDynamicResolution = isEnabled;
     }
 
-    private void IsPhoneEnabled_OnValueChanged(bool obj)
+    private void IsPhoneEnabled_OnValueChanged(bool isEnabled)
     {
-        phoneCameraObj.SetActive(obj);
+        phoneCameraObj.SetActive(isEnabled);
     }
 
     /// <summary>
     /// Values outside 0 to 3 leave the current antialiasing mode unchanged.
     /// </summary>
-    private void Settings_antialiasing_OnValueChanged(int obj)
+    private void Settings_antialiasing_OnValueChanged(int mode)
     {
-        switch (obj)
+        switch (mode)
         {
             case 0:
                 mainCamera.antialiasing = HDAdditionalCameraData.AntialiasingMode.None;
@@ -194,13 +194,13 @@ public class CameraManager : MonoBehaviour
         
     }
 
-    private void OnLureInitialized_OnRaised(GameObject obj)
+    private void OnLureInitialized_OnRaised(GameObject lure)
     {
-        underwaterCam.LookAt = obj.transform;
-        underwaterCam.Follow = obj.transform; 
+        underwaterCam.LookAt = lure.transform;
+        underwaterCam.Follow = lure.transform; 
     }
 
-    private void PlayerFSM_OnValueChanged(State obj)
+    private void PlayerFSM_OnValueChanged(State state)
     { 
         // The previous state is undone first so the new state's settings are not overwritten.
         switch (playerState.PreviousValue)
@@ -217,7 +217,7 @@ public class CameraManager : MonoBehaviour
                 break;
         }
         
-        switch (obj)
+        switch (state)
         {
             case State.prepare:
             case State.preciseCastIdle:

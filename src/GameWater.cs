@@ -29,11 +29,11 @@ public class GameWater : MonoBehaviourSingleton<GameWater>
         }
     }
 
-    private void IsWaterHiden_OnValueChanged(bool obj)
+    private void IsWaterHiden_OnValueChanged(bool isHidden)
     {
         // Hiding sets a very large absorption distance; the value read in Awake is restored when
         // the flag clears.
-        WaterSurface.absorptionDistance = obj ? 1000 : defaultAbsorbption;
+        WaterSurface.absorptionDistance = isHidden ? 1000 : defaultAbsorbption;
     }
 
     private void Settings_waterQuality_OnValueChanged(int obj)

@@ -31,9 +31,9 @@ public class HeadOcclude : MonoBehaviour
         cameraViewType.OnValueChanged -= CameraViewTypeOnOnValueChanged;
     }
 
-    private void CameraViewTypeOnOnValueChanged(CameraViewType obj)
+    private void CameraViewTypeOnOnValueChanged(CameraViewType viewType)
     {
-        ToggleOcclude(obj==CameraViewType.FPP);
+        ToggleOcclude(viewType==CameraViewType.FPP);
     }
 
     void ToggleOcclude(bool value)

@@ -22,10 +22,10 @@ public class RainFX : MonoBehaviour
         weather.OnValueChanged -= WeatherOnOnValueChanged;
     }
 
-    private void WeatherOnOnValueChanged(float obj)
+    private void WeatherOnOnValueChanged(float weather)
     {
         // Rain plays at weather 2 or above.
-        if (obj >= 2)
+        if (weather >= 2)
         {
             _particleSystem.Play();
         }

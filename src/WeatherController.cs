@@ -154,10 +154,10 @@ public class WeatherController : MonoBehaviourSingleton<WeatherController>
     {
     }
 
-    private void WindDirection_OnValueChanged(Vector2 obj)
+    private void WindDirection_OnValueChanged(Vector2 direction)
     {
         
-        var normalized = obj.normalized;
+        var normalized = direction.normalized;
 
         Debug.Log($"TEST: {Vector2.SignedAngle(Vector2.right, normalized)}");
     }

@@ -86,8 +86,8 @@ namespace UFS3.Old {
         /// <summary>
         /// The gear event carries the rod; a null payload turns the three IK solvers off.
         /// </summary>
-        private void OnGearUpdate_OnRaised(BaseItemData obj) {
-            if (obj != null) {
+        private void OnGearUpdate_OnRaised(BaseItemData item) {
+            if (item != null) {
                 fullBodyIK.enabled = true;
                 aimIK.enabled = true;
                 bipedIK.enabled = true;
